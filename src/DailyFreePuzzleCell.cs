@@ -1,0 +1,89 @@
+using Pridedex.Logging;
+using IXTADOR.Puzzle;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Cell showing today's free puzzle thumbnail with loading and no network states, and opening it
+/// when tapped.
+/// </summary>
+public class DailyFreePuzzleCell : MonoBehaviour {	
+	public GameObject NoNetwork;
+	public GameObject LoadingIndicator;
+	public RawImage DailyPuzzleImage;
+	private NavigationHelper navHelper;
+
+	public void Initialize() {				
+		DailyPuzzleImage.color = new Color(0, 0, 0, 0);
+		NoNetwork.gameObject.SetActive(false);
+		LoadingIndicator.SetActive(true);
+	}
+
+	public void SetNoNetwork() {
+		DailyPuzzleImage.color = new Color(0, 0, 0, 0);
+		NoNetwork.gameObject.SetActive(true);
+		LoadingIndicator.SetActive(false);
+	}
+
+	public void SetPuzzlePreview(ImageCache cache) {
+		// Set before the checks, but every early return calls SetNoNetwork, which hides the image
+		// again.
+		DailyPuzzleImage.color = Color.white;
+
+		DailyFreePuzzle puzzle = PuzzlePackManager.Instance.GetDailyFreePuzzle();
+
+		if(puzzle == null) {
+			Journal.LogWarning(this, "Missing daily puzzle");
+			SetNoNetwork();
+			return;
+		}
+
+		if(cache == null) {
+			Journal.LogError(this, "Missing image cache for daily puzzle");
+			SetNoNetwork();
+			return;
+		}
+
+		string path = puzzle.ThumbImagePath();
+		// The callback may run later; a null texture shows the no network state.
+		ImageCacheInfo puzzlePreview = cache.GetPuzzleImageFromFile(path, (tex) => {			
+			if(tex != null) {
+				if(NoNetwork != null) {
+					NoNetwork.SetActive(false);
+				}
+				DailyPuzzleImage.texture = tex;				
+				DailyPuzzleImage.color = new Color(1f, 1f, 1f, 1f);
+				NoNetwork.gameObject.SetActive(false);
+				LoadingIndicator.SetActive(false);
+			} else {
+				Journal.LogError(this, "Failed loading " + path);
+				SetNoNetwork();
+			}
+		});	
+	}
+
+	public void Update() {
+		// Runs each frame; while no puzzle exists and no network message shows, it resets to
+		// loading and asks the manager to set up today's puzzle again.
+		if(!NoNetwork.activeInHierarchy && PuzzlePackManager.Instance.GetDailyFreePuzzle() == null) {
+			Initialize();
+			PuzzlePackManager.Instance.InitializePuzzleOfTheDay(NetworkManager.Instance.IsInternetAvailable());
+		}
+	}
+
+	public void PuzzleSelected() {
+		// Taps are ignored while loading or offline.
+		if(NoNetwork.activeInHierarchy || LoadingIndicator.activeInHierarchy) {
+			return;
+		}
+		DailyFreePuzzle dfp = PuzzlePackManager.Instance.GetDailyFreePuzzle();
+		if(dfp != null) {
+			CurrentPuzzleData.CurrentSelectedPuzzle = dfp;
+			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(dfp.PuzzlePackId));			
+			NavigationHelper navigator = GetComponent<NavigationHelper>();			
+			navigator.NavigateToDestination();
+		} else {
+			Journal.LogError(this, "[PuzzleSelected] Daily puzzlle not avaiable");
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Pridedex.DeviceManager;
+using Pridedex.HUDManager;
+
+/// <summary>
+/// The Android variant; for now it inherits every editor behaviour unchanged.
+/// </summary>
+public class DeviceManagerAndroid : DeviceManager
+{
+    public DeviceManagerAndroid()
+    {
+    }
+}

@@ -1,0 +1,93 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Pridedex.HUDManager;
+
+namespace Pridedex.HUDManager
+{
+    /// <summary>
+    /// Debug frame-rate readout that averages instantaneous FPS between display refreshes.
+    /// </summary>
+    public class HUDFPSUnityGui : HUDUnityGuiBase
+    {
+        public static HUDFPSUnityGui Instance = null;
+
+        public float GreenMin = 45;
+        public float YellowMin = 25;
+
+        private float accum;
+        private int frames;
+
+        protected override void Awake()
+        {
+            base.Awake();
+
+            if ( Instance == null )
+            {
+                Instance = this;
+            }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+        }
+
+        protected void OnEnable()
+        {
+            StartCoroutine( FPS() );
+        }
+
+        protected void OnDisable()
+        {
+            StopCoroutine( FPS() );
+        }
+
+        protected override void Update()
+        {
+            base.Update();
+
+            if (Time.deltaTime > 0)
+            {
+                // Scaled by timeScale so that a paused or slowed game reads proportionally lower;
+                // zero-length frames are skipped but still counted.
+                accum += Time.timeScale / Time.deltaTime;
+            }
+
+            frames++;
+        }
+
+        public override string GetHUDName()
+        {
+            return "FPS";
+        }
+
+        IEnumerator FPS()
+        {
+            while ( true )
+            {
+                // If no frame has run since the reset, this is 0/0, which gives NaN.
+                float fps = ( accum / frames );
+                displayText = Mathf.RoundToInt( fps ) + " fps";
+
+                if ( fps >= GreenMin )
+                {
+                    this.color = Color.green;
+                }
+                else if ( fps >= YellowMin )
+                {
+                    this.color = Color.yellow;
+                }
+                else
+                {
+                    this.color = Color.red;
+                }
+
+                // The reset gives a fresh averaging window for each refresh period.
+                accum = 0;
+                frames = 0;
+                yield return new WaitForSeconds( this.frequency );
+            }
+        }
+    }
+}

@@ -1,0 +1,274 @@
+using System;
+using System.Collections;
+using Jigsaw.UI;
+using IXTADOR.Core.Data;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Overlay shown after a purchase: pack image and name, where to find it, recommended packs and
+/// sharing; button presses go to analytics.
+/// </summary>
+public class PurchaseCompleteOverlayController : OverlayController
+{
+  private const int PACKS_TO_RECOMMEND = 6;
+  [Header("Puzzle Image")]
+  public RawImage PuzzlePackImage;
+  [Space(5f)]
+  [Header("Text Boxes")]
+  public TextMeshProUGUI PuzzleTitleText;
+  public TextMeshProUGUI PackLocationText;
+  [Space(5f)]
+  [Header("Navigation Buttons")]
+  public Button GetMorePacksButton;
+  public NavigationHelper GetMorePacksNavigationHelper;
+  public Button ViewPackButton;
+  public NavigationHelper ViewPackNavigationHelper;
+  public Button CloseButton;
+  public NavigationHelper CloseButtonNavigationHelper;
+  [Space(5f)]
+  [Header("Upsell Prefab")]
+  public UpsellContainer UpsellPrefab;
+  private ImageCache imageCache = new ImageCache();
+  private PuzzlePack purchasedPack;
+  private UpsellContainer upsellOverlay;
+  private float upsellOverlap = 30f;
+  private UIPosTransitionController PosTransitionController;
+  private bool hasAnimated;
+  private Vector2 newPosition;
+  private Coroutine animatingToPositionCoroutine;
+  public static PurchaseCompleteOverlayController Instance;
+
+  protected override void Awake()
+  {
+    // Only the first instance is kept; any later one destroys its own GameObject.
+    if ((UnityEngine.Object) PurchaseCompleteOverlayController.Instance == (UnityEngine.Object) null)
+    {
+      base.Awake();
+      PurchaseCompleteOverlayController.Instance = this;
+      this.PosTransitionController = this.GetComponent<UIPosTransitionController>();
+    }
+    else
+    {
+      Pridedex.Logging.Journal.LogWarning("Attempting to instantiate PurchaseCompleteOverlayController while an instance already exists.");
+      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    }
+  }
+
+  protected override void OnDestroy()
+  {
+    base.OnDestroy();
+    // Clear the static reference only when it still points to this object, so a destroyed
+    // duplicate does not clear the live one.
+    if (!((UnityEngine.Object) PurchaseCompleteOverlayController.Instance == (UnityEngine.Object) this))
+      return;
+    PurchaseCompleteOverlayController.Instance = (PurchaseCompleteOverlayController) null;
+  }
+
+  public void SetPack(PuzzlePack pack)
+  {
+    // purchasedPack must be set first, because every step after it reads it.
+    this.purchasedPack = pack;
+    this.setPuzzleImage();
+    this.setTitleText();
+    this.setLocationText();
+    this.setButtonConfiguration();
+    this.presentView();
+  }
+
+  private void setPuzzleImage()
+  {
+    this.imageCache.GetPuzzlePackPreviewImage(this.purchasedPack, (Action<Texture2D>) (tex =>
+   {
+     if (!((UnityEngine.Object) tex != (UnityEngine.Object) null))
+       return;
+     this.PuzzlePackImage.texture = (Texture) tex;
+   }));
+  }
+
+  private void setTitleText() => this.PuzzleTitleText.text = this.purchasedPack.DisplayName;
+
+  private void setLocationText()
+  {
+    this.PackLocationText.text = string.Format("You can find it under '{0}'.", (object) (this.purchasedPack.IsFree ? "Free Puzzles" : "My Puzzles"));
+  }
+
+  private void setButtonConfiguration()
+  {
+    // The Get More Packs button is hidden and the View Pack button is shifted left by half its
+    // anchor width, e.g. anchors 0.5–0.7 become 0.4–0.6.
+    this.GetMorePacksButton.gameObject.SetActive(false);
+    RectTransform component1 = this.ViewPackButton.GetComponent<RectTransform>();
+    float num = component1.anchorMax.x - component1.anchorMin.x;
+    component1.anchorMin = new Vector2(component1.anchorMin.x - num / 2f, component1.anchorMin.y);
+    component1.anchorMax = new Vector2(component1.anchorMax.x - num / 2f, component1.anchorMax.y);
+    this.ViewPackButton.transform.localPosition = (Vector3) Vector2.zero;
+    this.GetMorePacksNavigationHelper.StoreLocation.ID = this.purchasedPack.ID;
+    this.GetMorePacksNavigationHelper.StoreLocation.Name = this.purchasedPack.DisplayName;
+  }
+
+  private void presentView()
+  {
+    AudioManager.Instance.PlaySoundEffect("PuzzleStorePurchaseComplete");
+    RectTransform component = this.GetComponent<RectTransform>();
+    component.anchoredPosition = (Vector2) Vector3.zero;
+    // The upsell is created and initialized only once, with up to PACKS_TO_RECOMMEND paid-download
+    // packs that leave out the purchased one, so later SetPack calls keep the first
+    // recommendations.
+    if ((UnityEngine.Object) this.upsellOverlay == (UnityEngine.Object) null)
+    {
+      this.upsellOverlay = UnityEngine.Object.Instantiate<UpsellContainer>(this.UpsellPrefab, this.transform);
+      this.upsellOverlay.gameObject.SetActive(false);
+      Action<CellBase> onMarqueeClicked = new Action<CellBase>(this.OnMarqueeClicked);
+      Action<CellBase> onPackClicked = new Action<CellBase>(this.OnPackClicked);
+      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, 6), -1, "You may also like:", string.Empty, 45f, onMarqueeClicked, onPackClicked, null);
+    }
+    float num1 = this.calculateNewPosition().y;
+    this.newPosition = new Vector2(component.anchoredPosition.x, component.anchoredPosition.y + num1);
+    // The transition is set up to start from the centered position and move up by the computed
+    // offset.
+    this.PosTransitionController.StartVector = component.anchoredPosition;
+    this.PosTransitionController.EndVector = new Vector2(this.PosTransitionController.StartVector.x, this.PosTransitionController.StartVector.y + num1);
+    this.animatingToPositionCoroutine = this.StartCoroutine(this.presentUpsell());
+  }
+
+  private IEnumerator presentUpsell(float waitDuration = 1f)
+  {
+    // The upsell and the slide start after waitDuration; hasAnimated is set only when the wait is
+    // over.
+    yield return (object) new WaitForSeconds(waitDuration);
+    this.upsellOverlay.StoreLocation.location = JigsawAnalytics.LocationNames.EndPurchaseRecommendedPack;
+    this.upsellOverlay.MarqueeStoreLocation.location = JigsawAnalytics.LocationNames.EndPurchaseRecommendedMarquee;
+    this.upsellOverlay.SetTweenEndPosition(new Vector2(0.0f, this.upsellOverlap));
+    this.upsellOverlay.gameObject.SetActive(true);
+    this.upsellOverlay.PlayShowAnim();
+    this.PosTransitionController.PlayTransition(true);
+    this.hasAnimated = true;
+    this.animatingToPositionCoroutine = (Coroutine) null;
+  }
+
+  private void OnMarqueeClicked(CellBase cellBase)
+  {
+    StoreMarqueeCell storeMarqueeCell = cellBase as StoreMarqueeCell;
+    // The overlay is popped before the cell's default action runs.
+    JigsawMenuManager.Instance.PopOverlay();
+    storeMarqueeCell.DefaultMarqueeClicked();
+  }
+
+  private void OnPackClicked(CellBase cellBase)
+  {
+    JigsawMenuManager.Instance.PopOverlay();
+    StoreCategoryPuzzlePackCell puzzlePackCell = cellBase as StoreCategoryPuzzlePackCell;
+    puzzlePackCell.DefaultPreviewPuzzlePack();
+  }
+
+  public override void OrientationChangedFromRotation()
+  {
+    base.OrientationChangedFromRotation();
+    bool flag = false;
+    // After the slide, or while it is still waiting, the position is recomputed for the new canvas
+    // size; a waiting coroutine is stopped and the overlay jumps straight to the final position.
+    if (this.hasAnimated)
+      flag = true;
+    else if (this.animatingToPositionCoroutine != null)
+    {
+      this.StopCoroutine(this.animatingToPositionCoroutine);
+      flag = true;
+    }
+    if (!flag)
+      return;
+    this.GetComponent<RectTransform>().anchoredPosition = this.calculateNewPosition();
+  }
+
+  public void SharePurchase()
+  {
+    AnalyticsManager.SendEvent((IAnalyticsEvent) new PackPurchasedShareClickedEvent(this.purchasedPack.ID));
+    // The second query value is always 1.
+    string str = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", (object) this.purchasedPack.ID, (object) 1);
+    SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + str + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
+  }
+
+  public void CloseButtonPressed()
+  {
+    this.buttonPressed(this.CloseButton);
+    this.CloseButtonNavigationHelper.NavigateToDestination();
+  }
+
+  public void GetMorePacksButtonPressed()
+  {
+    this.buttonPressed(this.GetMorePacksButton);
+    this.GetMorePacksNavigationHelper.NavigateToDestination();
+  }
+
+  public void ViewPackButtonPressed()
+  {
+    this.buttonPressed(this.ViewPackButton);
+    this.goToViewLocation();
+  }
+
+  private void buttonPressed(Button buttonPressed)
+  {
+    string displayedButtonName = string.Empty;
+    if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.CloseButton)
+      displayedButtonName = "Close";
+    else if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.ViewPackButton)
+      displayedButtonName = "My Puzzles";
+    else if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.GetMorePacksButton)
+      displayedButtonName = "Get More Puzzles";
+    else
+      displayedButtonName = "Unknown";
+    AnalyticsManager.SendEvent((IAnalyticsEvent) new PurchaseCongratulationsScreen(displayedButtonName, this.purchasedPack.ID.ToString(), this.purchasedPack.Name, this.purchasedPack.GetInAppPurchaseID(), this.purchasedPack.Price, this.purchasedPack.StoreTag, this.purchasedPack.SortOrder, string.Empty));
+  }
+
+  private void goToViewLocation()
+  {
+    JigsawMenuManager instance = JigsawMenuManager.Instance;
+    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+      return;
+    // When the store is in the panel history, the stack is first popped back to the main menu and
+    // navigate runs as the callback; otherwise navigate runs at once.
+    if (this.isInStore())
+      instance.PopToPanel("Panel_MAIN_MENU", 1, new Action(this.navigate));
+    else
+      this.navigate();
+  }
+
+  private void navigate()
+  {
+    JigsawMenuManager instance = JigsawMenuManager.Instance;
+    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+      return;
+    // The See All screen opens on Free Puzzles for free packs and on My Puzzles otherwise,
+    // matching the text from setLocationText.
+    SeeAllController.CurrentSeeAllType = !this.purchasedPack.IsFree ? SeeAllController.PackageType.MY_PUZZLES : SeeAllController.PackageType.FREE_PUZZLES;
+    this.ViewPackNavigationHelper.NavigateToDestination();
+    instance.PopOverlay();
+  }
+
+  private bool isInStore()
+  {
+    bool flag = false;
+    JigsawMenuManager instance = JigsawMenuManager.Instance;
+    if ((UnityEngine.Object) instance != (UnityEngine.Object) null)
+      flag = instance.IsPanelInHistory("Panel_STORE");
+    return flag;
+  }
+
+  private Vector2 calculateNewPosition()
+  {
+    float height1 = this.GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect.height;
+    float num1 = 0.0f;
+    RectTransform component1 = this.upsellOverlay.GetComponent<RectTransform>();
+    AspectFitter component2 = component1.GetComponent<AspectFitter>();
+    RectTransform component3 = this.GetComponent<RectTransform>();
+    // Spare height is the canvas height minus the overlay's height, minus the upsell height
+    // (overlay width divided by its aspect ratio), plus the overlap.
+    float num2 = height1 - (component3.rect.height + component3.rect.width / component2.AspectRatio - this.upsellOverlap);
+    float num3 = num2 * 0.75f;
+    // Centres within 75% of the spare height, e.g. canvas 1000, overlay 400 and spare 200 give 500
+    // − 150 − 200 = 150.
+    float num4 = (float) ((double) num1 + (double) height1 / 2.0 - (double) num3 - (double) component3.rect.height / 2.0);
+    return new Vector2(0.0f, num4);
+  }
+}

@@ -1,0 +1,64 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Main menu tile that appears only when puzzles are in progress and shows a preview of the last
+/// one played.
+/// </summary>
+public class PuzzlesInProgressMainMenuCell : MonoBehaviour
+{
+	public TextMeshProUGUI PuzzlesInProgressText;
+
+	private string startingText;
+
+	private int numPuzzlesInProgress;
+
+	private bool ready;
+
+	private ImageCache imageCache = new ImageCache();
+
+	private void Awake()
+	{
+		// Keeps the label's starting text. ready lets updateImage run only after Awake.
+		startingText = ((!(PuzzlesInProgressText != null)) ? string.Empty : PuzzlesInProgressText.text);
+		ready = true;
+	}
+
+	private void OnEnable()
+	{
+		updateImage();
+	}
+
+	private void OnDisable()
+	{
+		// Cleans up the cached preview textures whenever the tile is hidden.
+		imageCache.Cleanup();
+	}
+
+	public void UpdateData()
+	{
+		PuzzleDataManager instance = UnitySingleton<PuzzleDataManager>.Instance;
+		base.gameObject.SetActive(instance.HasPuzzlesInProgress());
+	}
+
+	private void updateImage()
+	{
+		if (ready && UnitySingleton<PuzzleDataManager>.Instance.HasPuzzlesInProgress())
+		{
+			RawImage rImage = base.gameObject.GetComponentInChildren<RawImage>();
+			PuzzleData lastPlayedPuzzle = UnitySingleton<PuzzleDataManager>.Instance.GetLastPlayedPuzzle();
+			bool isDailyChallenge = false;
+			PuzzlePack pack = lastPlayedPuzzle.GetPack();
+			// Advent packs load their preview as a daily challenge.
+			if (pack != null && pack.IsAdvent)
+			{
+				isDailyChallenge = true;
+			}
+			ImageCacheInfo puzzlePreviewImage = imageCache.GetPuzzlePreviewImage(lastPlayedPuzzle, isDailyChallenge, delegate(Texture2D tex)
+			{
+				rImage.texture = tex;
+			});
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute for fields; it carries no data of its own.
+/// </summary>
+public class ReadOnlyAttribute : PropertyAttribute {}
