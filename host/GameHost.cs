@@ -1,3 +1,12 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using GameServerStandIn;
+using Jigsaw.UI;
+
 // The start's set-up: the engine's part and no more. Program and the tests both go through it.
 public static partial class GameHost
 {
@@ -9,6 +18,15 @@ public static partial class GameHost
     static partial void RegisterCustom();
     static partial void RegisterSettings();
 
+    public const string BootScene = "Boot";
+    public const string LoadingScene = "Loading";
+    public const string MainMenuPanel = "Panel_MAIN_MENU";
+
+    static bool registered;
+
+    /// <summary>The game-server stand-in the game talks to.</summary>
+    public static GameServer Server { get; private set; }
+
     public static void RegisterAll()
     {
         RegisterBoot();
@@ -18,5 +36,70 @@ public static partial class GameHost
         RegisterStore();
         RegisterCustom();
         RegisterSettings();
+    }
+
+    /// <summary>
+    /// A fresh start on dataPath: the stand-in reset, the screen, the server stand-in started on
+    /// serverPort (0: a free one) from serverData (null: its own files), the game pointed at it, and
+    /// the boot scene loaded on the next frame.
+    /// </summary>
+    public static void Setup(string dataPath, int serverPort = 0, string serverData = null)
+    {
+        StandIn.Reset(dataPath, Path.Combine(AppContext.BaseDirectory, "Resources"));
+        AllowSingletonsAgain();
+        Screen.SetResolution(1080, 1920, true);
+
+        if (Server != null)
+        {
+            Server.Dispose();
+        }
+        Server = GameServer.Start(serverData, serverPort);
+        JigsawConstants.hostUrl = Server.HostAndPort;
+        JigsawConstants.apiServerURL = Server.BaseUrl;
+
+        if (!registered)
+        {
+            RegisterAll();
+            registered = true;
+        }
+        SceneManager.LoadScene(BootScene);
+    }
+
+    // The reset destroyed the game's singletons, which marks them as gone for good; a new start in the
+    // same process may create them again.
+    static void AllowSingletonsAgain()
+    {
+        foreach (Type type in typeof(JigsawMenuManager).Assembly.GetTypes())
+        {
+            for (Type t = type.BaseType; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(UnitySingleton<>))
+                {
+                    t.GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs frames, about one per millisecond so the web requests keep up, until condition holds or
+    /// maxFrames have run.
+    /// </summary>
+    public static bool RunUntil(Func<bool> condition, int maxFrames = 5000)
+    {
+        for (int i = 0; i < maxFrames && !condition(); i++)
+        {
+            StandIn.RunFrames(1);
+            Thread.Sleep(1);
+        }
+        return condition();
+    }
+
+    /// <summary>The menu scene's start panel is the one open.</summary>
+    public static bool MainMenuOpen()
+    {
+        JigsawMenuManager jmm = UnityEngine.Object.FindObjectOfType<JigsawMenuManager>();
+        return jmm != null && jmm.CurrentMenu == MainMenuPanel && jmm.CurrentMenuObject != null
+            && jmm.CurrentMenuObject.gameObject.activeInHierarchy;
     }
 }

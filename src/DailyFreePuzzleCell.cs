@@ -1,5 +1,4 @@
 using Pridedex.Logging;
-using IXTADOR.Puzzle;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -79,7 +78,7 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 		DailyFreePuzzle dfp = PuzzlePackManager.Instance.GetDailyFreePuzzle();
 		if(dfp != null) {
 			CurrentPuzzleData.CurrentSelectedPuzzle = dfp;
-			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(dfp.PuzzlePackId));			
+			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(dfp.PuzzlePackId), false);			
 			NavigationHelper navigator = GetComponent<NavigationHelper>();			
 			navigator.NavigateToDestination();
 		} else {

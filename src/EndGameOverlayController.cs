@@ -6,9 +6,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SimpleJSON;
-using PrideDex.Utilities;
-using IXTADOR.Store;
 using UnityEngine.Serialization;
 using Pridedex.Logging;
 

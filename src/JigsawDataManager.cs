@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using System.IO;
 using System.Xml;
 using System.Xml.XPath;
-using IXTADOR.Data;
 using Pridedex.Logging;
 #if I_UNITY_PURCHASING
 using UnityEngine.Purchasing;
@@ -336,7 +334,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 		else
 			storeCategories[id2] = allCategory;
 
-		StoreData.StoreSection layoutSection = new StoreData.StoreSection(StoreUIElement.SectionType.Category, int.MaxValue);
+		StoreData.StoreSection layoutSection = new StoreData.StoreSection(StoreData.StoreSection.SectionType.Category, int.MaxValue);
 		storeLayout.Add(layoutSection);
 	}
 
@@ -406,7 +404,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 			StoreData.StoreSection storeElement = new StoreData.StoreSection(layoutNode);
 			storeLayout.Add(storeElement);
 
-			if(storeElement.sectionType == StoreUIElement.SectionType.Category)
+			if(storeElement.sectionType == StoreData.StoreSection.SectionType.Category)
 			{
 				int id = System.Convert.ToInt32(storeElement.ID);
 

@@ -437,7 +437,7 @@ public class JigsawSettingsButtonController : MonoBehaviour, IPointerClickHandle
     {
         JigsawMenuManager.Instance.ShowLoading(false);
 
-        if (result == QueryInventoryResult.QUERY_SUCCESS)
+        if (result == QueryInventoryResult.Succeeded)
         {
             NavigationHelper navHelper = GetComponent<NavigationHelper>();
             if (navHelper == null)

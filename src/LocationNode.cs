@@ -1,4 +1,4 @@
-using JigsawAnalytics;
+using static JigsawAnalytics;
 using Pridedex.Logging;
 using Newtonsoft.Json;
 using System;
@@ -19,7 +19,7 @@ public class LocationNode
 
 	public LocationNode() { }
 
-	public LocationNode(LocationNames locationenum, string name, int id, int index)
+	public LocationNode(LocationNames locationenum, string name, int id, int index = -1)
 	{
 		this.SetData(locationenum, name, id, index);
 	}

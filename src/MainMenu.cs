@@ -156,7 +156,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
             TraceStep("OVERRIDE_PANEL Goto Store");
             JigsawMenuManager.Instance.HideAllPanels(1);
             JigsawMenuManager.Instance.PushPanel("Panel_STORE");
-            StoreManager.StoreEntryPath.PushLocation(new IXTADOR.Core.Data.LocationNode(JigsawAnalytics.LocationNames.StoreOverridePack, CurrentPuzzleData.StorePreviewPuzzlePack.DisplayName, CurrentPuzzleData.StorePreviewPuzzlePack.ID, 0));
+            StoreManager.StoreEntryPath.PushLocation(new LocationNode(JigsawAnalytics.LocationNames.StoreOverridePack, CurrentPuzzleData.StorePreviewPuzzlePack.DisplayName, CurrentPuzzleData.StorePreviewPuzzlePack.ID, 0));
             JigsawMenuManager.Instance.PushPanel("Panel_PACK_DETAILS", true);
             queueOverrideVar.Value = false;
         }
@@ -463,7 +463,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
 
                 if (randomVal <= prob) //shows at 2,4,8,16 launches
                 {
-                    OverlayPanelController overlay = JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE");
+                    GameObject overlay = JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE");
 
                     randomCycleNumber.Value += 1;
                     lastBundleOfferShowTime.Value = timeNow.ToShortTimeString();

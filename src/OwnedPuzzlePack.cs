@@ -5,7 +5,6 @@ using System.IO;
 using System.Collections.Generic;    // Needed for generic lists (i.e. List<int>)
 using Pridedex.Logging;
 
-using Jigsaw.Popups;
 using Jigsaw.UI;
 using Newtonsoft.Json.Converters;
 

@@ -183,7 +183,7 @@ public class PurchaseCompleteOverlayController : OverlayController
 
   public void SharePurchase()
   {
-    AnalyticsManager.SendEvent((IAnalyticsEvent) new PackPurchasedShareClickedEvent(this.purchasedPack.ID));
+    AnalyticsManager.SendEvent(new PackPurchasedShareClickedEvent(this.purchasedPack.ID));
     // The second query value is always 1.
     string str = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", (object) this.purchasedPack.ID, (object) 1);
     SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + str + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
@@ -218,7 +218,7 @@ public class PurchaseCompleteOverlayController : OverlayController
       displayedButtonName = "Get More Puzzles";
     else
       displayedButtonName = "Unknown";
-    AnalyticsManager.SendEvent((IAnalyticsEvent) new PurchaseCongratulationsScreen(displayedButtonName, this.purchasedPack.ID.ToString(), this.purchasedPack.Name, this.purchasedPack.GetInAppPurchaseID(), this.purchasedPack.Price, this.purchasedPack.StoreTag, this.purchasedPack.SortOrder, string.Empty));
+    AnalyticsManager.SendEvent(new PurchaseCongratulationsScreen(displayedButtonName, this.purchasedPack.ID.ToString(), this.purchasedPack.Name, this.purchasedPack.GetInAppPurchaseID(), this.purchasedPack.Price, this.purchasedPack.StoreTag, this.purchasedPack.SortOrder, string.Empty));
   }
 
   private void goToViewLocation()

@@ -1,5 +1,4 @@
 using IXTADOR.Core.Data;
-using JigsawPuzzle;
 using System;
 using TMPro;
 using UnityEngine;

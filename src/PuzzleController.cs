@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using IXTADOR.Core.Data;
 using RotaryHeart.Lib.SerializableDictionary;
-using PrideDex.Advertising;
 using PrideDex.LazyLayout;
 using UnityEngine.UI;
 using Jigsaw.UI;
@@ -2064,7 +2063,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         // current piece-size setting.
         if (resumedPuzzle)
         {
-            curPuzzle = thisPuzzle.GetPuzzle(GetPuzzleCallback);
+            thisPuzzle.GetPuzzle(GetPuzzleCallback);
             Timer.SetTimeElapsed(thisPuzzle.TimeElapsed);
             NumberOfPieces = thisPuzzle.NumberOfPieces;
             thisPuzzle.LastPlayedTicks = System.DateTime.Now.Ticks;

@@ -5,7 +5,6 @@ using System.Collections.Generic;   // Needed for generic lists (i.e. List<int>)
 using UnityEngine;
 using UnityEngine.UI;
 using Pridedex.Logging;
-using Jigsaw.Popups;
 using Jigsaw.UI;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
@@ -354,7 +353,7 @@ public class PuzzlePack : PurchasableItem
         // still to be called. The list is cleared afterwards, so each registration fires once.
         for (int i = count - 1; i >= 0; i--)
         {
-            packDetailsDownloadCallbackList[i](this);
+            packDetailsDownloadCallbackList[i]?.Invoke(this);
         }        
         packDetailsDownloadCallbackList.Clear();
     }
@@ -401,8 +400,7 @@ public class PuzzlePack : PurchasableItem
             // If already downloading
             if (packDetailsDownload != null)
             {
-                // A request while a fetch is running joins it and does not start a second one. A
-                // null callback is registered too, and invoking it later would throw.
+                // A request while a fetch is running joins it and does not start a second one.
                 RegisterPackDetailsDownloadCallback(callback);
                 return;
             }
@@ -560,7 +558,7 @@ public class PuzzlePack : PurchasableItem
         int totalimagecheck = this.Count * 2;
         int foundimages = 0;
         DirectoryInfo dir = new DirectoryInfo(pack_localdatapath);
-        FileInfo[] info = dir.GetFiles("*", SearchOption.TopDirectoryOnly);
+        FileInfo[] info = dir.GetFiles("*", SearchOption.AllDirectories);
         bool usewrappedimages = false;
         foreach (FileInfo f in info)
         {

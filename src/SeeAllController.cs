@@ -158,7 +158,7 @@ public class SeeAllController : GridCellController, IQueryInventoryListener
 	public void QueryInventoryFinished ( QueryInventoryResult result)
 	{
 
-		if (result == QueryInventoryResult.ResultOk)
+		if (result == QueryInventoryResult.Succeeded)
 		{
 			NavigationHelper helper = this.GetComponent<NavigationHelper>();
 			if(helper == null)
@@ -209,7 +209,7 @@ public class SeeAllController : GridCellController, IQueryInventoryListener
 			pathNode.location = JigsawAnalytics.LocationNames.MyPuzzles;
 		}
 
-		cellView.InitializePuzzleContainers(cellsPerContainerCell, cellWidth, PackDeleted, pathNode);
+		cellView.InitializePuzzleContainers(cellsPerContainerCell, cellWidth, PackDeleted, pathNode, true);
 		
 		// Each row starts at dataIndex * cellsPerContainerCell in the shared list. The container
 		// gets the whole list and the start offset.

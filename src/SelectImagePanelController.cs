@@ -1,9 +1,8 @@
 using System;
 using EnhancedUI.EnhancedScroller;
 using EnhancedUI;
-using Jigsaw.Theme;
 using Jigsaw.UI;
-using JigsawAnalytics;
+using static JigsawAnalytics;
 using PrideDex.LazyLayout;
 using Pridedex.Logging;
 using TMPro;

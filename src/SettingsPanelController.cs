@@ -1,5 +1,4 @@
 using Jigsaw.UI;
-using JigsawAnalytics;
 using PrideDex.LazyLayout;
 using TMPro;
 using UnityEngine;

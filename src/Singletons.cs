@@ -19,8 +19,7 @@ public class UnitySingleton<T> : SingletonContainer
     {
         get
         {
-            // Once any singleton is destroyed this returns null for every access, even from other
-            // code paths.
+            // Once the application quits this returns null, so no singleton is made again.
             if (applicationIsQuitting)
 			{
                 Journal.LogWarning(null, "[Singleton] Instance '" + typeof(T) + "' already destroyed on application quit. Won't create again - returning null.");
@@ -71,10 +70,11 @@ public class UnitySingleton<T> : SingletonContainer
     private static T _instance;
     private static bool applicationIsQuitting = false;
 	
-	/// <summary>
-	/// The flag is per T, but any destroy of this type sets it, not only on quit.
-	/// </summary>
 	public virtual void OnDestroy () 
+	{
+	}
+
+	void OnApplicationQuit () 
 	{
 		applicationIsQuitting = true;
 	}

@@ -1,7 +1,6 @@
 using System;
 using Jigsaw.UI;
 using TMPro;
-using JigsawAnalytics;
 using PrideDex.LazyLayout;
 using UnityEngine;
 using UnityEngine.UI;

@@ -189,7 +189,7 @@ public class StoreCategoryPuzzlePackCell : PackCellBase, IQueryInventoryListener
     #region Query Inventory
     public void QueryInventoryFinished(QueryInventoryResult result)
     {
-        if (result == QueryInventoryResult.Success)
+        if (result == QueryInventoryResult.Succeeded)
         {
             updatePrice();
         }

@@ -257,7 +257,7 @@ public class StoreController : PanelController
         for (int i = 0; i < storeLayout.Count; i++) {
             StoreData.StoreSection s = storeLayout[i];
 
-            if (s.sectionType == StoreData.StoreSectionType.category) {
+            if (s.sectionType == StoreData.StoreSection.SectionType.Category) {
                 // A layout entry with no matching ID is skipped and takes no space.
                 if (categoriesDict.ContainsKey(s.ID)) {
                     StoreData.StoreCategory c = categoriesDict[s.ID];

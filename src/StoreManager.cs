@@ -671,7 +671,7 @@ public class StoreManager
 			break;
 		case PurchaseStatus.Success:
 			AnalyticsManager.SendEvent(new PurchaseConfirmationEvent(presetItemId, itemName, inAppPurchaseID, inAppPurchasePrice, packTag, packType, PurchaseLocation));
-			UnitySingleton<DownloadManager>.Instance.Download(new IapPhpDownload(JigsawAnalytics.StringForStoreEntryPoint(StoreEntryPoint), inAppPurchaseID), background: true, manual: false, silent: false);
+			UnitySingleton<DownloadManager>.Instance.Download(new IapPhpDownload(JigsawAnalytics.StringForStoreEntryPoint(StoreEntryPoint), inAppPurchaseID), true, false, false);
 			break;
 		case PurchaseStatus.Failed:
 			AnalyticsManager.SendEvent(new PurchaseFailedEvent(presetItemId, itemName, inAppPurchaseID, inAppPurchasePrice, packTag, packType, statusCode, statusMessage, PurchaseLocation));

@@ -3,7 +3,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using Jigsaw.UI;
-using Jigsaw.Store;
 
 /// <summary>
 /// Yes/no overlay. Each button closes the dialog and then runs its optional callback.

@@ -2,9 +2,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using Jigsaw.UI;
-using Jigsaw.Store;
-using Pridedex.Resources;
-using Pridedex.Popups.Json;
 using System;
 
 /// <summary>

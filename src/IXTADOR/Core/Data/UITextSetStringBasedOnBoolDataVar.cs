@@ -1,4 +1,3 @@
-using Hyper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

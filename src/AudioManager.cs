@@ -1,0 +1,40 @@
+using Pridedex.Logging;
+using UnityEngine;
+
+/// <summary>
+/// Plays the named sound events (AudioEvent children). It spawns itself on first use and lives
+/// across scenes. The engine plays no sound, so an event only logs the clips it would play.
+/// </summary>
+public class AudioManager : MonoBehaviour
+{
+	private static AudioManager instance;
+
+	public static AudioManager Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				GameObject go = new GameObject("AudioManager");
+				DontDestroyOnLoad(go);
+				instance = go.AddComponent<AudioManager>();
+			}
+			return instance;
+		}
+	}
+
+	/// <summary>
+	/// state picks the clip set of a boolean event (AudioEventBoolean).
+	/// </summary>
+	public void PlaySoundEffect(string eventName, bool state = true)
+	{
+		foreach (AudioEvent audioEvent in GetComponentsInChildren<AudioEvent>())
+		{
+			if (audioEvent.audioEventName == eventName)
+			{
+				Journal.LogDebug(this, eventName + ": " + string.Join(", ", audioEvent.GetAssociatedClips(state)));
+				return;
+			}
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace IXTADOR.Core
+{
+    public enum LoadingState
+    {
+        ON,
+        OFF,
+        APPBEHAVIOR,
+        INIT,
+        SCENES,
+        GAME,
+        WAITING
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+using IXTADOR.Core;
+using Oblebex.UnityComponents;
+
+namespace Jigsaw.UI
+{
+    /// <summary>
+    /// The game's MenuManager: adds the loading cover and the alert pop-up.
+    /// </summary>
+    public class JigsawMenuManager : MenuManager
+    {
+        public const string ALERT_OVERLAY = "Overlay_ALERT";
+
+        [Header("Loading")]
+        public GameObject LoadingOverlay;
+
+        public static new JigsawMenuManager Instance
+        {
+            get { return MenuManager.Instance as JigsawMenuManager; }
+        }
+
+        public void ShowLoading(bool show)
+        {
+            LoadingOverlay.SetActive(show);
+            if (show)
+            {
+                LoadingOverlay.transform.SetAsLastSibling();
+            }
+        }
+
+        /// <summary>
+        /// Pushes the alert overlay; its button pops it, then runs onOk.
+        /// </summary>
+        public void ShowAlertPopup(string title, Action onOk, string description = "", string okText = "Ok")
+        {
+            GameObject alert = PushOverlay(ALERT_OVERLAY);
+            // PushOverlay refuses a second alert while one is open.
+            if (alert == null)
+            {
+                return;
+            }
+
+            alert.GetComponent<SimplePopUp>().SetupAlert(title, delegate
+            {
+                PopOverlay();
+                if (onOk != null)
+                {
+                    onOk();
+                }
+            }, description, okText);
+        }
+    }
+}

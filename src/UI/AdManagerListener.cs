@@ -1,0 +1,4 @@
+public interface AdManagerListener
+{
+    void AdLoaded();
+}

@@ -1,0 +1,4 @@
+public interface IBackButtonHandler
+{
+    void OnBackButtonPressed();
+}

@@ -1,0 +1,63 @@
+// Stand-in for the Unity engine's UnityEvent: listeners added while a scene or prefab is built count as the
+// inspector's persistent calls (kept by RemoveAllListeners, copied by Instantiate); others are runtime calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] List<Delegate> persistent = new List<Delegate>();
+        [NonSerialized] List<Delegate> runtime = new List<Delegate>();
+
+        protected void AddCall(Delegate call)
+        {
+            (PlayerLoop.building > 0 || PlayerLoop.buildingAsset > 0 ? persistent : runtime).Add(call);
+        }
+
+        protected void RemoveCall(Delegate call)
+        {
+            runtime.Remove(call);
+            persistent.Remove(call);
+        }
+
+        protected Delegate[] Calls()
+        {
+            List<Delegate> all = new List<Delegate>(persistent);
+            all.AddRange(runtime);
+            return all.ToArray();
+        }
+
+        public void RemoveAllListeners() { runtime.Clear(); }
+
+        internal void CopyPersistent(UnityEventBase from, Func<object, object> remap)
+        {
+            persistent.Clear();
+            foreach (Delegate d in from.persistent)
+            {
+                object target = remap(d.Target);
+                persistent.Add(target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method));
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+        public void Invoke() { foreach (Delegate d in Calls()) ((UnityAction)d)(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
+    }
+}

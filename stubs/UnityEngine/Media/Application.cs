@@ -1,0 +1,101 @@
+// Stand-in for Unity's Application, Screen, SystemInfo and QualitySettings as an Android phone reports them.
+// Never the editor: isEditor stays false. The data folders come from the stand-in's reset.
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
+    public enum DeviceType
+    {
+        Unknown,
+        Handheld,
+        Console,
+        Desktop
+    }
+
+    public static class Application
+    {
+        static string dataFolder = Path.Combine(Path.GetTempPath(), "standin-data");
+        internal static bool quitRequested;
+
+        public static bool isEditor { get { return false; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static string persistentDataPath { get { return dataFolder; } }
+        public static string dataPath { get { return dataFolder + "/Data"; } }
+        public static string streamingAssetsPath { get { return dataFolder + "/StreamingAssets"; } }
+        public static string version { get { return "3.6.0"; } }
+        public static string identifier { get { return "com.cyvovel.jigsawpuzzle"; } }
+        public static string unityVersion { get { return "2018.4.0f1"; } }
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static int targetFrameRate { get; set; } = -1;
+
+        // Logs the address; nothing is opened.
+        public static void OpenURL(string url)
+        {
+            Debug.Log("OpenURL: " + url);
+        }
+
+        public static void Quit()
+        {
+            quitRequested = true;
+        }
+
+        internal static void ResetForStandIn(string persistentDataPath)
+        {
+            dataFolder = persistentDataPath;
+            Directory.CreateDirectory(dataFolder);
+            quitRequested = false;
+            targetFrameRate = -1;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1080;
+        public static int height { get; private set; } = 1920;
+        public static float dpi { get { return 480f; } }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static int systemMemorySize { get { return 4096; } }
+        public static int processorCount { get { return 8; } }
+        public static string deviceModel { get { return "StandIn Phone"; } }
+        public static DeviceType deviceType { get { return DeviceType.Handheld; } }
+        public static string deviceUniqueIdentifier { get { return "5a7d1e0c9b3f4e21a6c8d2f0b1e3a957"; } }
+        public static string operatingSystem { get { return "Android OS 8.1.0 / API-27"; } }
+    }
+
+    public static class QualitySettings
+    {
+        static int level;
+
+        public static void SetQualityLevel(int index)
+        {
+            level = index;
+        }
+    }
+}
