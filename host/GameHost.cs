@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -23,6 +24,7 @@ public static partial class GameHost
     public const string MainMenuPanel = "Panel_MAIN_MENU";
 
     static bool registered;
+    static bool running;
 
     /// <summary>The game-server stand-in the game talks to.</summary>
     public static GameServer Server { get; private set; }
@@ -45,9 +47,7 @@ public static partial class GameHost
     /// </summary>
     public static void Setup(string dataPath, int serverPort = 0, string serverData = null)
     {
-        StandIn.Reset(dataPath, Path.Combine(AppContext.BaseDirectory, "Resources"));
-        AllowSingletonsAgain();
-        Screen.SetResolution(1080, 1920, true);
+        Reset(dataPath);
 
         if (Server != null)
         {
@@ -65,18 +65,49 @@ public static partial class GameHost
         SceneManager.LoadScene(BootScene);
     }
 
-    // The reset destroyed the game's singletons, which marks them as gone for good; a new start in the
-    // same process may create them again.
-    static void AllowSingletonsAgain()
+    /// <summary>
+    /// The stand-in reset on dataPath as for a new process: a run going quits first, as the app does,
+    /// and the statics pointing into it are forgotten. No scene is loaded.
+    /// </summary>
+    public static void Reset(string dataPath)
     {
-        foreach (Type type in typeof(JigsawMenuManager).Assembly.GetTypes())
+        if (running)
         {
-            for (Type t = type.BaseType; t != null; t = t.BaseType)
+            Application.Quit();
+            StandIn.RunFrames(1);
+        }
+        running = true;
+        StandIn.Reset(dataPath, Path.Combine(AppContext.BaseDirectory, "Resources"));
+        ForgetLastRun();
+        Screen.SetResolution(1080, 1920, true);
+    }
+
+    // A new start in one process is as in a new process for the statics of the game and the plug-ins
+    // that point into the last run: its objects (some made while it was torn down) and its event
+    // handlers are forgotten, and its destroyed singletons may be made again.
+    static void ForgetLastRun()
+    {
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        Assembly plugins = typeof(MoPubManager).Assembly;
+        foreach (Type type in typeof(JigsawMenuManager).Assembly.GetTypes().Concat(plugins.GetTypes()))
+        {
+            if (type.ContainsGenericParameters)
             {
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(UnitySingleton<>))
+                continue;
+            }
+            foreach (FieldInfo f in type.GetFields(statics))
+            {
+                bool fromLastRun = typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType);
+                if (fromLastRun && !f.IsInitOnly && !f.IsLiteral)
                 {
-                    t.GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                    f.SetValue(null, null);
                 }
+            }
+            if (typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && type.Assembly != plugins)
+            {
+                Type singleton = typeof(UnitySingleton<>).MakeGenericType(type);
+                singleton.GetField("_instance", statics).SetValue(null, null);
+                singleton.GetField("applicationIsQuitting", statics).SetValue(null, false);
             }
         }
     }

@@ -63,10 +63,10 @@ public class CustomHistoryPickerPanelController : SelectImagePanelController, IE
     // Create cell containing required ammount puzzles.
     public override EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)
     {
-        CustomPuzzleCellContainer cellView = (CustomPuzzleCellContainer)scroller.GetCellView (puzzleCellContainer);
+        PuzzleCellContainer cellView = (PuzzleCellContainer)scroller.GetCellView (puzzleCellContainer);
 
-        // A null location is passed, and custom cells set their own location to None.
-        cellView.InitializePuzzleContainers(puzzlesPerContainerCell, GetCellViewSize(scroller, dataIndex), null, SetCurrentPuzzleSelection);
+        // The panel's location (None, from setupData) is passed; custom cells set their own to None too.
+        cellView.InitializePuzzleContainers(puzzlesPerContainerCell, GetCellViewSize(scroller, dataIndex), StoreLocation, SetCurrentPuzzleSelection);
 
         // подготовка данных для рендеринга отрисовки.
         for (int i = 0; i < puzzlesPerContainerCell; i++)
@@ -95,7 +95,7 @@ public class CustomHistoryPickerPanelController : SelectImagePanelController, IE
         // The chosen preview path becomes the new puzzle ID before the picker panel is popped.
         CurrentPuzzleData.NewPuzzleNameID = cell.customPuzzlePath;
         Debug.Log("<color=cyan>" + cell.customPuzzlePath + "</color>");
-        CreateYourOwnPanelController.CustomHistorySelected = true;
+        CustomPuzzleConfigurator.CustomHistorySelected = true;
         JigsawMenuManager.Instance.PopPanel(1);
     }
 

@@ -37,7 +37,7 @@ public static class JigsawConstants
 	{
 		public const string DIR_PACKS_DETAILS = "PacksDetails";
 		public const string DIR_PUZZLE_PACKS = "PuzzlePacks";
-		public const string DIR_PUZZLE_PACKS_ZIP = "PuzzlePacksZip";
+		public const string DIR_PUZZLE_PACKS_ZIP = "PuzzlePackZip";
 		public const string DIR_CUSTOM_HISTORY = "CustomHistory";
 		public const string DIR_COMPLETED = "Completed";
 		public const string DIR_SAVED_GAMES = "SavedGames";

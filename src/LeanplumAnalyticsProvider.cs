@@ -32,6 +32,14 @@ public class LeanplumAnalyticsProvider : MonoBehaviour, IAnalyticsProvider
         Leanplum().CallStatic("track", name, value, info, JsonConvert.SerializeObject(parameters));
     }
 
+    /// <summary>
+    /// Leanplum's in-app message: the message overlay shows the payload.
+    /// </summary>
+    public void OpenPromoModuleGeneric(string payload)
+    {
+        Jigsaw.UI.JigsawMenuManager.Instance.PushOverlay("Overlay_IN_APP_MESSAGE").GetComponent<InAppMessageController>().SetPayload(payload);
+    }
+
     public void UpdateUserAttributes()
     {
         Dictionary<string, object> attributes = new Dictionary<string, object>();

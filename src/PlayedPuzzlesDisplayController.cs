@@ -245,7 +245,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
     for (int index = 0; index < component.transform.childCount; ++index)
     {
       GameObject gameObject = component.transform.GetChild(index).gameObject;
-      gameObject.transform.SetParent(gameObject.transform);
+      gameObject.transform.SetParent(component.transform);
     }
     for (int index2 = 0; index2 < this.cellsPerContainerCell; ++index2)
     {

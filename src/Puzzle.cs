@@ -76,6 +76,15 @@ public class Puzzle
 		return PackFolder(Application.persistentDataPath) + JigsawConstants.ResourceFiles.DIR_THUMBNAILIMAGES + "/Thumb-" + Name + ".jpg";
 	}
 
+	/// <summary>
+	/// A preview made from the full image when no preview is cached; null when the full image is missing too.
+	/// </summary>
+	public Texture2D GeneratePreviewFromFullImage()
+	{
+		Texture2D full = ImageScrambler.CreateTextureFromFile(FullImagePath());
+		return null == full ? null : Tools.ResizeTexture(full, 500, 500);
+	}
+
 	string PackFolder(string basePath)
 	{
 		return basePath + "/" + JigsawConstants.ResourceFiles.DIR_PUZZLE_PACKS + "/" + PuzzlePackId + "/";

@@ -95,9 +95,7 @@ public class PuzzleCellContainer : EnhancedUI.EnhancedScroller.EnhancedScrollerC
             return;
         }
 
-        // Only children that really are CustomHistoryImageButton are filled; any other cell type
-        // is skipped silently.
-        CustomHistoryImageButton currentController = puzzleSelectionControllers[argContainerIndex] as CustomHistoryImageButton;
+        PuzzleCell currentController = puzzleSelectionControllers[argContainerIndex];
 
         if (currentController == null)
         {

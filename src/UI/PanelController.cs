@@ -2,9 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// A menu panel pushed by MenuManager. Panels hear when the internet comes and goes while they
-/// are enabled.
+/// are enabled, and the back key while they are the current panel.
 /// </summary>
-public class PanelController : UIView
+public class PanelController : UIView, IBackButtonHandler
 {
     protected bool isApplicationQuitting = false;
 
@@ -40,6 +40,17 @@ public class PanelController : UIView
 
     public virtual void OnInternetConnectionLost()
     {
+    }
+
+    /// <summary>
+    /// Leaves the panel for the one under it.
+    /// </summary>
+    public virtual void OnBackButtonPressed()
+    {
+        if (PopWhenBackButtonPressed)
+        {
+            IXTADOR.Core.MenuManager.Instance.PopPanel();
+        }
     }
 
     protected virtual void adjustScreenForAd()

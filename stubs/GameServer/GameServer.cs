@@ -43,7 +43,7 @@ namespace GameServerStandIn
             server.Port = port;
             server.listener.Prefixes.Add(server.BaseUrl);
             server.listener.Start();
-            server.Serve();
+            new System.Threading.Thread(server.Serve) { IsBackground = true }.Start();
             return server;
         }
 
@@ -68,14 +68,14 @@ namespace GameServerStandIn
             byName.TryAdd(Path.GetFileName(key), key);
         }
 
-        private async void Serve()
+        private void Serve()
         {
             while (listener.IsListening)
             {
                 HttpListenerContext context;
                 try
                 {
-                    context = await listener.GetContextAsync();
+                    context = listener.GetContext();
                 }
                 catch (Exception)
                 {

@@ -6,7 +6,8 @@ using Oblebex.UnityComponents;
 namespace Jigsaw.UI
 {
     /// <summary>
-    /// The game's MenuManager: adds the loading cover and the alert pop-up.
+    /// The game's MenuManager: adds the loading cover and the alert pop-up, and hands the back key
+    /// to the current panel.
     /// </summary>
     public class JigsawMenuManager : MenuManager
     {
@@ -18,6 +19,17 @@ namespace Jigsaw.UI
         public static new JigsawMenuManager Instance
         {
             get { return MenuManager.Instance as JigsawMenuManager; }
+        }
+
+        void Awake()
+        {
+            OnBackButtonPressed += delegate
+            {
+                if (CurrentMenuObject != null)
+                {
+                    CurrentMenuObject.OnBackButtonPressed();
+                }
+            };
         }
 
         public void ShowLoading(bool show)

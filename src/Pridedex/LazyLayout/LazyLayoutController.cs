@@ -40,7 +40,8 @@ namespace PrideDex.LazyLayout
 		private bool wasPortrait;
 
 		/// <summary>
-		/// The controller in the loaded scene, or null when the scene has none.
+		/// The controller in the loaded scene. A destroyed one is kept until another is found, so
+		/// listeners removing themselves while the scene is torn down still reach it.
 		/// </summary>
 		public static LazyLayoutController Instance
 		{
@@ -48,7 +49,11 @@ namespace PrideDex.LazyLayout
 			{
 				if (_instance == null)
 				{
-					_instance = (LazyLayoutController)FindObjectOfType (typeof(LazyLayoutController));
+					LazyLayoutController found = (LazyLayoutController)FindObjectOfType (typeof(LazyLayoutController));
+					if (found != null)
+					{
+						_instance = found;
+					}
 				}
 				return _instance;
 			}

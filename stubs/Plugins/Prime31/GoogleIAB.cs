@@ -1,5 +1,5 @@
 // Stand-in for Prime31's Google Play billing plug-in (GoogleIAB, GoogleIABManager, GooglePurchase, GoogleSkuInfo).
-// It answers UNPAID: billing is supported, a purchase ends in purchaseFailedEvent (user cancelled) on a later
+// It answers UNPAID: billing is supported, a purchase ends in purchaseFailedEvent (a billing error: not paid) on a later
 // frame, and an inventory query finds no purchases and no SKU details. Only a test's own StandIn* call makes it
 // answer paid or report owned purchases and SKU details.
 using System;
@@ -9,7 +9,7 @@ namespace Prime31
 {
     public static class GoogleIAB
     {
-        const int ResultUserCancelled = -1005;
+        const int ResultError = 6;
 
         static bool paid;
         static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
@@ -26,7 +26,7 @@ namespace Prime31
             PluginStandIn.Record("GoogleIAB.purchaseProduct " + sku);
             if (!paid)
             {
-                PluginStandIn.Later(() => GoogleIABManager.purchaseFailedEvent?.Invoke("User cancelled.", ResultUserCancelled));
+                PluginStandIn.Later(() => GoogleIABManager.purchaseFailedEvent?.Invoke("Payment declined.", ResultError));
                 return;
             }
             GooglePurchase purchase = NewPurchase(sku);

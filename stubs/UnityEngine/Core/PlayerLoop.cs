@@ -27,9 +27,11 @@ namespace UnityEngine
             public float at;
         }
 
+        // Destroys everything, also what OnDisable/OnDestroy create meanwhile (a singleton asked for again).
         internal static void Clear()
         {
-            foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+            for (int round = 0; round < 5 && objects.Count > 0; round++)
+                foreach (GameObject go in objects.ToArray()) DestroyNow(go);
             objects.Clear();
             coroutines.Clear();
             invokes.Clear();
@@ -138,38 +140,41 @@ namespace UnityEngine
             destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
         }
 
+        // As the engine does: the whole hierarchy is disabled (parents first) before any of it is destroyed.
         internal static void DestroyNow(Object obj)
         {
+            if (obj is Transform t) obj = t.gameObject;
             if (obj.destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-                foreach (Component c in go.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
-                go.destroyed = true;
-                go.transform.destroyed = true;
-                go.transform.parentTransform?.children.Remove(go.transform);
-                objects.Remove(go);
-                return;
-            }
-            if (obj is Transform t)
-            {
-                DestroyNow(t.gameObject);
-                return;
-            }
-            if (obj is MonoBehaviour mb)
-            {
-                mb.destroyed = true;
-                if (mb.onEnabled)
+                GameObject[] tree = go.Descendants(true).ToArray();
+                foreach (GameObject g in tree)
+                    foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray()) Disable(mb);
+                foreach (GameObject g in tree)
                 {
-                    mb.onEnabled = false;
-                    Messages.Send(mb, "OnDisable");
+                    foreach (Component c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+                    g.destroyed = g.transform.destroyed = true;
+                    objects.Remove(g);
                 }
-                if (mb.awoken) Messages.Send(mb, "OnDestroy");
-                foreach (Coroutine c in mb.coroutines.ToArray()) StopCoroutine(mb, c);
-                invokes.RemoveAll(i => i.target == mb);
+                go.transform.parentTransform?.children.Remove(go.transform);
+                return;
+            }
+            if (obj is MonoBehaviour b)
+            {
+                Disable(b);
+                if (b.awoken) Messages.Send(b, "OnDestroy");
+                foreach (Coroutine c in b.coroutines.ToArray()) StopCoroutine(b, c);
+                invokes.RemoveAll(i => i.target == b);
             }
             obj.destroyed = true;
             (obj as Component)?.owner?.components.Remove((Component)obj);
+        }
+
+        static void Disable(MonoBehaviour mb)
+        {
+            if (!mb.onEnabled) return;
+            mb.onEnabled = false;
+            Messages.Send(mb, "OnDisable");
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, Coroutine parent = null)

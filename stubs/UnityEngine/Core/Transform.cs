@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Transform and RectTransform: parent/child hierarchy with local and world
-// position, rotation and scale; RectTransform anchors, pivot, sizeDelta and anchoredPosition.
+// Stand-in for the Unity engine's Transform: parent/child hierarchy with local and world position, rotation
+// and scale.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,8 +68,7 @@ namespace UnityEngine
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
                 localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
-            if (p != null && p.gameObject.dontDestroy) gameObject.dontDestroy = false;
-            if (wasLive != gameObject.IsLive || p != null && root.gameObject.isAsset != gameObject.isAsset) PlayerLoop.RefreshTree(gameObject);
+            if (wasLive != gameObject.IsLive) PlayerLoop.RefreshTree(gameObject);
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }

@@ -19,6 +19,8 @@ namespace UnityEngine.Events
             (PlayerLoop.building > 0 || PlayerLoop.buildingAsset > 0 ? persistent : runtime).Add(call);
         }
 
+        internal void AddPersistent(UnityAction call) { persistent.Add(call); }
+
         protected void RemoveCall(Delegate call)
         {
             runtime.Remove(call);
@@ -58,6 +60,25 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in Calls())
+            {
+                if (d is UnityAction call) call();
+                else ((UnityAction<T0>)d)(arg0);
+            }
+        }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    // Stand-in for the editor's UnityEventTools: a persistent call without the event's argument, as the
+    // inspector wires a parameterless method to a UnityEvent<T>.
+    public static class UnityEventTools
+    {
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) { unityEvent.AddPersistent(call); }
     }
 }

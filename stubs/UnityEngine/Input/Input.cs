@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Input: touches, mouse and keys are set by StandIn (the player's finger);
-// "Down"/"Up" hold for the frame after the change.
+// a key "Down" holds for the frame after the press.
 using System.Collections.Generic;
 
 namespace UnityEngine

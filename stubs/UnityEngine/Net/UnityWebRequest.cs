@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityWebRequest (GET as the game's download manager makes it): real HTTP through one
-// shared HttpClient. The request runs in the background; isDone, progress and the result become visible
-// to the player loop's polling when the bytes arrive.
+// shared HttpClient, or a read from disk for a local path or file:// URL. The request runs in the background;
+// isDone, progress and the result become visible to the player loop's polling when the bytes arrive.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -85,26 +85,34 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using (var message = new HttpRequestMessage(new HttpMethod(method), url))
-                using (HttpResponseMessage response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+                if (url.StartsWith("file://") || !url.Contains("://"))
                 {
-                    Interlocked.Exchange(ref expectedBytes, response.Content.Headers.ContentLength ?? -1);
-                    using (Stream stream = await response.Content.ReadAsStreamAsync(cancel.Token))
-                    using (var buffer = new MemoryStream())
+                    // A local file (the streaming assets): read from disk; a missing file is a network error.
+                    downloadHandler.data = await File.ReadAllBytesAsync(url.StartsWith("file://") ? new Uri(url).LocalPath : url, cancel.Token);
+                }
+                else
+                {
+                    using (var message = new HttpRequestMessage(new HttpMethod(method), url))
+                    using (HttpResponseMessage response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                     {
-                        byte[] chunk = new byte[16384];
-                        int read;
-                        while ((read = await stream.ReadAsync(chunk, 0, chunk.Length, cancel.Token)) > 0)
+                        Interlocked.Exchange(ref expectedBytes, response.Content.Headers.ContentLength ?? -1);
+                        using (Stream stream = await response.Content.ReadAsStreamAsync(cancel.Token))
+                        using (var buffer = new MemoryStream())
                         {
-                            buffer.Write(chunk, 0, read);
-                            Interlocked.Add(ref receivedBytes, read);
+                            byte[] chunk = new byte[16384];
+                            int read;
+                            while ((read = await stream.ReadAsync(chunk, 0, chunk.Length, cancel.Token)) > 0)
+                            {
+                                buffer.Write(chunk, 0, read);
+                                Interlocked.Add(ref receivedBytes, read);
+                            }
+                            downloadHandler.data = buffer.ToArray();
                         }
-                        downloadHandler.data = buffer.ToArray();
-                    }
-                    if ((int)response.StatusCode >= 400)
-                    {
-                        isHttpError = true;
-                        error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                        if ((int)response.StatusCode >= 400)
+                        {
+                            isHttpError = true;
+                            error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                        }
                     }
                 }
             }

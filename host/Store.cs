@@ -34,9 +34,17 @@ public static partial class GameHost
         StandIn.RegisterPrefab("Overlay_UPGRADE", BuildUpgrade);
     }
 
-    static void BuildStore(GameObject go)
+    // A pushed panel: full size, faded in and out (its transition re-enables the menus' input).
+    static void StorePanel(GameObject go)
     {
         StoreStretch(go.AddComponent<RectTransform>());
+        go.AddComponent<CanvasGroup>();
+        go.AddComponent<PanelTransitionController>();
+    }
+
+    static void BuildStore(GameObject go)
+    {
+        StorePanel(go);
         StoreController store = go.AddComponent<StoreController>();
         store.padding = 20f;
         GameObject scroll = StoreNode(go, "ScrollView");
@@ -60,6 +68,7 @@ public static partial class GameHost
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(300f, 470f);
         StoreCategoryPuzzlePackCell cell = go.AddComponent<StoreCategoryPuzzlePackCell>();
+        cell.SaleBadge = StoreSaleBadge(go);
         cell.SelectButton = StoreButton(go, "Select", cell.PreviewPuzzlePack);
         cell.SelectButton.gameObject.AddComponent<NavigationHelper>().Destination = NavigationHelper.NavigationDestination.PuzzlePackDetails;
     }
@@ -88,19 +97,26 @@ public static partial class GameHost
 
     static void BuildStoreCategory(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        StorePanel(go);
         StoreCategoryController page = go.AddComponent<StoreCategoryController>();
         page.ScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
         page.containerCellPrefab = Resources.Load<EnhancedScrollerCellView>(StorePackRow);
         page.packItemPrefab = Resources.Load<StoreCategoryPuzzlePackCell>(StorePackCell);
+        // The sort button opens the sort popup, then fills it.
+        NavigationHelper sort = StoreNode(go, "Sort").AddComponent<NavigationHelper>();
+        sort.Destination = NavigationHelper.NavigationDestination.SortOverlay;
+        page.SortButton = sort.gameObject.AddComponent<Button>();
+        page.SortButton.onClick.AddListener(sort.NavigateToDestination);
+        page.SortButton.onClick.AddListener(page.ShowSortOverlay);
     }
 
     static void BuildPackDetails(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        StorePanel(go);
         PackDetailsController details = go.AddComponent<PackDetailsController>();
         GameObject info = StoreNode(go, "Info");
         PackDetailsInfoCell cell = details.InfoCell = info.AddComponent<PackDetailsInfoCell>();
+        cell.SaleBadge = StoreSaleBadge(info);
         cell.OldPriceContainer = StoreNode(info, "OldPrice");
         StoreNode(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         cell.purchaseButton = StoreButton(info, "Buy", cell.GetPack);
@@ -120,8 +136,10 @@ public static partial class GameHost
         overlay.GetMorePacksNavigationHelper.Destination = NavigationHelper.NavigationDestination.Store;
         overlay.ViewPackButton = StoreButton(go, "ViewPack", overlay.ViewPackButtonPressed);
         overlay.ViewPackNavigationHelper = overlay.ViewPackButton.gameObject.AddComponent<NavigationHelper>();
+        overlay.ViewPackNavigationHelper.Destination = NavigationHelper.NavigationDestination.SeeAll;
         overlay.CloseButton = StoreButton(go, "Close", overlay.CloseButtonPressed);
         overlay.CloseButtonNavigationHelper = overlay.CloseButton.gameObject.AddComponent<NavigationHelper>();
+        overlay.CloseButtonNavigationHelper.Destination = NavigationHelper.NavigationDestination.PopOverlay;
         StoreButton(go, "Share", overlay.SharePurchase);
     }
 
@@ -152,7 +170,7 @@ public static partial class GameHost
 
     static void BuildRestorePurchases(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        StorePanel(go);
         go.AddComponent<PanelController>();
         RestorePacksController restore = go.AddComponent<RestorePacksController>();
         restore.EnhancedScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
@@ -169,6 +187,16 @@ public static partial class GameHost
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1080f, 108f);
         go.AddComponent<EnhancedScrollerCellView>();
         StoreButton(go, "Toggle", go.AddComponent<PuzzlePackRestoreItem>().ToggleShouldRestore);
+    }
+
+    static SaleBadgeController StoreSaleBadge(GameObject parent)
+    {
+        GameObject go = StoreNode(parent, "SaleBadge");
+        SaleBadgeController badge = go.AddComponent<SaleBadgeController>();
+        badge.TopLabel = StoreNode(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.BottomLabel = StoreNode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.DiscountImage = go.AddComponent<Image>();
+        return badge;
     }
 
     static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)

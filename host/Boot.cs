@@ -42,6 +42,12 @@ public static partial class GameHost
         GameObject go = new GameObject("AdManager");
         go.AddComponent<Canvas>();
         AdManager ads = go.AddComponent<AdManager>();
+        ads.AndroidBannerPhoneAdUnitID = "banner-phone";
+        ads.AndroidInterstitialPhoneAdUnitID = "interstitial-phone";
+        ads.AndroidRewardedVideoPhoneAdUnitID = "video-phone";
+        ads.AndroidBannerTabletAdUnitID = "banner-tablet";
+        ads.AndroidInterstitialTabletAdUnitID = "interstitial-tablet";
+        ads.AndroidRewardedVideoTabletAdUnitID = "video-tablet";
         ads.adBannerBackground = Child(go, "AdBannerBackground");
         ads.adBannerBackground.AddComponent<Image>();
     }
@@ -95,6 +101,7 @@ public static partial class GameHost
         GameObject scroll = Child(go, "ScrollView");
         menu.parentScrollView = scroll.AddComponent<ScrollRect>();
         menu.scrollContent = Child(scroll, "Content").transform;
+        Child(go, "SettingsButton").AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel("Panel_SETTINGS"));
     }
 
     static void BuildAlertPopup(GameObject go)

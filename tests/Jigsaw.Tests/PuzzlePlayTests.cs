@@ -3,16 +3,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IXTADOR.Core.Data;
-using Jigsaw.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 // A player's moves on the puzzle table, made with the stand-in's finger on a 9- and a 16-piece
 // puzzle started from the sample pack.
-public class PuzzlePlayTests
+public class PuzzlePlayTests : IDisposable
 {
-	static bool registered;
+	// A test run does not finish while the server stand-in of the last start is still listening.
+	public void Dispose()
+	{
+		GameHost.Server.Dispose();
+	}
 
 	static PuzzleController Controller { get { return PuzzleController.Instance; } }
 
@@ -26,26 +29,13 @@ public class PuzzlePlayTests
 		return 100f / Mathf.Ceil(Mathf.Sqrt(pieces));
 	}
 
-	static string NewFolder()
+	// The game started as the host does and run to the main menu, with the table settings the
+	// test plays with.
+	static PuzzlePack OpenMenus(int pieces)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "jigsaw-play-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		return folder;
-	}
-
-	// What the main menu and the new-game overlay leave behind before the puzzle scene loads.
-	static PuzzlePack OpenMenus(string folder, int pieces)
-	{
-		StandIn.Reset(folder, Path.Combine(AppContext.BaseDirectory, "Resources"));
-		if (!registered)
-		{
-			GameHost.RegisterAll();
-			registered = true;
-		}
+		Assert.True(GameFixture.Boot(GameHost.MainMenuOpen));
 		DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value = pieces;
 		DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.ROTATE_PIECES).Value = false;
-		UnitySingleton<PuzzleDataManager>.Instance.Initialize();
-		UnitySingleton<PuzzlePackManager>.Instance.Initialize();
 		return UnitySingleton<PuzzlePackManager>.Instance.GetEmbeddedPuzzlePacks()[JigsawConstants.SpecialPackNames.SAMPLE_PACK];
 	}
 
@@ -53,15 +43,25 @@ public class PuzzlePlayTests
 	static void PlayScene()
 	{
 		SceneManager.LoadScene(JigsawConstants.Scenes.PUZZLE);
-		Assert.True(StandIn.RunUntil(() => Controller != null && Groups().Count > 0));
+		Assert.True(GameHost.RunUntil(() => Controller != null && Groups().Count > 0));
 		float start = Controller.Timer.GetTimeElapsed();
-		Assert.True(StandIn.RunUntil(() => Controller.Timer.GetTimeElapsed() > start));
+		Assert.True(GameHost.RunUntil(() => Controller.Timer.GetTimeElapsed() > start));
 	}
 
 	static void StartNewPuzzle(int pieces)
 	{
-		PuzzlePack pack = OpenMenus(NewFolder(), pieces);
+		PuzzlePack pack = OpenMenus(pieces);
 		Puzzle puzzle = pack.Puzzles[0];
+		// The sample pack's pictures come with the app, in its streaming assets.
+		Texture2D picture = new Texture2D(240, 240);
+		Color[] pixels = new Color[240 * 240];
+		for (int i = 0; i < pixels.Length; i++)
+		{
+			pixels[i] = new Color(i % 240 / 240f, i / 240 / 240f, 0.5f);
+		}
+		picture.SetPixels(pixels);
+		Directory.CreateDirectory(Application.streamingAssetsPath);
+		File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, puzzle.Name + ".jpg"), picture.EncodeToJPG());
 		CurrentPuzzleData.SetCurrentPack(null, pack, false);
 		CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
 		CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();
@@ -140,7 +140,7 @@ public class PuzzlePlayTests
 			Drag(group, SolvedSpot(group.piecesInGroup[0], PieceSize(9)));
 		}
 
-		Assert.True(StandIn.RunUntil(() => UnityEngine.Object.FindObjectOfType<EndGameOverlayController>() != null, 300));
+		Assert.True(GameHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<EndGameOverlayController>() != null, 300));
 		PuzzleData record = UnitySingleton<PuzzleDataManager>.Instance.CompletedPuzzleData.Single();
 		Assert.Equal(puzzleId, record.PuzzleID);
 		Assert.True(record.Completed);
@@ -168,7 +168,7 @@ public class PuzzlePlayTests
 		StandIn.SetKey(KeyCode.Escape, false);
 		YesNoDialogController exit = UnityEngine.Object.FindObjectOfType<YesNoDialogController>();
 		StandIn.Click(exit.transform.Find("Confirm").gameObject);
-		Assert.True(StandIn.RunUntil(() => Controller == null));
+		Assert.True(GameHost.RunUntil(() => Controller == null));
 
 		PuzzleData saved = UnitySingleton<PuzzleDataManager>.Instance.GetLastPlayedPuzzle();
 		CurrentPuzzleData.SetCurrentPack(saved, saved.GetPack(), false);

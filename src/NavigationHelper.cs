@@ -25,7 +25,8 @@ public class NavigationHelper : MonoBehaviour
 		SeeAll,
 		PuzzlesInProgress,
 		CompletedPuzzles,
-		PopOverlay
+		PopOverlay,
+		SortOverlay
 	}
 
 	public NavigationDestination Destination;
@@ -79,6 +80,8 @@ public class NavigationHelper : MonoBehaviour
 				return menu.PushPanel("Panel_PUZZLES_IN_PROGRESS");
 			case NavigationDestination.CompletedPuzzles:
 				return menu.PushPanel("Panel_COMPLETED_PUZZLES");
+			case NavigationDestination.SortOverlay:
+				return menu.PushOverlay("Overlay_SORT");
 			case NavigationDestination.PopOverlay:
 				menu.PopOverlay();
 				return null;

@@ -1,4 +1,3 @@
-using IXTADOR.Core;
 using Jigsaw.UI;
 using PrideDex.LazyLayout;
 using TMPro;
@@ -70,40 +69,40 @@ public static partial class GameHost
         canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(768f, 1024f);
         canvas.AddComponent<CanvasGroup>();
         canvas.AddComponent<LazyLayoutController>();
-        BuildPuzzleMenuManager(Child(canvas, "MenuManager"));
+        BuildPuzzleMenuManager(Node(canvas, "MenuManager"));
 
         PuzzleController pc = new GameObject("PuzzleController").AddComponent<PuzzleController>();
         pc.CameraZoom = cameraZoom;
-        pc.FullPuzzleImage = Child(canvas, "FullPuzzleImage").AddComponent<RawImage>();
+        pc.FullPuzzleImage = Node(canvas, "FullPuzzleImage").AddComponent<RawImage>();
         pc.FullPuzzleImage.gameObject.SetActive(false);
-        pc.TouchStatus = Child(canvas, "TouchStatus").AddComponent<Image>();
-        pc.Timer = Child(canvas, "Timer").AddComponent<PuzzleTimer>();
-        pc.Timer.TimerText = Child(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
+        pc.TouchStatus = Node(canvas, "TouchStatus").AddComponent<Image>();
+        pc.Timer = Node(canvas, "Timer").AddComponent<PuzzleTimer>();
+        pc.Timer.TimerText = Node(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
         pc.MenuButton = UIButton(canvas, "MenuButton", pc.ShowMenuButtonPressed);
         pc.HintButton = UIButton(canvas, "HintButton", pc.TryShowHint);
         pc.CloseThumbnailButton = UIButton(canvas, "CloseThumbnailButton", pc.CloseThumbnailButtonPressed);
-        pc.Dimmer = Child(canvas, "Dimmer");
+        pc.Dimmer = Node(canvas, "Dimmer");
         pc.Dimmer.SetActive(false);
 
-        pc.ShufflePrompt = Child(canvas, "ShufflePrompt");
+        pc.ShufflePrompt = Node(canvas, "ShufflePrompt");
         UIButton(pc.ShufflePrompt, "OK", pc.ShuffleOKButtonPressed);
         UIButton(pc.ShufflePrompt, "Cancel", pc.ShuffleCancelButtonPressed);
         pc.ShufflePrompt.SetActive(false);
-        pc.PausePrompt = Child(canvas, "PausePrompt");
+        pc.PausePrompt = Node(canvas, "PausePrompt");
         UIButton(pc.PausePrompt, "Resume", pc.ResumeTimerButtonPressed);
         pc.PausePrompt.SetActive(false);
 
-        pc.PuzzlePreview = Child(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
+        pc.PuzzlePreview = Node(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
         pc.PuzzlePreview.GetComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);
         pc.PuzzlePreview.PreviewImage = pc.PuzzlePreview.gameObject.AddComponent<RawImage>();
-        pc.PuzzlePreview.PictureArea = Child(pc.PuzzlePreview.gameObject, "PictureArea").GetComponent<RectTransform>();
+        pc.PuzzlePreview.PictureArea = Node(pc.PuzzlePreview.gameObject, "PictureArea").GetComponent<RectTransform>();
         pc.PuzzlePreview.PictureArea.sizeDelta = new Vector2(200f, 200f);
         pc.PuzzlePreview.gameObject.SetActive(false);
 
         // The tools menu slides up by its own height from below the screen.
-        GameObject panel = Child(canvas, "PuzzleMenuPanel");
+        GameObject panel = Node(canvas, "PuzzleMenuPanel");
         panel.AddComponent<PuzzleMenuController>();
-        pc.PuzzleMenu = Child(panel, "PuzzleMenu");
+        pc.PuzzleMenu = Node(panel, "PuzzleMenu");
         pc.PuzzleMenu.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 160f);
         pc.MenuBarEdgePiecesButton = MenuBarButton(pc.PuzzleMenu, "EdgePieces", pc.EdgePiecesButtonPressed);
         pc.MenuBarShowPreviewButton = MenuBarButton(pc.PuzzleMenu, "Preview", pc.ThumbnailButtonPressed);
@@ -124,14 +123,14 @@ public static partial class GameHost
     static void BuildPuzzleMenuManager(GameObject menu)
     {
         JigsawMenuManager jmm = menu.AddComponent<JigsawMenuManager>();
-        jmm.DebugFolder = Child(menu, "Debug");
-        jmm.PanelFolder = Child(menu, "Panels");
-        jmm.OverlayDimmer = Child(menu, "OverlayDimmer");
+        jmm.DebugFolder = Node(menu, "Debug");
+        jmm.PanelFolder = Node(menu, "Panels");
+        jmm.OverlayDimmer = Node(menu, "OverlayDimmer");
         jmm.OverlayDimmer.AddComponent<Image>();
         jmm.OverlayDimmer.AddComponent<Button>().onClick.AddListener(jmm.OnDimmerClicked);
         jmm.OverlayDimmer.SetActive(false);
-        jmm.OverlaysFolder = Child(menu, "Overlays");
-        jmm.LoadingOverlay = Child(menu, "LoadingOverlay");
+        jmm.OverlaysFolder = Node(menu, "Overlays");
+        jmm.LoadingOverlay = Node(menu, "LoadingOverlay");
         jmm.LoadingOverlay.SetActive(false);
     }
 
@@ -147,7 +146,7 @@ public static partial class GameHost
             Texture2D texture = (Texture2D)data.ImageBackgrounds[i];
             data.ThumbnailImageBackgrounds[i] = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
-        data.SolidColorBackgrounds = new System.Collections.Generic.List<Color> { Color.gray, new Color(0.2f, 0.2f, 0.5f) };
+        data.SolidColorBackgrounds = new System.Collections.Generic.List<Color> { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.2f, 0.5f) };
         go.AddComponent<PuzzleBackground>();
     }
 
@@ -159,7 +158,7 @@ public static partial class GameHost
         UIButton(go, "Cancel", dialog.PerformCancelAction);
         if (dialog is YesNoToggleDialogController toggleDialog)
         {
-            toggleDialog.ToggleOption = Child(go, "Toggle").AddComponent<Toggle>();
+            toggleDialog.ToggleOption = Node(go, "Toggle").AddComponent<Toggle>();
         }
     }
 
@@ -174,6 +173,17 @@ public static partial class GameHost
         UIButton(go, "Background", overlay.OnChangeStage);
         overlay.ShareButon = UIButton(go, "Share", overlay.OnShare);
         UIButton(go, "Close", overlay.OnClose);
+    }
+
+    static GameObject Node(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        if (parent.GetComponent<RectTransform>() != null)
+        {
+            child.AddComponent<RectTransform>();
+        }
+        child.transform.SetParent(parent.transform, false);
+        return child;
     }
 
     static MeshRenderer Quad(GameObject go, string shader)
@@ -199,7 +209,7 @@ public static partial class GameHost
 
     static Button UIButton(GameObject parent, string name, UnityAction onClick)
     {
-        Button button = Child(parent, name).AddComponent<Button>();
+        Button button = Node(parent, name).AddComponent<Button>();
         button.gameObject.AddComponent<Image>();
         button.onClick.AddListener(onClick);
         return button;
@@ -217,10 +227,12 @@ public static partial class GameHost
     // The world-space quads over the solved area's corner; the controller sizes them.
     static GameObject InsetButton(PuzzleController pc, string name, UnityAction onPress)
     {
-        GameObject go = Child(pc.gameObject, name);
+        GameObject go = Node(pc.gameObject, name);
         Quad(go, "Jigsaw/InsetButton");
         go.AddComponent<BoxCollider>();
-        go.AddComponent<WorldSpaceButton>().Method.AddListener(onPress);
+        WorldSpaceButton button = go.AddComponent<WorldSpaceButton>();
+        button.Method = new UnityEvent();
+        button.Method.AddListener(onPress);
         go.SetActive(false);
         return go;
     }

@@ -4,19 +4,19 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-public class PacksTests
+public class PacksTests : IDisposable
 {
-    static string NewFolder()
+    // The player leaves the game after each test, so the next start begins clean.
+    public void Dispose()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "jigsaw-packs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        return folder;
+        Application.Quit();
+        StandIn.RunFrames(1);
     }
 
     // Starts the game as the host does and waits until the pack list has come from the server.
-    static void Boot(string dataFolder = null, string serverData = null)
+    static void Boot(string serverData = null)
     {
-        GameHost.Setup(dataFolder ?? NewFolder(), 0, serverData);
+        GameFixture.Start(null, serverData);
         bool done = false;
         JigsawDataManager.Instance.OnPlistDownloadCompleted += () => done = true;
         Assert.True(GameHost.RunUntil(() => done), "pack list never downloaded");
@@ -37,18 +37,11 @@ public class PacksTests
     [Fact]
     public void TheDownloadedPackListBecomesTheCatalogue()
     {
-        string serverData = NewFolder();
-        string source = Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "GameServerData");
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(serverData, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
+        string serverData = GameFixture.CopyServerData();
         string list = Path.Combine(serverData, "api", "get_puzzle_packs.php");
         File.WriteAllText(list, File.ReadAllText(list).Replace("\"Packs\": [", "\"Packs\": [ { \"ID\": 30, \"Name\": \"Only On The Server\", \"Count\": 2, \"IsFree\": true },"));
 
-        Boot(null, serverData);
+        Boot(serverData);
 
         Assert.False(JigsawDataManager.PListFromResource);
         Assert.Equal("Only On The Server", PuzzlePackManager.Instance.packForID(30).Name);
@@ -111,10 +104,10 @@ public class PacksTests
     }
 
     [Fact]
-    public void ADownloadWithTheServerDownFailsAndResumesOnTheNextStart()
+    public void ADownloadWithTheServerDownFailsAndIsResumedLater()
     {
-        string install = NewFolder();
-        Boot(install);
+        Boot();
+        int port = GameHost.Server.Port;
         GameHost.Server.Dispose();
         PuzzlePack pack = PuzzlePackManager.Instance.packForID(10);
 
@@ -122,11 +115,13 @@ public class PacksTests
         OwnedPuzzlePack owned = PuzzlePackManager.Instance.GetOwnedPuzzle(10);
 
         Assert.True(GameHost.RunUntil(() => owned.DownloadStatus == PackDownloadStatus.Failed));
-        Assert.False(File.Exists(install + "/PuzzlePackZip/Pack10.zip"));
+        Assert.False(File.Exists(Application.persistentDataPath + "/PuzzlePackZip/Pack10.zip"));
 
-        GameHost.Setup(install);
-        Assert.True(GameHost.RunUntil(() => PuzzlePackManager.Instance.IsInitialized
-            && PuzzlePackManager.Instance.GetOwnedPuzzle(10).DownloadStatus == PackDownloadStatus.Downloaded_Zipped));
-        Assert.True(File.Exists(install + "/PuzzlePackZip/Pack10.zip"));
+        using (GameServer.Start(null, port))
+        {
+            PuzzlePackManager.Instance.ResumeDownload();
+            Assert.True(GameHost.RunUntil(() => owned.DownloadStatus == PackDownloadStatus.Downloaded_Zipped));
+        }
+        Assert.True(File.Exists(Application.persistentDataPath + "/PuzzlePackZip/Pack10.zip"));
     }
 }

@@ -1,0 +1,223 @@
+using EnhancedUI.EnhancedScroller;
+using IXTADOR.Core.Data;
+using Oblebex.UnityComponents;
+using PrideDex.LazyLayout;
+using TMPro;
+using UnityEngine;
+using UnityEditor.Events;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+// The settings part's prefabs: the settings panel and its rows, the background picker and its cells,
+// the table settings, music, rate-the-app and in-app message overlays (with the inspector values the
+// code reads).
+public static partial class GameHost
+{
+    public const string SettingsPanel = "Panel_SETTINGS";
+
+    static partial void RegisterSettings()
+    {
+        StandIn.RegisterPrefab(SettingsPanel, BuildSettingsPanel);
+        StandIn.RegisterPrefab("Panel_SELECT_BACKGROUND", BuildSelectBackground);
+        StandIn.RegisterPrefab("BackgroundCell", BuildBackgroundCell);
+        StandIn.RegisterPrefab("BackgroundCellContainer", go =>
+        {
+            go.AddComponent<RectTransform>();
+            go.AddComponent<EnhancedScrollerCellView>();
+            go.AddComponent<HorizontalLayoutGroup>();
+            go.AddComponent<LayoutElement>();
+        });
+        StandIn.RegisterPrefab("Overlay_TABLE_SETTINGS", BuildTableSettings);
+        StandIn.RegisterPrefab("Overlay_SELECT_MUSIC", BuildSelectMusic);
+        StandIn.RegisterPrefab("Overlay_RATE_APP", BuildRateApp);
+        StandIn.RegisterPrefab("Overlay_IN_APP_MESSAGE", BuildInAppMessage);
+    }
+
+    // The rows, in the settings screen's order; the clock row is for premium players, the table
+    // settings row for tablets. Rows are taller in portrait than in landscape.
+    static void BuildSettingsPanel(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        SettingsPanelController panel = go.AddComponent<SettingsPanelController>();
+        panel.SettingsContent = SettingsNode(go, "ScrollView").AddComponent<ScrollRect>();
+        GameObject content = SettingsNode(panel.SettingsContent.gameObject, "Content");
+        panel.SettingsContent.content = content.GetComponent<RectTransform>();
+
+        var rows = new System.Collections.Generic.Dictionary<JigsawSettingsButtonController.SettingsButton, JigsawSettingsButtonController>();
+        foreach (JigsawSettingsButtonController.SettingsButton type in System.Enum.GetValues(typeof(JigsawSettingsButtonController.SettingsButton)))
+        {
+            GameObject row = SettingsNode(content, type.ToString());
+            JigsawSettingsButtonController button = row.AddComponent<JigsawSettingsButtonController>();
+            button.SettingsButtonType = type;
+            button.Title = SettingsNode(row, "Title").AddComponent<TextMeshProUGUI>();
+            button.Description = SettingsNode(row, "Description").AddComponent<TextMeshProUGUI>();
+            button.ButtonBG = row.AddComponent<Image>();
+            button.IconImage = SettingsNode(row, "Icon").AddComponent<Image>();
+            row.AddComponent<LayoutElement>();
+            LazyLayoutLayoutElementExtension height = row.AddComponent<LazyLayoutLayoutElementExtension>();
+            height.MinHeightPortraitPhone = height.MinHeightPortraitTablet = 96f;
+            height.MinHeightLandscapePhone = height.MinHeightLandscapeTablet = 72f;
+            switch (type)
+            {
+                case JigsawSettingsButtonController.SettingsButton.Sound:
+                    row.AddComponent<UIToggleDataVarBool>().refId = GameGlobalsBools.SOUND.ToString();
+                    break;
+                case JigsawSettingsButtonController.SettingsButton.CompletedPuzzles:
+                    row.AddComponent<UIToggleDataVarBool>().refId = GameGlobalsBools.HIDE_LINES_IN_COMPLETED_PUZZLE.ToString();
+                    break;
+                case JigsawSettingsButtonController.SettingsButton.GameTableLock:
+                    row.AddComponent<UIToggleDataVarBool>().refId = GameGlobalsBools.GAME_TABLE_LOCK.ToString();
+                    break;
+                case JigsawSettingsButtonController.SettingsButton.GameClock:
+                    row.AddComponent<UIToggleDataVarBool>().refId = GameGlobalsBools.SHOW_GAME_CLOCK.ToString();
+                    break;
+                case JigsawSettingsButtonController.SettingsButton.Music:
+                case JigsawSettingsButtonController.SettingsButton.GameTableSettings:
+                case JigsawSettingsButtonController.SettingsButton.Backgrounds:
+                case JigsawSettingsButtonController.SettingsButton.WhatsNew:
+                    row.AddComponent<NavigationHelper>();
+                    break;
+            }
+            rows[type] = button;
+        }
+        panel.PremiumButtons = new[] { rows[JigsawSettingsButtonController.SettingsButton.GameClock] };
+        panel.TabletOnly = new[] { rows[JigsawSettingsButtonController.SettingsButton.GameTableSettings] };
+        panel.PhoneOnly = new JigsawSettingsButtonController[0];
+
+        GameObject help = rows[JigsawSettingsButtonController.SettingsButton.HelpAndSupport].gameObject;
+        panel.SettingsButtonNotificationCounter = help.AddComponent<PuzzleHelpshiftNotificationCounter>();
+        panel.SettingsButtonNotificationCounter.Badge = SettingsNode(help, "Badge");
+        panel.SettingsButtonNotificationCounter.CountText = panel.SettingsButtonNotificationCounter.Badge.AddComponent<TextMeshProUGUI>();
+
+        panel.VersionNumberButton = SettingsNode(go, "Version").AddComponent<TextMeshProUGUI>();
+        panel.VersionNumberLong = SettingsNode(go, "VersionLong").AddComponent<TextMeshProUGUI>();
+        LazyLayoutScaleExtension scale = panel.VersionNumberLong.gameObject.AddComponent<LazyLayoutScaleExtension>();
+        scale.ScaleLandscapePhone = scale.ScaleLandscapeTablet = new Vector3(0.75f, 0.75f, 1f);
+    }
+
+    // The picker shows the puzzle table's own catalogue of backgrounds.
+    static void BuildSelectBackground(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        SelectBackgroundPanelController panel = go.AddComponent<SelectBackgroundPanelController>();
+        panel.puzzleBackgroundManager = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>();
+        GameObject scroll = SettingsNode(go, "ScrollView");
+        scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 1024f);
+        panel.ScrollView = scroll.AddComponent<EnhancedScroller>();
+        panel.borderDefault = SettingsSprite(Color.white);
+        panel.borderHighlighted = SettingsSprite(Color.green);
+    }
+
+    static void BuildBackgroundCell(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        go.AddComponent<LayoutElement>();
+        BackgroundCell cell = go.AddComponent<BackgroundCell>();
+        GameObject button = SettingsNode(go, "Button");
+        cell.bgPreview = button.AddComponent<Image>();
+        button.AddComponent<Button>();
+        cell.border = SettingsNode(go, "Border").AddComponent<Image>();
+        cell.checkmark = SettingsNode(go, "Checkmark").AddComponent<Image>();
+        cell.checkmark.gameObject.SetActive(false);
+        cell.imageLock = SettingsNode(go, "Lock").AddComponent<Image>();
+        cell.imageLock.gameObject.SetActive(false);
+    }
+
+    static void BuildTableSettings(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        go.AddComponent<OverlayController>();
+        TableSettingsController table = go.AddComponent<TableSettingsController>();
+        table.ToggleFullSize = SettingsNode(go, "FullSize").AddComponent<Toggle>();
+        UnityEventTools.AddVoidPersistentListener(table.ToggleFullSize.onValueChanged, table.ToggleFullSizeChanged);
+        table.OnOffFullSizeText = SettingsNode(table.ToggleFullSize.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
+        table.ToggleEdgeLock = SettingsNode(go, "EdgeLock").AddComponent<Toggle>();
+        UnityEventTools.AddVoidPersistentListener(table.ToggleEdgeLock.onValueChanged, table.ToggleEdgeLockChanged);
+        table.OnOffEdgeLockText = SettingsNode(table.ToggleEdgeLock.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
+        table.Slider = SettingsNode(go, "TableSize").AddComponent<Slider>();
+        table.Slider.maxValue = 2f;
+        UnityEventTools.AddVoidPersistentListener(table.Slider.onValueChanged, table.SliderChanged);
+        table.WorkingSpaceText = SettingsNode(table.Slider.gameObject, "Size").AddComponent<TextMeshProUGUI>();
+        table.PuzzleSizePreviewArea = SettingsNode(go, "Preview").AddComponent<RawImage>();
+        SettingsClose(go);
+    }
+
+    // A free track and a premium one.
+    static void BuildSelectMusic(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        go.AddComponent<OverlayController>();
+        for (int i = 0; i < 2; i++)
+        {
+            SelectMusicSelection track = SettingsNode(go, "Track" + i).AddComponent<SelectMusicSelection>();
+            track.Premium = i == 1;
+            track.MusicTitle = SettingsNode(track.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+            track.PlayButton = SettingsNode(track.gameObject, "Play").AddComponent<Image>();
+            track.PremiumLock = SettingsNode(track.gameObject, "Lock").AddComponent<Image>();
+            track.PremiumLock.gameObject.SetActive(track.Premium);
+        }
+        SettingsClose(go);
+    }
+
+    // Rate opens the store page; each answer closes the prompt.
+    static void BuildRateApp(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        go.AddComponent<OverlayController>();
+        RateApplicationOverlayController rate = go.AddComponent<RateApplicationOverlayController>();
+        rate.RateAppExternalLink = go.AddComponent<OpenExternalLink>();
+        NavigationHelper close = go.AddComponent<NavigationHelper>();
+        close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
+        SettingsButton(go, "Rate", rate.RateApplication, rate.RateAppExternalLink.OpenLink, close.NavigateToDestination);
+        SettingsButton(go, "Later", rate.RateApplicationLater, close.NavigateToDestination);
+        SettingsButton(go, "Never", rate.DeclineToRateApplication, close.NavigateToDestination);
+    }
+
+    static void BuildInAppMessage(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        go.AddComponent<OverlayController>();
+        InAppMessageController iam = go.AddComponent<InAppMessageController>();
+        iam.Background = SettingsNode(go, "Background").AddComponent<RawImage>();
+        iam.Title = SettingsNode(iam.Background.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+        iam.Message = SettingsNode(iam.Background.gameObject, "Message").AddComponent<TextMeshProUGUI>();
+        iam.AcceptButton = SettingsButton(iam.Background.gameObject, "Accept");
+        iam.AcceptButtonText = SettingsNode(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+        iam.CloseButton = SettingsButton(iam.Background.gameObject, "Close");
+    }
+
+    static void SettingsClose(GameObject go)
+    {
+        NavigationHelper close = SettingsNode(go, "Close").AddComponent<NavigationHelper>();
+        close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
+        close.gameObject.AddComponent<Button>().onClick.AddListener(close.NavigateToDestination);
+    }
+
+    static Button SettingsButton(GameObject parent, string name, params UnityAction[] onClick)
+    {
+        GameObject go = SettingsNode(parent, name);
+        go.AddComponent<Image>();
+        Button button = go.AddComponent<Button>();
+        foreach (UnityAction action in onClick)
+        {
+            button.onClick.AddListener(action);
+        }
+        return button;
+    }
+
+    static Sprite SettingsSprite(Color color)
+    {
+        Texture2D texture = new Texture2D(4, 4);
+        texture.SetPixels(new[] { color, color, color, color, color, color, color, color, color, color, color, color, color, color, color, color });
+        texture.Apply();
+        return Sprite.Create(texture, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
+    }
+
+    static GameObject SettingsNode(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.AddComponent<RectTransform>();
+        child.transform.SetParent(parent.transform, false);
+        return child;
+    }
+}

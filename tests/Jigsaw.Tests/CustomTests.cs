@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using IXTADOR.Core.Data;
+using Jigsaw.UI;
+using NatCamU.Core;
+using Prime31;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Custom puzzles from the start: the create-your-own screen opened from the main menu, a photo from
+// the camera, the album or the history, played.
+public class CustomTests : IDisposable
+{
+    // The run quits as the app does, so the next start boots cleanly, and the server stand-in stops.
+    public void Dispose()
+    {
+        Application.Quit();
+        StandIn.RunFrames(1);
+        GameHost.Server.Dispose();
+    }
+
+    static string History(string file = "")
+    {
+        return Path.Combine(Application.persistentDataPath, JigsawConstants.ResourceFiles.DIR_CUSTOM_HISTORY, file);
+    }
+
+    // The game run to the main menu, premium set by the test (the button shows only with it), and
+    // create-your-own opened from the menu's button.
+    static CustomPuzzleConfigurator OpenCreateYourOwn(string dataPath = null)
+    {
+        Assert.True(GameFixture.Boot(GameHost.MainMenuOpen, dataPath));
+        DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.PREMIUM_USER).Value = true;
+        MainMenu menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
+        menu.SyncData();
+        StandIn.Click(menu.CustomPuzzleButton);
+        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CreateYourOwnPanel)));
+        return JigsawMenuManager.Instance.CurrentMenuObject.GetComponentInChildren<CustomPuzzleConfigurator>();
+    }
+
+    // The panel is the current one and its slide-in has ended (the menu takes taps again).
+    static bool Shown(string panel)
+    {
+        JigsawMenuManager menu = JigsawMenuManager.Instance;
+        return menu.CurrentMenu == panel && menu.GetComponentInParent<CanvasGroup>().interactable;
+    }
+
+    static GameObject Named(Component root, string name)
+    {
+        return root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    }
+
+    static string ImageFile(string path, int width, int height, Func<int, Color> column)
+    {
+        Texture2D image = new Texture2D(width, height);
+        Color[] pixels = new Color[width * height];
+        for (int i = 0; i < pixels.Length; i++)
+        {
+            pixels[i] = column(i % width);
+        }
+        image.SetPixels(pixels);
+        File.WriteAllBytes(path, image.EncodeToJPG());
+        return path;
+    }
+
+    // The camera button (camera permission granted when asked), the shutter, and the stand-in
+    // camera delivering the photo file.
+    static void TakePhoto(CustomPuzzleConfigurator config, string photo)
+    {
+        StandIn.Click(Named(config, "CameraButton"));
+        if (JigsawMenuManager.Instance.CurrentOverlay != GameHost.CameraOverlay)
+        {
+            EtceteraAndroid.StandInAnswerPermissions(true);
+        }
+        Assert.Equal(GameHost.CameraOverlay, JigsawMenuManager.Instance.CurrentOverlay);
+        CameraController camera = UnityEngine.Object.FindObjectOfType<CameraController>();
+        Assert.True(GameHost.RunUntil(() => NatCam.IsPlaying));
+        StandIn.Click(Named(camera, "CaptureButton"));
+        NatCam.StandInDeliverPhoto(photo);
+        Assert.Equal(string.Empty, JigsawMenuManager.Instance.CurrentOverlay);
+    }
+
+    // Play pressed; runs until the puzzle scene has laid its pieces out.
+    static Texture Play(CustomPuzzleConfigurator config)
+    {
+        StandIn.Click(config.PlayPuzzleButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => PuzzleController.Instance != null && PuzzleController.Instance.GetComponentsInChildren<PuzzleGroup>().Length > 0));
+        return PuzzleController.Instance.FullPuzzleImage.texture;
+    }
+
+    [Fact]
+    public void Photo_Played_IsSavedAsFullPreviewAndThumbnail_AndIsThePuzzle()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        Assert.False(config.HistoryButton.gameObject.activeSelf);
+        // A 2000x1500 photo, green in the side bands that the square crop leaves out, red between.
+        string photo = ImageFile(Path.Combine(GameFixture.NewFolder("photo"), "photo.jpg"), 2000, 1500, x => x < 250 || x >= 1750 ? Color.green : Color.red);
+
+        TakePhoto(config, photo);
+        Assert.True(config.PlayPuzzleButton.interactable);
+
+        Texture2D puzzle = (Texture2D)Play(config);
+
+        string[] saved = Directory.GetFiles(History()).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+        Assert.Equal(3, saved.Length);
+        string name = saved[0];
+        Assert.Equal(new[] { name, "Preview-" + name, "Thumb-" + name }, saved);
+        Assert.Equal(Path.GetFileNameWithoutExtension(name), CurrentPuzzleData.CurrentPuzzle.PuzzleID);
+        Assert.Equal(1536, puzzle.width);
+        Assert.Equal(1536, puzzle.height);
+        Color edge = puzzle.GetPixel(2, 768);
+        Assert.True(edge.r > 0.8f && edge.g < 0.2f);
+    }
+
+    [Fact]
+    public void Photo_RotatedBeforePlay_IsPlayedTurnedClockwise()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        // Red on the left half, green on the right.
+        TakePhoto(config, ImageFile(Path.Combine(GameFixture.NewFolder("photo"), "photo.jpg"), 1536, 1536, x => x < 768 ? Color.red : Color.green));
+        StandIn.Click(config.RotateImageButton.gameObject);
+
+        Texture2D puzzle = (Texture2D)Play(config);
+
+        // A quarter turn clockwise: the left half on top (y counts up from the bottom).
+        Color top = puzzle.GetPixel(768, 1500);
+        Color bottom = puzzle.GetPixel(768, 30);
+        Assert.True(top.r > 0.8f && top.g < 0.2f);
+        Assert.True(bottom.g > 0.8f && bottom.r < 0.2f);
+    }
+
+    [Fact]
+    public void HistoryPick_PlaysThatImage()
+    {
+        // A custom puzzle saved in an earlier session: full image blue, its preview and thumbnail.
+        string dataPath = GameFixture.NewFolder("custom");
+        string folder = Directory.CreateDirectory(Path.Combine(dataPath, JigsawConstants.ResourceFiles.DIR_CUSTOM_HISTORY)).FullName;
+        ImageFile(Path.Combine(folder, "Custom_Image_7.jpg"), 800, 800, x => new Color(0f, 0f, 1f));
+        ImageFile(Path.Combine(folder, "Preview-Custom_Image_7.jpg"), 500, 500, x => new Color(0f, 0f, 1f));
+        ImageFile(Path.Combine(folder, "Thumb-Custom_Image_7.jpg"), 200, 200, x => new Color(0f, 0f, 1f));
+
+        CustomPuzzleConfigurator config = OpenCreateYourOwn(dataPath);
+        Assert.True(config.HistoryButton.gameObject.activeSelf);
+        StandIn.Click(config.HistoryButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CustomHistoryPanel)));
+        PuzzleCell cell = JigsawMenuManager.Instance.CurrentMenuObject.GetComponentsInChildren<PuzzleCell>().Single();
+        StandIn.Click(cell.SelectButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CreateYourOwnPanel) && config.isActiveAndEnabled));
+        Assert.True(config.PlayPuzzleButton.interactable);
+
+        Texture2D puzzle = (Texture2D)Play(config);
+
+        Assert.Equal("Custom_Image_7", CurrentPuzzleData.CurrentPuzzle.PuzzleID);
+        Assert.Equal(800, puzzle.width);
+        Assert.Equal(3, Directory.GetFiles(History()).Length);
+    }
+
+    [Fact]
+    public void AlbumPick_IsCroppedAndPlayed()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        string picture = ImageFile(Path.Combine(GameFixture.NewFolder("album"), "picture.jpg"), 1000, 1600, x => Color.red);
+        StandIn.Click(Named(config, "AlbumButton"));
+        EtceteraAndroid.StandInPickFromAlbum(picture);
+        Assert.True(config.PlayPuzzleButton.interactable);
+
+        Texture2D puzzle = (Texture2D)Play(config);
+
+        Assert.Equal(1536, puzzle.width);
+        Assert.Equal(3, Directory.GetFiles(History()).Length);
+    }
+
+    [Fact]
+    public void AlbumCancelled_LeavesNoLoadingAndNoFiles()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        StandIn.Click(Named(config, "AlbumButton"));
+        Assert.True(JigsawMenuManager.Instance.LoadingOverlay.activeSelf);
+
+        EtceteraAndroid.StandInCancelAlbum();
+        StandIn.RunFrames(2);
+
+        Assert.False(JigsawMenuManager.Instance.LoadingOverlay.activeSelf);
+        Assert.False(config.PlayPuzzleButton.interactable);
+        Assert.Empty(Directory.GetFiles(History()));
+    }
+}

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IXTADOR.Core.Data;
+using Jigsaw.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenusTests
+{
+    // Boots to the main menu with the pack list downloaded from the server stand-in.
+    static void BootToMenu(string data = null)
+    {
+        Assert.True(GameFixture.Boot(() => GameHost.MainMenuOpen() && !JigsawDataManager.PListFromResource, data));
+        GameHost.RunUntil(() => false, 10);
+    }
+
+    static T Shown<T>() where T : Component
+    {
+        return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+    }
+
+    // The packs the row's visible tiles show, in order.
+    static List<string> RowPacks<T>() where T : PackCellScrollContainer
+    {
+        return Shown<T>().GetComponentsInChildren<PuzzlePackCell>()
+            .OrderBy(c => c.dataIndex)
+            .Select(c => c.Pack != null ? c.Pack.Name : c.CellType.ToString()).ToList();
+    }
+
+    static PuzzlePackCell FreeTile(int packId)
+    {
+        return Shown<MainMenuFreeCellContainer>().GetComponentsInChildren<PuzzlePackCell>().First(c => c.Pack != null && c.Pack.ID == packId);
+    }
+
+    // The panel open, once its transition has ended and it takes taps.
+    static string CurrentPanel()
+    {
+        bool settled = JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable;
+        return settled ? JigsawMenuManager.Instance.CurrentMenu : null;
+    }
+
+    [Fact]
+    public void TheRowsListThePacksOfTheCatalogue()
+    {
+        BootToMenu();
+
+        List<string> free = RowPacks<MainMenuFreeCellContainer>();
+        List<string> recommended = RowPacks<MainMenuRecommendedContainer>();
+        Assert.Equal(new[] { "Starter Landscapes", "Starter Animals" }, free.Take(2));
+        Assert.Equal(new[] { "CreateYourOwn", "Lighthouses", "Old Cities", "Upgrade" }, recommended);
+        Assert.Null(Shown<MainMenuMyPuzzlesCellContainer>());
+    }
+
+    [Fact]
+    public void APackPuzzleAndAPieceCountChosenInTheNewGameOverlayStartThatPuzzle()
+    {
+        BootToMenu();
+        // A start-free pack: the first tap downloads its zip, the next unzips it and opens it.
+        StandIn.Click(FreeTile(1000).SelectButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => PuzzlePackManager.Instance.GetOwnedPuzzle(1000).DownloadStatus == PackDownloadStatus.Downloaded_Zipped));
+        StandIn.Click(FreeTile(1000).SelectButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.SelectImagePanel
+            && Object.FindObjectsOfType<PuzzleCell>().Any(c => c.currentPuzzle != null && c.gameObject.activeInHierarchy)));
+
+        PuzzleCell first = Object.FindObjectsOfType<PuzzleCell>().First(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Pack1000-1");
+        StandIn.Click(first.SelectButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shown<NewGameOverlayController>() != null));
+        GameHost.RunUntil(() => false, 5);
+        NewGameOverlayController overlay = Shown<NewGameOverlayController>();
+        StandIn.Click(overlay.RightArrowButton.gameObject);
+        overlay.PuzzleSizeSlider.GetComponent<UnityEngine.UI.Slider>().value = 6f;
+        StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+
+        Assert.True(GameHost.RunUntil(() => SceneManager.GetActiveScene().name == JigsawConstants.Scenes.PUZZLE
+            && CurrentPuzzleData.CurrentPuzzle != null));
+        Assert.Equal("Pack1000-2", CurrentPuzzleData.CurrentPuzzle.PuzzleID);
+        Assert.Equal(36, PuzzleController.Instance.NumberOfPieces);
+    }
+
+    [Fact]
+    public void DeletingAPlayedPuzzleRemovesItFromTheListAndFromDisk()
+    {
+        BootToMenu();
+        PuzzleData kitten = new PuzzleData("Kitten", 36, "A kitten.");
+        kitten.PuzzlePackID = 4;
+        kitten.PuzzlePackName = "FreeAnimal";
+        PuzzleDataManager.Instance.SavePuzzle(kitten);
+        string saved = Path.Combine(Application.persistentDataPath, JigsawConstants.ResourceFiles.DIR_SAVED_GAMES, kitten.ID.ToString());
+        Assert.True(File.Exists(saved));
+
+        // Back on the menu (from See-All) the in-progress tile shows; it opens the list.
+        StandIn.Click(Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
+        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.SeeAllPanel));
+        StandIn.Click(Shown<SeeAllController>().transform.Find("BackButton").gameObject);
+        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.MainMenuPanel && Shown<PuzzlesInProgressMainMenuCell>() != null));
+        StandIn.Click(Shown<PuzzlesInProgressMainMenuCell>().gameObject);
+        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.InProgressPanel && ShownPlayed().Contains("Kitten")));
+
+        PlayedPuzzlesDisplayController list = Shown<PlayedPuzzlesDisplayController>();
+        StandIn.Click(list.transform.Find("ManageButton").gameObject);
+        PlayedPuzzleCell cell = Object.FindObjectsOfType<PlayedPuzzleCell>().First(c => c.gameObject.activeInHierarchy && c.PuzzleData.PuzzleID == "Kitten");
+        StandIn.Click(cell.DeleteButton.gameObject);
+        StandIn.Click(list.DeletePlayedPuzzlePrompt.transform.Find("YesButton").gameObject);
+        GameHost.RunUntil(() => false, 5);
+
+        Assert.DoesNotContain("Kitten", ShownPlayed());
+        Assert.False(File.Exists(saved));
+        Assert.Empty(PuzzleDataManager.Instance.GetPuzzleDataManifest());
+    }
+
+    static List<string> ShownPlayed()
+    {
+        return Object.FindObjectsOfType<PlayedPuzzleCell>().Where(c => c.gameObject.activeInHierarchy).Select(c => c.PuzzleData.PuzzleID).ToList();
+    }
+
+    [Fact]
+    public void ASortPickedInSeeAllReordersThePacksAndIsKept()
+    {
+        BootToMenu();
+        StandIn.Click(Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
+        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.SeeAllPanel));
+        SeeAllController seeAll = Shown<SeeAllController>();
+        StandIn.Click(seeAll.transform.Find("SortButton").gameObject);
+        SortCell zToA = Object.FindObjectsOfType<SortCell>().First(c => c.SortType == (int)PackSortCriteria.ZtoA);
+        StandIn.Click(zToA.gameObject);
+        GameHost.RunUntil(() => false, 5);
+
+        List<string> shown = seeAll.GetComponentsInChildren<PuzzlePackCell>()
+            .Where(c => c.gameObject.activeInHierarchy && c.Pack != null)
+            .OrderBy(c => c.transform.parent.GetComponent<SeeAllPuzzlePackCellContainer>().dataIndex).ThenBy(c => c.transform.GetSiblingIndex())
+            .Select(c => c.Pack.DisplayName).ToList();
+        Assert.True(shown.Count >= 2);
+        Assert.Equal(shown.OrderByDescending(n => n, System.StringComparer.OrdinalIgnoreCase), shown);
+        Assert.Null(Shown<SortPackController>());
+        Assert.Equal((int)PackSortCriteria.ZtoA, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PACK_SORT_CRITERIA_MYPACKS).Value);
+    }
+}

@@ -1,0 +1,125 @@
+using System.IO;
+using System.Linq;
+using IXTADOR.Core.Data;
+using Jigsaw.UI;
+using PrideDex.LazyLayout;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The settings screen, the background picker, the ads and the layout on a turn of the device, each
+// from the start of the game.
+public class SettingsTests
+{
+    // The game started and run to the main menu, then the settings screen opened from it.
+    static GameObject OpenSettings(string dataPath = null)
+    {
+        Assert.True(GameFixture.Boot(GameHost.MainMenuOpen, dataPath));
+        StandIn.Click(GameObject.Find("SettingsButton"));
+        Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentMenu == GameHost.SettingsPanel));
+        StandIn.RunFrames(2);
+        return JigsawMenuManager.Instance.CurrentMenuObject.gameObject;
+    }
+
+    static GameObject Row(GameObject settings, JigsawSettingsButtonController.SettingsButton type)
+    {
+        return settings.GetComponentsInChildren<JigsawSettingsButtonController>(true).First(r => r.SettingsButtonType == type).gameObject;
+    }
+
+    static bool Sound()
+    {
+        return DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SOUND).Value;
+    }
+
+    [Fact]
+    public void SoundRow_TurnsSoundOff_AndItStaysOffAfterARestart()
+    {
+        string dataPath = GameFixture.NewFolder("settings");
+        GameObject settings = OpenSettings(dataPath);
+        Assert.True(Sound());
+
+        StandIn.Click(Row(settings, JigsawSettingsButtonController.SettingsButton.Sound));
+        Assert.False(Sound());
+
+        OpenSettings(dataPath);
+        Assert.False(Sound());
+    }
+
+    [Fact]
+    public void BackgroundPicker_ChosenImageIsTheNextPuzzlesTable_ColoursNeedPremium()
+    {
+        GameObject settings = OpenSettings();
+        StandIn.Click(Row(settings, JigsawSettingsButtonController.SettingsButton.Backgrounds));
+        Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<BackgroundCell>().Length == 4));
+        BackgroundCell[] cells = Object.FindObjectsOfType<BackgroundCell>();
+        DataVar<int> index = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.BACKGROUND_INDEX);
+
+        // A colour without premium: the upgrade offer, and the choice stays.
+        StandIn.Click(cells.First(c => c.GetBackgroundIndex() == 2).GetComponentInChildren<Button>().gameObject);
+        Assert.Equal(0, index.Value);
+        Assert.Equal("Overlay_UPGRADE", JigsawMenuManager.Instance.CurrentOverlay);
+        JigsawMenuManager.Instance.PopOverlay();
+
+        BackgroundCell second = cells.First(c => c.GetBackgroundIndex() == 1);
+        StandIn.Click(second.GetComponentInChildren<Button>().gameObject);
+        Assert.Equal(1, index.Value);
+        Assert.True(second.checkmark.gameObject.activeSelf);
+
+        Texture chosen = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>().ImageBackgrounds[1];
+        PuzzlePack pack = UnitySingleton<PuzzlePackManager>.Instance.GetEmbeddedPuzzlePacks()[JigsawConstants.SpecialPackNames.SAMPLE_PACK];
+        Puzzle puzzle = pack.Puzzles[0];
+        Directory.CreateDirectory(Application.streamingAssetsPath);
+        File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, puzzle.Name + ".jpg"), new Texture2D(64, 64).EncodeToJPG());
+        CurrentPuzzleData.SetCurrentPack(null, pack, false);
+        CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
+        CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();
+        SceneManager.LoadScene(JigsawConstants.Scenes.PUZZLE);
+        Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<PuzzleBackground>() != null));
+        StandIn.RunFrames(2);
+        Assert.Same(chosen, Object.FindObjectOfType<PuzzleBackground>().GetComponent<MeshRenderer>().material.GetTexture("_MainTex"));
+    }
+
+    // As the new-game overlay's Play does for a free pack: a rewarded video, or else an interstitial.
+    [Fact]
+    public void Interstitial_RefusedInsideItsCooldown_AndOncePremium()
+    {
+        Assert.True(GameFixture.Boot(GameHost.MainMenuOpen));
+        AdManager ads = AdManager.Instance;
+        Assert.True(ads.OpenInterstitial());
+        Assert.Contains(PluginStandIn.Calls, c => c.StartsWith("MoPub.showInterstitialAd"));
+        StandIn.RunFrames(3);
+
+        int shown = PluginStandIn.Calls.Count(c => c.StartsWith("MoPub.show"));
+        Assert.False(ads.OpenInterstitial());
+        Assert.False(ads.OpenRewardedVideoAd(false));
+        Assert.Equal(shown, PluginStandIn.Calls.Count(c => c.StartsWith("MoPub.show")));
+        Assert.True(ads.OpenInterstitial(true));
+
+        DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.PREMIUM_USER).Value = true;
+        StandIn.RunFrames(3);
+        Assert.False(ads.OpenInterstitial(true));
+        Assert.False(ads.OpenRewardedVideoAd(true));
+        Assert.Contains(PluginStandIn.Calls, c => c.StartsWith("MoPub.destroyBanner"));
+    }
+
+    [Fact]
+    public void TurningTheDevice_ReappliesTheLayoutValues()
+    {
+        GameObject settings = OpenSettings();
+        LayoutElement row = Row(settings, JigsawSettingsButtonController.SettingsButton.Sound).GetComponent<LayoutElement>();
+        Transform version = settings.GetComponentInChildren<LazyLayoutScaleExtension>().transform;
+        Assert.Equal(96f, row.minHeight);
+        Assert.Equal(Vector3.one, version.localScale);
+
+        Screen.SetResolution(1920, 1080, true);
+        StandIn.RunFrames(2);
+        Assert.Equal(72f, row.minHeight);
+        Assert.Equal(new Vector3(0.75f, 0.75f, 1f), version.localScale);
+
+        Screen.SetResolution(1080, 1920, true);
+        StandIn.RunFrames(2);
+        Assert.Equal(96f, row.minHeight);
+        Assert.Equal(Vector3.one, version.localScale);
+    }
+}
