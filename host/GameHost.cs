@@ -83,8 +83,8 @@ public static partial class GameHost
     }
 
     // A new start in one process is as in a new process for the statics of the game and the plug-ins
-    // that point into the last run: its objects (some made while it was torn down) and its event
-    // handlers are forgotten, and its destroyed singletons may be made again.
+    // that point into the last run: its objects (some made while it was torn down), the plug-ins' event
+    // handlers and the game's handlers on its objects are forgotten, and its singletons may be made again.
     static void ForgetLastRun()
     {
         const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
@@ -97,10 +97,21 @@ public static partial class GameHost
             }
             foreach (FieldInfo f in type.GetFields(statics))
             {
-                bool fromLastRun = typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType);
-                if (fromLastRun && !f.IsInitOnly && !f.IsLiteral)
+                if (f.IsInitOnly || f.IsLiteral)
+                {
+                    continue;
+                }
+                if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.FieldType == type)
                 {
                     f.SetValue(null, null);
+                }
+                else if (f.GetValue(null) is Delegate && type.Assembly == plugins)
+                {
+                    f.SetValue(null, null);
+                }
+                else if (f.GetValue(null) is Delegate handlers)
+                {
+                    f.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object)).ToArray()));
                 }
             }
             if (typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && type.Assembly != plugins)

@@ -174,7 +174,8 @@ public static partial class GameHost
         go.AddComponent<PanelController>();
         RestorePacksController restore = go.AddComponent<RestorePacksController>();
         restore.EnhancedScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
-        // Set from the panel history when the See-All screen is open; a placeholder that never runs.
+        // Set from the panel history when the See-All screen is open. Left empty, the stand-in would
+        // wire a live See-All screen in; an inactive one never runs.
         GameObject placeholder = StoreNode(go, "MyPuzzles");
         placeholder.SetActive(false);
         restore.MyPuzzlesController = placeholder.AddComponent<SeeAllController>();

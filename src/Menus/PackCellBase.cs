@@ -33,6 +33,8 @@ public class PackCellBase : CellBase
 
 	public void InitDataWithCache(PuzzlePack pack, ImageCache cache)
 	{
+		// The image shown so far goes back to the cache it came from.
+		ReleaseImage();
 		Pack = pack;
 		imageCache = cache;
 		_ownedPack = pack.OwnedPack;

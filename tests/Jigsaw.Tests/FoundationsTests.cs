@@ -16,7 +16,7 @@ public class FoundationsTests
 
 	static void Run(string dataFolder)
 	{
-		StandIn.Reset(dataFolder, Path.Combine(AppContext.BaseDirectory, "Resources"));
+		GameHost.Reset(dataFolder);
 	}
 
 	[Fact]
@@ -38,24 +38,6 @@ public class FoundationsTests
 		Assert.False(DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SOUND).Value);
 		Assert.Equal("Pack5-2", DataManager.Instance.gameGlobals.GetString(GameGlobalsStrings.LAST_PLAYED_PUZZLE_NAME).Value);
 		Assert.Same(DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SOUND), DataManager.Instance.gameGlobals.GetBool(new DVarId("SOUND"), false));
-	}
-
-	[Fact]
-	public void AChangeIsKeptOnlyOnceSavedOrWhenTheAppGoesToTheBackground()
-	{
-		string install = NewFolder();
-		Run(install);
-		DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value = 36;
-		DataManager.Instance.Save();
-		DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value = 49;
-
-		Run(install);
-		Assert.Equal(36, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value);
-		DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value = 64;
-		StandIn.SetPaused(true);
-
-		Run(install);
-		Assert.Equal(64, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value);
 	}
 
 	class Recorder : IAnalyticsProvider

@@ -1,0 +1,246 @@
+using System.Linq;
+using Jigsaw.UI;
+using Prime31;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StoreTests : System.IDisposable
+{
+    // Quits the run, as leaving the app does, so the next test's start finds nothing of it.
+    public void Dispose()
+    {
+        Application.Quit();
+        StandIn.RunFrames(1);
+    }
+
+    const string Pack20Sku = "com.cyvovel.jigsawpuzzle.iap.pack_20";
+
+    // Starts the game and runs it until the main menu is open and billing's first inventory query
+    // (with its automatic restore) has been answered.
+    static void BootToMenu(bool paid, string ownedSku = null, params GoogleSkuInfo[] skus)
+    {
+        GoogleIAB.StandInSetPaid(false);
+        if (ownedSku != null)
+        {
+            GoogleIAB.StandInAddPurchase(ownedSku);
+        }
+        foreach (GoogleSkuInfo sku in skus)
+        {
+            GoogleIAB.StandInAddSku(sku);
+        }
+        PluginStandIn.Calls.Clear();
+        Assert.True(GameFixture.Boot(() => GameHost.MainMenuOpen() && !StoreManager.Instance.isRestoringPurchases
+            && PluginStandIn.Calls.Contains("GoogleIAB.init") && PluginStandIn.Calls.Any(c => c.StartsWith("GoogleIAB.queryInventory"))));
+        GoogleIAB.StandInSetPaid(paid);
+    }
+
+    static GameObject Navigate(NavigationHelper.NavigationDestination destination)
+    {
+        NavigationHelper button = new GameObject("Button").AddComponent<NavigationHelper>();
+        button.Destination = destination;
+        return button.DoNavigateToDestination();
+    }
+
+    // A tap once the menus take input again (they don't while a panel fades in or out).
+    static void Tap(GameObject target)
+    {
+        Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable));
+        StandIn.Click(target);
+    }
+
+    static bool Shows(string name)
+    {
+        JigsawMenuManager jmm = JigsawMenuManager.Instance;
+        return jmm.CurrentMenu == name || jmm.CurrentOverlay == name;
+    }
+
+    // The store from the menu, then the first banner of its marquee row: the details of pack 20.
+    static PackDetailsInfoCell OpenPack20FromTheStore()
+    {
+        GameObject store = Navigate(NavigationHelper.NavigationDestination.Store);
+        Assert.True(GameHost.RunUntil(() => store.GetComponentInChildren<StoreMarqueeCell>() != null));
+        Tap(store.GetComponentInChildren<StoreMarqueeCell>().MarqueeButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shows("Panel_PACK_DETAILS")));
+        return Object.FindObjectOfType<PackDetailsInfoCell>();
+    }
+
+    [Fact]
+    public void TheStoreFrontListsTheCatalogueLayoutInOrder()
+    {
+        BootToMenu(false);
+        GameObject store = Navigate(NavigationHelper.NavigationDestination.Store);
+        GameHost.RunUntil(() => false, 5);
+
+        Transform content = store.GetComponent<StoreController>().parentScrollView.content;
+        string[] rows = Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name).ToArray();
+        Assert.Equal(new[] { "1_Marquee", "Free_StoreCategory", "Popular_StoreCategory", "All Puzzles_StoreCategory" }, rows);
+    }
+
+    // The store's Free row, "See All": its category page.
+    static StoreCategoryController OpenTheFreeCategory()
+    {
+        Navigate(NavigationHelper.NavigationDestination.Store);
+        Assert.True(GameHost.RunUntil(() => GameObject.Find("Free_StoreCategory") != null));
+        Tap(GameObject.Find("Free_StoreCategory").transform.Find("SeeAll").gameObject);
+        Assert.True(GameHost.RunUntil(() => Shows("Panel_STORE_CATEGORY")));
+        GameHost.RunUntil(() => false, 5);
+        return Object.FindObjectOfType<StoreCategoryController>();
+    }
+
+    [Fact]
+    public void ACategoryPageShowsItsPacksInRowsOfThree()
+    {
+        BootToMenu(false);
+        StoreCategoryController page = OpenTheFreeCategory();
+
+        Assert.Equal("Free", page.CategoryName.text);
+        StoreCategoryPuzzlePackCell[] cards = page.GetComponentsInChildren<StoreCategoryPuzzlePackCell>();
+        Assert.Equal(new[] { 10, 1000, 1001 }, cards.Select(c => c.Pack.ID).OrderBy(id => id));
+        Assert.Equal("Free", cards.Single(c => c.Pack.ID == 10).PriceText.text);
+        // The starter packs are the player's already.
+        Assert.All(cards.Where(c => c.Pack.ID != 10), c => Assert.Contains(c.StatusText.text, new[] { "Purchased", "Downloaded" }));
+        Assert.Single(page.GetComponentsInChildren<StoreCategoryPuzzlePackCellContainer>());
+    }
+
+    [Fact]
+    public void ACategoryPageSortsItsPacksByTheChosenOrder()
+    {
+        BootToMenu(false);
+        StoreCategoryController page = OpenTheFreeCategory();
+
+        Tap(page.SortButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<SortCell>().Length > 0));
+        Tap(Object.FindObjectsOfType<SortCell>().Single(c => c.titleText.text == "A to Z").gameObject);
+        GameHost.RunUntil(() => false, 5);
+
+        // Flowers, Starter Animals, Starter Landscapes.
+        Assert.Equal(new[] { 10, 1001, 1000 }, page.GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Select(c => c.Pack.ID));
+        Assert.Equal((int)PackSortCriteria.Alphabetic, IXTADOR.Core.Data.DataManager.Instance.gameGlobals.GetInt(IXTADOR.Core.Data.GameGlobalsInts.PACK_SORT_CRITERIA).Value);
+    }
+
+    // The Free category's card of pack 10, its details, "Free".
+    static void ClaimPack10()
+    {
+        StoreCategoryController page = OpenTheFreeCategory();
+        StoreCategoryPuzzlePackCell card = page.GetComponentsInChildren<StoreCategoryPuzzlePackCell>().First(c => c.Pack.ID == 10);
+        Tap(card.SelectButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shows("Panel_PACK_DETAILS")));
+        PackDetailsInfoCell details = Object.FindObjectOfType<PackDetailsInfoCell>();
+        Assert.Equal("Free", details.Price.text);
+        Tap(details.freeButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_PURCHASE_COMPLETED")));
+    }
+
+    [Fact]
+    public void ClaimingAFreePack_OwnsItDownloadsItAndShowsThePurchaseComplete()
+    {
+        BootToMenu(false);
+
+        ClaimPack10();
+
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(10));
+        Assert.Equal("You can find it under 'Free Puzzles'.", PurchaseCompleteOverlayController.Instance.PackLocationText.text);
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack10.zip"))));
+    }
+
+    [Fact]
+    public void ThePurchaseComplete_ShowsMorePacksThenViewPackOpensTheFreePuzzles()
+    {
+        BootToMenu(false);
+        ClaimPack10();
+        PurchaseCompleteOverlayController overlay = PurchaseCompleteOverlayController.Instance;
+
+        Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<UpsellContainer>() != null));
+        Assert.Equal(new[] { 20, 21 }, Object.FindObjectOfType<UpsellContainer>().GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Select(c => c.Pack.ID).OrderBy(id => id));
+        Tap(overlay.ViewPackButton.gameObject);
+
+        Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentMenu == "Panel_SEE_ALL" && JigsawMenuManager.Instance.CurrentOverlay == string.Empty));
+        Assert.Equal(SeeAllController.PackageType.FREE_PUZZLES, SeeAllController.CurrentSeeAllType);
+        Assert.False(JigsawMenuManager.Instance.IsPanelInHistory("Panel_STORE"));
+    }
+
+    static GoogleSkuInfo Sku(string productId, long micros)
+    {
+        return new GoogleSkuInfo { productId = productId, price = "$" + (micros / 1000000m).ToString("0.00"), priceCurrencyCode = "USD", priceAmountMicros = micros };
+    }
+
+    [Fact]
+    public void PackDetails_OnSale_ShowPriceOldPriceFromItsTierAndTheBadge()
+    {
+        BootToMenu(false, null, Sku(Pack20Sku, 990000), Sku("com.cyvovel.jigsawpuzzle.iap.tier_1", 990000), Sku("com.cyvovel.jigsawpuzzle.iap.tier_2", 1990000));
+        PackDetailsInfoCell details = OpenPack20FromTheStore();
+
+        Assert.Equal("$0.99", details.Price.text);
+        Assert.Equal("$1.99", details.OldPriceContainer.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        Assert.True(details.SaleBadge.gameObject.activeSelf);
+        // Tier 1 is always a "super value".
+        Assert.Equal("SUPER", details.SaleBadge.TopLabel.text);
+        Assert.True(details.purchaseButton.gameObject.activeSelf);
+        Assert.False(details.freeButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BuyingAPack_Unpaid_LeavesItUnownedAndShowsTheFailure()
+    {
+        BootToMenu(false);
+        PackDetailsInfoCell details = OpenPack20FromTheStore();
+        Assert.True(details.purchaseButton.gameObject.activeSelf);
+
+        Tap(details.purchaseButton.gameObject);
+
+        Assert.True(GameHost.RunUntil(() => Shows(JigsawMenuManager.ALERT_OVERLAY)));
+        Assert.Null(PuzzlePackManager.Instance.GetOwnedPuzzle(20));
+    }
+
+    [Fact]
+    public void BuyingAPack_Paid_OwnsItDownloadsItAndShowsThePurchaseComplete()
+    {
+        BootToMenu(true);
+        PackDetailsInfoCell details = OpenPack20FromTheStore();
+
+        Tap(details.purchaseButton.gameObject);
+
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_PURCHASE_COMPLETED")));
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(20));
+        Assert.Equal("Lighthouses", PurchaseCompleteOverlayController.Instance.PuzzleTitleText.text);
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack20.zip"))));
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/api/iap.php") && r.Contains(Pack20Sku))));
+    }
+
+    [Fact]
+    public void RestorePurchases_RestoresAPaidPackFromTheInventory()
+    {
+        BootToMenu(false, Pack20Sku);
+        OwnedPuzzlePack owned = PuzzlePackManager.Instance.GetOwnedPuzzle(20);
+        Assert.Equal(PackDownloadStatus.Deleted, owned.DownloadStatus);
+
+        GameObject screen = Navigate(NavigationHelper.NavigationDestination.RestorePurchases);
+        Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<PuzzlePackRestoreItem>() != null));
+        Assert.Contains(Object.FindObjectsOfType<PuzzlePackRestoreItem>(), item => item.PackTitleTextTMPro.text == "Lighthouses");
+        Tap(screen.transform.Find("Restore").gameObject);
+
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack20.zip"))));
+        Assert.True(GameHost.RunUntil(GameHost.MainMenuOpen));
+    }
+
+    [Fact]
+    public void BuyingPremium_UnlocksPremiumAndTurnsAdsOff()
+    {
+        BootToMenu(true);
+        Assert.False(StoreManager.IsPremiumUnlocked());
+        GameObject upgrade = JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE");
+        GameHost.RunUntil(() => false, 2);
+
+        int callsBefore = PluginStandIn.Calls.Count;
+
+        Tap(upgrade.transform.Find("Buy").gameObject);
+
+        Assert.True(GameHost.RunUntil(StoreManager.IsPremiumUnlocked));
+        // The banner goes; closing the upgrade overlay asks for it again, and with premium it stays away.
+        Assert.Contains(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.destroyBanner"));
+        Assert.DoesNotContain(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.createBanner") || c.StartsWith("MoPub.showBanner"));
+        Assert.False(AdManager.Instance.adBannerBackground.activeSelf);
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
+    }
+}
