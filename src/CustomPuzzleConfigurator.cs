@@ -507,6 +507,7 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 			return;
 		}
 		
+		Jigsaw.UI.JigsawMenuManager.Instance.ShowLoading(false);
 		Jigsaw.UI.JigsawMenuManager.Instance.PopOverlay();
 	}
 

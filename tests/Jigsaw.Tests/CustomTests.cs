@@ -164,6 +164,7 @@ public class CustomTests : IDisposable
         StandIn.Click(Named(config, "AlbumButton"));
         EtceteraAndroid.StandInPickFromAlbum(picture);
         Assert.True(config.PlayPuzzleButton.interactable);
+        Assert.False(JigsawMenuManager.Instance.LoadingOverlay.activeSelf);
 
         Texture2D puzzle = (Texture2D)Play(config);
 
