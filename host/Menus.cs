@@ -231,7 +231,8 @@ public static partial class GameHost
     {
         Sized(go, 300f, 300f);
         go.AddComponent<LayoutElement>();
-        PuzzleCell cell = go.AddComponent<PuzzleCell>();
+        // The one puzzle-cell prefab of every grid; its type is the history cell's, which custom history rows fill.
+        PuzzleCell cell = go.AddComponent<CustomHistoryImageButton>();
         cell.DownloadImage = Child(go, "Image").AddComponent<RawImage>();
         cell.SelectButton = NavigationButton(Child(go, "SelectButton"), NavigationHelper.NavigationDestination.NewGame, false);
         cell.NavHelper = cell.SelectButton.GetComponent<NavigationHelper>();

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Puzzle cell type for custom history images.
+/// Puzzle cell type for custom history images; SetCustomPuzzleData only fills cells of this type.
 /// </summary>
 public class CustomHistoryImageButton : PuzzleCell
 {

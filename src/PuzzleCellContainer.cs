@@ -95,7 +95,9 @@ public class PuzzleCellContainer : EnhancedUI.EnhancedScroller.EnhancedScrollerC
             return;
         }
 
-        PuzzleCell currentController = puzzleSelectionControllers[argContainerIndex];
+        // Only children that really are CustomHistoryImageButton are filled; any other cell type
+        // is skipped silently.
+        CustomHistoryImageButton currentController = puzzleSelectionControllers[argContainerIndex] as CustomHistoryImageButton;
 
         if (currentController == null)
         {
