@@ -72,9 +72,13 @@ public static partial class GameHost
         canvas.AddComponent<CanvasGroup>();
         canvas.AddComponent<LazyLayoutController>();
 
-        GameObject menu = Child(canvas, "MenuManager");
+        BuildMenuManager(Child(canvas, "MenuManager")).StartPanelName = MainMenuPanel;
+    }
+
+    // The menu manager of a scene: its folders, the overlay dimmer and the loading cover.
+    static JigsawMenuManager BuildMenuManager(GameObject menu)
+    {
         JigsawMenuManager jmm = menu.AddComponent<JigsawMenuManager>();
-        jmm.StartPanelName = MainMenuPanel;
         jmm.DebugFolder = Child(menu, "Debug");
         jmm.PanelFolder = Child(menu, "Panels");
         jmm.OverlayDimmer = Child(menu, "OverlayDimmer");
@@ -85,6 +89,7 @@ public static partial class GameHost
         jmm.LoadingOverlay = Child(menu, "LoadingOverlay");
         Child(jmm.LoadingOverlay, "LoadingIndicator").AddComponent<LoadingIndicator>();
         jmm.LoadingOverlay.SetActive(false);
+        return jmm;
     }
 
     // The main menu panel; its rows and cells are left to the wiring of the stand-in.

@@ -69,7 +69,7 @@ public static partial class GameHost
         canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(768f, 1024f);
         canvas.AddComponent<CanvasGroup>();
         canvas.AddComponent<LazyLayoutController>();
-        BuildPuzzleMenuManager(Node(canvas, "MenuManager"));
+        BuildMenuManager(Node(canvas, "MenuManager"));
 
         PuzzleController pc = new GameObject("PuzzleController").AddComponent<PuzzleController>();
         pc.CameraZoom = cameraZoom;
@@ -118,20 +118,6 @@ public static partial class GameHost
 
         pc.PuzzlePreviewInsetCloseButton = InsetButton(pc, "InsetCloseButton", pc.CloseFromInsetButtonPressed);
         pc.PuzzlePreviewSnapFromInsetButton = InsetButton(pc, "InsetSnapButton", pc.SnapFromInsetButtonPressed);
-    }
-
-    static void BuildPuzzleMenuManager(GameObject menu)
-    {
-        JigsawMenuManager jmm = menu.AddComponent<JigsawMenuManager>();
-        jmm.DebugFolder = Node(menu, "Debug");
-        jmm.PanelFolder = Node(menu, "Panels");
-        jmm.OverlayDimmer = Node(menu, "OverlayDimmer");
-        jmm.OverlayDimmer.AddComponent<Image>();
-        jmm.OverlayDimmer.AddComponent<Button>().onClick.AddListener(jmm.OnDimmerClicked);
-        jmm.OverlayDimmer.SetActive(false);
-        jmm.OverlaysFolder = Node(menu, "Overlays");
-        jmm.LoadingOverlay = Node(menu, "LoadingOverlay");
-        jmm.LoadingOverlay.SetActive(false);
     }
 
     // Two image and two colour tables; the colours need premium.

@@ -39,20 +39,20 @@ public static partial class GameHost
     {
         go.AddComponent<RectTransform>();
         SettingsPanelController panel = go.AddComponent<SettingsPanelController>();
-        panel.SettingsContent = SettingsNode(go, "ScrollView").AddComponent<ScrollRect>();
-        GameObject content = SettingsNode(panel.SettingsContent.gameObject, "Content");
+        panel.SettingsContent = UINode(go, "ScrollView").AddComponent<ScrollRect>();
+        GameObject content = UINode(panel.SettingsContent.gameObject, "Content");
         panel.SettingsContent.content = content.GetComponent<RectTransform>();
 
         var rows = new System.Collections.Generic.Dictionary<JigsawSettingsButtonController.SettingsButton, JigsawSettingsButtonController>();
         foreach (JigsawSettingsButtonController.SettingsButton type in System.Enum.GetValues(typeof(JigsawSettingsButtonController.SettingsButton)))
         {
-            GameObject row = SettingsNode(content, type.ToString());
+            GameObject row = UINode(content, type.ToString());
             JigsawSettingsButtonController button = row.AddComponent<JigsawSettingsButtonController>();
             button.SettingsButtonType = type;
-            button.Title = SettingsNode(row, "Title").AddComponent<TextMeshProUGUI>();
-            button.Description = SettingsNode(row, "Description").AddComponent<TextMeshProUGUI>();
+            button.Title = UINode(row, "Title").AddComponent<TextMeshProUGUI>();
+            button.Description = UINode(row, "Description").AddComponent<TextMeshProUGUI>();
             button.ButtonBG = row.AddComponent<Image>();
-            button.IconImage = SettingsNode(row, "Icon").AddComponent<Image>();
+            button.IconImage = UINode(row, "Icon").AddComponent<Image>();
             row.AddComponent<LayoutElement>();
             LazyLayoutLayoutElementExtension height = row.AddComponent<LazyLayoutLayoutElementExtension>();
             height.MinHeightPortraitPhone = height.MinHeightPortraitTablet = 96f;
@@ -86,11 +86,11 @@ public static partial class GameHost
 
         GameObject help = rows[JigsawSettingsButtonController.SettingsButton.HelpAndSupport].gameObject;
         panel.SettingsButtonNotificationCounter = help.AddComponent<PuzzleHelpshiftNotificationCounter>();
-        panel.SettingsButtonNotificationCounter.Badge = SettingsNode(help, "Badge");
+        panel.SettingsButtonNotificationCounter.Badge = UINode(help, "Badge");
         panel.SettingsButtonNotificationCounter.CountText = panel.SettingsButtonNotificationCounter.Badge.AddComponent<TextMeshProUGUI>();
 
-        panel.VersionNumberButton = SettingsNode(go, "Version").AddComponent<TextMeshProUGUI>();
-        panel.VersionNumberLong = SettingsNode(go, "VersionLong").AddComponent<TextMeshProUGUI>();
+        panel.VersionNumberButton = UINode(go, "Version").AddComponent<TextMeshProUGUI>();
+        panel.VersionNumberLong = UINode(go, "VersionLong").AddComponent<TextMeshProUGUI>();
         LazyLayoutScaleExtension scale = panel.VersionNumberLong.gameObject.AddComponent<LazyLayoutScaleExtension>();
         scale.ScaleLandscapePhone = scale.ScaleLandscapeTablet = new Vector3(0.75f, 0.75f, 1f);
     }
@@ -101,7 +101,7 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         SelectBackgroundPanelController panel = go.AddComponent<SelectBackgroundPanelController>();
         panel.puzzleBackgroundManager = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>();
-        GameObject scroll = SettingsNode(go, "ScrollView");
+        GameObject scroll = UINode(go, "ScrollView");
         scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 1024f);
         panel.ScrollView = scroll.AddComponent<EnhancedScroller>();
         panel.borderDefault = SettingsSprite(Color.white);
@@ -113,13 +113,13 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         go.AddComponent<LayoutElement>();
         BackgroundCell cell = go.AddComponent<BackgroundCell>();
-        GameObject button = SettingsNode(go, "Button");
+        GameObject button = UINode(go, "Button");
         cell.bgPreview = button.AddComponent<Image>();
         button.AddComponent<Button>();
-        cell.border = SettingsNode(go, "Border").AddComponent<Image>();
-        cell.checkmark = SettingsNode(go, "Checkmark").AddComponent<Image>();
+        cell.border = UINode(go, "Border").AddComponent<Image>();
+        cell.checkmark = UINode(go, "Checkmark").AddComponent<Image>();
         cell.checkmark.gameObject.SetActive(false);
-        cell.imageLock = SettingsNode(go, "Lock").AddComponent<Image>();
+        cell.imageLock = UINode(go, "Lock").AddComponent<Image>();
         cell.imageLock.gameObject.SetActive(false);
     }
 
@@ -128,17 +128,17 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         go.AddComponent<OverlayController>();
         TableSettingsController table = go.AddComponent<TableSettingsController>();
-        table.ToggleFullSize = SettingsNode(go, "FullSize").AddComponent<Toggle>();
+        table.ToggleFullSize = UINode(go, "FullSize").AddComponent<Toggle>();
         UnityEventTools.AddVoidPersistentListener(table.ToggleFullSize.onValueChanged, table.ToggleFullSizeChanged);
-        table.OnOffFullSizeText = SettingsNode(table.ToggleFullSize.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
-        table.ToggleEdgeLock = SettingsNode(go, "EdgeLock").AddComponent<Toggle>();
+        table.OnOffFullSizeText = UINode(table.ToggleFullSize.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
+        table.ToggleEdgeLock = UINode(go, "EdgeLock").AddComponent<Toggle>();
         UnityEventTools.AddVoidPersistentListener(table.ToggleEdgeLock.onValueChanged, table.ToggleEdgeLockChanged);
-        table.OnOffEdgeLockText = SettingsNode(table.ToggleEdgeLock.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
-        table.Slider = SettingsNode(go, "TableSize").AddComponent<Slider>();
+        table.OnOffEdgeLockText = UINode(table.ToggleEdgeLock.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
+        table.Slider = UINode(go, "TableSize").AddComponent<Slider>();
         table.Slider.maxValue = 2f;
         UnityEventTools.AddVoidPersistentListener(table.Slider.onValueChanged, table.SliderChanged);
-        table.WorkingSpaceText = SettingsNode(table.Slider.gameObject, "Size").AddComponent<TextMeshProUGUI>();
-        table.PuzzleSizePreviewArea = SettingsNode(go, "Preview").AddComponent<RawImage>();
+        table.WorkingSpaceText = UINode(table.Slider.gameObject, "Size").AddComponent<TextMeshProUGUI>();
+        table.PuzzleSizePreviewArea = UINode(go, "Preview").AddComponent<RawImage>();
         SettingsClose(go);
     }
 
@@ -149,11 +149,11 @@ public static partial class GameHost
         go.AddComponent<OverlayController>();
         for (int i = 0; i < 2; i++)
         {
-            SelectMusicSelection track = SettingsNode(go, "Track" + i).AddComponent<SelectMusicSelection>();
+            SelectMusicSelection track = UINode(go, "Track" + i).AddComponent<SelectMusicSelection>();
             track.Premium = i == 1;
-            track.MusicTitle = SettingsNode(track.gameObject, "Title").AddComponent<TextMeshProUGUI>();
-            track.PlayButton = SettingsNode(track.gameObject, "Play").AddComponent<Image>();
-            track.PremiumLock = SettingsNode(track.gameObject, "Lock").AddComponent<Image>();
+            track.MusicTitle = UINode(track.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+            track.PlayButton = UINode(track.gameObject, "Play").AddComponent<Image>();
+            track.PremiumLock = UINode(track.gameObject, "Lock").AddComponent<Image>();
             track.PremiumLock.gameObject.SetActive(track.Premium);
         }
         SettingsClose(go);
@@ -178,24 +178,24 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         go.AddComponent<OverlayController>();
         InAppMessageController iam = go.AddComponent<InAppMessageController>();
-        iam.Background = SettingsNode(go, "Background").AddComponent<RawImage>();
-        iam.Title = SettingsNode(iam.Background.gameObject, "Title").AddComponent<TextMeshProUGUI>();
-        iam.Message = SettingsNode(iam.Background.gameObject, "Message").AddComponent<TextMeshProUGUI>();
+        iam.Background = UINode(go, "Background").AddComponent<RawImage>();
+        iam.Title = UINode(iam.Background.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+        iam.Message = UINode(iam.Background.gameObject, "Message").AddComponent<TextMeshProUGUI>();
         iam.AcceptButton = SettingsButton(iam.Background.gameObject, "Accept");
-        iam.AcceptButtonText = SettingsNode(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+        iam.AcceptButtonText = UINode(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
         iam.CloseButton = SettingsButton(iam.Background.gameObject, "Close");
     }
 
     static void SettingsClose(GameObject go)
     {
-        NavigationHelper close = SettingsNode(go, "Close").AddComponent<NavigationHelper>();
+        NavigationHelper close = UINode(go, "Close").AddComponent<NavigationHelper>();
         close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
         close.gameObject.AddComponent<Button>().onClick.AddListener(close.NavigateToDestination);
     }
 
     static Button SettingsButton(GameObject parent, string name, params UnityAction[] onClick)
     {
-        GameObject go = SettingsNode(parent, name);
+        GameObject go = UINode(parent, name);
         go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
         foreach (UnityAction action in onClick)
@@ -211,13 +211,5 @@ public static partial class GameHost
         texture.SetPixels(new[] { color, color, color, color, color, color, color, color, color, color, color, color, color, color, color, color });
         texture.Apply();
         return Sprite.Create(texture, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
-    }
-
-    static GameObject SettingsNode(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.AddComponent<RectTransform>();
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 }

@@ -47,10 +47,10 @@ public static partial class GameHost
         StorePanel(go);
         StoreController store = go.AddComponent<StoreController>();
         store.padding = 20f;
-        GameObject scroll = StoreNode(go, "ScrollView");
+        GameObject scroll = UINode(go, "ScrollView");
         StoreStretch(scroll.GetComponent<RectTransform>());
         store.parentScrollView = scroll.AddComponent<ScrollRect>();
-        store.parentScrollView.content = StoreNode(StoreNode(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
+        store.parentScrollView.content = UINode(UINode(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
     }
 
     // A store front row: a horizontal scroller across the row's width.
@@ -103,7 +103,7 @@ public static partial class GameHost
         page.containerCellPrefab = Resources.Load<EnhancedScrollerCellView>(StorePackRow);
         page.packItemPrefab = Resources.Load<StoreCategoryPuzzlePackCell>(StorePackCell);
         // The sort button opens the sort popup, then fills it.
-        NavigationHelper sort = StoreNode(go, "Sort").AddComponent<NavigationHelper>();
+        NavigationHelper sort = UINode(go, "Sort").AddComponent<NavigationHelper>();
         sort.Destination = NavigationHelper.NavigationDestination.SortOverlay;
         page.SortButton = sort.gameObject.AddComponent<Button>();
         page.SortButton.onClick.AddListener(sort.NavigateToDestination);
@@ -114,11 +114,11 @@ public static partial class GameHost
     {
         StorePanel(go);
         PackDetailsController details = go.AddComponent<PackDetailsController>();
-        GameObject info = StoreNode(go, "Info");
+        GameObject info = UINode(go, "Info");
         PackDetailsInfoCell cell = details.InfoCell = info.AddComponent<PackDetailsInfoCell>();
         cell.SaleBadge = StoreSaleBadge(info);
-        cell.OldPriceContainer = StoreNode(info, "OldPrice");
-        StoreNode(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        cell.OldPriceContainer = UINode(info, "OldPrice");
+        UINode(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         cell.purchaseButton = StoreButton(info, "Buy", cell.GetPack);
         cell.freeButton = StoreButton(info, "Free", cell.DownloadFreePack);
         cell.redownloadButton = StoreButton(info, "Redownload", cell.RedownloadPack);
@@ -149,7 +149,7 @@ public static partial class GameHost
         go.AddComponent<AspectFitter>().AspectRatio = 2f;
         UpsellContainer upsell = go.AddComponent<UpsellContainer>();
         upsell.ShowTweener = go.AddComponent<UIPosTransitionController>();
-        upsell.PackRow = BuildStorePackRowOn(StoreNode(go, "PackRow"));
+        upsell.PackRow = BuildStorePackRowOn(UINode(go, "PackRow"));
     }
 
     static void BuildUpgrade(GameObject go)
@@ -176,7 +176,7 @@ public static partial class GameHost
         restore.EnhancedScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
         // Set from the panel history when the See-All screen is open. Left empty, the stand-in would
         // wire a live See-All screen in; an inactive one never runs.
-        GameObject placeholder = StoreNode(go, "MyPuzzles");
+        GameObject placeholder = UINode(go, "MyPuzzles");
         placeholder.SetActive(false);
         restore.MyPuzzlesController = placeholder.AddComponent<SeeAllController>();
         StoreButton(go, "ToggleAll", restore.ToggleCheckAll);
@@ -192,17 +192,17 @@ public static partial class GameHost
 
     static SaleBadgeController StoreSaleBadge(GameObject parent)
     {
-        GameObject go = StoreNode(parent, "SaleBadge");
+        GameObject go = UINode(parent, "SaleBadge");
         SaleBadgeController badge = go.AddComponent<SaleBadgeController>();
-        badge.TopLabel = StoreNode(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
-        badge.BottomLabel = StoreNode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.TopLabel = UINode(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.BottomLabel = UINode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
         badge.DiscountImage = go.AddComponent<Image>();
         return badge;
     }
 
     static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)
     {
-        GameObject go = StoreNode(parent, "Scroller");
+        GameObject go = UINode(parent, "Scroller");
         StoreStretch(go.GetComponent<RectTransform>());
         go.AddComponent<ScrollRect>();
         EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
@@ -212,19 +212,11 @@ public static partial class GameHost
 
     static Button StoreButton(GameObject parent, string name, UnityAction onClick)
     {
-        GameObject go = StoreNode(parent, name);
+        GameObject go = UINode(parent, name);
         go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
         button.onClick.AddListener(onClick);
         return button;
-    }
-
-    static GameObject StoreNode(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.AddComponent<RectTransform>();
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 
     static void StoreStretch(RectTransform rt)
