@@ -111,17 +111,23 @@ public class PuzzlePlayTests : IDisposable
 		Assert.Contains(groups, g => Vector3.Distance(g.transform.localPosition, SolvedSpot(g.piecesInGroup[0], PieceSize(9))) > 5f);
 	}
 
-	[Fact]
-	public void AGroupDroppedNextToItsNeighbourMergesWithIt()
+	// On a new 16-piece puzzle, drags the top loose piece to the side of its first neighbour.
+	static PuzzlePiece DropNextToNeighbour(out PuzzlePiece neighbour)
 	{
 		StartNewPuzzle(16);
 		PuzzleGroup moving = TopLooseGroup();
 		PuzzlePiece piece = moving.piecesInGroup[0];
-		PuzzlePiece neighbour = piece.connections[0];
+		neighbour = piece.connections[0];
 		float size = PieceSize(16);
-		Vector3 target = neighbour.transform.position + new Vector3((piece.XIndex - neighbour.XIndex) * size, (piece.YIndex - neighbour.YIndex) * size, 0f);
+		Drag(moving, neighbour.transform.position + new Vector3((piece.XIndex - neighbour.XIndex) * size, (piece.YIndex - neighbour.YIndex) * size, 0f));
+		return piece;
+	}
 
-		Drag(moving, target);
+	[Fact]
+	public void AGroupDroppedNextToItsNeighbourMergesWithIt()
+	{
+		PuzzlePiece neighbour;
+		PuzzlePiece piece = DropNextToNeighbour(out neighbour);
 
 		Assert.Equal(15, Groups().Count);
 		Assert.Same(neighbour.transform.parent, piece.transform.parent);
@@ -153,12 +159,8 @@ public class PuzzlePlayTests : IDisposable
 	[Fact]
 	public void ASavedPuzzleResumesWithItsGroupsAndTime()
 	{
-		StartNewPuzzle(16);
-		PuzzleGroup moving = TopLooseGroup();
-		PuzzlePiece piece = moving.piecesInGroup[0];
-		PuzzlePiece neighbour = piece.connections[0];
-		float size = PieceSize(16);
-		Drag(moving, neighbour.transform.position + new Vector3((piece.XIndex - neighbour.XIndex) * size, (piece.YIndex - neighbour.YIndex) * size, 0f));
+		PuzzlePiece neighbour;
+		PuzzlePiece piece = DropNextToNeighbour(out neighbour);
 		Vector3 pairPosition = neighbour.transform.parent.localPosition;
 		float time = Controller.Timer.GetTimeElapsed();
 
