@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The custom puzzles' prefabs: the main menu's create-your-own button, the create-your-own panel
-// (camera, album and history buttons, the pending image with rotate and play), the history picker
-// and the camera overlay.
+// (camera, album and history buttons, the pending image with its cut lines, the piece-count slider,
+// rotate and play), the history picker and the camera overlay.
 public static partial class GameHost
 {
     public const string CreateYourOwnPanel = "Panel_CREATE_YOUR_OWN";
@@ -58,6 +58,14 @@ public static partial class GameHost
         config.CutLines = cutLines.AddComponent<PuzzleCutlines>();
         config.CutLines.CutlineImage = cutLines.AddComponent<Image>();
         config.CutLines.ReferenceParent = config.PuzzleImage.rectTransform;
+        Texture2D lines = new Texture2D(32, 32);
+        config.CutLines.SpriteThin = config.CutLines.SpriteMedium = config.CutLines.SpriteThick = Sprite.Create(lines, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+        // The new-game overlay's piece-count slider: pieces per side 4..20.
+        Slider piecesSlider = Child(custom, "PiecesSlider").AddComponent<Slider>();
+        piecesSlider.minValue = 4f;
+        piecesSlider.maxValue = 20f;
+        piecesSlider.wholeNumbers = true;
+        piecesSlider.gameObject.AddComponent<NewGameSlider>();
         NavigationButton(Child(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 

@@ -78,6 +78,7 @@ public class CustomHistoryPickerPanelController : SelectImagePanelController, IE
             if (puzzleIndex < filePaths.Count)
             {
                 cellView.SetCustomPuzzleData(i, filePaths[puzzleIndex], imageCache);
+                cellView.LoadData(i);
             }
             else
             {

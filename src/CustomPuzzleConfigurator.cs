@@ -55,6 +55,8 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 
 	private Texture2D currentImage = null;
 
+	private DataVar<int> puzzleSize;
+
 
 	#region MonoBehaviour
 	// Use this for initialization
@@ -86,6 +88,11 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 		EtceteraAndroidManager.albumChooserCancelledEvent += photoChosenFromAlbumCanceled;
 		EtceteraAndroidManager.onRequestPermissionsResultEvent += onPermissionRequestResult;
 
+		// The preview's cut lines follow the piece count that the panel's slider sets.
+		puzzleSize = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE);
+		puzzleSize.OnChanged += puzzleSizeChanged;
+		puzzleSizeChanged(puzzleSize);
+
 		if(CustomHistorySelected) {
 			recentPicturePicked();
 		}
@@ -97,6 +104,11 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 		EtceteraAndroidManager.albumChooserSucceededEvent -= photoChosenFromAlbum;
 		EtceteraAndroidManager.albumChooserCancelledEvent -= photoChosenFromAlbumCanceled;
 		EtceteraAndroidManager.onRequestPermissionsResultEvent -= onPermissionRequestResult;
+		puzzleSize.OnChanged -= puzzleSizeChanged;
+	}
+
+	private void puzzleSizeChanged(DataVar<int> value) {
+		CutLines.UpdateCutLines(value.Value);
 	}
 	#endregion
 
@@ -482,6 +494,8 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 	#region Image Select Callbacks
 	private void photoChosen(string filePath, ImageSource source) {
 		Journal.LogError("Chosen = " + filePath);
+		// The answer, found or not, takes down the loading cover that ChoosePicture put up.
+		Jigsaw.UI.JigsawMenuManager.Instance.ShowLoading(false);
 		if(currentImage != null) {
 			Destroy(currentImage);
 			currentImage = null;
@@ -507,7 +521,6 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 			return;
 		}
 		
-		Jigsaw.UI.JigsawMenuManager.Instance.ShowLoading(false);
 		Jigsaw.UI.JigsawMenuManager.Instance.PopOverlay();
 	}
 

@@ -14,6 +14,11 @@ public class NewGameSlider : MonoBehaviour
 		GetComponent<Slider>().onValueChanged.AddListener(OnValueChanged);
 	}
 
+	private void OnEnable()
+	{
+		SyncState();
+	}
+
 	/// <summary>
 	/// Puts the slider where the stored piece count is.
 	/// </summary>

@@ -157,6 +157,27 @@ public class CustomTests : IDisposable
     }
 
     [Fact]
+    public void History_ListsEachSavedImageWithItsPicture()
+    {
+        // Two custom puzzles saved in an earlier session, their previews 40 and 80 pixels wide.
+        string dataPath = GameFixture.NewFolder("custom");
+        string folder = Directory.CreateDirectory(Path.Combine(dataPath, JigsawConstants.ResourceFiles.DIR_CUSTOM_HISTORY)).FullName;
+        foreach (int n in new[] { 1, 2 })
+        {
+            ImageFile(Path.Combine(folder, "Custom_Image_" + n + ".jpg"), 100, 100, x => Color.red);
+            ImageFile(Path.Combine(folder, "Preview-Custom_Image_" + n + ".jpg"), 40 * n, 40 * n, x => Color.red);
+        }
+
+        CustomPuzzleConfigurator config = OpenCreateYourOwn(dataPath);
+        StandIn.Click(config.HistoryButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CustomHistoryPanel)));
+        PuzzleCell[] cells = JigsawMenuManager.Instance.CurrentMenuObject.GetComponentsInChildren<PuzzleCell>().OrderBy(c => c.customPuzzlePath).ToArray();
+
+        Assert.True(GameHost.RunUntil(() => cells.All(c => c.DownloadImage.texture != null)));
+        Assert.Equal(new[] { 40, 80 }, cells.Select(c => c.DownloadImage.texture.width));
+    }
+
+    [Fact]
     public void AlbumPick_IsCroppedAndPlayed()
     {
         CustomPuzzleConfigurator config = OpenCreateYourOwn();
