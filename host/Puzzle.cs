@@ -156,6 +156,7 @@ public static partial class GameHost
         go.AddComponent<UISizeTransitionController>();
         go.AddComponent<FadeTransitionController>();
         EndGameOverlayController overlay = go.AddComponent<EndGameOverlayController>();
+        overlay.UpsellPrefab = Resources.Load<UpsellContainer>(StoreUpsell);
         UIButton(go, "Background", overlay.OnChangeStage);
         overlay.ShareButon = UIButton(go, "Share", overlay.OnShare);
         UIButton(go, "Close", overlay.OnClose);

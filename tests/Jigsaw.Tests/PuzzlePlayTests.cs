@@ -134,19 +134,25 @@ public class PuzzlePlayTests : IDisposable
 		Assert.Equal(2, neighbour.transform.parent.GetComponent<PuzzleGroup>().piecesInGroup.Count);
 	}
 
+	// Drags each loose group to its solved spot until the end overlay opens.
+	static EndGameOverlayController SolveByDrags()
+	{
+		for (int moves = 0; moves < 20 && Groups().Exists(g => !g.IsLocked()); moves++)
+		{
+			PuzzleGroup group = TopLooseGroup();
+			Drag(group, SolvedSpot(group.piecesInGroup[0], PieceSize(9)));
+		}
+		Assert.True(GameHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<EndGameOverlayController>() != null, 300));
+		return UnityEngine.Object.FindObjectOfType<EndGameOverlayController>();
+	}
+
 	[Fact]
 	public void APuzzleSolvedPieceByPieceIsRecordedAndShowsTheEndOverlay()
 	{
 		StartNewPuzzle(9);
 		string puzzleId = CurrentPuzzleData.CurrentPuzzle.PuzzleID;
 
-		for (int moves = 0; moves < 20 && Groups().Exists(g => !g.IsLocked()); moves++)
-		{
-			PuzzleGroup group = TopLooseGroup();
-			Drag(group, SolvedSpot(group.piecesInGroup[0], PieceSize(9)));
-		}
-
-		Assert.True(GameHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<EndGameOverlayController>() != null, 300));
+		SolveByDrags();
 		PuzzleData record = UnitySingleton<PuzzleDataManager>.Instance.CompletedPuzzleData.Single();
 		Assert.Equal(puzzleId, record.PuzzleID);
 		Assert.True(record.Completed);
@@ -154,6 +160,38 @@ public class PuzzlePlayTests : IDisposable
 		StandIn.RunFrames(30);
 		Assert.Equal(time, Controller.Timer.GetTimeElapsed());
 		Assert.Empty(UnitySingleton<PuzzleDataManager>.Instance.GetPuzzleDataManifest());
+	}
+
+	// The picture, a tap: the picture shrinks, Share and the packs to buy come; a tap: the picture
+	// again; then Share and X answer, and X returns to the menu.
+	[Fact]
+	public void TheSolvedOverlayGoesThroughItsStagesAndItsXReturnsToTheMenu()
+	{
+		StartNewPuzzle(9);
+		EndGameOverlayController overlay = SolveByDrags();
+		CanvasGroup input = overlay.GetComponent<CanvasGroup>();
+		GameObject picture = overlay.transform.Find("Background").gameObject;
+		StandIn.RunFrames(30);
+		Assert.True(input.interactable);
+
+		StandIn.Click(picture);
+		StandIn.RunFrames(60);
+		Assert.True(input.interactable);
+		Assert.True(overlay.ShareButon.gameObject.activeInHierarchy);
+		Assert.True(overlay.GetComponentInChildren<UpsellContainer>().gameObject.activeInHierarchy);
+
+		StandIn.Click(picture);
+		StandIn.RunFrames(30);
+		Assert.True(input.interactable);
+		Assert.False(overlay.ShareButon.gameObject.activeInHierarchy);
+		Assert.Null(overlay.GetComponentInChildren<UpsellContainer>());
+
+		StandIn.Click(picture);
+		StandIn.RunFrames(60);
+		StandIn.Click(overlay.ShareButon.gameObject);
+		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Share")));
+		StandIn.Click(overlay.transform.Find("Close").gameObject);
+		Assert.True(GameHost.RunUntil(GameHost.MainMenuOpen));
 	}
 
 	[Fact]
