@@ -1,3 +1,4 @@
+using IXTADOR.Core.Data;
 using Pridedex.Logging;
 using UnityEngine;
 
@@ -24,10 +25,15 @@ public class AudioManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// state picks the clip set of a boolean event (AudioEventBoolean).
+	/// state picks the clip set of a boolean event (AudioEventBoolean). Nothing plays while the
+	/// settings' sound row is off.
 	/// </summary>
 	public void PlaySoundEffect(string eventName, bool state = true)
 	{
+		if (!DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SOUND).Value)
+		{
+			return;
+		}
 		foreach (AudioEvent audioEvent in GetComponentsInChildren<AudioEvent>())
 		{
 			if (audioEvent.audioEventName == eventName)

@@ -1955,7 +1955,12 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         // writing a finished board.
         movePuzzleDataToCompleted();
 
-        SetShowingAllPieces(false, true);
+        // With the completed-puzzles row on, the pieces and their lines go and the solved area shows
+        // the plain picture.
+        if (DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.HIDE_LINES_IN_COMPLETED_PUZZLE).Value)
+        {
+            SetShowingAllPieces(false, true);
+        }
         PuzzlePreview.gameObject.SetActive(false);
         touchesAllowed = false;
 

@@ -1,7 +1,9 @@
+using IXTADOR.Core.Data;
 using UnityEngine;
 
 /// <summary>
-/// The play clock: counts only while started and shows the running time on the HUD.
+/// The play clock: counts only while started and shows the running time on the HUD while the
+/// settings' game-clock row is on.
 /// </summary>
 public class PuzzleTimer : MonoBehaviour
 {
@@ -42,6 +44,11 @@ public class PuzzleTimer : MonoBehaviour
 			return string.Format("{0}:{1:00}:{2:00}", seconds / 3600, seconds / 60 % 60, seconds % 60);
 		}
 		return string.Format("{0}:{1:00}", seconds / 60, seconds % 60);
+	}
+
+	void Start()
+	{
+		TimerText.gameObject.SetActive(DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SHOW_GAME_CLOCK).Value);
 	}
 
 	void Update()
