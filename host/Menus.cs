@@ -1,5 +1,6 @@
 using EnhancedUI.EnhancedScroller;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -250,6 +251,10 @@ public static partial class GameHost
         RectTransform scrollRect = scroll.GetComponent<RectTransform>();
         scrollRect.anchorMin = scrollRect.anchorMax = new Vector2(0.5f, 0.5f);
         scrollRect.sizeDelta = new Vector2(600f, 400f);
+        // Width over height; the daily puzzle's overlay makes it square.
+        AspectFitter fitter = scroll.AddComponent<AspectFitter>();
+        fitter.AspectMode = AspectFitter.AspectFitterMode.WidthControlsHeight;
+        fitter.AspectRatio = 1.5f;
         newGame.scrollViewTouchController = scroll.AddComponent<ScrollViewTouchController>();
         newGame.CellView = Resources.Load<NewGamePuzzleImageCellController>("Menus/NewGamePuzzleImageCell");
         newGame.LeftArrowButton = ImageButton(go, "LeftArrow");
@@ -257,6 +262,7 @@ public static partial class GameHost
         newGame.RightArrowButton = ImageButton(go, "RightArrow");
         newGame.RightArrowButton.onClick.AddListener(newGame.ScrollRight);
         newGame.RotateButton = ImageButton(go, "RotateButton");
+        UnityEventTools.AddBoolPersistentListener(newGame.RotateButton.onClick, newGame.UpdateRotationState, true);
         newGame.TextNumberOfPieces = Child(go, "NumberOfPieces").AddComponent<TextMeshProUGUI>();
         GameObject slider = Child(go, "PiecesSlider");
         Slider piecesSlider = slider.AddComponent<Slider>();

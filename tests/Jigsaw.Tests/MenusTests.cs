@@ -80,6 +80,28 @@ public class MenusTests
     }
 
     [Fact]
+    public void TheDailyPuzzlePlayedFromItsTileStartsWithTheChosenCountAndRotation()
+    {
+        BootToMenu();
+        DailyFreePuzzleCell tile = Shown<DailyFreePuzzleCell>();
+        Assert.True(GameHost.RunUntil(() => !tile.LoadingIndicator.activeSelf && !tile.NoNetwork.activeSelf));
+        string daily = PuzzlePackManager.Instance.GetDailyFreePuzzle().DailyName();
+        StandIn.Click(tile.gameObject);
+        Assert.True(GameHost.RunUntil(() => Shown<NewGameOverlayController>() != null));
+        GameHost.RunUntil(() => false, 5);
+        NewGameOverlayController overlay = Shown<NewGameOverlayController>();
+        StandIn.Click(overlay.RotateButton.gameObject);
+        overlay.PuzzleSizeSlider.GetComponent<UnityEngine.UI.Slider>().value = 5f;
+        StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+
+        Assert.True(GameHost.RunUntil(() => SceneManager.GetActiveScene().name == JigsawConstants.Scenes.PUZZLE
+            && CurrentPuzzleData.CurrentPuzzle != null));
+        Assert.Equal(daily, CurrentPuzzleData.CurrentPuzzle.PuzzleID);
+        Assert.Equal(25, PuzzleController.Instance.NumberOfPieces);
+        Assert.True(CurrentPuzzleData.CurrentPuzzle.CanRotatePieces);
+    }
+
+    [Fact]
     public void DeletingAPlayedPuzzleRemovesItFromTheListAndFromDisk()
     {
         BootToMenu();

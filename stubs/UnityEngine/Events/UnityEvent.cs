@@ -13,6 +13,7 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<Delegate> persistent = new List<Delegate>();
         [NonSerialized] List<Delegate> runtime = new List<Delegate>();
+        [NonSerialized] Dictionary<Delegate, bool> boolArguments = new Dictionary<Delegate, bool>();
 
         protected void AddCall(Delegate call)
         {
@@ -20,6 +21,8 @@ namespace UnityEngine.Events
         }
 
         internal void AddPersistent(UnityAction call) { persistent.Add(call); }
+
+        internal void AddPersistent(UnityAction<bool> call, bool argument) { persistent.Add(call); boolArguments[call] = argument; }
 
         protected void RemoveCall(Delegate call)
         {
@@ -29,7 +32,9 @@ namespace UnityEngine.Events
 
         protected Delegate[] Calls()
         {
-            List<Delegate> all = new List<Delegate>(persistent);
+            List<Delegate> all = new List<Delegate>();
+            foreach (Delegate d in persistent)
+                all.Add(boolArguments.TryGetValue(d, out bool argument) ? (UnityAction)(() => ((UnityAction<bool>)d)(argument)) : d);
             all.AddRange(runtime);
             return all.ToArray();
         }
@@ -39,10 +44,14 @@ namespace UnityEngine.Events
         internal void CopyPersistent(UnityEventBase from, Func<object, object> remap)
         {
             persistent.Clear();
+            boolArguments.Clear();
             foreach (Delegate d in from.persistent)
             {
                 object target = remap(d.Target);
-                persistent.Add(target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method));
+                Delegate copy = target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
+                persistent.Add(copy);
+                if (from.boolArguments.TryGetValue(d, out bool argument))
+                    boolArguments[copy] = argument;
             }
         }
     }
@@ -76,9 +85,11 @@ namespace UnityEditor.Events
     using UnityEngine.Events;
 
     // Stand-in for the editor's UnityEventTools: a persistent call without the event's argument, as the
-    // inspector wires a parameterless method to a UnityEvent<T>.
+    // inspector wires a parameterless method to a UnityEvent<T>, or with a fixed bool argument.
     public static class UnityEventTools
     {
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) { unityEvent.AddPersistent(call); }
+
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) { unityEvent.AddPersistent(call, argument); }
     }
 }
