@@ -313,11 +313,6 @@ public class NewGameOverlayController : ImageScrollOverlayController {
 		if (isFPOD) {
 			currentIndex = 0;
 		} else {
-			// Index 0 is always re-read from the scroll position, since 0 may also mean it was
-			// never set.
-			if (currentIndex < 1) {
-				currentIndex = getCurrentIndex();
-			}
 			// Assumes currentIndex is within pack.Puzzles; no bounds check is made here.
 			Puzzle localPuzzle = pack.Puzzles [currentIndex];
 			if (currentPuzzle == localPuzzle) {
