@@ -241,7 +241,8 @@ public abstract class ImageScrollOverlayController : OverlayController, IEnhance
         cellView.name = string.Format("Container{0}-{1}", cellIndex, puzzle.Name);
         {
             var iu = new imageCacheUse();
-            iu.action = cellView.SetImage;
+            // A recycled page ignores the late image of the puzzle it showed before.
+            iu.action = tex => { if (cellView.Puzzle == puzzle) cellView.SetImage(tex); };
             // The callback is registered with the cache and may fire later, so the same delegate
             // instance is stored for the matching DerefImage.
             iu.ici = imageCache.GetPuzzlePreviewImage(puzzle, pack, false, iu.action);

@@ -173,8 +173,9 @@ namespace EnhancedUI.EnhancedScroller
         public void ReloadData(float scrollPositionFactor = 0f)
         {
             reloadPending = false;
-            for (int i = active.Count - 1; i >= 0; i--)
-                Recycle(active[i]);
+            // First view first, as the plug-in does: the views come back to the same cells.
+            foreach (EnhancedScrollerCellView view in active.ToArray())
+                Recycle(view);
             offsets.Clear();
             sizes.Clear();
             float start = Horizontal ? padding.left : padding.top;
