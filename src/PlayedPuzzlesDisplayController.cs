@@ -153,7 +153,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
 
   public void PromptForDeletePuzzleRecord(PlayedPuzzleCell data)
   {
-    foreach (TextMeshProUGUI componentsInChild in this.DeletePlayedPuzzlePrompt.GetComponentsInChildren<TextMeshProUGUI>())
+    foreach (TextMeshProUGUI componentsInChild in this.DeletePlayedPuzzlePrompt.GetComponentsInChildren<TextMeshProUGUI>(true))
     {
       // Only the text object named "TXT_DELETE_SAVED" receives the message; if none has that name
       // the prompt opens with its existing text.
@@ -239,9 +239,9 @@ public class PlayedPuzzlesDisplayController : GridCellController
       playedPuzzleCell.gameObject.SetActive(true);
       playedPuzzleCell.SetDimensionByWidth(this.cellWidth);
     }
-    // Collected again after the new cells are added; without the includeInactive flag this lists
-    // only active cells, which the loop above just made all active.
-    componentsInChildren = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>();
+    // Collected again after the new cells are added, inactive ones too (the whole panel is inactive
+    // while OnDisable reloads it); the loop above made the first cellsPerContainerCell active.
+    componentsInChildren = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>(true);
     for (int index = 0; index < component.transform.childCount; ++index)
     {
       GameObject gameObject = component.transform.GetChild(index).gameObject;
