@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using IXTADOR.Core.Data;
+using Jigsaw.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -53,15 +53,6 @@ public class PuzzlePlayTests : IDisposable
 		PuzzlePack pack = OpenMenus(pieces);
 		Puzzle puzzle = pack.Puzzles[0];
 		// The sample pack's pictures come with the app, in its streaming assets.
-		Texture2D picture = new Texture2D(240, 240);
-		Color[] pixels = new Color[240 * 240];
-		for (int i = 0; i < pixels.Length; i++)
-		{
-			pixels[i] = new Color(i % 240 / 240f, i / 240 / 240f, 0.5f);
-		}
-		picture.SetPixels(pixels);
-		Directory.CreateDirectory(Application.streamingAssetsPath);
-		File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, puzzle.Name + ".jpg"), picture.EncodeToJPG());
 		CurrentPuzzleData.SetCurrentPack(null, pack, false);
 		CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
 		CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();
@@ -97,6 +88,34 @@ public class PuzzlePlayTests : IDisposable
 	static PuzzleGroup TopLooseGroup()
 	{
 		return Groups().Where(g => !g.IsLocked()).OrderByDescending(g => g.piecesInGroup[0].GetComponent<MeshRenderer>().sortingOrder).First();
+	}
+
+	static T Shown<T>(Func<T, bool> match) where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && match(c));
+	}
+
+	// A free pack the app carries, from its tile on the main menu to the table; its pictures are
+	// the app's streaming assets.
+	[Fact]
+	public void AnEmbeddedPuzzlePlayedFromItsTileIsCutIntoAllItsPieces()
+	{
+		OpenMenus(16);
+		PuzzlePackCell tile = null;
+		Assert.True(GameHost.RunUntil(() => (tile = Shown<PuzzlePackCell>(c => c.Pack != null && c.Pack.Name == JigsawConstants.SpecialPackNames.FREE_ANIMAL)) != null && tile.DownloadImage.texture != null));
+
+		StandIn.Click(tile.SelectButton.gameObject);
+		// The pack's panel takes taps once its slide-in has ended.
+		PuzzleCell puppy = null;
+		Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable && (puppy = Shown<PuzzleCell>(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Puppy")) != null && puppy.DownloadImage.texture != null));
+		StandIn.Click(puppy.SelectButton.gameObject);
+		NewGameOverlayController overlay = null;
+		Assert.True(GameHost.RunUntil(() => (overlay = Shown<NewGameOverlayController>(c => true)) != null));
+		StandIn.RunFrames(5);
+		StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+
+		Assert.True(GameHost.RunUntil(() => Controller != null && Groups().Count == 16));
+		Assert.Equal("Puppy", CurrentPuzzleData.CurrentPuzzle.PuzzleID);
 	}
 
 	[Fact]

@@ -69,8 +69,6 @@ public class SettingsTests
         Texture chosen = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>().ImageBackgrounds[1];
         PuzzlePack pack = UnitySingleton<PuzzlePackManager>.Instance.GetEmbeddedPuzzlePacks()[JigsawConstants.SpecialPackNames.SAMPLE_PACK];
         Puzzle puzzle = pack.Puzzles[0];
-        Directory.CreateDirectory(Application.streamingAssetsPath);
-        File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, puzzle.Name + ".jpg"), new Texture2D(64, 64).EncodeToJPG());
         CurrentPuzzleData.SetCurrentPack(null, pack, false);
         CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
         CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();

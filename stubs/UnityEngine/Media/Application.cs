@@ -1,5 +1,6 @@
 // Stand-in for Unity's Application, Screen, SystemInfo and QualitySettings as an Android phone reports them.
-// Never the editor: isEditor stays false. The data folders come from the stand-in's reset.
+// Never the editor: isEditor stays false. The data folders come from the stand-in's reset; the streaming
+// assets are the ones the app carries (src/StreamingAssets, copied beside the build output).
 using System.IO;
 
 namespace UnityEngine
@@ -39,7 +40,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string persistentDataPath { get { return dataFolder; } }
         public static string dataPath { get { return dataFolder + "/Data"; } }
-        public static string streamingAssetsPath { get { return dataFolder + "/StreamingAssets"; } }
+        public static string streamingAssetsPath { get { return Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets"); } }
         public static string version { get { return "3.6.0"; } }
         public static string identifier { get { return "com.cyvovel.jigsawpuzzle"; } }
         public static string unityVersion { get { return "2018.4.0f1"; } }
