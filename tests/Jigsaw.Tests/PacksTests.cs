@@ -82,6 +82,7 @@ public class PacksTests : IDisposable
 
         Assert.Equal(PackDownloadStatus.Deleted, owned.DownloadStatus);
         Assert.False(Directory.Exists(PuzzlePack.PuzzlePackLocalDataPath(10)));
+        Assert.False(File.Exists(Application.persistentDataPath + "/PuzzlePackZip/Pack10.zip"));
         Assert.DoesNotContain(pack, PuzzlePackManager.Instance.GetOwnedPuzzlePacks(true));
         Assert.Contains(owned, PuzzlePackManager.Instance.GetAllRestorablePuzzlePacks());
     }
