@@ -31,13 +31,10 @@ public class CacheManager
     }
 
     /// <summary>
-    /// Moves a cached preview into the pack's Previews folder, where PuzzleData looks next.
+    /// A downloaded pack's preview stays where it is: the cache folder is never cleared, and it is
+    /// where ImageCache looks for the preview of a pack by id (and PuzzleData looks first).
     /// </summary>
     public void MovePreviewImageToPermenantStorage(string fileName, int packId)
     {
-        string folder = PuzzlePack.PuzzlePackLocalDataPath(packId) + JigsawConstants.ResourceFiles.DIR_PREVIEWS + "/";
-        Directory.CreateDirectory(folder);
-        File.Delete(folder + fileName);
-        File.Move(GetCachePath(fileName), folder + fileName);
     }
 }
