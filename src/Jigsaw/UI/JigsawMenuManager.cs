@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using IXTADOR.Core;
 using Oblebex.UnityComponents;
@@ -7,7 +8,7 @@ namespace Jigsaw.UI
 {
     /// <summary>
     /// The game's MenuManager: adds the loading cover and the alert pop-up, and hands the back key
-    /// to the current panel.
+    /// to the top overlay, else to the current panel above the root.
     /// </summary>
     public class JigsawMenuManager : MenuManager
     {
@@ -25,8 +26,27 @@ namespace Jigsaw.UI
         {
             OnBackButtonPressed += delegate
             {
-                if (CurrentMenuObject != null)
+                if (!string.IsNullOrEmpty(CurrentOverlay))
                 {
+                    // The top overlay takes the key first: an overlay's own back handler (a
+                    // PanelController's handler leaves panels, so it is not one) closes it itself,
+                    // else it is popped. Nothing else hears this key press.
+                    Transform overlay = OverlaysFolder.transform.Find(CurrentOverlay);
+                    IBackButtonHandler handler = overlay == null ? null
+                        : overlay.GetComponents<IBackButtonHandler>().FirstOrDefault(h => !(h is PanelController));
+                    if (handler != null)
+                    {
+                        handler.OnBackButtonPressed();
+                    }
+                    else
+                    {
+                        PopOverlay();
+                    }
+                    Input.ResetInputAxes();
+                }
+                else if (CurrentMenuObject != null && !IsRootPanel())
+                {
+                    // The root panel is not popped.
                     CurrentMenuObject.OnBackButtonPressed();
                 }
             };

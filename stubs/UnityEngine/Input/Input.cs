@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Input: touches, mouse and keys are set by StandIn (the player's finger);
-// a key "Down" holds for the frame after the press.
+// a key "Down" holds for the frame after the press (until ResetInputAxes).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,6 +20,9 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 
         public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+
+        // Keys read as not pressed down for the rest of the frame.
+        public static void ResetInputAxes() { down.Clear(); }
 
         internal static void SetMouse(Vector3 position, bool pressed)
         {
