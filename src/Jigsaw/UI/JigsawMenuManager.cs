@@ -26,6 +26,12 @@ namespace Jigsaw.UI
         {
             OnBackButtonPressed += delegate
             {
+                // Like a tap, the key waits until a panel's transition has ended: a pop in the
+                // middle of a push would leave the panel under it hidden.
+                if (!GetComponentInParent<CanvasGroup>().interactable)
+                {
+                    return;
+                }
                 if (!string.IsNullOrEmpty(CurrentOverlay))
                 {
                     // The top overlay takes the key first: an overlay's own back handler (a
