@@ -9,7 +9,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The settings part's prefabs: the settings panel and its rows, the background picker and its cells,
-// the table settings, music, rate-the-app and in-app message overlays (with the inspector values the
+// the table settings, music, what's new, rate-the-app and in-app message overlays (with the inspector values the
 // code reads).
 public static partial class GameHost
 {
@@ -29,6 +29,12 @@ public static partial class GameHost
         });
         StandIn.RegisterPrefab("Overlay_TABLE_SETTINGS", BuildTableSettings);
         StandIn.RegisterPrefab("Overlay_SELECT_MUSIC", BuildSelectMusic);
+        StandIn.RegisterPrefab("Overlay_WHATS_NEW", go =>
+        {
+            go.AddComponent<RectTransform>();
+            go.AddComponent<OverlayController>();
+            SettingsClose(go);
+        });
         StandIn.RegisterPrefab("Overlay_RATE_APP", BuildRateApp);
         StandIn.RegisterPrefab("Overlay_IN_APP_MESSAGE", BuildInAppMessage);
     }
@@ -37,7 +43,7 @@ public static partial class GameHost
     // settings row for tablets. Rows are taller in portrait than in landscape.
     static void BuildSettingsPanel(GameObject go)
     {
-        go.AddComponent<RectTransform>();
+        Panel(go);
         SettingsPanelController panel = go.AddComponent<SettingsPanelController>();
         panel.SettingsContent = UINode(go, "ScrollView").AddComponent<ScrollRect>();
         GameObject content = UINode(panel.SettingsContent.gameObject, "Content");
@@ -93,12 +99,13 @@ public static partial class GameHost
         panel.VersionNumberLong = UINode(go, "VersionLong").AddComponent<TextMeshProUGUI>();
         LazyLayoutScaleExtension scale = panel.VersionNumberLong.gameObject.AddComponent<LazyLayoutScaleExtension>();
         scale.ScaleLandscapePhone = scale.ScaleLandscapeTablet = new Vector3(0.75f, 0.75f, 1f);
+        NavigationButton(UINode(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 
     // The picker shows the puzzle table's own catalogue of backgrounds.
     static void BuildSelectBackground(GameObject go)
     {
-        go.AddComponent<RectTransform>();
+        Panel(go);
         SelectBackgroundPanelController panel = go.AddComponent<SelectBackgroundPanelController>();
         panel.puzzleBackgroundManager = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>();
         GameObject scroll = UINode(go, "ScrollView");
@@ -106,6 +113,7 @@ public static partial class GameHost
         panel.ScrollView = scroll.AddComponent<EnhancedScroller>();
         panel.borderDefault = SettingsSprite(Color.white);
         panel.borderHighlighted = SettingsSprite(Color.green);
+        NavigationButton(UINode(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 
     static void BuildBackgroundCell(GameObject go)

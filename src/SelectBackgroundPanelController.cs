@@ -51,7 +51,7 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 		// adds new ones on the next enable.
 		for(int x = 0;x<backgroundImages.Count;x++)
 		{
-			Button button = backgroundImages[x].GetComponentInChildren<Button>();
+			Button button = backgroundImages[x].GetComponentInChildren<Button>(true);
 			button.onClick.RemoveAllListeners();
 		}
 	}

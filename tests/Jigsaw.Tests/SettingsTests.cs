@@ -17,9 +17,14 @@ public class SettingsTests
     {
         Assert.True(GameFixture.Boot(GameHost.MainMenuOpen, dataPath));
         StandIn.Click(GameObject.Find("SettingsButton"));
-        Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentMenu == GameHost.SettingsPanel));
-        StandIn.RunFrames(2);
+        Assert.True(GameHost.RunUntil(() => Settled(GameHost.SettingsPanel)));
         return JigsawMenuManager.Instance.CurrentMenuObject.gameObject;
+    }
+
+    // The panel is open and its transition has ended, so the menus take taps.
+    static bool Settled(string panel)
+    {
+        return JigsawMenuManager.Instance.CurrentMenu == panel && JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable;
     }
 
     static GameObject Row(GameObject settings, JigsawSettingsButtonController.SettingsButton type)
@@ -46,12 +51,31 @@ public class SettingsTests
         Assert.False(Sound());
     }
 
+    // Left by the back key, then by its Back button: each time the menu's buttons answer again.
+    [Fact]
+    public void LeavingSettings_TheMainMenuAnswersAgain()
+    {
+        OpenSettings();
+        StandIn.SetKey(KeyCode.Escape, true);
+        StandIn.RunFrames(1);
+        StandIn.SetKey(KeyCode.Escape, false);
+        Assert.True(GameHost.RunUntil(() => Settled(GameHost.MainMenuPanel)));
+
+        StandIn.Click(GameObject.Find("SettingsButton"));
+        Assert.True(GameHost.RunUntil(() => Settled(GameHost.SettingsPanel)));
+        StandIn.Click(JigsawMenuManager.Instance.CurrentMenuObject.transform.Find("BackButton").gameObject);
+        Assert.True(GameHost.RunUntil(() => Settled(GameHost.MainMenuPanel)));
+
+        StandIn.Click(GameObject.Find("SettingsButton"));
+        Assert.True(GameHost.RunUntil(() => Settled(GameHost.SettingsPanel)));
+    }
+
     [Fact]
     public void BackgroundPicker_ChosenImageIsTheNextPuzzlesTable_ColoursNeedPremium()
     {
         GameObject settings = OpenSettings();
         StandIn.Click(Row(settings, JigsawSettingsButtonController.SettingsButton.Backgrounds));
-        Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<BackgroundCell>().Length == 4));
+        Assert.True(GameHost.RunUntil(() => Settled("Panel_SELECT_BACKGROUND") && Object.FindObjectsOfType<BackgroundCell>().Length == 4));
         BackgroundCell[] cells = Object.FindObjectsOfType<BackgroundCell>();
         DataVar<int> index = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.BACKGROUND_INDEX);
 
