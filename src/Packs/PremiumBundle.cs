@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Premium unlock sold together with a few packs (UpgradeBundles in the pack list).
+/// Premium unlock sold together with a few packs (UpgradeBundles in the pack list): a premium
+/// upgrade to the store and its events, under its own SKU.
 /// </summary>
 [Serializable]
-public class PremiumBundle : PurchasableItem
+public class PremiumBundle : PremiumUpgradePurchasable
 {
     public int ID;
     public int GroupId;
