@@ -101,6 +101,7 @@ public static partial class GameHost
         cell.DeleteButton.onClick.AddListener(cell.DeletePack);
         cell.progressText = Child(Child(go, "Progress"), "Text").AddComponent<TextMeshProUGUI>();
         cell.DeletionAnimator = Child(go, "Deletion").AddComponent<Animator>();
+        cell.TagController = StoreTag(go);
         GameObject generic = Child(go, "Generic");
         cell.GenericCell = generic.AddComponent<GenericCell>();
         foreach (PuzzlesCellType face in new[] { PuzzlesCellType.Store, PuzzlesCellType.Upgrade, PuzzlesCellType.CreateYourOwn })

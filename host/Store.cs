@@ -69,6 +69,7 @@ public static partial class GameHost
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(300f, 470f);
         StoreCategoryPuzzlePackCell cell = go.AddComponent<StoreCategoryPuzzlePackCell>();
         cell.SaleBadge = StoreSaleBadge(go);
+        cell.TagController = StoreTag(go);
         cell.SelectButton = StoreButton(go, "Select", cell.PreviewPuzzlePack);
         cell.SelectButton.gameObject.AddComponent<NavigationHelper>().Destination = NavigationHelper.NavigationDestination.PuzzlePackDetails;
     }
@@ -198,6 +199,19 @@ public static partial class GameHost
         badge.BottomLabel = UINode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
         badge.DiscountImage = go.AddComponent<Image>();
         return badge;
+    }
+
+    // The New / Hot / Sale / Free banner of a pack cell, with blank banners.
+    static PurchasableItemTagController StoreTag(GameObject parent)
+    {
+        GameObject go = UINode(parent, "Tag");
+        PurchasableItemTagController tag = go.AddComponent<PurchasableItemTagController>();
+        tag.TagImage = UINode(go, "Banner").AddComponent<Image>();
+        tag.TagText = UINode(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        Texture2D blank = new Texture2D(32, 32);
+        Sprite banner = Sprite.Create(blank, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+        tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = banner;
+        return tag;
     }
 
     static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)

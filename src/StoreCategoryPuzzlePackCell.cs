@@ -74,6 +74,7 @@ public class StoreCategoryPuzzlePackCell : PackCellBase, IQueryInventoryListener
         else if (isOwnedAndDownloadedPack)
         { 
             IsOwnedOrEmbedded = true;
+            UpdateUIStates();
             StatusText.gameObject.SetActive(true);
             StatusText.text = "Downloaded";
             PriceText.gameObject.SetActive(false);

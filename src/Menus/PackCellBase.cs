@@ -20,6 +20,8 @@ public class PackCellBase : CellBase
 
 	public GenericCell GenericCell;
 
+	public PurchasableItemTagController TagController;
+
 	protected OwnedPuzzlePack _ownedPack;
 
 	private bool prefabDestinationKept;
@@ -70,6 +72,16 @@ public class PackCellBase : CellBase
 			UpdateLoadingUI();
 		}
 		UpdateUIStates();
+	}
+
+	/// <summary>
+	/// The tile's store tag: the pack's (New, Hot, Sale, Free) or, on the Upgrade face, the
+	/// upgrade's sale.
+	/// </summary>
+	public override void UpdateUIStates()
+	{
+		base.UpdateUIStates();
+		TagController.SetData(Pack, CellType, IsOwnedOrEmbedded);
 	}
 
 	// Refits the tile's fitters to its size of now.
