@@ -124,6 +124,11 @@ public static partial class GameHost
         cell.freeButton = StoreButton(info, "Free", cell.DownloadFreePack);
         cell.redownloadButton = StoreButton(info, "Redownload", cell.RedownloadPack);
         cell.restoreButton = StoreButton(info, "Restore", cell.RedownloadPack);
+        // The pack's puzzle previews: one row of square cells as high as the row.
+        GameObject previews = UINode(go, "Previews");
+        previews.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 300f);
+        previews.AddComponent<HorizontalLayoutGroup>();
+        details.PreviewContainer = previews.AddComponent<PackDetailsPreviewCellContainer>();
     }
 
     static void BuildPurchaseComplete(GameObject go)
