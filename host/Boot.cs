@@ -107,6 +107,9 @@ public static partial class GameHost
         menu.parentScrollView = scroll.AddComponent<ScrollRect>();
         menu.scrollContent = Child(scroll, "Content").transform;
         Child(go, "SettingsButton").AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel("Panel_SETTINGS"));
+        // Shown to players without premium: the upgrade offer.
+        menu.UpgradeButton = Child(go, "UpgradeButton");
+        menu.UpgradeButton.AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE"));
     }
 
     static void BuildAlertPopup(GameObject go)

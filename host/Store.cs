@@ -161,8 +161,34 @@ public static partial class GameHost
     static void BuildUpgrade(GameObject go)
     {
         StoreStretch(go.AddComponent<RectTransform>());
-        go.AddComponent<UpgradeController>();
+        UpgradeController upgrade = go.AddComponent<UpgradeController>();
         StoreButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
+        // The bundle's packs, a plus sign between two; the controller hides what the bundle leaves empty.
+        GameObject packs = UINode(go, "Packs");
+        packs.AddComponent<HorizontalLayoutGroup>();
+        upgrade.PuzzlePackCells = new UpgradePackCell[3];
+        upgrade.PlusSigns = new GameObject[2];
+        for (int i = 0; i < upgrade.PuzzlePackCells.Length; i++)
+        {
+            if (i > 0)
+            {
+                upgrade.PlusSigns[i - 1] = UINode(packs, "Plus" + i);
+                upgrade.PlusSigns[i - 1].AddComponent<Image>();
+            }
+            GameObject cell = UINode(packs, "Pack" + i);
+            UpgradePackCell packCell = upgrade.PuzzlePackCells[i] = cell.AddComponent<UpgradePackCell>();
+            packCell.FeaturedPack = cell.AddComponent<RawImage>();
+            packCell.PackName = UINode(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
+            packCell.NumPuzzles = UINode(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
+        }
+        // Close declines: the upgrade panel's cancel event, then the overlay goes. That panel stays
+        // disabled, as the offer's view and click events are UpgradeController's.
+        UpgradePanelController panel = go.AddComponent<UpgradePanelController>();
+        panel.enabled = false;
+        Button close = StoreButton(go, "Close", panel.UpgradeCancel);
+        NavigationHelper pop = close.gameObject.AddComponent<NavigationHelper>();
+        pop.Destination = NavigationHelper.NavigationDestination.PopOverlay;
+        close.onClick.AddListener(pop.NavigateToDestination);
     }
 
     // The upgrade overlay's buy button calls PurchasePremiumUpgrade(true), as its inspector call does.

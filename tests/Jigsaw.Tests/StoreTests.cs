@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Jigsaw.UI;
 using Prime31;
@@ -242,5 +243,40 @@ public class StoreTests : System.IDisposable
         Assert.DoesNotContain(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.createBanner") || c.StartsWith("MoPub.showBanner"));
         Assert.False(AdManager.Instance.adBannerBackground.activeSelf);
         Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
+    }
+
+    class Recorder : IAnalyticsProvider
+    {
+        public List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
+        public void SendEvent(AnalyticsEvent e) { Events.Add(e); }
+    }
+
+    [Fact]
+    public void TheUpgradeOffer_DeclinedWithClose_ThenBoughtFromTheMenuButton()
+    {
+        BootToMenu(true);
+        Recorder events = new Recorder();
+        AnalyticsManager.RegisterAnalyticProvider(events);
+        GameObject upgradeButton = Object.FindObjectOfType<MainMenu>().UpgradeButton;
+
+        Tap(upgradeButton);
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+        UpgradeController offer = Object.FindObjectOfType<UpgradeController>();
+        // Bundle 9 of the check-in: Lighthouses and Old Cities.
+        Assert.True(GameHost.RunUntil(() => offer.PuzzlePackCells.Count(c => c.PackName.text != string.Empty) == 2));
+        Tap(offer.transform.Find("Close").gameObject);
+
+        Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentOverlay == string.Empty));
+        Assert.Single(events.Events.OfType<PurchaseUpgradeViewEvent>());
+        Assert.Single(events.Events.OfType<PurchaseUpgradeCancelEvent>());
+        Assert.False(StoreManager.IsPremiumUnlocked());
+
+        Tap(upgradeButton);
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+        Tap(Object.FindObjectOfType<UpgradeController>().transform.Find("Buy").gameObject);
+
+        Assert.True(GameHost.RunUntil(StoreManager.IsPremiumUnlocked));
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/api/iap.php?") && r.Contains("iap=com.cyvovel.jigsawpuzzle.iap.bundle_9.group_4&"))));
+        Assert.True(GameHost.RunUntil(() => !upgradeButton.activeSelf));
     }
 }
