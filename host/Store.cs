@@ -181,8 +181,9 @@ public static partial class GameHost
             packCell.PackName = UINode(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
             packCell.NumPuzzles = UINode(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
         }
-        // Close declines: the upgrade panel's cancel event, then the overlay goes. That panel stays
-        // disabled, as the offer's view and click events are UpgradeController's.
+        // Close (and the back key, through the panel) declines: the upgrade panel's cancel event, then
+        // the overlay goes. That panel stays disabled, as the offer's view and click events are
+        // UpgradeController's.
         UpgradePanelController panel = go.AddComponent<UpgradePanelController>();
         panel.enabled = false;
         Button close = StoreButton(go, "Close", panel.UpgradeCancel);

@@ -5,9 +5,10 @@ using Jigsaw.UI;
 
 /// <summary>
 /// Sends upgrade view, cancel and click events, always with entry point Icon and the default
-/// product fields, because nothing here sets the product fields.
+/// product fields, because nothing here sets the product fields. The back key on the upgrade
+/// overlay cancels and closes it.
 /// </summary>
-public class UpgradePanelController : MonoBehaviour
+public class UpgradePanelController : MonoBehaviour, IBackButtonHandler
 {
     private decimal currentProductPrice;
 
@@ -41,6 +42,12 @@ public class UpgradePanelController : MonoBehaviour
         StoreManager.Instance.StoreEntryPoint = JigsawAnalytics.StoreEntryPoint.Icon;
         
         AnalyticsManager.SendEvent(new PurchaseUpgradeCancelEvent(currentProductName, currentProductStoreID, currentProductPrice, string.Empty));
+    }
+
+    public void OnBackButtonPressed()
+    {
+        UpgradeCancel();
+        JigsawMenuManager.Instance.PopOverlay();
     }
 
     public void PurchaseUpgrade()

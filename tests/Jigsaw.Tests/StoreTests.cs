@@ -252,7 +252,7 @@ public class StoreTests : System.IDisposable
     }
 
     [Fact]
-    public void TheUpgradeOffer_DeclinedWithClose_ThenBoughtFromTheMenuButton()
+    public void TheUpgradeOffer_DeclinedWithCloseAndBack_ThenBoughtFromTheMenuButton()
     {
         BootToMenu(true);
         Recorder events = new Recorder();
@@ -270,6 +270,15 @@ public class StoreTests : System.IDisposable
         Assert.Single(events.Events.OfType<PurchaseUpgradeViewEvent>());
         Assert.Single(events.Events.OfType<PurchaseUpgradeCancelEvent>());
         Assert.False(StoreManager.IsPremiumUnlocked());
+
+        // Declined again with the back key: the offer closes, the menu stays.
+        Tap(upgradeButton);
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+        StandIn.SetKey(KeyCode.Escape, true);
+        StandIn.RunFrames(1);
+        StandIn.SetKey(KeyCode.Escape, false);
+        Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentOverlay == string.Empty && GameHost.MainMenuOpen()));
+        Assert.Equal(2, events.Events.OfType<PurchaseUpgradeCancelEvent>().Count());
 
         Tap(upgradeButton);
         Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
