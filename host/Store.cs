@@ -69,6 +69,7 @@ public static partial class GameHost
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(300f, 470f);
         StoreCategoryPuzzlePackCell cell = go.AddComponent<StoreCategoryPuzzlePackCell>();
         cell.SaleBadge = StoreSaleBadge(go);
+        cell.TagController = StoreTag(go);
         cell.SelectButton = StoreButton(go, "Select", cell.PreviewPuzzlePack);
         cell.SelectButton.gameObject.AddComponent<NavigationHelper>().Destination = NavigationHelper.NavigationDestination.PuzzlePackDetails;
     }
@@ -123,6 +124,11 @@ public static partial class GameHost
         cell.freeButton = StoreButton(info, "Free", cell.DownloadFreePack);
         cell.redownloadButton = StoreButton(info, "Redownload", cell.RedownloadPack);
         cell.restoreButton = StoreButton(info, "Restore", cell.RedownloadPack);
+        // The pack's puzzle previews: one row of square cells as high as the row.
+        GameObject previews = UINode(go, "Previews");
+        previews.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 300f);
+        previews.AddComponent<HorizontalLayoutGroup>();
+        details.PreviewContainer = previews.AddComponent<PackDetailsPreviewCellContainer>();
     }
 
     static void BuildPurchaseComplete(GameObject go)
@@ -155,8 +161,35 @@ public static partial class GameHost
     static void BuildUpgrade(GameObject go)
     {
         StoreStretch(go.AddComponent<RectTransform>());
-        go.AddComponent<UpgradeController>();
+        UpgradeController upgrade = go.AddComponent<UpgradeController>();
         StoreButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
+        // The bundle's packs, a plus sign between two; the controller hides what the bundle leaves empty.
+        GameObject packs = UINode(go, "Packs");
+        packs.AddComponent<HorizontalLayoutGroup>();
+        upgrade.PuzzlePackCells = new UpgradePackCell[3];
+        upgrade.PlusSigns = new GameObject[2];
+        for (int i = 0; i < upgrade.PuzzlePackCells.Length; i++)
+        {
+            if (i > 0)
+            {
+                upgrade.PlusSigns[i - 1] = UINode(packs, "Plus" + i);
+                upgrade.PlusSigns[i - 1].AddComponent<Image>();
+            }
+            GameObject cell = UINode(packs, "Pack" + i);
+            UpgradePackCell packCell = upgrade.PuzzlePackCells[i] = cell.AddComponent<UpgradePackCell>();
+            packCell.FeaturedPack = cell.AddComponent<RawImage>();
+            packCell.PackName = UINode(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
+            packCell.NumPuzzles = UINode(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
+        }
+        // Close (and the back key, through the panel) declines: the upgrade panel's cancel event, then
+        // the overlay goes. That panel stays disabled, as the offer's view and click events are
+        // UpgradeController's.
+        UpgradePanelController panel = go.AddComponent<UpgradePanelController>();
+        panel.enabled = false;
+        Button close = StoreButton(go, "Close", panel.UpgradeCancel);
+        NavigationHelper pop = close.gameObject.AddComponent<NavigationHelper>();
+        pop.Destination = NavigationHelper.NavigationDestination.PopOverlay;
+        close.onClick.AddListener(pop.NavigateToDestination);
     }
 
     // The upgrade overlay's buy button calls PurchasePremiumUpgrade(true), as its inspector call does.
@@ -198,6 +231,19 @@ public static partial class GameHost
         badge.BottomLabel = UINode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
         badge.DiscountImage = go.AddComponent<Image>();
         return badge;
+    }
+
+    // The New / Hot / Sale / Free banner of a pack cell, with blank banners.
+    static PurchasableItemTagController StoreTag(GameObject parent)
+    {
+        GameObject go = UINode(parent, "Tag");
+        PurchasableItemTagController tag = go.AddComponent<PurchasableItemTagController>();
+        tag.TagImage = UINode(go, "Banner").AddComponent<Image>();
+        tag.TagText = UINode(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        Texture2D blank = new Texture2D(32, 32);
+        Sprite banner = Sprite.Create(blank, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+        tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = banner;
+        return tag;
     }
 
     static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)
