@@ -54,18 +54,8 @@ public static partial class GameHost
         config.ProgressBarGroup.SetActive(false);
         config.PuzzleImage = Sized(Child(custom, "PuzzleImage"), 600f, 600f).AddComponent<RawImage>();
         config.PuzzleImage.gameObject.SetActive(false);
-        GameObject cutLines = Child(config.PuzzleImage.gameObject, "CutLines");
-        config.CutLines = cutLines.AddComponent<PuzzleCutlines>();
-        config.CutLines.CutlineImage = cutLines.AddComponent<Image>();
-        config.CutLines.ReferenceParent = config.PuzzleImage.rectTransform;
-        Texture2D lines = new Texture2D(32, 32);
-        config.CutLines.SpriteThin = config.CutLines.SpriteMedium = config.CutLines.SpriteThick = Sprite.Create(lines, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
-        // The new-game overlay's piece-count slider: pieces per side 4..20.
-        Slider piecesSlider = Child(custom, "PiecesSlider").AddComponent<Slider>();
-        piecesSlider.minValue = 4f;
-        piecesSlider.maxValue = 20f;
-        piecesSlider.wholeNumbers = true;
-        piecesSlider.gameObject.AddComponent<NewGameSlider>();
+        config.CutLines = CutLines(config.PuzzleImage.gameObject, config.PuzzleImage.rectTransform);
+        PiecesSlider(custom);
         NavigationButton(Child(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 

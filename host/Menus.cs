@@ -265,12 +265,7 @@ public static partial class GameHost
         newGame.RotateButton = ImageButton(go, "RotateButton");
         UnityEventTools.AddBoolPersistentListener(newGame.RotateButton.onClick, newGame.UpdateRotationState, true);
         newGame.TextNumberOfPieces = Child(go, "NumberOfPieces").AddComponent<TextMeshProUGUI>();
-        GameObject slider = Child(go, "PiecesSlider");
-        Slider piecesSlider = slider.AddComponent<Slider>();
-        piecesSlider.minValue = 4f;
-        piecesSlider.maxValue = 20f;
-        piecesSlider.wholeNumbers = true;
-        newGame.PuzzleSizeSlider = slider.AddComponent<NewGameSlider>();
+        newGame.PuzzleSizeSlider = PiecesSlider(go);
         newGame.CustomPuzzleContainer = Child(go, "CustomPuzzle");
         newGame.CustomPuzzle = newGame.CustomPuzzleContainer.AddComponent<CustomPuzzleConfigurator>();
         newGame.CustomPuzzleContainer.SetActive(false);
@@ -285,12 +280,34 @@ public static partial class GameHost
         NewGamePuzzleImageCellController cell = cellObject.AddComponent<NewGamePuzzleImageCellController>();
         cell.cellIdentifier = "NewGamePuzzle";
         cell.PuzzleImage = cellObject.GetComponent<RawImage>();
-        GameObject cutLines = Child(cellObject, "CutLines");
-        cell.CutLines = cutLines.AddComponent<PuzzleCutlines>();
-        cell.CutLines.CutlineImage = cutLines.AddComponent<Image>();
-        cell.CutLines.ReferenceParent = cellObject.GetComponent<RectTransform>();
-        Texture2D lines = new Texture2D(32, 32);
-        cell.CutLines.SpriteThin = cell.CutLines.SpriteMedium = cell.CutLines.SpriteThick = Sprite.Create(lines, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+        cell.CutLines = CutLines(cellObject, cellObject.GetComponent<RectTransform>());
+    }
+
+    // The cut lines drawn over a puzzle's picture, with blank line sprites.
+    static PuzzleCutlines CutLines(GameObject parent, RectTransform reference)
+    {
+        GameObject go = Child(parent, "CutLines");
+        PuzzleCutlines cutLines = go.AddComponent<PuzzleCutlines>();
+        cutLines.CutlineImage = go.AddComponent<Image>();
+        cutLines.ReferenceParent = reference;
+        cutLines.SpriteThin = cutLines.SpriteMedium = cutLines.SpriteThick = BlankSprite();
+        return cutLines;
+    }
+
+    // The piece-count slider of the new-game overlay: pieces per side 4..20.
+    static NewGameSlider PiecesSlider(GameObject parent)
+    {
+        Slider slider = Child(parent, "PiecesSlider").AddComponent<Slider>();
+        slider.minValue = 4f;
+        slider.maxValue = 20f;
+        slider.wholeNumbers = true;
+        return slider.gameObject.AddComponent<NewGameSlider>();
+    }
+
+    // Missing art: a blank placeholder.
+    static Sprite BlankSprite()
+    {
+        return Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
     }
 
     // A row prefab of a vertical grid: a cell view laying its cells out side by side.

@@ -240,9 +240,7 @@ public static partial class GameHost
         PurchasableItemTagController tag = go.AddComponent<PurchasableItemTagController>();
         tag.TagImage = UINode(go, "Banner").AddComponent<Image>();
         tag.TagText = UINode(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
-        Texture2D blank = new Texture2D(32, 32);
-        Sprite banner = Sprite.Create(blank, new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
-        tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = banner;
+        tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = BlankSprite();
         return tag;
     }
 
