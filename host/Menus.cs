@@ -252,10 +252,10 @@ public static partial class GameHost
         RectTransform scrollRect = scroll.GetComponent<RectTransform>();
         scrollRect.anchorMin = scrollRect.anchorMax = new Vector2(0.5f, 0.5f);
         scrollRect.sizeDelta = new Vector2(600f, 400f);
-        // Width over height; the daily puzzle's overlay makes it square.
+        // Width over height: three square pages, the chosen puzzle in the middle; the daily puzzle's overlay makes it square.
         AspectFitter fitter = scroll.AddComponent<AspectFitter>();
         fitter.AspectMode = AspectFitter.AspectFitterMode.WidthControlsHeight;
-        fitter.AspectRatio = 1.5f;
+        fitter.AspectRatio = 3f;
         newGame.scrollViewTouchController = scroll.AddComponent<ScrollViewTouchController>();
         newGame.CellView = Resources.Load<NewGamePuzzleImageCellController>("Menus/NewGamePuzzleImageCell");
         newGame.LeftArrowButton = ImageButton(go, "LeftArrow");
