@@ -518,6 +518,8 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 			RotateImageButton.gameObject.SetActive(false);
 		} else {
 			Journal.Log("No such file - " + filePath);
+			// The earlier picture was destroyed above, so Play has nothing left to play.
+			PlayPuzzleButton.interactable = false;
 			return;
 		}
 		

@@ -194,6 +194,22 @@ public class CustomTests : IDisposable
     }
 
     [Fact]
+    public void AlbumMissingFile_AfterAPicture_LeavesNoLoadingAndNothingToPlay()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        string folder = GameFixture.NewFolder("album");
+        StandIn.Click(Named(config, "AlbumButton"));
+        EtceteraAndroid.StandInPickFromAlbum(ImageFile(Path.Combine(folder, "picture.jpg"), 400, 400, x => Color.red));
+        StandIn.Click(Named(config, "AlbumButton"));
+        EtceteraAndroid.StandInPickFromAlbum(Path.Combine(folder, "missing.jpg"));
+
+        Assert.False(JigsawMenuManager.Instance.LoadingOverlay.activeSelf);
+        StandIn.Click(config.PlayPuzzleButton.gameObject);
+        StandIn.RunFrames(30);
+        Assert.Empty(Directory.GetFiles(History()));
+    }
+
+    [Fact]
     public void AlbumCancelled_LeavesNoLoadingAndNoFiles()
     {
         CustomPuzzleConfigurator config = OpenCreateYourOwn();
