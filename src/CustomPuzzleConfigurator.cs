@@ -94,6 +94,8 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 		puzzleSizeChanged(puzzleSize);
 
 		if(CustomHistorySelected) {
+			// Taken once, so a later visit doesn't look for a pick that is gone.
+			CustomHistorySelected = false;
 			recentPicturePicked();
 		}
 	}
