@@ -9,8 +9,6 @@ public static class PluginStandIn
     /// <summary>Every plug-in call the game made, e.g. "MoPub.showBanner banner True".</summary>
     public static readonly List<string> Calls = new List<string>();
 
-    static Runner runner;
-
     internal static void Record(string call)
     {
         Calls.Add(call);
@@ -19,25 +17,6 @@ public static class PluginStandIn
     /// <summary>Runs the action on the next frame (dropped by a stand-in reset, like the objects).</summary>
     internal static void Later(Action action)
     {
-        if (!runner)
-        {
-            GameObject go = new GameObject("PluginStandIn");
-            UnityEngine.Object.DontDestroyOnLoad(go);
-            runner = go.AddComponent<Runner>();
-        }
-        runner.queue.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-    }
-
-    class Runner : MonoBehaviour
-    {
-        internal List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
-
-        void Update()
-        {
-            List<KeyValuePair<int, Action>> due = queue.FindAll(q => q.Key < Time.frameCount);
-            queue.RemoveAll(q => q.Key < Time.frameCount);
-            foreach (KeyValuePair<int, Action> q in due)
-                q.Value();
-        }
+        StandIn.Later(action);
     }
 }

@@ -54,6 +54,9 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool held) { Input.SetKey(key, held); }
 
+        // Runs the action at the start of the next frame (dropped by a reset); plug-in stand-ins answer with it.
+        public static void Later(Action action) { PlayerLoop.pending.Add(action); }
+
         // A tap on the object: pointer down, up and click go to the nearest handlers from it upwards.
         public static void Click(GameObject target)
         {
