@@ -244,15 +244,6 @@ namespace UnityEngine
                 }
                 else if (y is Coroutine other) c.wait = () => other.done;
                 else if (y is AsyncOperation op) c.wait = () => op.isDone;
-                else if (y != null)
-                {
-                    PropertyInfo p = y.GetType().GetProperty("keepWaiting") ?? y.GetType().GetProperty("isDone");
-                    if (p != null && p.PropertyType == typeof(bool))
-                    {
-                        bool invert = p.Name == "keepWaiting";
-                        c.wait = () => (bool)p.GetValue(y) != invert;
-                    }
-                }
                 return;
             }
         }
