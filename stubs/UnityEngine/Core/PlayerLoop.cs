@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal static int buildingAsset;
         internal static int building;
-        internal static int frame;
         static bool quitting;
         static List<GameObject> objects = new List<GameObject>();
         static List<Coroutine> coroutines = new List<Coroutine>();
@@ -37,7 +36,6 @@ namespace UnityEngine
             invokes.Clear();
             destroys.Clear();
             pending.Clear();
-            frame = 0;
             quitting = false;
         }
 
@@ -93,7 +91,6 @@ namespace UnityEngine
         // One frame: pending scene loads, Start, Update, Invoke, coroutines, LateUpdate, destroys.
         internal static void Frame()
         {
-            frame++;
             Time.Advance();
             foreach (Action a in pending.ToArray())
             {
@@ -114,7 +111,7 @@ namespace UnityEngine
                 if (inv.target) Messages.Send(inv.target, inv.method);
             }
             foreach (Coroutine c in coroutines.ToArray())
-                if (!c.done && c.frame < frame && (c.wait == null || c.wait())) Step(c);
+                if (!c.done && c.frame < Time.frameCount && (c.wait == null || c.wait())) Step(c);
             foreach (MonoBehaviour mb in Behaviours()) if (mb.onEnabled && mb.started) Messages.Send(mb, "LateUpdate");
             foreach (KeyValuePair<Object, float> d in destroys.ToArray())
             {
@@ -222,7 +219,7 @@ namespace UnityEngine
                     if (finished && c.parent != null && !c.parent.done) Step(c.parent);
                     return;
                 }
-                c.frame = frame;
+                c.frame = Time.frameCount;
                 c.wait = null;
                 c.child = null;
                 object y = c.routine.Current;
