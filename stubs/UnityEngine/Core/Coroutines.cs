@@ -26,14 +26,11 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal volatile bool done;
-        internal float progressValue;
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : progressValue; } }
         public bool allowSceneActivation { get; set; } = true;
         internal void Complete()
         {
             done = true;
-            progressValue = 1f;
         }
     }
 }

@@ -70,8 +70,7 @@ namespace UnityEngine
             }
             else if (!want && mb.onEnabled)
             {
-                mb.onEnabled = false;
-                Messages.Send(mb, "OnDisable");
+                Disable(mb);
                 if (mb.destroyed || !mb.owner.activeInHierarchy) foreach (Coroutine c in mb.coroutines.ToArray()) StopCoroutine(mb, c);
             }
         }

@@ -36,7 +36,6 @@ namespace UnityEngine.SceneManagement
         {
             if (!op.allowSceneActivation)
             {
-                op.progressValue = 0.9f;
                 PlayerLoop.pending.Add(() => Load(sceneName, mode, op));
                 return;
             }

@@ -70,10 +70,6 @@ namespace UnityEngine
         internal Color Sample(float u, float v)
         {
             float fx = u * w - 0.5f, fy = v * h - 0.5f;
-            if (filterMode == FilterMode.Point)
-            {
-                return pixels[Mathf.Clamp((int)Math.Floor(u * w), 0, w - 1) + Mathf.Clamp((int)Math.Floor(v * h), 0, h - 1) * w];
-            }
             int x0 = (int)Math.Floor(fx), y0 = (int)Math.Floor(fy);
             float tx = fx - x0, ty = fy - y0;
             int xa = Mathf.Clamp(x0, 0, w - 1), xb = Mathf.Clamp(x0 + 1, 0, w - 1);

@@ -48,7 +48,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider?.transform; } }
     }
@@ -80,7 +79,7 @@ namespace UnityEngine
                 float? t = box.Intersect(ray);
                 if (t == null) continue;
                 // The box-space parameter is the fraction of the unit world direction, so it is the world distance.
-                hits.Add(new RaycastHit { collider = box, distance = t.Value, point = ray.GetPoint(t.Value) });
+                hits.Add(new RaycastHit { collider = box, distance = t.Value });
             }
             return hits.ToArray();
         }

@@ -95,7 +95,6 @@ namespace UnityEngine.UI
         public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         Rect View { get { return ((RectTransform)transform).rect; } }
@@ -123,7 +122,7 @@ namespace UnityEngine.UI
             set { normalizedPosition = new Vector2(normalizedPosition.x, value); }
         }
 
-        public virtual void OnBeginDrag(PointerEventData eventData) { velocity = Vector2.zero; }
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
 
         public virtual void OnDrag(PointerEventData eventData)
         {

@@ -44,8 +44,6 @@ namespace UnityEngine
 
         public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
 
-        public Vector3 GetPoint(float distance) { return origin + dir * distance; }
-
         public override string ToString()
         {
             return string.Format("Origin: {0}, Dir: {1}", origin, dir);
