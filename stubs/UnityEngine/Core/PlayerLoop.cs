@@ -96,13 +96,16 @@ namespace UnityEngine
                 pending.Remove(a);
                 a();
             }
-            foreach (MonoBehaviour mb in Behaviours())
+            // Taken once: objects made later in the frame are not started yet, and destroys happen only at its
+            // start and end, so the Update and LateUpdate passes would find the same started behaviours.
+            IEnumerable<MonoBehaviour> behaviours = Behaviours();
+            foreach (MonoBehaviour mb in behaviours)
             {
                 if (!mb.onEnabled || mb.started) continue;
                 mb.started = true;
                 Messages.Send(mb, "Start");
             }
-            foreach (MonoBehaviour mb in Behaviours()) if (mb.onEnabled && mb.started) Messages.Send(mb, "Update");
+            foreach (MonoBehaviour mb in behaviours) if (mb.onEnabled && mb.started) Messages.Send(mb, "Update");
             foreach (Invocation inv in invokes.ToArray())
             {
                 if (!invokes.Contains(inv) || Time.time < inv.at) continue;
@@ -111,7 +114,7 @@ namespace UnityEngine
             }
             foreach (Coroutine c in coroutines.ToArray())
                 if (!c.done && c.frame < Time.frameCount && (c.wait == null || c.wait())) Step(c);
-            foreach (MonoBehaviour mb in Behaviours()) if (mb.onEnabled && mb.started) Messages.Send(mb, "LateUpdate");
+            foreach (MonoBehaviour mb in behaviours) if (mb.onEnabled && mb.started) Messages.Send(mb, "LateUpdate");
             foreach (KeyValuePair<Object, float> d in destroys.ToArray())
             {
                 if (d.Value > Time.time) continue;
@@ -259,25 +262,28 @@ namespace UnityEngine
     internal static class Messages
     {
         internal const BindingFlags Flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-        static Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
+        static Dictionary<(Type, string), (MethodInfo, int)> cache = new Dictionary<(Type, string), (MethodInfo, int)>();
 
-        static MethodInfo Find(Type type, string name)
+        // The method and its parameter count (0 or 1).
+        static (MethodInfo, int) Find(Type type, string name)
         {
-            if (cache.TryGetValue((type, name), out MethodInfo m)) return m;
+            if (cache.TryGetValue((type, name), out (MethodInfo, int) found)) return found;
+            MethodInfo m = null;
             for (Type t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(Flags | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
-            cache[(type, name)] = m;
-            return m;
+            found = (m, m == null ? 0 : m.GetParameters().Length);
+            cache[(type, name)] = found;
+            return found;
         }
 
         internal static bool Send(object target, string name, object value = null)
         {
-            MethodInfo m = Find(target.GetType(), name);
+            (MethodInfo m, int parameters) = Find(target.GetType(), name);
             if (m == null) return false;
             object result;
             try
             {
-                result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { value });
+                result = m.Invoke(target, parameters == 0 ? null : new[] { value });
             }
             catch (TargetInvocationException e)
             {

@@ -25,11 +25,16 @@ namespace UnityEngine
             return engine || f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
-        static IEnumerable<FieldInfo> SerializedFields(Type type)
+        static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
+
+        static FieldInfo[] SerializedFields(Type type)
         {
+            if (fieldCache.TryGetValue(type, out FieldInfo[] fields)) return fields;
+            List<FieldInfo> found = new List<FieldInfo>();
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))
-                    if (Serialized(f, IsEngine(t))) yield return f;
+                    if (Serialized(f, IsEngine(t))) found.Add(f);
+            return fieldCache[type] = found.ToArray();
         }
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position = null, Quaternion? rotation = null)
