@@ -19,7 +19,6 @@ public static partial class GameHost
         StandIn.RegisterPrefab("_LoadingManager", BuildLoadingManager);
         StandIn.RegisterScene(LoadingScene, BuildLoadingScene);
         StandIn.RegisterScene(JigsawConstants.Scenes.GAME, BuildMenuScene);
-        StandIn.RegisterPrefab(MainMenuPanel, BuildMainMenu);
         StandIn.RegisterPrefab(JigsawMenuManager.ALERT_OVERLAY, BuildAlertPopup);
     }
 

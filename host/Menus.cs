@@ -21,11 +21,6 @@ public static partial class GameHost
 
     static partial void RegisterMenus()
     {
-        StandIn.RegisterPrefab(MainMenuPanel, go =>
-        {
-            BuildMainMenu(go);
-            BuildMainMenuRows(go.GetComponent<MainMenu>());
-        });
         StandIn.RegisterPrefab(PackCellPrefab, BuildPuzzlePackCell);
         StandIn.RegisterPrefab("Menus/MarqueeRow", go => BuildRow<MainMenuMarqeeCellContainer>(go, 300f, 768f, Resources.Load<StoreMarqueeCell>("Store/StoreMarqueeCell"), null));
         StandIn.RegisterPrefab("Menus/FreeRow", go => BuildRow<MainMenuFreeCellContainer>(go, 300f, PackCellWidth, PackCell(), NavigationHelper.NavigationDestination.SeeAll));
