@@ -128,7 +128,7 @@ public static partial class GameHost
     static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
-        if (parent.GetComponent<RectTransform>() != null || parent.GetComponent<Canvas>() != null)
+        if (parent.GetComponent<RectTransform>() != null)
         {
             child.AddComponent<RectTransform>();
         }

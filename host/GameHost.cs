@@ -144,13 +144,4 @@ public static partial class GameHost
         return jmm != null && jmm.CurrentMenu == MainMenuPanel && jmm.CurrentMenuObject != null
             && jmm.CurrentMenuObject.gameObject.activeInHierarchy;
     }
-
-    // A UI child: it always carries a RectTransform.
-    static GameObject UINode(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.AddComponent<RectTransform>();
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
 }

@@ -69,40 +69,40 @@ public static partial class GameHost
         canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(768f, 1024f);
         canvas.AddComponent<CanvasGroup>();
         canvas.AddComponent<LazyLayoutController>();
-        BuildMenuManager(Node(canvas, "MenuManager"));
+        BuildMenuManager(Child(canvas, "MenuManager"));
 
         PuzzleController pc = new GameObject("PuzzleController").AddComponent<PuzzleController>();
         pc.CameraZoom = cameraZoom;
-        pc.FullPuzzleImage = Node(canvas, "FullPuzzleImage").AddComponent<RawImage>();
+        pc.FullPuzzleImage = Child(canvas, "FullPuzzleImage").AddComponent<RawImage>();
         pc.FullPuzzleImage.gameObject.SetActive(false);
-        pc.TouchStatus = Node(canvas, "TouchStatus").AddComponent<Image>();
-        pc.Timer = Node(canvas, "Timer").AddComponent<PuzzleTimer>();
-        pc.Timer.TimerText = Node(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
+        pc.TouchStatus = Child(canvas, "TouchStatus").AddComponent<Image>();
+        pc.Timer = Child(canvas, "Timer").AddComponent<PuzzleTimer>();
+        pc.Timer.TimerText = Child(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
         pc.MenuButton = UIButton(canvas, "MenuButton", pc.ShowMenuButtonPressed);
         pc.HintButton = UIButton(canvas, "HintButton", pc.TryShowHint);
         pc.CloseThumbnailButton = UIButton(canvas, "CloseThumbnailButton", pc.CloseThumbnailButtonPressed);
-        pc.Dimmer = Node(canvas, "Dimmer");
+        pc.Dimmer = Child(canvas, "Dimmer");
         pc.Dimmer.SetActive(false);
 
-        pc.ShufflePrompt = Node(canvas, "ShufflePrompt");
+        pc.ShufflePrompt = Child(canvas, "ShufflePrompt");
         UIButton(pc.ShufflePrompt, "OK", pc.ShuffleOKButtonPressed);
         UIButton(pc.ShufflePrompt, "Cancel", pc.ShuffleCancelButtonPressed);
         pc.ShufflePrompt.SetActive(false);
-        pc.PausePrompt = Node(canvas, "PausePrompt");
+        pc.PausePrompt = Child(canvas, "PausePrompt");
         UIButton(pc.PausePrompt, "Resume", pc.ResumeTimerButtonPressed);
         pc.PausePrompt.SetActive(false);
 
-        pc.PuzzlePreview = Node(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
+        pc.PuzzlePreview = Child(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
         pc.PuzzlePreview.GetComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);
         pc.PuzzlePreview.PreviewImage = pc.PuzzlePreview.gameObject.AddComponent<RawImage>();
-        pc.PuzzlePreview.PictureArea = Node(pc.PuzzlePreview.gameObject, "PictureArea").GetComponent<RectTransform>();
+        pc.PuzzlePreview.PictureArea = Child(pc.PuzzlePreview.gameObject, "PictureArea").GetComponent<RectTransform>();
         pc.PuzzlePreview.PictureArea.sizeDelta = new Vector2(200f, 200f);
         pc.PuzzlePreview.gameObject.SetActive(false);
 
         // The tools menu slides up by its own height from below the screen.
-        GameObject panel = Node(canvas, "PuzzleMenuPanel");
+        GameObject panel = Child(canvas, "PuzzleMenuPanel");
         panel.AddComponent<PuzzleMenuController>();
-        pc.PuzzleMenu = Node(panel, "PuzzleMenu");
+        pc.PuzzleMenu = Child(panel, "PuzzleMenu");
         pc.PuzzleMenu.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 160f);
         pc.MenuBarEdgePiecesButton = MenuBarButton(pc.PuzzleMenu, "EdgePieces", pc.EdgePiecesButtonPressed);
         pc.MenuBarShowPreviewButton = MenuBarButton(pc.PuzzleMenu, "Preview", pc.ThumbnailButtonPressed);
@@ -144,7 +144,7 @@ public static partial class GameHost
         UIButton(go, "Cancel", dialog.PerformCancelAction);
         if (dialog is YesNoToggleDialogController toggleDialog)
         {
-            toggleDialog.ToggleOption = Node(go, "Toggle").AddComponent<Toggle>();
+            toggleDialog.ToggleOption = Child(go, "Toggle").AddComponent<Toggle>();
         }
     }
 
@@ -160,17 +160,6 @@ public static partial class GameHost
         UIButton(go, "Background", overlay.OnChangeStage);
         overlay.ShareButon = UIButton(go, "Share", overlay.OnShare);
         UIButton(go, "Close", overlay.OnClose);
-    }
-
-    static GameObject Node(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        if (parent.GetComponent<RectTransform>() != null)
-        {
-            child.AddComponent<RectTransform>();
-        }
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 
     static MeshRenderer Quad(GameObject go, string shader)
@@ -196,7 +185,7 @@ public static partial class GameHost
 
     static Button UIButton(GameObject parent, string name, UnityAction onClick)
     {
-        Button button = Node(parent, name).AddComponent<Button>();
+        Button button = Child(parent, name).AddComponent<Button>();
         button.gameObject.AddComponent<Image>();
         button.onClick.AddListener(onClick);
         return button;
@@ -214,7 +203,7 @@ public static partial class GameHost
     // The world-space quads over the solved area's corner; the controller sizes them.
     static GameObject InsetButton(PuzzleController pc, string name, UnityAction onPress)
     {
-        GameObject go = Node(pc.gameObject, name);
+        GameObject go = Child(pc.gameObject, name);
         Quad(go, "Jigsaw/InsetButton");
         go.AddComponent<BoxCollider>();
         WorldSpaceButton button = go.AddComponent<WorldSpaceButton>();

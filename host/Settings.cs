@@ -45,20 +45,20 @@ public static partial class GameHost
     {
         Panel(go);
         SettingsPanelController panel = go.AddComponent<SettingsPanelController>();
-        panel.SettingsContent = UINode(go, "ScrollView").AddComponent<ScrollRect>();
-        GameObject content = UINode(panel.SettingsContent.gameObject, "Content");
+        panel.SettingsContent = Child(go, "ScrollView").AddComponent<ScrollRect>();
+        GameObject content = Child(panel.SettingsContent.gameObject, "Content");
         panel.SettingsContent.content = content.GetComponent<RectTransform>();
 
         var rows = new System.Collections.Generic.Dictionary<JigsawSettingsButtonController.SettingsButton, JigsawSettingsButtonController>();
         foreach (JigsawSettingsButtonController.SettingsButton type in System.Enum.GetValues(typeof(JigsawSettingsButtonController.SettingsButton)))
         {
-            GameObject row = UINode(content, type.ToString());
+            GameObject row = Child(content, type.ToString());
             JigsawSettingsButtonController button = row.AddComponent<JigsawSettingsButtonController>();
             button.SettingsButtonType = type;
-            button.Title = UINode(row, "Title").AddComponent<TextMeshProUGUI>();
-            button.Description = UINode(row, "Description").AddComponent<TextMeshProUGUI>();
+            button.Title = Child(row, "Title").AddComponent<TextMeshProUGUI>();
+            button.Description = Child(row, "Description").AddComponent<TextMeshProUGUI>();
             button.ButtonBG = row.AddComponent<Image>();
-            button.IconImage = UINode(row, "Icon").AddComponent<Image>();
+            button.IconImage = Child(row, "Icon").AddComponent<Image>();
             row.AddComponent<LayoutElement>();
             LazyLayoutLayoutElementExtension height = row.AddComponent<LazyLayoutLayoutElementExtension>();
             height.MinHeightPortraitPhone = height.MinHeightPortraitTablet = 96f;
@@ -92,14 +92,14 @@ public static partial class GameHost
 
         GameObject help = rows[JigsawSettingsButtonController.SettingsButton.HelpAndSupport].gameObject;
         panel.SettingsButtonNotificationCounter = help.AddComponent<PuzzleHelpshiftNotificationCounter>();
-        panel.SettingsButtonNotificationCounter.Badge = UINode(help, "Badge");
+        panel.SettingsButtonNotificationCounter.Badge = Child(help, "Badge");
         panel.SettingsButtonNotificationCounter.CountText = panel.SettingsButtonNotificationCounter.Badge.AddComponent<TextMeshProUGUI>();
 
-        panel.VersionNumberButton = UINode(go, "Version").AddComponent<TextMeshProUGUI>();
-        panel.VersionNumberLong = UINode(go, "VersionLong").AddComponent<TextMeshProUGUI>();
+        panel.VersionNumberButton = Child(go, "Version").AddComponent<TextMeshProUGUI>();
+        panel.VersionNumberLong = Child(go, "VersionLong").AddComponent<TextMeshProUGUI>();
         LazyLayoutScaleExtension scale = panel.VersionNumberLong.gameObject.AddComponent<LazyLayoutScaleExtension>();
         scale.ScaleLandscapePhone = scale.ScaleLandscapeTablet = new Vector3(0.75f, 0.75f, 1f);
-        NavigationButton(UINode(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
+        NavigationButton(Child(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 
     // The picker shows the puzzle table's own catalogue of backgrounds.
@@ -108,12 +108,12 @@ public static partial class GameHost
         Panel(go);
         SelectBackgroundPanelController panel = go.AddComponent<SelectBackgroundPanelController>();
         panel.puzzleBackgroundManager = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>();
-        GameObject scroll = UINode(go, "ScrollView");
+        GameObject scroll = Child(go, "ScrollView");
         scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 1024f);
         panel.ScrollView = scroll.AddComponent<EnhancedScroller>();
         panel.borderDefault = SettingsSprite(Color.white);
         panel.borderHighlighted = SettingsSprite(Color.green);
-        NavigationButton(UINode(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
+        NavigationButton(Child(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 
     static void BuildBackgroundCell(GameObject go)
@@ -121,13 +121,13 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         go.AddComponent<LayoutElement>();
         BackgroundCell cell = go.AddComponent<BackgroundCell>();
-        GameObject button = UINode(go, "Button");
+        GameObject button = Child(go, "Button");
         cell.bgPreview = button.AddComponent<Image>();
         button.AddComponent<Button>();
-        cell.border = UINode(go, "Border").AddComponent<Image>();
-        cell.checkmark = UINode(go, "Checkmark").AddComponent<Image>();
+        cell.border = Child(go, "Border").AddComponent<Image>();
+        cell.checkmark = Child(go, "Checkmark").AddComponent<Image>();
         cell.checkmark.gameObject.SetActive(false);
-        cell.imageLock = UINode(go, "Lock").AddComponent<Image>();
+        cell.imageLock = Child(go, "Lock").AddComponent<Image>();
         cell.imageLock.gameObject.SetActive(false);
     }
 
@@ -136,17 +136,17 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         go.AddComponent<OverlayController>();
         TableSettingsController table = go.AddComponent<TableSettingsController>();
-        table.ToggleFullSize = UINode(go, "FullSize").AddComponent<Toggle>();
+        table.ToggleFullSize = Child(go, "FullSize").AddComponent<Toggle>();
         UnityEventTools.AddVoidPersistentListener(table.ToggleFullSize.onValueChanged, table.ToggleFullSizeChanged);
-        table.OnOffFullSizeText = UINode(table.ToggleFullSize.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
-        table.ToggleEdgeLock = UINode(go, "EdgeLock").AddComponent<Toggle>();
+        table.OnOffFullSizeText = Child(table.ToggleFullSize.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
+        table.ToggleEdgeLock = Child(go, "EdgeLock").AddComponent<Toggle>();
         UnityEventTools.AddVoidPersistentListener(table.ToggleEdgeLock.onValueChanged, table.ToggleEdgeLockChanged);
-        table.OnOffEdgeLockText = UINode(table.ToggleEdgeLock.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
-        table.Slider = UINode(go, "TableSize").AddComponent<Slider>();
+        table.OnOffEdgeLockText = Child(table.ToggleEdgeLock.gameObject, "OnOff").AddComponent<TextMeshProUGUI>();
+        table.Slider = Child(go, "TableSize").AddComponent<Slider>();
         table.Slider.maxValue = 2f;
         UnityEventTools.AddVoidPersistentListener(table.Slider.onValueChanged, table.SliderChanged);
-        table.WorkingSpaceText = UINode(table.Slider.gameObject, "Size").AddComponent<TextMeshProUGUI>();
-        table.PuzzleSizePreviewArea = UINode(go, "Preview").AddComponent<RawImage>();
+        table.WorkingSpaceText = Child(table.Slider.gameObject, "Size").AddComponent<TextMeshProUGUI>();
+        table.PuzzleSizePreviewArea = Child(go, "Preview").AddComponent<RawImage>();
         SettingsClose(go);
     }
 
@@ -157,11 +157,11 @@ public static partial class GameHost
         go.AddComponent<OverlayController>();
         for (int i = 0; i < 2; i++)
         {
-            SelectMusicSelection track = UINode(go, "Track" + i).AddComponent<SelectMusicSelection>();
+            SelectMusicSelection track = Child(go, "Track" + i).AddComponent<SelectMusicSelection>();
             track.Premium = i == 1;
-            track.MusicTitle = UINode(track.gameObject, "Title").AddComponent<TextMeshProUGUI>();
-            track.PlayButton = UINode(track.gameObject, "Play").AddComponent<Image>();
-            track.PremiumLock = UINode(track.gameObject, "Lock").AddComponent<Image>();
+            track.MusicTitle = Child(track.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+            track.PlayButton = Child(track.gameObject, "Play").AddComponent<Image>();
+            track.PremiumLock = Child(track.gameObject, "Lock").AddComponent<Image>();
             track.PremiumLock.gameObject.SetActive(track.Premium);
         }
         SettingsClose(go);
@@ -186,24 +186,24 @@ public static partial class GameHost
         go.AddComponent<RectTransform>();
         go.AddComponent<OverlayController>();
         InAppMessageController iam = go.AddComponent<InAppMessageController>();
-        iam.Background = UINode(go, "Background").AddComponent<RawImage>();
-        iam.Title = UINode(iam.Background.gameObject, "Title").AddComponent<TextMeshProUGUI>();
-        iam.Message = UINode(iam.Background.gameObject, "Message").AddComponent<TextMeshProUGUI>();
+        iam.Background = Child(go, "Background").AddComponent<RawImage>();
+        iam.Title = Child(iam.Background.gameObject, "Title").AddComponent<TextMeshProUGUI>();
+        iam.Message = Child(iam.Background.gameObject, "Message").AddComponent<TextMeshProUGUI>();
         iam.AcceptButton = SettingsButton(iam.Background.gameObject, "Accept");
-        iam.AcceptButtonText = UINode(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+        iam.AcceptButtonText = Child(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
         iam.CloseButton = SettingsButton(iam.Background.gameObject, "Close");
     }
 
     static void SettingsClose(GameObject go)
     {
-        NavigationHelper close = UINode(go, "Close").AddComponent<NavigationHelper>();
+        NavigationHelper close = Child(go, "Close").AddComponent<NavigationHelper>();
         close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
         close.gameObject.AddComponent<Button>().onClick.AddListener(close.NavigateToDestination);
     }
 
     static Button SettingsButton(GameObject parent, string name, params UnityAction[] onClick)
     {
-        GameObject go = UINode(parent, name);
+        GameObject go = Child(parent, name);
         go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
         foreach (UnityAction action in onClick)

@@ -47,10 +47,10 @@ public static partial class GameHost
         StorePanel(go);
         StoreController store = go.AddComponent<StoreController>();
         store.padding = 20f;
-        GameObject scroll = UINode(go, "ScrollView");
+        GameObject scroll = Child(go, "ScrollView");
         StoreStretch(scroll.GetComponent<RectTransform>());
         store.parentScrollView = scroll.AddComponent<ScrollRect>();
-        store.parentScrollView.content = UINode(UINode(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
+        store.parentScrollView.content = Child(Child(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
     }
 
     // A store front row: a horizontal scroller across the row's width.
@@ -104,7 +104,7 @@ public static partial class GameHost
         page.containerCellPrefab = Resources.Load<EnhancedScrollerCellView>(StorePackRow);
         page.packItemPrefab = Resources.Load<StoreCategoryPuzzlePackCell>(StorePackCell);
         // The sort button opens the sort popup, then fills it.
-        NavigationHelper sort = UINode(go, "Sort").AddComponent<NavigationHelper>();
+        NavigationHelper sort = Child(go, "Sort").AddComponent<NavigationHelper>();
         sort.Destination = NavigationHelper.NavigationDestination.SortOverlay;
         page.SortButton = sort.gameObject.AddComponent<Button>();
         page.SortButton.onClick.AddListener(sort.NavigateToDestination);
@@ -115,17 +115,17 @@ public static partial class GameHost
     {
         StorePanel(go);
         PackDetailsController details = go.AddComponent<PackDetailsController>();
-        GameObject info = UINode(go, "Info");
+        GameObject info = Child(go, "Info");
         PackDetailsInfoCell cell = details.InfoCell = info.AddComponent<PackDetailsInfoCell>();
         cell.SaleBadge = StoreSaleBadge(info);
-        cell.OldPriceContainer = UINode(info, "OldPrice");
-        UINode(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        cell.OldPriceContainer = Child(info, "OldPrice");
+        Child(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         cell.purchaseButton = StoreButton(info, "Buy", cell.GetPack);
         cell.freeButton = StoreButton(info, "Free", cell.DownloadFreePack);
         cell.redownloadButton = StoreButton(info, "Redownload", cell.RedownloadPack);
         cell.restoreButton = StoreButton(info, "Restore", cell.RedownloadPack);
         // The pack's puzzle previews: one row of square cells as high as the row.
-        GameObject previews = UINode(go, "Previews");
+        GameObject previews = Child(go, "Previews");
         previews.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 300f);
         previews.AddComponent<HorizontalLayoutGroup>();
         details.PreviewContainer = previews.AddComponent<PackDetailsPreviewCellContainer>();
@@ -155,7 +155,7 @@ public static partial class GameHost
         go.AddComponent<AspectFitter>().AspectRatio = 2f;
         UpsellContainer upsell = go.AddComponent<UpsellContainer>();
         upsell.ShowTweener = go.AddComponent<UIPosTransitionController>();
-        upsell.PackRow = BuildStorePackRowOn(UINode(go, "PackRow"));
+        upsell.PackRow = BuildStorePackRowOn(Child(go, "PackRow"));
     }
 
     static void BuildUpgrade(GameObject go)
@@ -164,7 +164,7 @@ public static partial class GameHost
         UpgradeController upgrade = go.AddComponent<UpgradeController>();
         StoreButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
         // The bundle's packs, a plus sign between two; the controller hides what the bundle leaves empty.
-        GameObject packs = UINode(go, "Packs");
+        GameObject packs = Child(go, "Packs");
         packs.AddComponent<HorizontalLayoutGroup>();
         upgrade.PuzzlePackCells = new UpgradePackCell[3];
         upgrade.PlusSigns = new GameObject[2];
@@ -172,14 +172,14 @@ public static partial class GameHost
         {
             if (i > 0)
             {
-                upgrade.PlusSigns[i - 1] = UINode(packs, "Plus" + i);
+                upgrade.PlusSigns[i - 1] = Child(packs, "Plus" + i);
                 upgrade.PlusSigns[i - 1].AddComponent<Image>();
             }
-            GameObject cell = UINode(packs, "Pack" + i);
+            GameObject cell = Child(packs, "Pack" + i);
             UpgradePackCell packCell = upgrade.PuzzlePackCells[i] = cell.AddComponent<UpgradePackCell>();
             packCell.FeaturedPack = cell.AddComponent<RawImage>();
-            packCell.PackName = UINode(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
-            packCell.NumPuzzles = UINode(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
+            packCell.PackName = Child(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
+            packCell.NumPuzzles = Child(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
         }
         // Close (and the back key, through the panel) declines: the upgrade panel's cancel event, then
         // the overlay goes. That panel stays disabled, as the offer's view and click events are
@@ -209,7 +209,7 @@ public static partial class GameHost
         restore.EnhancedScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
         // Set from the panel history when the See-All screen is open. Left empty, the stand-in would
         // wire a live See-All screen in; an inactive one never runs.
-        GameObject placeholder = UINode(go, "MyPuzzles");
+        GameObject placeholder = Child(go, "MyPuzzles");
         placeholder.SetActive(false);
         restore.MyPuzzlesController = placeholder.AddComponent<SeeAllController>();
         StoreButton(go, "ToggleAll", restore.ToggleCheckAll);
@@ -225,10 +225,10 @@ public static partial class GameHost
 
     static SaleBadgeController StoreSaleBadge(GameObject parent)
     {
-        GameObject go = UINode(parent, "SaleBadge");
+        GameObject go = Child(parent, "SaleBadge");
         SaleBadgeController badge = go.AddComponent<SaleBadgeController>();
-        badge.TopLabel = UINode(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
-        badge.BottomLabel = UINode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.TopLabel = Child(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.BottomLabel = Child(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
         badge.DiscountImage = go.AddComponent<Image>();
         return badge;
     }
@@ -236,17 +236,17 @@ public static partial class GameHost
     // The New / Hot / Sale / Free banner of a pack cell, with blank banners.
     static PurchasableItemTagController StoreTag(GameObject parent)
     {
-        GameObject go = UINode(parent, "Tag");
+        GameObject go = Child(parent, "Tag");
         PurchasableItemTagController tag = go.AddComponent<PurchasableItemTagController>();
-        tag.TagImage = UINode(go, "Banner").AddComponent<Image>();
-        tag.TagText = UINode(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        tag.TagImage = Child(go, "Banner").AddComponent<Image>();
+        tag.TagText = Child(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = BlankSprite();
         return tag;
     }
 
     static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)
     {
-        GameObject go = UINode(parent, "Scroller");
+        GameObject go = Child(parent, "Scroller");
         StoreStretch(go.GetComponent<RectTransform>());
         go.AddComponent<ScrollRect>();
         EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
@@ -256,7 +256,7 @@ public static partial class GameHost
 
     static Button StoreButton(GameObject parent, string name, UnityAction onClick)
     {
-        GameObject go = UINode(parent, name);
+        GameObject go = Child(parent, name);
         go.AddComponent<Image>();
         Button button = go.AddComponent<Button>();
         button.onClick.AddListener(onClick);
