@@ -2,6 +2,7 @@ using EnhancedUI.EnhancedScroller;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The menus' prefabs: the main menu's rows and tiles, the pack tile, See-All with its sort popup, the
@@ -341,11 +342,17 @@ public static partial class GameHost
         return button;
     }
 
-    static Button ImageButton(GameObject parent, string name)
+    // A button with its image, calling onClick in order.
+    static Button ImageButton(GameObject parent, string name, params UnityAction[] onClick)
     {
         GameObject go = Child(parent, name);
         go.AddComponent<Image>();
-        return go.AddComponent<Button>();
+        Button button = go.AddComponent<Button>();
+        foreach (UnityAction action in onClick)
+        {
+            button.onClick.AddListener(action);
+        }
+        return button;
     }
 
     static EnhancedScroller Scroller(GameObject go, EnhancedScroller.ScrollDirectionEnum direction)

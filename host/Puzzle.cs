@@ -78,18 +78,18 @@ public static partial class GameHost
         pc.TouchStatus = Child(canvas, "TouchStatus").AddComponent<Image>();
         pc.Timer = Child(canvas, "Timer").AddComponent<PuzzleTimer>();
         pc.Timer.TimerText = Child(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
-        pc.MenuButton = UIButton(canvas, "MenuButton", pc.ShowMenuButtonPressed);
-        pc.HintButton = UIButton(canvas, "HintButton", pc.TryShowHint);
-        pc.CloseThumbnailButton = UIButton(canvas, "CloseThumbnailButton", pc.CloseThumbnailButtonPressed);
+        pc.MenuButton = ImageButton(canvas, "MenuButton", pc.ShowMenuButtonPressed);
+        pc.HintButton = ImageButton(canvas, "HintButton", pc.TryShowHint);
+        pc.CloseThumbnailButton = ImageButton(canvas, "CloseThumbnailButton", pc.CloseThumbnailButtonPressed);
         pc.Dimmer = Child(canvas, "Dimmer");
         pc.Dimmer.SetActive(false);
 
         pc.ShufflePrompt = Child(canvas, "ShufflePrompt");
-        UIButton(pc.ShufflePrompt, "OK", pc.ShuffleOKButtonPressed);
-        UIButton(pc.ShufflePrompt, "Cancel", pc.ShuffleCancelButtonPressed);
+        ImageButton(pc.ShufflePrompt, "OK", pc.ShuffleOKButtonPressed);
+        ImageButton(pc.ShufflePrompt, "Cancel", pc.ShuffleCancelButtonPressed);
         pc.ShufflePrompt.SetActive(false);
         pc.PausePrompt = Child(canvas, "PausePrompt");
-        UIButton(pc.PausePrompt, "Resume", pc.ResumeTimerButtonPressed);
+        ImageButton(pc.PausePrompt, "Resume", pc.ResumeTimerButtonPressed);
         pc.PausePrompt.SetActive(false);
 
         pc.PuzzlePreview = Child(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
@@ -107,14 +107,14 @@ public static partial class GameHost
         pc.MenuBarEdgePiecesButton = MenuBarButton(pc.PuzzleMenu, "EdgePieces", pc.EdgePiecesButtonPressed);
         pc.MenuBarShowPreviewButton = MenuBarButton(pc.PuzzleMenu, "Preview", pc.ThumbnailButtonPressed);
         pc.MenuBarLockBackgroundButton = MenuBarButton(pc.PuzzleMenu, "ScrollLock", pc.ScrollLockButtonPressed);
-        pc.ShowAllPiecesButton = UIButton(pc.PuzzleMenu, "ShowAllPieces", pc.ShowAllPiecesButtonPressed);
-        UIButton(pc.PuzzleMenu, "Shuffle", pc.ShuffleButtonPressed);
-        UIButton(pc.PuzzleMenu, "Pause", pc.PauseTimerButtonPressed);
-        UIButton(pc.PuzzleMenu, "SnapToInset", pc.SnapToInsetButtonPressed);
-        UIButton(pc.PuzzleMenu, "NextBackground", pc.NextBackgroundButtonPressed);
-        UIButton(pc.PuzzleMenu, "PreviousBackground", pc.PreviousBackgroundButtonPressed);
-        UIButton(pc.PuzzleMenu, "Music", pc.MusicButtonPressed);
-        UIButton(pc.PuzzleMenu, "HideMenu", pc.HideMenuButtonPressed);
+        pc.ShowAllPiecesButton = ImageButton(pc.PuzzleMenu, "ShowAllPieces", pc.ShowAllPiecesButtonPressed);
+        ImageButton(pc.PuzzleMenu, "Shuffle", pc.ShuffleButtonPressed);
+        ImageButton(pc.PuzzleMenu, "Pause", pc.PauseTimerButtonPressed);
+        ImageButton(pc.PuzzleMenu, "SnapToInset", pc.SnapToInsetButtonPressed);
+        ImageButton(pc.PuzzleMenu, "NextBackground", pc.NextBackgroundButtonPressed);
+        ImageButton(pc.PuzzleMenu, "PreviousBackground", pc.PreviousBackgroundButtonPressed);
+        ImageButton(pc.PuzzleMenu, "Music", pc.MusicButtonPressed);
+        ImageButton(pc.PuzzleMenu, "HideMenu", pc.HideMenuButtonPressed);
 
         pc.PuzzlePreviewInsetCloseButton = InsetButton(pc, "InsetCloseButton", pc.CloseFromInsetButtonPressed);
         pc.PuzzlePreviewSnapFromInsetButton = InsetButton(pc, "InsetSnapButton", pc.SnapFromInsetButtonPressed);
@@ -140,8 +140,8 @@ public static partial class GameHost
     {
         GameObject go = dialog.gameObject;
         go.AddComponent<RectTransform>();
-        UIButton(go, "Confirm", dialog.PerformConfirmAction);
-        UIButton(go, "Cancel", dialog.PerformCancelAction);
+        ImageButton(go, "Confirm", dialog.PerformConfirmAction);
+        ImageButton(go, "Cancel", dialog.PerformCancelAction);
         if (dialog is YesNoToggleDialogController toggleDialog)
         {
             toggleDialog.ToggleOption = Child(go, "Toggle").AddComponent<Toggle>();
@@ -157,9 +157,9 @@ public static partial class GameHost
         go.AddComponent<FadeTransitionController>();
         EndGameOverlayController overlay = go.AddComponent<EndGameOverlayController>();
         overlay.UpsellPrefab = Resources.Load<UpsellContainer>(StoreUpsell);
-        UIButton(go, "Background", overlay.OnChangeStage);
-        overlay.ShareButon = UIButton(go, "Share", overlay.OnShare);
-        UIButton(go, "Close", overlay.OnClose);
+        ImageButton(go, "Background", overlay.OnChangeStage);
+        overlay.ShareButon = ImageButton(go, "Share", overlay.OnShare);
+        ImageButton(go, "Close", overlay.OnClose);
     }
 
     static MeshRenderer Quad(GameObject go, string shader)
@@ -183,17 +183,9 @@ public static partial class GameHost
         return texture;
     }
 
-    static Button UIButton(GameObject parent, string name, UnityAction onClick)
-    {
-        Button button = Child(parent, name).AddComponent<Button>();
-        button.gameObject.AddComponent<Image>();
-        button.onClick.AddListener(onClick);
-        return button;
-    }
-
     static PuzzleMenuButton MenuBarButton(GameObject parent, string name, UnityAction onClick)
     {
-        Button button = UIButton(parent, name, onClick);
+        Button button = ImageButton(parent, name, onClick);
         PuzzleMenuButton menuButton = button.gameObject.AddComponent<PuzzleMenuButton>();
         menuButton.button = button;
         menuButton.buttonImage = button.GetComponent<Image>();

@@ -5,7 +5,6 @@ using PrideDex.LazyLayout;
 using TMPro;
 using UnityEngine;
 using UnityEditor.Events;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The settings part's prefabs: the settings panel and its rows, the background picker and its cells,
@@ -176,9 +175,9 @@ public static partial class GameHost
         rate.RateAppExternalLink = go.AddComponent<OpenExternalLink>();
         NavigationHelper close = go.AddComponent<NavigationHelper>();
         close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
-        SettingsButton(go, "Rate", rate.RateApplication, rate.RateAppExternalLink.OpenLink, close.NavigateToDestination);
-        SettingsButton(go, "Later", rate.RateApplicationLater, close.NavigateToDestination);
-        SettingsButton(go, "Never", rate.DeclineToRateApplication, close.NavigateToDestination);
+        ImageButton(go, "Rate", rate.RateApplication, rate.RateAppExternalLink.OpenLink, close.NavigateToDestination);
+        ImageButton(go, "Later", rate.RateApplicationLater, close.NavigateToDestination);
+        ImageButton(go, "Never", rate.DeclineToRateApplication, close.NavigateToDestination);
     }
 
     static void BuildInAppMessage(GameObject go)
@@ -189,9 +188,9 @@ public static partial class GameHost
         iam.Background = Child(go, "Background").AddComponent<RawImage>();
         iam.Title = Child(iam.Background.gameObject, "Title").AddComponent<TextMeshProUGUI>();
         iam.Message = Child(iam.Background.gameObject, "Message").AddComponent<TextMeshProUGUI>();
-        iam.AcceptButton = SettingsButton(iam.Background.gameObject, "Accept");
+        iam.AcceptButton = ImageButton(iam.Background.gameObject, "Accept");
         iam.AcceptButtonText = Child(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
-        iam.CloseButton = SettingsButton(iam.Background.gameObject, "Close");
+        iam.CloseButton = ImageButton(iam.Background.gameObject, "Close");
     }
 
     static void SettingsClose(GameObject go)
@@ -199,18 +198,6 @@ public static partial class GameHost
         NavigationHelper close = Child(go, "Close").AddComponent<NavigationHelper>();
         close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
         close.gameObject.AddComponent<Button>().onClick.AddListener(close.NavigateToDestination);
-    }
-
-    static Button SettingsButton(GameObject parent, string name, params UnityAction[] onClick)
-    {
-        GameObject go = Child(parent, name);
-        go.AddComponent<Image>();
-        Button button = go.AddComponent<Button>();
-        foreach (UnityAction action in onClick)
-        {
-            button.onClick.AddListener(action);
-        }
-        return button;
     }
 
     static Sprite SettingsSprite(Color color)

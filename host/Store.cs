@@ -1,6 +1,5 @@
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The store part's prefabs: the store front with its category and marquee rows and their cells, the
@@ -22,7 +21,7 @@ public static partial class GameHost
         StandIn.RegisterPrefab("Store/StoreCategoryCellContainer", go =>
         {
             StoreUICategoryElement row = BuildStoreRow<StoreUICategoryElement>(go, StorePackCell, 400f, 300f);
-            StoreButton(go, "SeeAll", row.OpenCategory);
+            ImageButton(go, "SeeAll", row.OpenCategory);
         });
         StandIn.RegisterPrefab("Store/StoreMarqueeCellContainer", go => BuildStoreRow<StoreUIMarqueeElement>(go, StoreMarqueeCell, 300f, 1000f));
         StandIn.RegisterPrefab("PuzzlePackRestoreItem", BuildRestoreItem);
@@ -70,7 +69,7 @@ public static partial class GameHost
         StoreCategoryPuzzlePackCell cell = go.AddComponent<StoreCategoryPuzzlePackCell>();
         cell.SaleBadge = StoreSaleBadge(go);
         cell.TagController = StoreTag(go);
-        cell.SelectButton = StoreButton(go, "Select", cell.PreviewPuzzlePack);
+        cell.SelectButton = ImageButton(go, "Select", cell.PreviewPuzzlePack);
         cell.SelectButton.gameObject.AddComponent<NavigationHelper>().Destination = NavigationHelper.NavigationDestination.PuzzlePackDetails;
     }
 
@@ -78,7 +77,7 @@ public static partial class GameHost
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1000f, 300f);
         StoreMarqueeCell cell = go.AddComponent<StoreMarqueeCell>();
-        cell.MarqueeButton = StoreButton(go, "Marquee", cell.MarqueeClicked);
+        cell.MarqueeButton = ImageButton(go, "Marquee", cell.MarqueeClicked);
         cell.MarqueeButton.gameObject.AddComponent<NavigationHelper>();
     }
 
@@ -120,10 +119,10 @@ public static partial class GameHost
         cell.SaleBadge = StoreSaleBadge(info);
         cell.OldPriceContainer = Child(info, "OldPrice");
         Child(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
-        cell.purchaseButton = StoreButton(info, "Buy", cell.GetPack);
-        cell.freeButton = StoreButton(info, "Free", cell.DownloadFreePack);
-        cell.redownloadButton = StoreButton(info, "Redownload", cell.RedownloadPack);
-        cell.restoreButton = StoreButton(info, "Restore", cell.RedownloadPack);
+        cell.purchaseButton = ImageButton(info, "Buy", cell.GetPack);
+        cell.freeButton = ImageButton(info, "Free", cell.DownloadFreePack);
+        cell.redownloadButton = ImageButton(info, "Redownload", cell.RedownloadPack);
+        cell.restoreButton = ImageButton(info, "Restore", cell.RedownloadPack);
         // The pack's puzzle previews: one row of square cells as high as the row.
         GameObject previews = Child(go, "Previews");
         previews.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 300f);
@@ -137,16 +136,16 @@ public static partial class GameHost
         go.AddComponent<UIPosTransitionController>();
         PurchaseCompleteOverlayController overlay = go.AddComponent<PurchaseCompleteOverlayController>();
         overlay.UpsellPrefab = Resources.Load<UpsellContainer>(StoreUpsell);
-        overlay.GetMorePacksButton = StoreButton(go, "GetMorePacks", overlay.GetMorePacksButtonPressed);
+        overlay.GetMorePacksButton = ImageButton(go, "GetMorePacks", overlay.GetMorePacksButtonPressed);
         overlay.GetMorePacksNavigationHelper = overlay.GetMorePacksButton.gameObject.AddComponent<NavigationHelper>();
         overlay.GetMorePacksNavigationHelper.Destination = NavigationHelper.NavigationDestination.Store;
-        overlay.ViewPackButton = StoreButton(go, "ViewPack", overlay.ViewPackButtonPressed);
+        overlay.ViewPackButton = ImageButton(go, "ViewPack", overlay.ViewPackButtonPressed);
         overlay.ViewPackNavigationHelper = overlay.ViewPackButton.gameObject.AddComponent<NavigationHelper>();
         overlay.ViewPackNavigationHelper.Destination = NavigationHelper.NavigationDestination.SeeAll;
-        overlay.CloseButton = StoreButton(go, "Close", overlay.CloseButtonPressed);
+        overlay.CloseButton = ImageButton(go, "Close", overlay.CloseButtonPressed);
         overlay.CloseButtonNavigationHelper = overlay.CloseButton.gameObject.AddComponent<NavigationHelper>();
         overlay.CloseButtonNavigationHelper.Destination = NavigationHelper.NavigationDestination.PopOverlay;
-        StoreButton(go, "Share", overlay.SharePurchase);
+        ImageButton(go, "Share", overlay.SharePurchase);
     }
 
     static void BuildStoreUpsell(GameObject go)
@@ -162,7 +161,7 @@ public static partial class GameHost
     {
         StoreStretch(go.AddComponent<RectTransform>());
         UpgradeController upgrade = go.AddComponent<UpgradeController>();
-        StoreButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
+        ImageButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
         // The bundle's packs, a plus sign between two; the controller hides what the bundle leaves empty.
         GameObject packs = Child(go, "Packs");
         packs.AddComponent<HorizontalLayoutGroup>();
@@ -186,7 +185,7 @@ public static partial class GameHost
         // UpgradeController's.
         UpgradePanelController panel = go.AddComponent<UpgradePanelController>();
         panel.enabled = false;
-        Button close = StoreButton(go, "Close", panel.UpgradeCancel);
+        Button close = ImageButton(go, "Close", panel.UpgradeCancel);
         NavigationHelper pop = close.gameObject.AddComponent<NavigationHelper>();
         pop.Destination = NavigationHelper.NavigationDestination.PopOverlay;
         close.onClick.AddListener(pop.NavigateToDestination);
@@ -212,15 +211,15 @@ public static partial class GameHost
         GameObject placeholder = Child(go, "MyPuzzles");
         placeholder.SetActive(false);
         restore.MyPuzzlesController = placeholder.AddComponent<SeeAllController>();
-        StoreButton(go, "ToggleAll", restore.ToggleCheckAll);
-        StoreButton(go, "Restore", restore.RestoreSelectedPacks);
+        ImageButton(go, "ToggleAll", restore.ToggleCheckAll);
+        ImageButton(go, "Restore", restore.RestoreSelectedPacks);
     }
 
     static void BuildRestoreItem(GameObject go)
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1080f, 108f);
         go.AddComponent<EnhancedScrollerCellView>();
-        StoreButton(go, "Toggle", go.AddComponent<PuzzlePackRestoreItem>().ToggleShouldRestore);
+        ImageButton(go, "Toggle", go.AddComponent<PuzzlePackRestoreItem>().ToggleShouldRestore);
     }
 
     static SaleBadgeController StoreSaleBadge(GameObject parent)
@@ -252,15 +251,6 @@ public static partial class GameHost
         EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
         scroller.scrollDirection = direction;
         return scroller;
-    }
-
-    static Button StoreButton(GameObject parent, string name, UnityAction onClick)
-    {
-        GameObject go = Child(parent, name);
-        go.AddComponent<Image>();
-        Button button = go.AddComponent<Button>();
-        button.onClick.AddListener(onClick);
-        return button;
     }
 
     static void StoreStretch(RectTransform rt)
