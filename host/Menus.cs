@@ -357,14 +357,19 @@ public static partial class GameHost
 
     static EnhancedScroller Scroller(GameObject go, EnhancedScroller.ScrollDirectionEnum direction)
     {
-        RectTransform rect = go.GetComponent<RectTransform>();
-        rect.anchorMin = Vector2.zero;
-        rect.anchorMax = Vector2.one;
-        rect.sizeDelta = Vector2.zero;
+        Stretch(go.GetComponent<RectTransform>());
         go.AddComponent<ScrollRect>();
         EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
         scroller.scrollDirection = direction;
         return scroller;
+    }
+
+    // Filling its parent.
+    static void Stretch(RectTransform rect)
+    {
+        rect.anchorMin = Vector2.zero;
+        rect.anchorMax = Vector2.one;
+        rect.sizeDelta = Vector2.zero;
     }
 
     // A full-screen panel with its slide transition (popping a panel waits for it).

@@ -16,7 +16,7 @@ public static partial class GameHost
     {
         StandIn.RegisterPrefab(StorePackCell, BuildStorePackCell);
         StandIn.RegisterPrefab(StoreMarqueeCell, BuildStoreMarqueeCell);
-        StandIn.RegisterPrefab(StorePackRow, BuildStorePackRow);
+        StandIn.RegisterPrefab(StorePackRow, go => BuildStorePackRow(go));
         StandIn.RegisterPrefab(StoreUpsell, BuildStoreUpsell);
         StandIn.RegisterPrefab("Store/StoreCategoryCellContainer", go =>
         {
@@ -36,7 +36,7 @@ public static partial class GameHost
     // A pushed panel: full size, faded in and out (its transition re-enables the menus' input).
     static void StorePanel(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        Stretch(go.AddComponent<RectTransform>());
         go.AddComponent<CanvasGroup>();
         go.AddComponent<PanelTransitionController>();
     }
@@ -47,7 +47,7 @@ public static partial class GameHost
         StoreController store = go.AddComponent<StoreController>();
         store.padding = 20f;
         GameObject scroll = Child(go, "ScrollView");
-        StoreStretch(scroll.GetComponent<RectTransform>());
+        Stretch(scroll.GetComponent<RectTransform>());
         store.parentScrollView = scroll.AddComponent<ScrollRect>();
         store.parentScrollView.content = Child(Child(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
     }
@@ -57,7 +57,7 @@ public static partial class GameHost
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1080f, height);
         T row = go.AddComponent<T>();
-        row.ScrollerView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Horizontal);
+        row.ScrollerView = Scroller(Child(go, "Scroller"), EnhancedScroller.ScrollDirectionEnum.Horizontal);
         row.ScrollerView.cellSize = cellSize;
         row.CellPrefab = Resources.Load<EnhancedScrollerCellView>(cellPath);
         return row;
@@ -81,15 +81,9 @@ public static partial class GameHost
         cell.MarqueeButton.gameObject.AddComponent<NavigationHelper>();
     }
 
-    static void BuildStorePackRow(GameObject go)
+    static StoreCategoryPuzzlePackCellContainer BuildStorePackRow(GameObject go)
     {
-        go.AddComponent<RectTransform>();
-        BuildStorePackRowOn(go);
-    }
-
-    static StoreCategoryPuzzlePackCellContainer BuildStorePackRowOn(GameObject go)
-    {
-        go.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 470f);
+        Sized(go, 1080f, 470f);
         go.AddComponent<HorizontalLayoutGroup>();
         go.AddComponent<LayoutElement>();
         return go.AddComponent<StoreCategoryPuzzlePackCellContainer>();
@@ -99,7 +93,7 @@ public static partial class GameHost
     {
         StorePanel(go);
         StoreCategoryController page = go.AddComponent<StoreCategoryController>();
-        page.ScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
+        page.ScrollView = Scroller(Child(go, "Scroller"), EnhancedScroller.ScrollDirectionEnum.Vertical);
         page.containerCellPrefab = Resources.Load<EnhancedScrollerCellView>(StorePackRow);
         page.packItemPrefab = Resources.Load<StoreCategoryPuzzlePackCell>(StorePackCell);
         // The sort button opens the sort popup, then fills it.
@@ -154,12 +148,12 @@ public static partial class GameHost
         go.AddComponent<AspectFitter>().AspectRatio = 2f;
         UpsellContainer upsell = go.AddComponent<UpsellContainer>();
         upsell.ShowTweener = go.AddComponent<UIPosTransitionController>();
-        upsell.PackRow = BuildStorePackRowOn(Child(go, "PackRow"));
+        upsell.PackRow = BuildStorePackRow(Child(go, "PackRow"));
     }
 
     static void BuildUpgrade(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        Stretch(go.AddComponent<RectTransform>());
         UpgradeController upgrade = go.AddComponent<UpgradeController>();
         ImageButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
         // The bundle's packs, a plus sign between two; the controller hides what the bundle leaves empty.
@@ -205,7 +199,7 @@ public static partial class GameHost
         StorePanel(go);
         go.AddComponent<PanelController>();
         RestorePacksController restore = go.AddComponent<RestorePacksController>();
-        restore.EnhancedScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
+        restore.EnhancedScrollView = Scroller(Child(go, "Scroller"), EnhancedScroller.ScrollDirectionEnum.Vertical);
         // Set from the panel history when the See-All screen is open. Left empty, the stand-in would
         // wire a live See-All screen in; an inactive one never runs.
         GameObject placeholder = Child(go, "MyPuzzles");
@@ -241,22 +235,5 @@ public static partial class GameHost
         tag.TagText = Child(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = BlankSprite();
         return tag;
-    }
-
-    static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)
-    {
-        GameObject go = Child(parent, "Scroller");
-        StoreStretch(go.GetComponent<RectTransform>());
-        go.AddComponent<ScrollRect>();
-        EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
-        scroller.scrollDirection = direction;
-        return scroller;
-    }
-
-    static void StoreStretch(RectTransform rt)
-    {
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.one;
-        rt.sizeDelta = Vector2.zero;
     }
 }
