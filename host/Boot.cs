@@ -65,13 +65,18 @@ public static partial class GameHost
     static void BuildMenuScene()
     {
         MainCamera();
+        BuildMenuManager(Child(MenuCanvas(), "MenuManager")).StartPanelName = MainMenuPanel;
+    }
+
+    // The canvas of a scene with menus (the menu and puzzle scenes).
+    static GameObject MenuCanvas()
+    {
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<Canvas>();
         canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(768f, 1024f);
         canvas.AddComponent<CanvasGroup>();
         canvas.AddComponent<LazyLayoutController>();
-
-        BuildMenuManager(Child(canvas, "MenuManager")).StartPanelName = MainMenuPanel;
+        return canvas;
     }
 
     // The menu manager of a scene: its folders, the overlay dimmer and the loading cover.
@@ -118,11 +123,11 @@ public static partial class GameHost
         go.AddComponent<SimplePopUp>();
     }
 
-    static void MainCamera()
+    static Camera MainCamera()
     {
         GameObject camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
+        return camera.AddComponent<Camera>();
     }
 
     static GameObject Child(GameObject parent, string name)

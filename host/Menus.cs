@@ -303,7 +303,13 @@ public static partial class GameHost
     // Missing art: a blank placeholder.
     static Sprite BlankSprite()
     {
-        return Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+        return WholeSprite(new Texture2D(32, 32));
+    }
+
+    // A sprite showing the whole of a texture (a plain colour one: WholeSprite(Plain(color))).
+    static Sprite WholeSprite(Texture2D texture)
+    {
+        return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
 
     // A row prefab of a vertical grid: a cell view laying its cells out side by side.

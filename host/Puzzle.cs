@@ -1,5 +1,4 @@
 using Jigsaw.UI;
-using PrideDex.LazyLayout;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -54,21 +53,15 @@ public static partial class GameHost
 
     static void BuildPuzzleScene()
     {
-        GameObject cameraObject = new GameObject("Main Camera");
-        cameraObject.tag = "MainCamera";
-        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-        Camera camera = cameraObject.AddComponent<Camera>();
+        Camera camera = MainCamera();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.orthographic = true;
-        CameraZoom cameraZoom = cameraObject.AddComponent<CameraZoom>();
+        CameraZoom cameraZoom = camera.gameObject.AddComponent<CameraZoom>();
         cameraZoom.mainCamera = camera;
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(768f, 1024f);
-        canvas.AddComponent<CanvasGroup>();
-        canvas.AddComponent<LazyLayoutController>();
+        GameObject canvas = MenuCanvas();
         BuildMenuManager(Child(canvas, "MenuManager"));
 
         PuzzleController pc = new GameObject("PuzzleController").AddComponent<PuzzleController>();
@@ -129,8 +122,7 @@ public static partial class GameHost
         data.ThumbnailImageBackgrounds = new Sprite[data.ImageBackgrounds.Length];
         for (int i = 0; i < data.ImageBackgrounds.Length; i++)
         {
-            Texture2D texture = (Texture2D)data.ImageBackgrounds[i];
-            data.ThumbnailImageBackgrounds[i] = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            data.ThumbnailImageBackgrounds[i] = WholeSprite((Texture2D)data.ImageBackgrounds[i]);
         }
         data.SolidColorBackgrounds = new System.Collections.Generic.List<Color> { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.2f, 0.5f) };
         go.AddComponent<PuzzleBackground>();

@@ -32,7 +32,7 @@ public static partial class GameHost
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<OverlayController>();
-            SettingsClose(go);
+            NavigationButton(Child(go, "Close"), NavigationHelper.NavigationDestination.PopOverlay);
         });
         StandIn.RegisterPrefab("Overlay_RATE_APP", BuildRateApp);
         StandIn.RegisterPrefab("Overlay_IN_APP_MESSAGE", BuildInAppMessage);
@@ -110,8 +110,8 @@ public static partial class GameHost
         GameObject scroll = Child(go, "ScrollView");
         scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 1024f);
         panel.ScrollView = scroll.AddComponent<EnhancedScroller>();
-        panel.borderDefault = SettingsSprite(Color.white);
-        panel.borderHighlighted = SettingsSprite(Color.green);
+        panel.borderDefault = WholeSprite(Plain(Color.white));
+        panel.borderHighlighted = WholeSprite(Plain(Color.green));
         NavigationButton(Child(go, "BackButton"), NavigationHelper.NavigationDestination.PopPanel);
     }
 
@@ -146,7 +146,7 @@ public static partial class GameHost
         UnityEventTools.AddVoidPersistentListener(table.Slider.onValueChanged, table.SliderChanged);
         table.WorkingSpaceText = Child(table.Slider.gameObject, "Size").AddComponent<TextMeshProUGUI>();
         table.PuzzleSizePreviewArea = Child(go, "Preview").AddComponent<RawImage>();
-        SettingsClose(go);
+        NavigationButton(Child(go, "Close"), NavigationHelper.NavigationDestination.PopOverlay);
     }
 
     // A free track and a premium one.
@@ -163,7 +163,7 @@ public static partial class GameHost
             track.PremiumLock = Child(track.gameObject, "Lock").AddComponent<Image>();
             track.PremiumLock.gameObject.SetActive(track.Premium);
         }
-        SettingsClose(go);
+        NavigationButton(Child(go, "Close"), NavigationHelper.NavigationDestination.PopOverlay);
     }
 
     // Rate opens the store page; each answer closes the prompt.
@@ -191,20 +191,5 @@ public static partial class GameHost
         iam.AcceptButton = ImageButton(iam.Background.gameObject, "Accept");
         iam.AcceptButtonText = Child(iam.AcceptButton.gameObject, "Text").AddComponent<TextMeshProUGUI>();
         iam.CloseButton = ImageButton(iam.Background.gameObject, "Close");
-    }
-
-    static void SettingsClose(GameObject go)
-    {
-        NavigationHelper close = Child(go, "Close").AddComponent<NavigationHelper>();
-        close.Destination = NavigationHelper.NavigationDestination.PopOverlay;
-        close.gameObject.AddComponent<Button>().onClick.AddListener(close.NavigateToDestination);
-    }
-
-    static Sprite SettingsSprite(Color color)
-    {
-        Texture2D texture = new Texture2D(4, 4);
-        texture.SetPixels(new[] { color, color, color, color, color, color, color, color, color, color, color, color, color, color, color, color });
-        texture.Apply();
-        return Sprite.Create(texture, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
     }
 }

@@ -97,10 +97,7 @@ public static partial class GameHost
         page.containerCellPrefab = Resources.Load<EnhancedScrollerCellView>(StorePackRow);
         page.packItemPrefab = Resources.Load<StoreCategoryPuzzlePackCell>(StorePackCell);
         // The sort button opens the sort popup, then fills it.
-        NavigationHelper sort = Child(go, "Sort").AddComponent<NavigationHelper>();
-        sort.Destination = NavigationHelper.NavigationDestination.SortOverlay;
-        page.SortButton = sort.gameObject.AddComponent<Button>();
-        page.SortButton.onClick.AddListener(sort.NavigateToDestination);
+        page.SortButton = NavigationButton(Child(go, "Sort"), NavigationHelper.NavigationDestination.SortOverlay);
         page.SortButton.onClick.AddListener(page.ShowSortOverlay);
     }
 
