@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using GameServerStandIn;
@@ -124,17 +123,12 @@ public static partial class GameHost
     }
 
     /// <summary>
-    /// Runs frames, about one per millisecond so the web requests keep up, until condition holds or
-    /// maxFrames have run.
+    /// Runs frames until condition holds or maxFrames have run (a frame waits for the web requests in
+    /// flight).
     /// </summary>
     public static bool RunUntil(Func<bool> condition, int maxFrames = 5000)
     {
-        for (int i = 0; i < maxFrames && !condition(); i++)
-        {
-            StandIn.RunFrames(1);
-            Thread.Sleep(1);
-        }
-        return condition();
+        return StandIn.RunUntil(condition, maxFrames);
     }
 
     /// <summary>The menu scene's start panel is the one open.</summary>
