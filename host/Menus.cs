@@ -2,6 +2,7 @@ using EnhancedUI.EnhancedScroller;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The menus' prefabs: the main menu's rows and tiles, the pack tile, See-All with its sort popup, the
@@ -21,11 +22,6 @@ public static partial class GameHost
 
     static partial void RegisterMenus()
     {
-        StandIn.RegisterPrefab(MainMenuPanel, go =>
-        {
-            BuildMainMenu(go);
-            BuildMainMenuRows(go.GetComponent<MainMenu>());
-        });
         StandIn.RegisterPrefab(PackCellPrefab, BuildPuzzlePackCell);
         StandIn.RegisterPrefab("Menus/MarqueeRow", go => BuildRow<MainMenuMarqeeCellContainer>(go, 300f, 768f, Resources.Load<StoreMarqueeCell>("Store/StoreMarqueeCell"), null));
         StandIn.RegisterPrefab("Menus/FreeRow", go => BuildRow<MainMenuFreeCellContainer>(go, 300f, PackCellWidth, PackCell(), NavigationHelper.NavigationDestination.SeeAll));
@@ -307,7 +303,13 @@ public static partial class GameHost
     // Missing art: a blank placeholder.
     static Sprite BlankSprite()
     {
-        return Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0.5f));
+        return WholeSprite(new Texture2D(32, 32));
+    }
+
+    // A sprite showing the whole of a texture (a plain colour one: WholeSprite(Plain(color))).
+    static Sprite WholeSprite(Texture2D texture)
+    {
+        return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
 
     // A row prefab of a vertical grid: a cell view laying its cells out side by side.
@@ -346,23 +348,34 @@ public static partial class GameHost
         return button;
     }
 
-    static Button ImageButton(GameObject parent, string name)
+    // A button with its image, calling onClick in order.
+    static Button ImageButton(GameObject parent, string name, params UnityAction[] onClick)
     {
         GameObject go = Child(parent, name);
         go.AddComponent<Image>();
-        return go.AddComponent<Button>();
+        Button button = go.AddComponent<Button>();
+        foreach (UnityAction action in onClick)
+        {
+            button.onClick.AddListener(action);
+        }
+        return button;
     }
 
     static EnhancedScroller Scroller(GameObject go, EnhancedScroller.ScrollDirectionEnum direction)
     {
-        RectTransform rect = go.GetComponent<RectTransform>();
-        rect.anchorMin = Vector2.zero;
-        rect.anchorMax = Vector2.one;
-        rect.sizeDelta = Vector2.zero;
+        Stretch(go.GetComponent<RectTransform>());
         go.AddComponent<ScrollRect>();
         EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
         scroller.scrollDirection = direction;
         return scroller;
+    }
+
+    // Filling its parent.
+    static void Stretch(RectTransform rect)
+    {
+        rect.anchorMin = Vector2.zero;
+        rect.anchorMax = Vector2.one;
+        rect.sizeDelta = Vector2.zero;
     }
 
     // A full-screen panel with its slide transition (popping a panel waits for it).

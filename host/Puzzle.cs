@@ -1,5 +1,4 @@
 using Jigsaw.UI;
-using PrideDex.LazyLayout;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -54,67 +53,61 @@ public static partial class GameHost
 
     static void BuildPuzzleScene()
     {
-        GameObject cameraObject = new GameObject("Main Camera");
-        cameraObject.tag = "MainCamera";
-        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-        Camera camera = cameraObject.AddComponent<Camera>();
+        Camera camera = MainCamera();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.orthographic = true;
-        CameraZoom cameraZoom = cameraObject.AddComponent<CameraZoom>();
+        CameraZoom cameraZoom = camera.gameObject.AddComponent<CameraZoom>();
         cameraZoom.mainCamera = camera;
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(768f, 1024f);
-        canvas.AddComponent<CanvasGroup>();
-        canvas.AddComponent<LazyLayoutController>();
-        BuildMenuManager(Node(canvas, "MenuManager"));
+        GameObject canvas = MenuCanvas();
+        BuildMenuManager(Child(canvas, "MenuManager"));
 
         PuzzleController pc = new GameObject("PuzzleController").AddComponent<PuzzleController>();
         pc.CameraZoom = cameraZoom;
-        pc.FullPuzzleImage = Node(canvas, "FullPuzzleImage").AddComponent<RawImage>();
+        pc.FullPuzzleImage = Child(canvas, "FullPuzzleImage").AddComponent<RawImage>();
         pc.FullPuzzleImage.gameObject.SetActive(false);
-        pc.TouchStatus = Node(canvas, "TouchStatus").AddComponent<Image>();
-        pc.Timer = Node(canvas, "Timer").AddComponent<PuzzleTimer>();
-        pc.Timer.TimerText = Node(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
-        pc.MenuButton = UIButton(canvas, "MenuButton", pc.ShowMenuButtonPressed);
-        pc.HintButton = UIButton(canvas, "HintButton", pc.TryShowHint);
-        pc.CloseThumbnailButton = UIButton(canvas, "CloseThumbnailButton", pc.CloseThumbnailButtonPressed);
-        pc.Dimmer = Node(canvas, "Dimmer");
+        pc.TouchStatus = Child(canvas, "TouchStatus").AddComponent<Image>();
+        pc.Timer = Child(canvas, "Timer").AddComponent<PuzzleTimer>();
+        pc.Timer.TimerText = Child(pc.Timer.gameObject, "Time").AddComponent<TextMeshProUGUI>();
+        pc.MenuButton = ImageButton(canvas, "MenuButton", pc.ShowMenuButtonPressed);
+        pc.HintButton = ImageButton(canvas, "HintButton", pc.TryShowHint);
+        pc.CloseThumbnailButton = ImageButton(canvas, "CloseThumbnailButton", pc.CloseThumbnailButtonPressed);
+        pc.Dimmer = Child(canvas, "Dimmer");
         pc.Dimmer.SetActive(false);
 
-        pc.ShufflePrompt = Node(canvas, "ShufflePrompt");
-        UIButton(pc.ShufflePrompt, "OK", pc.ShuffleOKButtonPressed);
-        UIButton(pc.ShufflePrompt, "Cancel", pc.ShuffleCancelButtonPressed);
+        pc.ShufflePrompt = Child(canvas, "ShufflePrompt");
+        ImageButton(pc.ShufflePrompt, "OK", pc.ShuffleOKButtonPressed);
+        ImageButton(pc.ShufflePrompt, "Cancel", pc.ShuffleCancelButtonPressed);
         pc.ShufflePrompt.SetActive(false);
-        pc.PausePrompt = Node(canvas, "PausePrompt");
-        UIButton(pc.PausePrompt, "Resume", pc.ResumeTimerButtonPressed);
+        pc.PausePrompt = Child(canvas, "PausePrompt");
+        ImageButton(pc.PausePrompt, "Resume", pc.ResumeTimerButtonPressed);
         pc.PausePrompt.SetActive(false);
 
-        pc.PuzzlePreview = Node(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
+        pc.PuzzlePreview = Child(canvas, "PuzzlePreview").AddComponent<PuzzlePreview>();
         pc.PuzzlePreview.GetComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);
         pc.PuzzlePreview.PreviewImage = pc.PuzzlePreview.gameObject.AddComponent<RawImage>();
-        pc.PuzzlePreview.PictureArea = Node(pc.PuzzlePreview.gameObject, "PictureArea").GetComponent<RectTransform>();
+        pc.PuzzlePreview.PictureArea = Child(pc.PuzzlePreview.gameObject, "PictureArea").GetComponent<RectTransform>();
         pc.PuzzlePreview.PictureArea.sizeDelta = new Vector2(200f, 200f);
         pc.PuzzlePreview.gameObject.SetActive(false);
 
         // The tools menu slides up by its own height from below the screen.
-        GameObject panel = Node(canvas, "PuzzleMenuPanel");
+        GameObject panel = Child(canvas, "PuzzleMenuPanel");
         panel.AddComponent<PuzzleMenuController>();
-        pc.PuzzleMenu = Node(panel, "PuzzleMenu");
+        pc.PuzzleMenu = Child(panel, "PuzzleMenu");
         pc.PuzzleMenu.GetComponent<RectTransform>().sizeDelta = new Vector2(768f, 160f);
         pc.MenuBarEdgePiecesButton = MenuBarButton(pc.PuzzleMenu, "EdgePieces", pc.EdgePiecesButtonPressed);
         pc.MenuBarShowPreviewButton = MenuBarButton(pc.PuzzleMenu, "Preview", pc.ThumbnailButtonPressed);
         pc.MenuBarLockBackgroundButton = MenuBarButton(pc.PuzzleMenu, "ScrollLock", pc.ScrollLockButtonPressed);
-        pc.ShowAllPiecesButton = UIButton(pc.PuzzleMenu, "ShowAllPieces", pc.ShowAllPiecesButtonPressed);
-        UIButton(pc.PuzzleMenu, "Shuffle", pc.ShuffleButtonPressed);
-        UIButton(pc.PuzzleMenu, "Pause", pc.PauseTimerButtonPressed);
-        UIButton(pc.PuzzleMenu, "SnapToInset", pc.SnapToInsetButtonPressed);
-        UIButton(pc.PuzzleMenu, "NextBackground", pc.NextBackgroundButtonPressed);
-        UIButton(pc.PuzzleMenu, "PreviousBackground", pc.PreviousBackgroundButtonPressed);
-        UIButton(pc.PuzzleMenu, "Music", pc.MusicButtonPressed);
-        UIButton(pc.PuzzleMenu, "HideMenu", pc.HideMenuButtonPressed);
+        pc.ShowAllPiecesButton = ImageButton(pc.PuzzleMenu, "ShowAllPieces", pc.ShowAllPiecesButtonPressed);
+        ImageButton(pc.PuzzleMenu, "Shuffle", pc.ShuffleButtonPressed);
+        ImageButton(pc.PuzzleMenu, "Pause", pc.PauseTimerButtonPressed);
+        ImageButton(pc.PuzzleMenu, "SnapToInset", pc.SnapToInsetButtonPressed);
+        ImageButton(pc.PuzzleMenu, "NextBackground", pc.NextBackgroundButtonPressed);
+        ImageButton(pc.PuzzleMenu, "PreviousBackground", pc.PreviousBackgroundButtonPressed);
+        ImageButton(pc.PuzzleMenu, "Music", pc.MusicButtonPressed);
+        ImageButton(pc.PuzzleMenu, "HideMenu", pc.HideMenuButtonPressed);
 
         pc.PuzzlePreviewInsetCloseButton = InsetButton(pc, "InsetCloseButton", pc.CloseFromInsetButtonPressed);
         pc.PuzzlePreviewSnapFromInsetButton = InsetButton(pc, "InsetSnapButton", pc.SnapFromInsetButtonPressed);
@@ -129,8 +122,7 @@ public static partial class GameHost
         data.ThumbnailImageBackgrounds = new Sprite[data.ImageBackgrounds.Length];
         for (int i = 0; i < data.ImageBackgrounds.Length; i++)
         {
-            Texture2D texture = (Texture2D)data.ImageBackgrounds[i];
-            data.ThumbnailImageBackgrounds[i] = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            data.ThumbnailImageBackgrounds[i] = WholeSprite((Texture2D)data.ImageBackgrounds[i]);
         }
         data.SolidColorBackgrounds = new System.Collections.Generic.List<Color> { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.2f, 0.5f) };
         go.AddComponent<PuzzleBackground>();
@@ -140,11 +132,11 @@ public static partial class GameHost
     {
         GameObject go = dialog.gameObject;
         go.AddComponent<RectTransform>();
-        UIButton(go, "Confirm", dialog.PerformConfirmAction);
-        UIButton(go, "Cancel", dialog.PerformCancelAction);
+        ImageButton(go, "Confirm", dialog.PerformConfirmAction);
+        ImageButton(go, "Cancel", dialog.PerformCancelAction);
         if (dialog is YesNoToggleDialogController toggleDialog)
         {
-            toggleDialog.ToggleOption = Node(go, "Toggle").AddComponent<Toggle>();
+            toggleDialog.ToggleOption = Child(go, "Toggle").AddComponent<Toggle>();
         }
     }
 
@@ -157,20 +149,9 @@ public static partial class GameHost
         go.AddComponent<FadeTransitionController>();
         EndGameOverlayController overlay = go.AddComponent<EndGameOverlayController>();
         overlay.UpsellPrefab = Resources.Load<UpsellContainer>(StoreUpsell);
-        UIButton(go, "Background", overlay.OnChangeStage);
-        overlay.ShareButon = UIButton(go, "Share", overlay.OnShare);
-        UIButton(go, "Close", overlay.OnClose);
-    }
-
-    static GameObject Node(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        if (parent.GetComponent<RectTransform>() != null)
-        {
-            child.AddComponent<RectTransform>();
-        }
-        child.transform.SetParent(parent.transform, false);
-        return child;
+        ImageButton(go, "Background", overlay.OnChangeStage);
+        overlay.ShareButon = ImageButton(go, "Share", overlay.OnShare);
+        ImageButton(go, "Close", overlay.OnClose);
     }
 
     static MeshRenderer Quad(GameObject go, string shader)
@@ -194,17 +175,9 @@ public static partial class GameHost
         return texture;
     }
 
-    static Button UIButton(GameObject parent, string name, UnityAction onClick)
-    {
-        Button button = Node(parent, name).AddComponent<Button>();
-        button.gameObject.AddComponent<Image>();
-        button.onClick.AddListener(onClick);
-        return button;
-    }
-
     static PuzzleMenuButton MenuBarButton(GameObject parent, string name, UnityAction onClick)
     {
-        Button button = UIButton(parent, name, onClick);
+        Button button = ImageButton(parent, name, onClick);
         PuzzleMenuButton menuButton = button.gameObject.AddComponent<PuzzleMenuButton>();
         menuButton.button = button;
         menuButton.buttonImage = button.GetComponent<Image>();
@@ -214,7 +187,7 @@ public static partial class GameHost
     // The world-space quads over the solved area's corner; the controller sizes them.
     static GameObject InsetButton(PuzzleController pc, string name, UnityAction onPress)
     {
-        GameObject go = Node(pc.gameObject, name);
+        GameObject go = Child(pc.gameObject, name);
         Quad(go, "Jigsaw/InsetButton");
         go.AddComponent<BoxCollider>();
         WorldSpaceButton button = go.AddComponent<WorldSpaceButton>();

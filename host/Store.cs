@@ -1,6 +1,5 @@
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The store part's prefabs: the store front with its category and marquee rows and their cells, the
@@ -17,12 +16,12 @@ public static partial class GameHost
     {
         StandIn.RegisterPrefab(StorePackCell, BuildStorePackCell);
         StandIn.RegisterPrefab(StoreMarqueeCell, BuildStoreMarqueeCell);
-        StandIn.RegisterPrefab(StorePackRow, BuildStorePackRow);
+        StandIn.RegisterPrefab(StorePackRow, go => BuildStorePackRow(go));
         StandIn.RegisterPrefab(StoreUpsell, BuildStoreUpsell);
         StandIn.RegisterPrefab("Store/StoreCategoryCellContainer", go =>
         {
             StoreUICategoryElement row = BuildStoreRow<StoreUICategoryElement>(go, StorePackCell, 400f, 300f);
-            StoreButton(go, "SeeAll", row.OpenCategory);
+            ImageButton(go, "SeeAll", row.OpenCategory);
         });
         StandIn.RegisterPrefab("Store/StoreMarqueeCellContainer", go => BuildStoreRow<StoreUIMarqueeElement>(go, StoreMarqueeCell, 300f, 1000f));
         StandIn.RegisterPrefab("PuzzlePackRestoreItem", BuildRestoreItem);
@@ -37,7 +36,7 @@ public static partial class GameHost
     // A pushed panel: full size, faded in and out (its transition re-enables the menus' input).
     static void StorePanel(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        Stretch(go.AddComponent<RectTransform>());
         go.AddComponent<CanvasGroup>();
         go.AddComponent<PanelTransitionController>();
     }
@@ -47,10 +46,10 @@ public static partial class GameHost
         StorePanel(go);
         StoreController store = go.AddComponent<StoreController>();
         store.padding = 20f;
-        GameObject scroll = UINode(go, "ScrollView");
-        StoreStretch(scroll.GetComponent<RectTransform>());
+        GameObject scroll = Child(go, "ScrollView");
+        Stretch(scroll.GetComponent<RectTransform>());
         store.parentScrollView = scroll.AddComponent<ScrollRect>();
-        store.parentScrollView.content = UINode(UINode(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
+        store.parentScrollView.content = Child(Child(scroll, "Viewport"), "Content").GetComponent<RectTransform>();
     }
 
     // A store front row: a horizontal scroller across the row's width.
@@ -58,7 +57,7 @@ public static partial class GameHost
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1080f, height);
         T row = go.AddComponent<T>();
-        row.ScrollerView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Horizontal);
+        row.ScrollerView = Scroller(Child(go, "Scroller"), EnhancedScroller.ScrollDirectionEnum.Horizontal);
         row.ScrollerView.cellSize = cellSize;
         row.CellPrefab = Resources.Load<EnhancedScrollerCellView>(cellPath);
         return row;
@@ -70,7 +69,7 @@ public static partial class GameHost
         StoreCategoryPuzzlePackCell cell = go.AddComponent<StoreCategoryPuzzlePackCell>();
         cell.SaleBadge = StoreSaleBadge(go);
         cell.TagController = StoreTag(go);
-        cell.SelectButton = StoreButton(go, "Select", cell.PreviewPuzzlePack);
+        cell.SelectButton = ImageButton(go, "Select", cell.PreviewPuzzlePack);
         cell.SelectButton.gameObject.AddComponent<NavigationHelper>().Destination = NavigationHelper.NavigationDestination.PuzzlePackDetails;
     }
 
@@ -78,19 +77,13 @@ public static partial class GameHost
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1000f, 300f);
         StoreMarqueeCell cell = go.AddComponent<StoreMarqueeCell>();
-        cell.MarqueeButton = StoreButton(go, "Marquee", cell.MarqueeClicked);
+        cell.MarqueeButton = ImageButton(go, "Marquee", cell.MarqueeClicked);
         cell.MarqueeButton.gameObject.AddComponent<NavigationHelper>();
     }
 
-    static void BuildStorePackRow(GameObject go)
+    static StoreCategoryPuzzlePackCellContainer BuildStorePackRow(GameObject go)
     {
-        go.AddComponent<RectTransform>();
-        BuildStorePackRowOn(go);
-    }
-
-    static StoreCategoryPuzzlePackCellContainer BuildStorePackRowOn(GameObject go)
-    {
-        go.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 470f);
+        Sized(go, 1080f, 470f);
         go.AddComponent<HorizontalLayoutGroup>();
         go.AddComponent<LayoutElement>();
         return go.AddComponent<StoreCategoryPuzzlePackCellContainer>();
@@ -100,14 +93,11 @@ public static partial class GameHost
     {
         StorePanel(go);
         StoreCategoryController page = go.AddComponent<StoreCategoryController>();
-        page.ScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
+        page.ScrollView = Scroller(Child(go, "Scroller"), EnhancedScroller.ScrollDirectionEnum.Vertical);
         page.containerCellPrefab = Resources.Load<EnhancedScrollerCellView>(StorePackRow);
         page.packItemPrefab = Resources.Load<StoreCategoryPuzzlePackCell>(StorePackCell);
         // The sort button opens the sort popup, then fills it.
-        NavigationHelper sort = UINode(go, "Sort").AddComponent<NavigationHelper>();
-        sort.Destination = NavigationHelper.NavigationDestination.SortOverlay;
-        page.SortButton = sort.gameObject.AddComponent<Button>();
-        page.SortButton.onClick.AddListener(sort.NavigateToDestination);
+        page.SortButton = NavigationButton(Child(go, "Sort"), NavigationHelper.NavigationDestination.SortOverlay);
         page.SortButton.onClick.AddListener(page.ShowSortOverlay);
     }
 
@@ -115,17 +105,17 @@ public static partial class GameHost
     {
         StorePanel(go);
         PackDetailsController details = go.AddComponent<PackDetailsController>();
-        GameObject info = UINode(go, "Info");
+        GameObject info = Child(go, "Info");
         PackDetailsInfoCell cell = details.InfoCell = info.AddComponent<PackDetailsInfoCell>();
         cell.SaleBadge = StoreSaleBadge(info);
-        cell.OldPriceContainer = UINode(info, "OldPrice");
-        UINode(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
-        cell.purchaseButton = StoreButton(info, "Buy", cell.GetPack);
-        cell.freeButton = StoreButton(info, "Free", cell.DownloadFreePack);
-        cell.redownloadButton = StoreButton(info, "Redownload", cell.RedownloadPack);
-        cell.restoreButton = StoreButton(info, "Restore", cell.RedownloadPack);
+        cell.OldPriceContainer = Child(info, "OldPrice");
+        Child(cell.OldPriceContainer, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        cell.purchaseButton = ImageButton(info, "Buy", cell.GetPack);
+        cell.freeButton = ImageButton(info, "Free", cell.DownloadFreePack);
+        cell.redownloadButton = ImageButton(info, "Redownload", cell.RedownloadPack);
+        cell.restoreButton = ImageButton(info, "Restore", cell.RedownloadPack);
         // The pack's puzzle previews: one row of square cells as high as the row.
-        GameObject previews = UINode(go, "Previews");
+        GameObject previews = Child(go, "Previews");
         previews.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, 300f);
         previews.AddComponent<HorizontalLayoutGroup>();
         details.PreviewContainer = previews.AddComponent<PackDetailsPreviewCellContainer>();
@@ -137,16 +127,16 @@ public static partial class GameHost
         go.AddComponent<UIPosTransitionController>();
         PurchaseCompleteOverlayController overlay = go.AddComponent<PurchaseCompleteOverlayController>();
         overlay.UpsellPrefab = Resources.Load<UpsellContainer>(StoreUpsell);
-        overlay.GetMorePacksButton = StoreButton(go, "GetMorePacks", overlay.GetMorePacksButtonPressed);
+        overlay.GetMorePacksButton = ImageButton(go, "GetMorePacks", overlay.GetMorePacksButtonPressed);
         overlay.GetMorePacksNavigationHelper = overlay.GetMorePacksButton.gameObject.AddComponent<NavigationHelper>();
         overlay.GetMorePacksNavigationHelper.Destination = NavigationHelper.NavigationDestination.Store;
-        overlay.ViewPackButton = StoreButton(go, "ViewPack", overlay.ViewPackButtonPressed);
+        overlay.ViewPackButton = ImageButton(go, "ViewPack", overlay.ViewPackButtonPressed);
         overlay.ViewPackNavigationHelper = overlay.ViewPackButton.gameObject.AddComponent<NavigationHelper>();
         overlay.ViewPackNavigationHelper.Destination = NavigationHelper.NavigationDestination.SeeAll;
-        overlay.CloseButton = StoreButton(go, "Close", overlay.CloseButtonPressed);
+        overlay.CloseButton = ImageButton(go, "Close", overlay.CloseButtonPressed);
         overlay.CloseButtonNavigationHelper = overlay.CloseButton.gameObject.AddComponent<NavigationHelper>();
         overlay.CloseButtonNavigationHelper.Destination = NavigationHelper.NavigationDestination.PopOverlay;
-        StoreButton(go, "Share", overlay.SharePurchase);
+        ImageButton(go, "Share", overlay.SharePurchase);
     }
 
     static void BuildStoreUpsell(GameObject go)
@@ -155,16 +145,16 @@ public static partial class GameHost
         go.AddComponent<AspectFitter>().AspectRatio = 2f;
         UpsellContainer upsell = go.AddComponent<UpsellContainer>();
         upsell.ShowTweener = go.AddComponent<UIPosTransitionController>();
-        upsell.PackRow = BuildStorePackRowOn(UINode(go, "PackRow"));
+        upsell.PackRow = BuildStorePackRow(Child(go, "PackRow"));
     }
 
     static void BuildUpgrade(GameObject go)
     {
-        StoreStretch(go.AddComponent<RectTransform>());
+        Stretch(go.AddComponent<RectTransform>());
         UpgradeController upgrade = go.AddComponent<UpgradeController>();
-        StoreButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
+        ImageButton(go, "Buy", go.AddComponent<UpgradeBuyButton>().Press);
         // The bundle's packs, a plus sign between two; the controller hides what the bundle leaves empty.
-        GameObject packs = UINode(go, "Packs");
+        GameObject packs = Child(go, "Packs");
         packs.AddComponent<HorizontalLayoutGroup>();
         upgrade.PuzzlePackCells = new UpgradePackCell[3];
         upgrade.PlusSigns = new GameObject[2];
@@ -172,21 +162,21 @@ public static partial class GameHost
         {
             if (i > 0)
             {
-                upgrade.PlusSigns[i - 1] = UINode(packs, "Plus" + i);
+                upgrade.PlusSigns[i - 1] = Child(packs, "Plus" + i);
                 upgrade.PlusSigns[i - 1].AddComponent<Image>();
             }
-            GameObject cell = UINode(packs, "Pack" + i);
+            GameObject cell = Child(packs, "Pack" + i);
             UpgradePackCell packCell = upgrade.PuzzlePackCells[i] = cell.AddComponent<UpgradePackCell>();
             packCell.FeaturedPack = cell.AddComponent<RawImage>();
-            packCell.PackName = UINode(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
-            packCell.NumPuzzles = UINode(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
+            packCell.PackName = Child(cell, "Name").AddComponent<TMPro.TextMeshProUGUI>();
+            packCell.NumPuzzles = Child(cell, "Count").AddComponent<TMPro.TextMeshProUGUI>();
         }
         // Close (and the back key, through the panel) declines: the upgrade panel's cancel event, then
         // the overlay goes. That panel stays disabled, as the offer's view and click events are
         // UpgradeController's.
         UpgradePanelController panel = go.AddComponent<UpgradePanelController>();
         panel.enabled = false;
-        Button close = StoreButton(go, "Close", panel.UpgradeCancel);
+        Button close = ImageButton(go, "Close", panel.UpgradeCancel);
         NavigationHelper pop = close.gameObject.AddComponent<NavigationHelper>();
         pop.Destination = NavigationHelper.NavigationDestination.PopOverlay;
         close.onClick.AddListener(pop.NavigateToDestination);
@@ -206,29 +196,29 @@ public static partial class GameHost
         StorePanel(go);
         go.AddComponent<PanelController>();
         RestorePacksController restore = go.AddComponent<RestorePacksController>();
-        restore.EnhancedScrollView = StoreScroller(go, EnhancedScroller.ScrollDirectionEnum.Vertical);
+        restore.EnhancedScrollView = Scroller(Child(go, "Scroller"), EnhancedScroller.ScrollDirectionEnum.Vertical);
         // Set from the panel history when the See-All screen is open. Left empty, the stand-in would
         // wire a live See-All screen in; an inactive one never runs.
-        GameObject placeholder = UINode(go, "MyPuzzles");
+        GameObject placeholder = Child(go, "MyPuzzles");
         placeholder.SetActive(false);
         restore.MyPuzzlesController = placeholder.AddComponent<SeeAllController>();
-        StoreButton(go, "ToggleAll", restore.ToggleCheckAll);
-        StoreButton(go, "Restore", restore.RestoreSelectedPacks);
+        ImageButton(go, "ToggleAll", restore.ToggleCheckAll);
+        ImageButton(go, "Restore", restore.RestoreSelectedPacks);
     }
 
     static void BuildRestoreItem(GameObject go)
     {
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(1080f, 108f);
         go.AddComponent<EnhancedScrollerCellView>();
-        StoreButton(go, "Toggle", go.AddComponent<PuzzlePackRestoreItem>().ToggleShouldRestore);
+        ImageButton(go, "Toggle", go.AddComponent<PuzzlePackRestoreItem>().ToggleShouldRestore);
     }
 
     static SaleBadgeController StoreSaleBadge(GameObject parent)
     {
-        GameObject go = UINode(parent, "SaleBadge");
+        GameObject go = Child(parent, "SaleBadge");
         SaleBadgeController badge = go.AddComponent<SaleBadgeController>();
-        badge.TopLabel = UINode(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
-        badge.BottomLabel = UINode(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.TopLabel = Child(go, "Top").AddComponent<TMPro.TextMeshProUGUI>();
+        badge.BottomLabel = Child(go, "Bottom").AddComponent<TMPro.TextMeshProUGUI>();
         badge.DiscountImage = go.AddComponent<Image>();
         return badge;
     }
@@ -236,37 +226,11 @@ public static partial class GameHost
     // The New / Hot / Sale / Free banner of a pack cell, with blank banners.
     static PurchasableItemTagController StoreTag(GameObject parent)
     {
-        GameObject go = UINode(parent, "Tag");
+        GameObject go = Child(parent, "Tag");
         PurchasableItemTagController tag = go.AddComponent<PurchasableItemTagController>();
-        tag.TagImage = UINode(go, "Banner").AddComponent<Image>();
-        tag.TagText = UINode(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        tag.TagImage = Child(go, "Banner").AddComponent<Image>();
+        tag.TagText = Child(go, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         tag.TagBannerNew = tag.TagBannerHot = tag.TagBannerSale = tag.TagBannerFree = BlankSprite();
         return tag;
-    }
-
-    static EnhancedScroller StoreScroller(GameObject parent, EnhancedScroller.ScrollDirectionEnum direction)
-    {
-        GameObject go = UINode(parent, "Scroller");
-        StoreStretch(go.GetComponent<RectTransform>());
-        go.AddComponent<ScrollRect>();
-        EnhancedScroller scroller = go.AddComponent<EnhancedScroller>();
-        scroller.scrollDirection = direction;
-        return scroller;
-    }
-
-    static Button StoreButton(GameObject parent, string name, UnityAction onClick)
-    {
-        GameObject go = UINode(parent, name);
-        go.AddComponent<Image>();
-        Button button = go.AddComponent<Button>();
-        button.onClick.AddListener(onClick);
-        return button;
-    }
-
-    static void StoreStretch(RectTransform rt)
-    {
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.one;
-        rt.sizeDelta = Vector2.zero;
     }
 }
