@@ -35,15 +35,8 @@ public class CustomTests : IDisposable
         MainMenu menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
         menu.SyncData();
         StandIn.Click(menu.CustomPuzzleButton);
-        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CreateYourOwnPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.CreateYourOwnPanel)));
         return JigsawMenuManager.Instance.CurrentMenuObject.GetComponentInChildren<CustomPuzzleConfigurator>();
-    }
-
-    // The panel is the current one and its slide-in has ended (the menu takes taps again).
-    static bool Shown(string panel)
-    {
-        JigsawMenuManager menu = JigsawMenuManager.Instance;
-        return menu.CurrentMenu == panel && menu.GetComponentInParent<CanvasGroup>().interactable;
     }
 
     static GameObject Named(Component root, string name)
@@ -143,10 +136,10 @@ public class CustomTests : IDisposable
         CustomPuzzleConfigurator config = OpenCreateYourOwn(dataPath);
         Assert.True(config.HistoryButton.gameObject.activeSelf);
         StandIn.Click(config.HistoryButton.gameObject);
-        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CustomHistoryPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.CustomHistoryPanel)));
         PuzzleCell cell = JigsawMenuManager.Instance.CurrentMenuObject.GetComponentsInChildren<PuzzleCell>().Single();
         StandIn.Click(cell.SelectButton.gameObject);
-        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CreateYourOwnPanel) && config.isActiveAndEnabled));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.CreateYourOwnPanel) && config.isActiveAndEnabled));
         Assert.True(config.PlayPuzzleButton.interactable);
 
         Texture2D puzzle = (Texture2D)Play(config);
@@ -170,7 +163,7 @@ public class CustomTests : IDisposable
 
         CustomPuzzleConfigurator config = OpenCreateYourOwn(dataPath);
         StandIn.Click(config.HistoryButton.gameObject);
-        Assert.True(GameHost.RunUntil(() => Shown(GameHost.CustomHistoryPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.CustomHistoryPanel)));
         PuzzleCell[] cells = JigsawMenuManager.Instance.CurrentMenuObject.GetComponentsInChildren<PuzzleCell>().OrderBy(c => c.customPuzzlePath).ToArray();
 
         Assert.True(GameHost.RunUntil(() => cells.All(c => c.DownloadImage.texture != null)));

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Jigsaw.UI;
+using UnityEngine;
 
 // What the tests share: fresh folders, a copy of the server stand-in's data to change, and a start of the
 // game as the host makes it (server stand-in on a free port).
@@ -40,5 +42,12 @@ public static class GameFixture
     {
         Start(dataPath, serverData);
         return GameHost.RunUntil(until, maxFrames);
+    }
+
+    /// <summary>The panel is the current one and its transition has ended, so the menus take taps.</summary>
+    public static bool Settled(string panel)
+    {
+        JigsawMenuManager menu = JigsawMenuManager.Instance;
+        return menu.CurrentMenu == panel && menu.GetComponentInParent<CanvasGroup>().interactable;
     }
 }

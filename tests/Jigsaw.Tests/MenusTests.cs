@@ -34,13 +34,6 @@ public class MenusTests
         return Shown<MainMenuFreeCellContainer>().GetComponentsInChildren<PuzzlePackCell>().First(c => c.Pack != null && c.Pack.ID == packId);
     }
 
-    // The panel open, once its transition has ended and it takes taps.
-    static string CurrentPanel()
-    {
-        bool settled = JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable;
-        return settled ? JigsawMenuManager.Instance.CurrentMenu : null;
-    }
-
     [Fact]
     public void TheRowsListThePacksOfTheCatalogue()
     {
@@ -61,7 +54,7 @@ public class MenusTests
         StandIn.Click(FreeTile(1000).SelectButton.gameObject);
         Assert.True(GameHost.RunUntil(() => PuzzlePackManager.Instance.GetOwnedPuzzle(1000).DownloadStatus == PackDownloadStatus.Downloaded_Zipped));
         StandIn.Click(FreeTile(1000).SelectButton.gameObject);
-        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.SelectImagePanel
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SelectImagePanel)
             && Object.FindObjectsOfType<PuzzleCell>().Any(c => c.currentPuzzle != null && c.gameObject.activeInHierarchy)));
 
         PuzzleCell first = Object.FindObjectsOfType<PuzzleCell>().First(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Pack1000-1");
@@ -114,11 +107,11 @@ public class MenusTests
 
         // Back on the menu (from See-All) the in-progress tile shows; it opens the list.
         StandIn.Click(Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
-        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.SeeAllPanel));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SeeAllPanel)));
         StandIn.Click(Shown<SeeAllController>().transform.Find("BackButton").gameObject);
-        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.MainMenuPanel && Shown<PuzzlesInProgressMainMenuCell>() != null));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel) && Shown<PuzzlesInProgressMainMenuCell>() != null));
         StandIn.Click(Shown<PuzzlesInProgressMainMenuCell>().gameObject);
-        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.InProgressPanel && ShownPlayed().Contains("Kitten")));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.InProgressPanel) && ShownPlayed().Contains("Kitten")));
 
         PlayedPuzzlesDisplayController list = Shown<PlayedPuzzlesDisplayController>();
         StandIn.Click(list.transform.Find("ManageButton").gameObject);
@@ -142,7 +135,7 @@ public class MenusTests
     {
         BootToMenu();
         StandIn.Click(Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
-        Assert.True(GameHost.RunUntil(() => CurrentPanel() == GameHost.SeeAllPanel));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SeeAllPanel)));
         SeeAllController seeAll = Shown<SeeAllController>();
         StandIn.Click(seeAll.transform.Find("SortButton").gameObject);
         SortCell zToA = Object.FindObjectsOfType<SortCell>().First(c => c.SortType == (int)PackSortCriteria.ZtoA);

@@ -108,7 +108,7 @@ public class PuzzlePlayTests : IDisposable
 		StandIn.Click(tile.SelectButton.gameObject);
 		// The pack's panel takes taps once its slide-in has ended.
 		PuzzleCell puppy = null;
-		Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable && (puppy = Shown<PuzzleCell>(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Puppy")) != null && puppy.DownloadImage.texture != null));
+		Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SelectImagePanel) && (puppy = Shown<PuzzleCell>(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Puppy")) != null && puppy.DownloadImage.texture != null));
 		StandIn.Click(puppy.SelectButton.gameObject);
 		NewGameOverlayController overlay = null;
 		Assert.True(GameHost.RunUntil(() => (overlay = Shown<NewGameOverlayController>(c => true)) != null));

@@ -17,14 +17,8 @@ public class SettingsTests
     {
         Assert.True(GameFixture.Boot(GameHost.MainMenuOpen, dataPath));
         StandIn.Click(GameObject.Find("SettingsButton"));
-        Assert.True(GameHost.RunUntil(() => Settled(GameHost.SettingsPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SettingsPanel)));
         return JigsawMenuManager.Instance.CurrentMenuObject.gameObject;
-    }
-
-    // The panel is open and its transition has ended, so the menus take taps.
-    static bool Settled(string panel)
-    {
-        return JigsawMenuManager.Instance.CurrentMenu == panel && JigsawMenuManager.Instance.GetComponentInParent<CanvasGroup>().interactable;
     }
 
     static GameObject Row(GameObject settings, JigsawSettingsButtonController.SettingsButton type)
@@ -59,15 +53,15 @@ public class SettingsTests
         StandIn.SetKey(KeyCode.Escape, true);
         StandIn.RunFrames(1);
         StandIn.SetKey(KeyCode.Escape, false);
-        Assert.True(GameHost.RunUntil(() => Settled(GameHost.MainMenuPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel)));
 
         StandIn.Click(GameObject.Find("SettingsButton"));
-        Assert.True(GameHost.RunUntil(() => Settled(GameHost.SettingsPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SettingsPanel)));
         StandIn.Click(JigsawMenuManager.Instance.CurrentMenuObject.transform.Find("BackButton").gameObject);
-        Assert.True(GameHost.RunUntil(() => Settled(GameHost.MainMenuPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel)));
 
         StandIn.Click(GameObject.Find("SettingsButton"));
-        Assert.True(GameHost.RunUntil(() => Settled(GameHost.SettingsPanel)));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SettingsPanel)));
     }
 
     [Fact]
@@ -75,7 +69,7 @@ public class SettingsTests
     {
         GameObject settings = OpenSettings();
         StandIn.Click(Row(settings, JigsawSettingsButtonController.SettingsButton.Backgrounds));
-        Assert.True(GameHost.RunUntil(() => Settled("Panel_SELECT_BACKGROUND") && Object.FindObjectsOfType<BackgroundCell>().Length == 4));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled("Panel_SELECT_BACKGROUND") && Object.FindObjectsOfType<BackgroundCell>().Length == 4));
         BackgroundCell[] cells = Object.FindObjectsOfType<BackgroundCell>();
         DataVar<int> index = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.BACKGROUND_INDEX);
 
