@@ -1,19 +1,10 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using IXTADOR.Core.Data;
 using UnityEngine;
 using Xunit;
 
 public class FoundationsTests
 {
-	static string NewFolder()
-	{
-		string folder = Path.Combine(Path.GetTempPath(), "jigsaw-foundations-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		return folder;
-	}
-
 	static void Run(string dataFolder)
 	{
 		GameHost.Reset(dataFolder);
@@ -22,7 +13,7 @@ public class FoundationsTests
 	[Fact]
 	public void SettingsAndProgressSavedInOneRunAreReadInTheNext()
 	{
-		string install = NewFolder();
+		string install = GameFixture.NewFolder("foundations");
 		Run(install);
 		UIToggleDataVarBool soundRow = new GameObject("Sound").AddComponent<UIToggleDataVarBool>();
 		soundRow.refId = "SOUND";
@@ -30,7 +21,7 @@ public class FoundationsTests
 		DataManager.Instance.gameGlobals.GetString(GameGlobalsStrings.LAST_PLAYED_PUZZLE_NAME).Value = "Pack5-2";
 		DataManager.Instance.Save();
 
-		Run(NewFolder());
+		Run(GameFixture.NewFolder("foundations"));
 		Assert.True(DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SOUND).Value);
 		Assert.Equal("", DataManager.Instance.gameGlobals.GetString(GameGlobalsStrings.LAST_PLAYED_PUZZLE_NAME).Value);
 
@@ -40,19 +31,13 @@ public class FoundationsTests
 		Assert.Same(DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.SOUND), DataManager.Instance.gameGlobals.GetBool(new DVarId("SOUND"), false));
 	}
 
-	class Recorder : IAnalyticsProvider
-	{
-		public List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
-		public void SendEvent(AnalyticsEvent e) { Events.Add(e); }
-	}
-
 	[Fact]
 	public void AnEventReachesEveryRegisteredProvider()
 	{
-		Run(NewFolder());
+		Run(GameFixture.NewFolder("foundations"));
 		AnalyticsManager.RegisterAnalyticProvider(new GameObject("Flurry").AddComponent<FlurryAnalyticsProvider>());
-		Recorder first = new Recorder();
-		Recorder second = new Recorder();
+		GameFixture.Recorder first = new GameFixture.Recorder();
+		GameFixture.Recorder second = new GameFixture.Recorder();
 		AnalyticsManager.RegisterAnalyticProvider(first);
 		AnalyticsManager.RegisterAnalyticProvider(second);
 

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Jigsaw.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
 
 // What the tests share: fresh folders, a copy of the server stand-in's data to change, and a start of the
 // game as the host makes it (server stand-in on a free port).
@@ -49,5 +53,57 @@ public static class GameFixture
     {
         JigsawMenuManager menu = JigsawMenuManager.Instance;
         return menu.CurrentMenu == panel && menu.GetComponentInParent<CanvasGroup>().interactable;
+    }
+
+    /// <summary>The first active T (that matches, if match is given), or null.</summary>
+    public static T Shown<T>(Func<T, bool> match = null) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && (match == null || match(c)));
+    }
+
+    /// <summary>The back key held for one frame and let go.</summary>
+    public static void PressBack()
+    {
+        StandIn.SetKey(KeyCode.Escape, true);
+        StandIn.RunFrames(1);
+        StandIn.SetKey(KeyCode.Escape, false);
+    }
+
+    /// <summary>
+    /// The sample pack's first puzzle chosen as a new puzzle, for the puzzle scene to start. The sample
+    /// pack's pictures come with the app, in its streaming assets.
+    /// </summary>
+    public static void ChooseSamplePuzzle()
+    {
+        PuzzlePack pack = UnitySingleton<PuzzlePackManager>.Instance.GetEmbeddedPuzzlePacks()[JigsawConstants.SpecialPackNames.SAMPLE_PACK];
+        Puzzle puzzle = pack.Puzzles[0];
+        CurrentPuzzleData.SetCurrentPack(null, pack, false);
+        CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
+        CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();
+    }
+
+    /// <summary>
+    /// Once the new-game overlay shows and has run a few frames: choose (if given) makes the player's
+    /// choices on it, then Play; runs until the puzzle scene has its puzzle.
+    /// </summary>
+    public static void PlayFromNewGameOverlay(Action<NewGameOverlayController> choose = null)
+    {
+        Assert.True(GameHost.RunUntil(() => Shown<NewGameOverlayController>() != null));
+        GameHost.RunUntil(() => false, 5);
+        NewGameOverlayController overlay = Shown<NewGameOverlayController>();
+        if (choose != null)
+        {
+            choose(overlay);
+        }
+        StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+        Assert.True(GameHost.RunUntil(() => SceneManager.GetActiveScene().name == JigsawConstants.Scenes.PUZZLE
+            && CurrentPuzzleData.CurrentPuzzle != null));
+    }
+
+    /// <summary>An analytics provider that keeps the events sent to it.</summary>
+    public class Recorder : IAnalyticsProvider
+    {
+        public List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
+        public void SendEvent(AnalyticsEvent e) { Events.Add(e); }
     }
 }

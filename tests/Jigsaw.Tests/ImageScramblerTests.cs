@@ -7,8 +7,7 @@ public class ImageScramblerTests
 {
 	static string NewFolder()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "jigsaw-scrambler-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
+		string folder = GameFixture.NewFolder("scrambler");
 		StandIn.Reset(folder, Path.Combine(AppContext.BaseDirectory, "Resources"));
 		return folder;
 	}

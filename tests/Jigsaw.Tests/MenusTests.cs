@@ -4,7 +4,6 @@ using System.Linq;
 using IXTADOR.Core.Data;
 using Jigsaw.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class MenusTests
@@ -16,22 +15,17 @@ public class MenusTests
         GameHost.RunUntil(() => false, 10);
     }
 
-    static T Shown<T>() where T : Component
-    {
-        return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-    }
-
     // The packs the row's visible tiles show, in order.
     static List<string> RowPacks<T>() where T : PackCellScrollContainer
     {
-        return Shown<T>().GetComponentsInChildren<PuzzlePackCell>()
+        return GameFixture.Shown<T>().GetComponentsInChildren<PuzzlePackCell>()
             .OrderBy(c => c.dataIndex)
             .Select(c => c.Pack != null ? c.Pack.Name : c.CellType.ToString()).ToList();
     }
 
     static PuzzlePackCell FreeTile(int packId)
     {
-        return Shown<MainMenuFreeCellContainer>().GetComponentsInChildren<PuzzlePackCell>().First(c => c.Pack != null && c.Pack.ID == packId);
+        return GameFixture.Shown<MainMenuFreeCellContainer>().GetComponentsInChildren<PuzzlePackCell>().First(c => c.Pack != null && c.Pack.ID == packId);
     }
 
     [Fact]
@@ -43,7 +37,7 @@ public class MenusTests
         List<string> recommended = RowPacks<MainMenuRecommendedContainer>();
         Assert.Equal(new[] { "Starter Landscapes", "Starter Animals" }, free.Take(2));
         Assert.Equal(new[] { "CreateYourOwn", "Lighthouses", "Old Cities", "Upgrade" }, recommended);
-        Assert.Null(Shown<MainMenuMyPuzzlesCellContainer>());
+        Assert.Null(GameFixture.Shown<MainMenuMyPuzzlesCellContainer>());
     }
 
     [Fact]
@@ -59,15 +53,12 @@ public class MenusTests
 
         PuzzleCell first = Object.FindObjectsOfType<PuzzleCell>().First(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Pack1000-1");
         StandIn.Click(first.SelectButton.gameObject);
-        Assert.True(GameHost.RunUntil(() => Shown<NewGameOverlayController>() != null));
-        GameHost.RunUntil(() => false, 5);
-        NewGameOverlayController overlay = Shown<NewGameOverlayController>();
-        StandIn.Click(overlay.RightArrowButton.gameObject);
-        overlay.PuzzleSizeSlider.GetComponent<UnityEngine.UI.Slider>().value = 6f;
-        StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+        GameFixture.PlayFromNewGameOverlay(overlay =>
+        {
+            StandIn.Click(overlay.RightArrowButton.gameObject);
+            overlay.PuzzleSizeSlider.GetComponent<UnityEngine.UI.Slider>().value = 6f;
+        });
 
-        Assert.True(GameHost.RunUntil(() => SceneManager.GetActiveScene().name == JigsawConstants.Scenes.PUZZLE
-            && CurrentPuzzleData.CurrentPuzzle != null));
         Assert.Equal("Pack1000-2", CurrentPuzzleData.CurrentPuzzle.PuzzleID);
         Assert.Equal(36, PuzzleController.Instance.NumberOfPieces);
     }
@@ -76,19 +67,16 @@ public class MenusTests
     public void TheDailyPuzzlePlayedFromItsTileStartsWithTheChosenCountAndRotation()
     {
         BootToMenu();
-        DailyFreePuzzleCell tile = Shown<DailyFreePuzzleCell>();
+        DailyFreePuzzleCell tile = GameFixture.Shown<DailyFreePuzzleCell>();
         Assert.True(GameHost.RunUntil(() => !tile.LoadingIndicator.activeSelf && !tile.NoNetwork.activeSelf));
         string daily = PuzzlePackManager.Instance.GetDailyFreePuzzle().DailyName();
         StandIn.Click(tile.gameObject);
-        Assert.True(GameHost.RunUntil(() => Shown<NewGameOverlayController>() != null));
-        GameHost.RunUntil(() => false, 5);
-        NewGameOverlayController overlay = Shown<NewGameOverlayController>();
-        StandIn.Click(overlay.RotateButton.gameObject);
-        overlay.PuzzleSizeSlider.GetComponent<UnityEngine.UI.Slider>().value = 5f;
-        StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+        GameFixture.PlayFromNewGameOverlay(overlay =>
+        {
+            StandIn.Click(overlay.RotateButton.gameObject);
+            overlay.PuzzleSizeSlider.GetComponent<UnityEngine.UI.Slider>().value = 5f;
+        });
 
-        Assert.True(GameHost.RunUntil(() => SceneManager.GetActiveScene().name == JigsawConstants.Scenes.PUZZLE
-            && CurrentPuzzleData.CurrentPuzzle != null));
         Assert.Equal(daily, CurrentPuzzleData.CurrentPuzzle.PuzzleID);
         Assert.Equal(25, PuzzleController.Instance.NumberOfPieces);
         Assert.True(CurrentPuzzleData.CurrentPuzzle.CanRotatePieces);
@@ -106,14 +94,14 @@ public class MenusTests
         Assert.True(File.Exists(saved));
 
         // Back on the menu (from See-All) the in-progress tile shows; it opens the list.
-        StandIn.Click(Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
+        StandIn.Click(GameFixture.Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
         Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SeeAllPanel)));
-        StandIn.Click(Shown<SeeAllController>().transform.Find("BackButton").gameObject);
-        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel) && Shown<PuzzlesInProgressMainMenuCell>() != null));
-        StandIn.Click(Shown<PuzzlesInProgressMainMenuCell>().gameObject);
+        StandIn.Click(GameFixture.Shown<SeeAllController>().transform.Find("BackButton").gameObject);
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel) && GameFixture.Shown<PuzzlesInProgressMainMenuCell>() != null));
+        StandIn.Click(GameFixture.Shown<PuzzlesInProgressMainMenuCell>().gameObject);
         Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.InProgressPanel) && ShownPlayed().Contains("Kitten")));
 
-        PlayedPuzzlesDisplayController list = Shown<PlayedPuzzlesDisplayController>();
+        PlayedPuzzlesDisplayController list = GameFixture.Shown<PlayedPuzzlesDisplayController>();
         StandIn.Click(list.transform.Find("ManageButton").gameObject);
         PlayedPuzzleCell cell = Object.FindObjectsOfType<PlayedPuzzleCell>().First(c => c.gameObject.activeInHierarchy && c.PuzzleData.PuzzleID == "Kitten");
         StandIn.Click(cell.DeleteButton.gameObject);
@@ -134,9 +122,9 @@ public class MenusTests
     public void ASortPickedInSeeAllReordersThePacksAndIsKept()
     {
         BootToMenu();
-        StandIn.Click(Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
+        StandIn.Click(GameFixture.Shown<MainMenuFreeCellContainer>().transform.Find("SeeAllButton").gameObject);
         Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SeeAllPanel)));
-        SeeAllController seeAll = Shown<SeeAllController>();
+        SeeAllController seeAll = GameFixture.Shown<SeeAllController>();
         StandIn.Click(seeAll.transform.Find("SortButton").gameObject);
         SortCell zToA = Object.FindObjectsOfType<SortCell>().First(c => c.SortType == (int)PackSortCriteria.ZtoA);
         StandIn.Click(zToA.gameObject);
@@ -148,7 +136,7 @@ public class MenusTests
             .Select(c => c.Pack.DisplayName).ToList();
         Assert.True(shown.Count >= 2);
         Assert.Equal(shown.OrderByDescending(n => n, System.StringComparer.OrdinalIgnoreCase), shown);
-        Assert.Null(Shown<SortPackController>());
+        Assert.Null(GameFixture.Shown<SortPackController>());
         Assert.Equal((int)PackSortCriteria.ZtoA, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PACK_SORT_CRITERIA_MYPACKS).Value);
     }
 }

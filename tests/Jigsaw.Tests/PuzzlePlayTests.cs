@@ -32,12 +32,11 @@ public class PuzzlePlayTests : IDisposable
 
 	// The game started as the host does and run to the main menu, with the table settings the
 	// test plays with.
-	static PuzzlePack OpenMenus(int pieces)
+	static void OpenMenus(int pieces)
 	{
 		Assert.True(GameFixture.Boot(GameHost.MainMenuOpen));
 		DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PUZZLE_SIZE).Value = pieces;
 		DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.ROTATE_PIECES).Value = false;
-		return UnitySingleton<PuzzlePackManager>.Instance.GetEmbeddedPuzzlePacks()[JigsawConstants.SpecialPackNames.SAMPLE_PACK];
 	}
 
 	// Loads the puzzle scene and runs until the board is laid out and the clock runs.
@@ -51,12 +50,8 @@ public class PuzzlePlayTests : IDisposable
 
 	static void StartNewPuzzle(int pieces)
 	{
-		PuzzlePack pack = OpenMenus(pieces);
-		Puzzle puzzle = pack.Puzzles[0];
-		// The sample pack's pictures come with the app, in its streaming assets.
-		CurrentPuzzleData.SetCurrentPack(null, pack, false);
-		CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
-		CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();
+		OpenMenus(pieces);
+		GameFixture.ChooseSamplePuzzle();
 		PlayScene();
 	}
 
@@ -91,11 +86,6 @@ public class PuzzlePlayTests : IDisposable
 		return Groups().Where(g => !g.IsLocked()).OrderByDescending(g => g.piecesInGroup[0].GetComponent<MeshRenderer>().sortingOrder).First();
 	}
 
-	static T Shown<T>(Func<T, bool> match) where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && match(c));
-	}
-
 	// A free pack the app carries, from its tile on the main menu to the table; its pictures are
 	// the app's streaming assets.
 	[Fact]
@@ -103,17 +93,14 @@ public class PuzzlePlayTests : IDisposable
 	{
 		OpenMenus(16);
 		PuzzlePackCell tile = null;
-		Assert.True(GameHost.RunUntil(() => (tile = Shown<PuzzlePackCell>(c => c.Pack != null && c.Pack.Name == JigsawConstants.SpecialPackNames.FREE_ANIMAL)) != null && tile.DownloadImage.texture != null));
+		Assert.True(GameHost.RunUntil(() => (tile = GameFixture.Shown<PuzzlePackCell>(c => c.Pack != null && c.Pack.Name == JigsawConstants.SpecialPackNames.FREE_ANIMAL)) != null && tile.DownloadImage.texture != null));
 
 		StandIn.Click(tile.SelectButton.gameObject);
 		// The pack's panel takes taps once its slide-in has ended.
 		PuzzleCell puppy = null;
-		Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SelectImagePanel) && (puppy = Shown<PuzzleCell>(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Puppy")) != null && puppy.DownloadImage.texture != null));
+		Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.SelectImagePanel) && (puppy = GameFixture.Shown<PuzzleCell>(c => c.currentPuzzle != null && c.currentPuzzle.Name == "Puppy")) != null && puppy.DownloadImage.texture != null));
 		StandIn.Click(puppy.SelectButton.gameObject);
-		NewGameOverlayController overlay = null;
-		Assert.True(GameHost.RunUntil(() => (overlay = Shown<NewGameOverlayController>(c => true)) != null));
-		StandIn.RunFrames(5);
-		StandIn.Click(overlay.transform.Find("PlayButton").gameObject);
+		GameFixture.PlayFromNewGameOverlay();
 
 		Assert.True(GameHost.RunUntil(() => Controller != null && Groups().Count == 16));
 		Assert.Equal("Puppy", CurrentPuzzleData.CurrentPuzzle.PuzzleID);
@@ -223,9 +210,7 @@ public class PuzzlePlayTests : IDisposable
 		float time = Controller.Timer.GetTimeElapsed();
 
 		// Back leaves through the exit dialog; the scene change saves the board.
-		StandIn.SetKey(KeyCode.Escape, true);
-		StandIn.RunFrames(1);
-		StandIn.SetKey(KeyCode.Escape, false);
+		GameFixture.PressBack();
 		YesNoDialogController exit = UnityEngine.Object.FindObjectOfType<YesNoDialogController>();
 		StandIn.Click(exit.transform.Find("Confirm").gameObject);
 		Assert.True(GameHost.RunUntil(() => Controller == null));

@@ -50,9 +50,7 @@ public class SettingsTests
     public void LeavingSettings_TheMainMenuAnswersAgain()
     {
         OpenSettings();
-        StandIn.SetKey(KeyCode.Escape, true);
-        StandIn.RunFrames(1);
-        StandIn.SetKey(KeyCode.Escape, false);
+        GameFixture.PressBack();
         Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel)));
 
         StandIn.Click(GameObject.Find("SettingsButton"));
@@ -85,11 +83,7 @@ public class SettingsTests
         Assert.True(second.checkmark.gameObject.activeSelf);
 
         Texture chosen = Resources.Load<GameObject>("PuzzleBackground").GetComponent<BackgroundDataManager>().ImageBackgrounds[1];
-        PuzzlePack pack = UnitySingleton<PuzzlePackManager>.Instance.GetEmbeddedPuzzlePacks()[JigsawConstants.SpecialPackNames.SAMPLE_PACK];
-        Puzzle puzzle = pack.Puzzles[0];
-        CurrentPuzzleData.SetCurrentPack(null, pack, false);
-        CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
-        CurrentPuzzleData.NewPuzzleNameID = puzzle.FullImagePath();
+        GameFixture.ChooseSamplePuzzle();
         SceneManager.LoadScene(JigsawConstants.Scenes.PUZZLE);
         Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<PuzzleBackground>() != null));
         StandIn.RunFrames(2);

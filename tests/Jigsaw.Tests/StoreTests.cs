@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Jigsaw.UI;
 using Prime31;
@@ -245,17 +244,11 @@ public class StoreTests : System.IDisposable
         Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
     }
 
-    class Recorder : IAnalyticsProvider
-    {
-        public List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
-        public void SendEvent(AnalyticsEvent e) { Events.Add(e); }
-    }
-
     [Fact]
     public void TheUpgradeOffer_DeclinedWithCloseAndBack_ThenBoughtFromTheMenuButton()
     {
         BootToMenu(true);
-        Recorder events = new Recorder();
+        GameFixture.Recorder events = new GameFixture.Recorder();
         AnalyticsManager.RegisterAnalyticProvider(events);
         GameObject upgradeButton = Object.FindObjectOfType<MainMenu>().UpgradeButton;
 
@@ -274,9 +267,7 @@ public class StoreTests : System.IDisposable
         // Declined again with the back key: the offer closes, the menu stays.
         Tap(upgradeButton);
         Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
-        StandIn.SetKey(KeyCode.Escape, true);
-        StandIn.RunFrames(1);
-        StandIn.SetKey(KeyCode.Escape, false);
+        GameFixture.PressBack();
         Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentOverlay == string.Empty && GameHost.MainMenuOpen()));
         Assert.Equal(2, events.Events.OfType<PurchaseUpgradeCancelEvent>().Count());
 
