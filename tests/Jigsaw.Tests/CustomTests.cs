@@ -11,16 +11,8 @@ using Xunit;
 
 // Custom puzzles from the start: the create-your-own screen opened from the main menu, a photo from
 // the camera, the album or the history, played.
-public class CustomTests : IDisposable
+public class CustomTests
 {
-    // The run quits as the app does, so the next start boots cleanly, and the server stand-in stops.
-    public void Dispose()
-    {
-        Application.Quit();
-        StandIn.RunFrames(1);
-        GameHost.Server.Dispose();
-    }
-
     static string History(string file = "")
     {
         return Path.Combine(Application.persistentDataPath, JigsawConstants.ResourceFiles.DIR_CUSTOM_HISTORY, file);

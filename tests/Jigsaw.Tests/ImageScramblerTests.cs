@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -8,7 +7,7 @@ public class ImageScramblerTests
 	static string NewFolder()
 	{
 		string folder = GameFixture.NewFolder("scrambler");
-		StandIn.Reset(folder, Path.Combine(AppContext.BaseDirectory, "Resources"));
+		GameHost.Reset(folder);
 		return folder;
 	}
 

@@ -1,18 +1,10 @@
-using System;
 using System.IO;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-public class PacksTests : IDisposable
+public class PacksTests
 {
-    // The player leaves the game after each test, so the next start begins clean.
-    public void Dispose()
-    {
-        Application.Quit();
-        StandIn.RunFrames(1);
-    }
-
     // Starts the game as the host does and waits until the pack list has come from the server.
     static void Boot(string serverData = null)
     {

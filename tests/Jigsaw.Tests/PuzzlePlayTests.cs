@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,14 +9,8 @@ using Xunit;
 
 // A player's moves on the puzzle table, made with the stand-in's finger on a 9- and a 16-piece
 // puzzle started from the sample pack.
-public class PuzzlePlayTests : IDisposable
+public class PuzzlePlayTests
 {
-	// A test run does not finish while the server stand-in of the last start is still listening.
-	public void Dispose()
-	{
-		GameHost.Server.Dispose();
-	}
-
 	static PuzzleController Controller { get { return PuzzleController.Instance; } }
 
 	static List<PuzzleGroup> Groups()

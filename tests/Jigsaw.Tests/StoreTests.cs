@@ -5,15 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class StoreTests : System.IDisposable
+public class StoreTests
 {
-    // Quits the run, as leaving the app does, so the next test's start finds nothing of it.
-    public void Dispose()
-    {
-        Application.Quit();
-        StandIn.RunFrames(1);
-    }
-
     const string Pack20Sku = "com.cyvovel.jigsawpuzzle.iap.pack_20";
 
     // Starts the game and runs it until the main menu is open and billing's first inventory query
