@@ -126,23 +126,16 @@ public class StoreTests
     }
 
     [Fact]
-    public void ClaimingAFreePack_OwnsItDownloadsItAndShowsThePurchaseComplete()
+    public void ClaimingAFreePack_OwnsItDownloadsIt_ThePurchaseCompleteShowsMorePacksAndViewPackOpensTheFreePuzzles()
     {
         BootToMenu(false);
 
         ClaimPack10();
 
-        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(10));
-        Assert.Equal("You can find it under 'Free Puzzles'.", PurchaseCompleteOverlayController.Instance.PackLocationText.text);
-        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack10.zip"))));
-    }
-
-    [Fact]
-    public void ThePurchaseComplete_ShowsMorePacksThenViewPackOpensTheFreePuzzles()
-    {
-        BootToMenu(false);
-        ClaimPack10();
         PurchaseCompleteOverlayController overlay = PurchaseCompleteOverlayController.Instance;
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(10));
+        Assert.Equal("You can find it under 'Free Puzzles'.", overlay.PackLocationText.text);
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack10.zip"))));
 
         Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<UpsellContainer>() != null));
         Assert.Equal(new[] { 20, 21 }, Object.FindObjectOfType<UpsellContainer>().GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Select(c => c.Pack.ID).OrderBy(id => id));
