@@ -211,29 +211,10 @@ public class StoreTests
     }
 
     [Fact]
-    public void BuyingPremium_UnlocksPremiumAndTurnsAdsOff()
+    public void TheUpgradeOffer_DeclinedWithCloseAndBack_ThenBoughtFromTheMenuButton_UnlocksPremiumAndTurnsAdsOff()
     {
         BootToMenu(true);
         Assert.False(StoreManager.IsPremiumUnlocked());
-        GameObject upgrade = JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE");
-        GameHost.RunUntil(() => false, 2);
-
-        int callsBefore = PluginStandIn.Calls.Count;
-
-        Tap(upgrade.transform.Find("Buy").gameObject);
-
-        Assert.True(GameHost.RunUntil(StoreManager.IsPremiumUnlocked));
-        // The banner goes; closing the upgrade overlay asks for it again, and with premium it stays away.
-        Assert.Contains(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.destroyBanner"));
-        Assert.DoesNotContain(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.createBanner") || c.StartsWith("MoPub.showBanner"));
-        Assert.False(AdManager.Instance.adBannerBackground.activeSelf);
-        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
-    }
-
-    [Fact]
-    public void TheUpgradeOffer_DeclinedWithCloseAndBack_ThenBoughtFromTheMenuButton()
-    {
-        BootToMenu(true);
         GameFixture.Recorder events = new GameFixture.Recorder();
         AnalyticsManager.RegisterAnalyticProvider(events);
         GameObject upgradeButton = Object.FindObjectOfType<MainMenu>().UpgradeButton;
@@ -259,9 +240,16 @@ public class StoreTests
 
         Tap(upgradeButton);
         Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+        GameHost.RunUntil(() => false, 2);
+        int callsBefore = PluginStandIn.Calls.Count;
         Tap(Object.FindObjectOfType<UpgradeController>().transform.Find("Buy").gameObject);
 
         Assert.True(GameHost.RunUntil(StoreManager.IsPremiumUnlocked));
+        // The banner goes; closing the upgrade overlay asks for it again, and with premium it stays away.
+        Assert.Contains(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.destroyBanner"));
+        Assert.DoesNotContain(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.createBanner") || c.StartsWith("MoPub.showBanner"));
+        Assert.False(AdManager.Instance.adBannerBackground.activeSelf);
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
         Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/api/iap.php?") && r.Contains("iap=com.cyvovel.jigsawpuzzle.iap.bundle_9.group_4&"))));
         Assert.True(GameHost.RunUntil(() => !upgradeButton.activeSelf));
     }
