@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -7,9 +6,8 @@ public class ImageScramblerTests
 {
 	static string NewFolder()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "jigsaw-scrambler-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		StandIn.Reset(folder, Path.Combine(AppContext.BaseDirectory, "Resources"));
+		string folder = GameFixture.NewFolder("scrambler");
+		GameHost.Reset(folder);
 		return folder;
 	}
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Jigsaw.UI;
 using Prime31;
@@ -6,15 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class StoreTests : System.IDisposable
+public class StoreTests
 {
-    // Quits the run, as leaving the app does, so the next test's start finds nothing of it.
-    public void Dispose()
-    {
-        Application.Quit();
-        StandIn.RunFrames(1);
-    }
-
     const string Pack20Sku = "com.cyvovel.jigsawpuzzle.iap.pack_20";
 
     // Starts the game and runs it until the main menu is open and billing's first inventory query
@@ -134,23 +126,16 @@ public class StoreTests : System.IDisposable
     }
 
     [Fact]
-    public void ClaimingAFreePack_OwnsItDownloadsItAndShowsThePurchaseComplete()
+    public void ClaimingAFreePack_OwnsItDownloadsIt_ThePurchaseCompleteShowsMorePacksAndViewPackOpensTheFreePuzzles()
     {
         BootToMenu(false);
 
         ClaimPack10();
 
-        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(10));
-        Assert.Equal("You can find it under 'Free Puzzles'.", PurchaseCompleteOverlayController.Instance.PackLocationText.text);
-        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack10.zip"))));
-    }
-
-    [Fact]
-    public void ThePurchaseComplete_ShowsMorePacksThenViewPackOpensTheFreePuzzles()
-    {
-        BootToMenu(false);
-        ClaimPack10();
         PurchaseCompleteOverlayController overlay = PurchaseCompleteOverlayController.Instance;
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(10));
+        Assert.Equal("You can find it under 'Free Puzzles'.", overlay.PackLocationText.text);
+        Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack10.zip"))));
 
         Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<UpsellContainer>() != null));
         Assert.Equal(new[] { 20, 21 }, Object.FindObjectOfType<UpsellContainer>().GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Select(c => c.Pack.ID).OrderBy(id => id));
@@ -226,36 +211,11 @@ public class StoreTests : System.IDisposable
     }
 
     [Fact]
-    public void BuyingPremium_UnlocksPremiumAndTurnsAdsOff()
+    public void TheUpgradeOffer_DeclinedWithCloseAndBack_ThenBoughtFromTheMenuButton_UnlocksPremiumAndTurnsAdsOff()
     {
         BootToMenu(true);
         Assert.False(StoreManager.IsPremiumUnlocked());
-        GameObject upgrade = JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE");
-        GameHost.RunUntil(() => false, 2);
-
-        int callsBefore = PluginStandIn.Calls.Count;
-
-        Tap(upgrade.transform.Find("Buy").gameObject);
-
-        Assert.True(GameHost.RunUntil(StoreManager.IsPremiumUnlocked));
-        // The banner goes; closing the upgrade overlay asks for it again, and with premium it stays away.
-        Assert.Contains(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.destroyBanner"));
-        Assert.DoesNotContain(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.createBanner") || c.StartsWith("MoPub.showBanner"));
-        Assert.False(AdManager.Instance.adBannerBackground.activeSelf);
-        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
-    }
-
-    class Recorder : IAnalyticsProvider
-    {
-        public List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
-        public void SendEvent(AnalyticsEvent e) { Events.Add(e); }
-    }
-
-    [Fact]
-    public void TheUpgradeOffer_DeclinedWithCloseAndBack_ThenBoughtFromTheMenuButton()
-    {
-        BootToMenu(true);
-        Recorder events = new Recorder();
+        GameFixture.Recorder events = new GameFixture.Recorder();
         AnalyticsManager.RegisterAnalyticProvider(events);
         GameObject upgradeButton = Object.FindObjectOfType<MainMenu>().UpgradeButton;
 
@@ -274,17 +234,22 @@ public class StoreTests : System.IDisposable
         // Declined again with the back key: the offer closes, the menu stays.
         Tap(upgradeButton);
         Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
-        StandIn.SetKey(KeyCode.Escape, true);
-        StandIn.RunFrames(1);
-        StandIn.SetKey(KeyCode.Escape, false);
+        GameFixture.PressBack();
         Assert.True(GameHost.RunUntil(() => JigsawMenuManager.Instance.CurrentOverlay == string.Empty && GameHost.MainMenuOpen()));
         Assert.Equal(2, events.Events.OfType<PurchaseUpgradeCancelEvent>().Count());
 
         Tap(upgradeButton);
         Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+        GameHost.RunUntil(() => false, 2);
+        int callsBefore = PluginStandIn.Calls.Count;
         Tap(Object.FindObjectOfType<UpgradeController>().transform.Find("Buy").gameObject);
 
         Assert.True(GameHost.RunUntil(StoreManager.IsPremiumUnlocked));
+        // The banner goes; closing the upgrade overlay asks for it again, and with premium it stays away.
+        Assert.Contains(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.destroyBanner"));
+        Assert.DoesNotContain(PluginStandIn.Calls.Skip(callsBefore), c => c.StartsWith("MoPub.createBanner") || c.StartsWith("MoPub.showBanner"));
+        Assert.False(AdManager.Instance.adBannerBackground.activeSelf);
+        Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
         Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/api/iap.php?") && r.Contains("iap=com.cyvovel.jigsawpuzzle.iap.bundle_9.group_4&"))));
         Assert.True(GameHost.RunUntil(() => !upgradeButton.activeSelf));
     }
