@@ -58,7 +58,7 @@ public class Puzzle
 
 	public string GetPuzzleFullSizeName(string basePath)
 	{
-		return PackFolder(basePath) + JigsawConstants.ResourceFiles.DIR_FULLIMAGES + "/" + Name + ".jpg";
+		return basePath + "/" + JigsawConstants.ResourceFiles.DIR_PUZZLE_PACKS + "/" + PuzzlePackId + "/" + JigsawConstants.ResourceFiles.DIR_FULLIMAGES + "/" + Name + ".jpg";
 	}
 
 	public virtual string FullImagePath()
@@ -68,12 +68,12 @@ public class Puzzle
 
 	public virtual string PreviewImagePath()
 	{
-		return PackFolder(Application.persistentDataPath) + JigsawConstants.ResourceFiles.DIR_PREVIEWS + "/Preview-" + Name + ".jpg";
+		return PuzzlePack.PuzzlePackLocalDataPath(PuzzlePackId) + JigsawConstants.ResourceFiles.DIR_PREVIEWS + "/Preview-" + Name + ".jpg";
 	}
 
 	public virtual string ThumbImagePath()
 	{
-		return PackFolder(Application.persistentDataPath) + JigsawConstants.ResourceFiles.DIR_THUMBNAILIMAGES + "/Thumb-" + Name + ".jpg";
+		return PuzzlePack.PuzzlePackThumbLocalDataPath(PuzzlePackId) + "Thumb-" + Name + ".jpg";
 	}
 
 	/// <summary>
@@ -83,10 +83,5 @@ public class Puzzle
 	{
 		Texture2D full = ImageScrambler.CreateTextureFromFile(FullImagePath());
 		return null == full ? null : Tools.ResizeTexture(full, 500, 500);
-	}
-
-	string PackFolder(string basePath)
-	{
-		return basePath + "/" + JigsawConstants.ResourceFiles.DIR_PUZZLE_PACKS + "/" + PuzzlePackId + "/";
 	}
 }
