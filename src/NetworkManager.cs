@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using Pridedex.Logging;
 
 /// <summary>
@@ -20,7 +19,7 @@ public class NetworkManager : UnitySingleton<NetworkManager>
 
     public bool IsInternetAvailable()
     {
-        return Application.internetReachability != NetworkReachability.NotReachable;
+        return Pridedex.DeviceManager.DeviceManager.HasInternetConnection;
     }
 
     void Update()
