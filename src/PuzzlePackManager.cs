@@ -668,6 +668,19 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     }
 
     /// <summary>
+    /// The packs of the IDs, in their order; an ID the catalogue does not hold is left out.
+    /// </summary>
+    public List<PuzzlePack> packsForIDs(List<int> ids) {
+        var found = new List<PuzzlePack>();
+        foreach (var id in ids) {
+            var pack = packForID(id);
+            if (pack != null)
+                found.Add(pack);
+        }
+        return found;
+    }
+
+    /// <summary>
     /// Finds and returns the matching pack for the app store purchase bundle id.
     /// </summary>
     /// <param name="argBundleId">Arg bundle identifier.</param>

@@ -55,16 +55,7 @@ public class StoreData
 			{
 				return packs;
 			}
-			List<PuzzlePack> found = new List<PuzzlePack>();
-			foreach (int id in PackIDs)
-			{
-				PuzzlePack pack = UnitySingleton<PuzzlePackManager>.Instance.packForID(id);
-				if (pack != null)
-				{
-					found.Add(pack);
-				}
-			}
-			return found;
+			return UnitySingleton<PuzzlePackManager>.Instance.packsForIDs(PackIDs);
 		}
 	}
 

@@ -30,15 +30,7 @@ public class UpsellContainer : MonoBehaviour
 		TitleText.text = title;
 		MarqueeTitleText.text = marqueeTitle;
 
-		List<PuzzlePack> packs = new List<PuzzlePack>();
-		foreach (int id in packIds)
-		{
-			PuzzlePack pack = UnitySingleton<PuzzlePackManager>.Instance.packForID(id);
-			if (pack != null)
-			{
-				packs.Add(pack);
-			}
-		}
+		List<PuzzlePack> packs = UnitySingleton<PuzzlePackManager>.Instance.packsForIDs(packIds);
 		PackRow.GetComponent<HorizontalLayoutGroup>().spacing = spacing;
 		PackRow.InitializePuzzleContainers(packs.Count, 0, StoreLocation, true, onPackClicked);
 		PackRow.SetPacks(packs, PackRow.GetComponent<RectTransform>().rect.height, imageCache, 0);

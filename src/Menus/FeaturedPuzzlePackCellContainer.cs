@@ -36,14 +36,7 @@ public class FeaturedPuzzlePackCellContainer : EnhancedScrollerCellView, IEnhanc
 		PuzzlePack current = CurrentPuzzleData.CurrentPuzzlePack;
 		if (current != null && current.Recommended != null)
 		{
-			foreach (int id in current.Recommended)
-			{
-				PuzzlePack pack = PuzzlePackManager.Instance.packForID(id);
-				if (pack != null)
-				{
-					packs.Add(pack);
-				}
-			}
+			packs.AddRange(PuzzlePackManager.Instance.packsForIDs(current.Recommended));
 		}
 		scroller.Delegate = this;
 		scroller.ReloadData();
