@@ -4,7 +4,7 @@ using UnityEngine;
 /// A menu panel pushed by MenuManager. Panels hear when the internet comes and goes while they
 /// are enabled, and the back key while they are the current panel.
 /// </summary>
-public class PanelController : UIView, IBackButtonHandler
+public class PanelController : UIView
 {
     protected bool isApplicationQuitting = false;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using IXTADOR.Core;
 using Oblebex.UnityComponents;
@@ -34,12 +33,10 @@ namespace Jigsaw.UI
                 }
                 if (!string.IsNullOrEmpty(CurrentOverlay))
                 {
-                    // The top overlay takes the key first: an overlay's own back handler (a
-                    // PanelController's handler leaves panels, so it is not one) closes it itself,
-                    // else it is popped. Nothing else hears this key press.
+                    // The top overlay takes the key first: an overlay's own back handler closes it
+                    // itself, else it is popped. Nothing else hears this key press.
                     Transform overlay = OverlaysFolder.transform.Find(CurrentOverlay);
-                    IBackButtonHandler handler = overlay == null ? null
-                        : overlay.GetComponents<IBackButtonHandler>().FirstOrDefault(h => !(h is PanelController));
+                    IBackButtonHandler handler = overlay == null ? null : overlay.GetComponent<IBackButtonHandler>();
                     if (handler != null)
                     {
                         handler.OnBackButtonPressed();
