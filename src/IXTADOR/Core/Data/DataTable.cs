@@ -32,9 +32,7 @@ namespace IXTADOR.Core.Data
 		/// </summary>
 		public DataVar<bool> GetBool(DVarId key, bool create = true) { return Get(bools, key.id, create); }
 		public DataVar<int> GetInt(DVarId key, bool create = true) { return Get(ints, key.id, create); }
-		public DataVar<float> GetFloat(DVarId key, bool create = true) { return Get(floats, key.id, create); }
 		public DataVar<string> GetString(DVarId key, bool create = true) { return Get(strings, key.id, create); }
-		public DataVar<ulong> GetULong(DVarId key, bool create = true) { return Get(ulongs, key.id, create); }
 
 		public Dictionary<string, DataVar<bool>> GetBools() { return bools; }
 		public Dictionary<string, DataVar<int>> GetInts() { return ints; }
