@@ -49,7 +49,6 @@ public class PackCellBase : CellBase
 
 	public virtual void InitGeneric(PuzzlesCellType celltype)
 	{
-		ReleaseImage();
 		Pack = null;
 		_ownedPack = null;
 		CellType = celltype;
