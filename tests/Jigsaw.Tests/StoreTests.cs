@@ -5,8 +5,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class StoreTests
+public class StoreTests : System.IDisposable
 {
+    // Billing answers unpaid again, with nothing owned, so no later test finds this test's purchases.
+    public void Dispose()
+    {
+        GoogleIAB.StandInSetPaid(false);
+    }
+
     const string Pack20Sku = "com.cyvovel.jigsawpuzzle.iap.pack_20";
 
     // Starts the game and runs it until the main menu is open and billing's first inventory query
