@@ -172,11 +172,12 @@ public class UpgradeController : PanelController, IQueryInventoryListener
                 }
             }
             // Cells past the bundle's pack count, or with unknown packs, are hidden along with the
-            // plus sign before them. At i == 0 this indexes PlusSigns[-1] and throws.
+            // plus sign before them; the first cell has none.
             if(!activateCell)
             {
                 PuzzlePackCells[i].gameObject.SetActive(false);
-                PlusSigns[i-1].SetActive(false);
+                if (i > 0)
+                    PlusSigns[i-1].SetActive(false);
             }
         }
         Journal.LogInfo(this, "Premium bundle is " + CurrentPremiumPack.Sku);

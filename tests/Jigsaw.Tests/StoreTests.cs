@@ -19,6 +19,12 @@ public class StoreTests : System.IDisposable
     // (with its automatic restore) has been answered.
     static void BootToMenu(bool paid, string ownedSku = null, params GoogleSkuInfo[] skus)
     {
+        BootToMenuFrom(null, paid, ownedSku, skus);
+    }
+
+    // The same, from a copy of the server's data (null: the server's own).
+    static void BootToMenuFrom(string serverData, bool paid, string ownedSku = null, params GoogleSkuInfo[] skus)
+    {
         GoogleIAB.StandInSetPaid(false);
         if (ownedSku != null)
         {
@@ -30,8 +36,17 @@ public class StoreTests : System.IDisposable
         }
         PluginStandIn.Calls.Clear();
         Assert.True(GameFixture.Boot(() => GameHost.MainMenuOpen() && !StoreManager.Instance.isRestoringPurchases
-            && PluginStandIn.Calls.Contains("GoogleIAB.init") && PluginStandIn.Calls.Any(c => c.StartsWith("GoogleIAB.queryInventory"))));
+            && PluginStandIn.Calls.Contains("GoogleIAB.init") && PluginStandIn.Calls.Any(c => c.StartsWith("GoogleIAB.queryInventory")), null, serverData));
         GoogleIAB.StandInSetPaid(paid);
+    }
+
+    // A copy of the server's data with one line of a file changed.
+    static string ServerDataWith(string file, string from, string to)
+    {
+        string data = GameFixture.CopyServerData();
+        string path = System.IO.Path.Combine(data, file);
+        System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+        return data;
     }
 
     static GameObject Navigate(NavigationHelper.NavigationDestination destination)
@@ -214,6 +229,21 @@ public class StoreTests : System.IDisposable
 
         Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack20.zip"))));
         Assert.True(GameHost.RunUntil(GameHost.MainMenuOpen));
+    }
+
+    [Fact]
+    public void TheUpgradeOffer_OfABundleWithoutPacks_OpensWithItsCellsHidden()
+    {
+        BootToMenuFrom(ServerDataWith("jigsaw/checkin.php", "bundle_9.group_4", "bundle_17.group_1"), false);
+        GameFixture.Recorder events = new GameFixture.Recorder();
+        AnalyticsManager.RegisterAnalyticProvider(events);
+
+        Tap(Object.FindObjectOfType<MainMenu>().UpgradeButton);
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+
+        UpgradeController offer = Object.FindObjectOfType<UpgradeController>();
+        Assert.All(offer.PuzzlePackCells, c => Assert.False(c.gameObject.activeSelf));
+        Assert.Single(events.Events.OfType<PurchaseUpgradeViewEvent>());
     }
 
     [Fact]
