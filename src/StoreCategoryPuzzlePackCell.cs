@@ -68,6 +68,7 @@ public class StoreCategoryPuzzlePackCell : PackCellBase, IQueryInventoryListener
         // sale. A pack that is both owned and downloaded shows "Downloaded".
         if (Pack.PremiumLocked)
         {
+            StatusText.gameObject.SetActive(false);
             PriceText.gameObject.SetActive(false);
             PriceloadingIndicator.SetActive(false);
         }
@@ -89,13 +90,13 @@ public class StoreCategoryPuzzlePackCell : PackCellBase, IQueryInventoryListener
         }
         else
         {
-            // This shows the price field even for embedded or streaming-asset packs that were
-            // hidden above.
-            PriceText.gameObject.SetActive(true);
+            PriceText.gameObject.SetActive(!isEmbeddedOrStreammingAsset);
             StatusText.gameObject.SetActive(false);
             if (Pack.IsFree)
             {
                 PriceText.text = "Free";
+                PriceText.enabled = true;
+                PriceText.color = Color.white;
                 PriceloadingIndicator.SetActive(false);
             }
             else if (StoreManager.Instance.HasPrices)

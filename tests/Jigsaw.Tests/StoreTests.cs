@@ -118,6 +118,35 @@ public class StoreTests : System.IDisposable
     }
 
     [Fact]
+    public void AStoreCardBoundAgain_ShowsOnlyWhatItsNewPackCallsFor()
+    {
+        // Pack 21 is for premium players only; the card is bound before billing has answered with prices.
+        GoogleIAB.StandInSetPaid(false);
+        PluginStandIn.Calls.Clear();
+        Assert.True(GameFixture.Boot(() => PluginStandIn.Calls.Contains("GoogleIAB.init"), null,
+            ServerDataWith("api/get_puzzle_packs.php", "\"ID\": 21,", "\"ID\": 21, \"PremiumLocked\": true,")));
+        Assert.False(StoreManager.Instance.HasPrices);
+        StoreCategoryPuzzlePackCell card = Object.Instantiate(Resources.Load<StoreCategoryPuzzlePackCell>("Store/StoreCategoryPuzzlePackCell"));
+        System.Action<PuzzlePack> bind = pack =>
+        {
+            card.gameObject.SetActive(false);
+            card.gameObject.SetActive(true);
+            card.InitPackData(pack, null);
+        };
+        PuzzlePackManager packs = PuzzlePackManager.Instance;
+
+        bind(packs.packForID(20));
+        bind(packs.packForID(10));
+        Assert.True(card.PriceText.enabled);
+        Assert.Equal("Free", card.PriceText.text);
+
+        bind(packs.packForID(1000));
+        Assert.True(card.StatusText.gameObject.activeSelf);
+        bind(packs.packForID(21));
+        Assert.False(card.StatusText.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ACategoryPageSortsItsPacksByTheChosenOrder()
     {
         BootToMenu(false);
