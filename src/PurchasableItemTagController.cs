@@ -91,7 +91,8 @@ public class PurchasableItemTagController : MonoBehaviour
     else
     {
       this.TagImage.gameObject.SetActive(false);
-      this.TagText.gameObject.SetActive(false);
+      if ((UnityEngine.Object) this.TagText != (UnityEngine.Object) null)
+        this.TagText.gameObject.SetActive(false);
     }
   }
 }

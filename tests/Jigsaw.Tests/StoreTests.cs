@@ -147,6 +147,18 @@ public class StoreTests : System.IDisposable
     }
 
     [Fact]
+    public void AStoreTagWithoutText_HidesItsImageWhenThereIsNoTag()
+    {
+        GameHost.Reset(GameFixture.NewFolder("store"));
+        PurchasableItemTagController tag = new GameObject("Tag").AddComponent<PurchasableItemTagController>();
+        tag.TagImage = new GameObject("Image").AddComponent<Image>();
+
+        tag.SetData(null, PuzzlesCellType.PuzzlePack, false);
+
+        Assert.False(tag.TagImage.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ACategoryPageSortsItsPacksByTheChosenOrder()
     {
         BootToMenu(false);
