@@ -10,6 +10,7 @@ using System;
 public class StoreCategoryPuzzlePackCellContainer : EnhancedScrollerCellView
 {
 	List<StoreCategoryPuzzlePackCell> itemControllers;
+	int numOfContainers;
     public LocationNode StoreLocation;
     public bool ResetStoreEntryPath = false;
 
@@ -25,6 +26,7 @@ public class StoreCategoryPuzzlePackCellContainer : EnhancedScrollerCellView
 	{
         StoreLocation = storeLocation;
         ResetStoreEntryPath = resetStorePath;
+        numOfContainers = argNumOfContainers;
 
         if (itemControllers == null) 
 		{
@@ -50,8 +52,7 @@ public class StoreCategoryPuzzlePackCellContainer : EnhancedScrollerCellView
         //enable/disable items accordingly
         for (int i = 0; i < itemControllers.Count; i++) 
 		{
-			// Extra cells are hidden but still resized and filled in SetPacks, which then shows
-			// them again if data exists.
+			// Extra cells are hidden, and SetPacks leaves them hidden.
 			itemControllers [i].gameObject.SetActive ((i < argNumOfContainers));
         }
     }
@@ -77,7 +78,7 @@ public class StoreCategoryPuzzlePackCellContainer : EnhancedScrollerCellView
 		{
 			StoreCategoryPuzzlePackCell cell = itemControllers [i];
 
-			if (indexoffset + i < puzzlePacks.Count) 
+			if (i < numOfContainers && indexoffset + i < puzzlePacks.Count) 
 			{
 				PuzzlePack pack = puzzlePacks [indexoffset + i];
 				PuzzlesCellType celltype = pack.GetCellType ();

@@ -118,6 +118,22 @@ public class StoreTests : System.IDisposable
     }
 
     [Fact]
+    public void ACategoryPageTurnedOnATablet_ShowsEachPackOnce()
+    {
+        // Five packs in the Free category: one row in landscape, rows of four in portrait.
+        BootToMenuFrom(ServerDataWith("api/get_puzzle_packs.php", "[1000, 1001, 10]", "[1000, 1001, 10, 20, 21]"), false);
+        Screen.SetResolution(3000, 2000, true);
+        StoreCategoryController page = OpenTheFreeCategory();
+
+        Screen.SetResolution(2000, 3000, true);
+        GameHost.RunUntil(() => false, 5);
+
+        Assert.All(page.GetComponentsInChildren<StoreCategoryPuzzlePackCellContainer>(), row => Assert.True(row.GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Length <= 4));
+        int[] shown = page.GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Select(c => c.Pack.ID).ToArray();
+        Assert.Equal(shown.Distinct(), shown);
+    }
+
+    [Fact]
     public void AStoreCardBoundAgain_ShowsOnlyWhatItsNewPackCallsFor()
     {
         // Pack 21 is for premium players only; the card is bound before billing has answered with prices.
