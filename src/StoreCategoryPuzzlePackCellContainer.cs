@@ -108,10 +108,8 @@ public class StoreCategoryPuzzlePackCellContainer : EnhancedScrollerCellView
 
                     SetCellPackData(cell, pack, cellHeight, imageCache);
 
-                    // After filling, the location is rewritten with the pack name, ID and overall
-                    // index, so the tournament and tour locations above are replaced by the row's
-                    // location.
-                    cell.StoreLocation.SetData(StoreLocation.location, pack.DisplayName, pack.ID, i + indexoffset);
+                    // After filling, the location set above gets the pack name, ID and overall index.
+                    cell.StoreLocation.SetData(cell.StoreLocation.location, pack.DisplayName, pack.ID, i + indexoffset);
                 }
             }
 			else
