@@ -167,14 +167,13 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     base.OrientationChangedFromRotation();
     bool flag = false;
-    // After the slide, or while it is still waiting, the position is recomputed for the new canvas
-    // size; a waiting coroutine is stopped and the overlay jumps straight to the final position.
+    // After the slide the position is recomputed for the new canvas size; while the coroutine is
+    // still waiting, the slide it will play is aimed at that position instead.
     if (this.hasAnimated)
       flag = true;
     else if (this.animatingToPositionCoroutine != null)
     {
-      this.StopCoroutine(this.animatingToPositionCoroutine);
-      flag = true;
+      this.PosTransitionController.EndVector = this.calculateNewPosition();
     }
     if (!flag)
       return;
