@@ -86,7 +86,11 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 				_ownedPack = UnitySingleton<PuzzlePackManager>.Instance.GetOwnedPuzzle(Pack.ID);
 			}
 			// Picks up a download that is already under way, for example one started before this
-			// tile was recycled, so progress keeps showing.
+			// tile was recycled, so progress keeps showing; the one of the pack shown before is let go.
+			if (download != null)
+			{
+				download.UnregisterDownloadListener(this);
+			}
 			download = UnitySingleton<DownloadManager>.Instance.GetDownload(PuzzlePack.PuzzlePackFilenameGenerator(Pack.ID));
 			if (download != null)
 			{
