@@ -188,11 +188,10 @@ public class StoreController : PanelController
             scr.OtherScrollRect = parentScrollView;            
         }
         this.newElementGenerated(o.gameObject);
-        // This runs after newElementGenerated, so freeCategoryPos holds the offset below the Free
-        // category. The match is exact and case-sensitive, and if several categories match, the
-        // last one wins.
+        // freeCategoryPos holds the top of the Free category. The match is exact and
+        // case-sensitive, and if several categories match, the last one wins.
         if(category.Name == "Free")
-            this.freeCategoryPos = this.dynamicContentHeight;
+            this.freeCategoryPos = o.transform.localPosition.y;
         return o.gameObject;
     }
 
