@@ -95,7 +95,7 @@ public class StoreCategoryController : PanelController, ILazyLayoutControllerEar
         {
             loadData();
         }
-        AnalyticsManager.SendEvent(new PurchasePackCategoryOpenEvent(StoreManager.Instance.StoreEntryPoint, CategoryName.text));
+        AnalyticsManager.SendEvent(new PurchasePackCategoryOpenEvent(StoreManager.Instance.StoreEntryPoint, IsRecommended ? JigsawDataManager.Instance.RecommendedCategory.Name : StoreManager.Instance.CurrentCategory.Name));
     }
 
     protected override void OnDisable()
