@@ -19,6 +19,12 @@ public class StoreTests : System.IDisposable
     // (with its automatic restore) has been answered.
     static void BootToMenu(bool paid, string ownedSku = null, params GoogleSkuInfo[] skus)
     {
+        BootToMenuFrom(null, paid, ownedSku, skus);
+    }
+
+    // The same, from a copy of the server's data (null: the server's own).
+    static void BootToMenuFrom(string serverData, bool paid, string ownedSku = null, params GoogleSkuInfo[] skus)
+    {
         GoogleIAB.StandInSetPaid(false);
         if (ownedSku != null)
         {
@@ -30,8 +36,17 @@ public class StoreTests : System.IDisposable
         }
         PluginStandIn.Calls.Clear();
         Assert.True(GameFixture.Boot(() => GameHost.MainMenuOpen() && !StoreManager.Instance.isRestoringPurchases
-            && PluginStandIn.Calls.Contains("GoogleIAB.init") && PluginStandIn.Calls.Any(c => c.StartsWith("GoogleIAB.queryInventory"))));
+            && PluginStandIn.Calls.Contains("GoogleIAB.init") && PluginStandIn.Calls.Any(c => c.StartsWith("GoogleIAB.queryInventory")), null, serverData));
         GoogleIAB.StandInSetPaid(paid);
+    }
+
+    // A copy of the server's data with one line of a file changed.
+    static string ServerDataWith(string file, string from, string to)
+    {
+        string data = GameFixture.CopyServerData();
+        string path = System.IO.Path.Combine(data, file);
+        System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace(from, to));
+        return data;
     }
 
     static GameObject Navigate(NavigationHelper.NavigationDestination destination)
@@ -100,6 +115,63 @@ public class StoreTests : System.IDisposable
         // The starter packs are the player's already.
         Assert.All(cards.Where(c => c.Pack.ID != 10), c => Assert.Contains(c.StatusText.text, new[] { "Purchased", "Downloaded" }));
         Assert.Single(page.GetComponentsInChildren<StoreCategoryPuzzlePackCellContainer>());
+    }
+
+    [Fact]
+    public void ACategoryPageTurnedOnATablet_ShowsEachPackOnce()
+    {
+        // Five packs in the Free category: one row in landscape, rows of four in portrait.
+        BootToMenuFrom(ServerDataWith("api/get_puzzle_packs.php", "[1000, 1001, 10]", "[1000, 1001, 10, 20, 21]"), false);
+        Screen.SetResolution(3000, 2000, true);
+        StoreCategoryController page = OpenTheFreeCategory();
+
+        Screen.SetResolution(2000, 3000, true);
+        GameHost.RunUntil(() => false, 5);
+
+        Assert.All(page.GetComponentsInChildren<StoreCategoryPuzzlePackCellContainer>(), row => Assert.True(row.GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Length <= 4));
+        int[] shown = page.GetComponentsInChildren<StoreCategoryPuzzlePackCell>().Select(c => c.Pack.ID).ToArray();
+        Assert.Equal(shown.Distinct(), shown);
+    }
+
+    [Fact]
+    public void AStoreCardBoundAgain_ShowsOnlyWhatItsNewPackCallsFor()
+    {
+        // Pack 21 is for premium players only; the card is bound before billing has answered with prices.
+        GoogleIAB.StandInSetPaid(false);
+        PluginStandIn.Calls.Clear();
+        Assert.True(GameFixture.Boot(() => PluginStandIn.Calls.Contains("GoogleIAB.init"), null,
+            ServerDataWith("api/get_puzzle_packs.php", "\"ID\": 21,", "\"ID\": 21, \"PremiumLocked\": true,")));
+        Assert.False(StoreManager.Instance.HasPrices);
+        StoreCategoryPuzzlePackCell card = Object.Instantiate(Resources.Load<StoreCategoryPuzzlePackCell>("Store/StoreCategoryPuzzlePackCell"));
+        System.Action<PuzzlePack> bind = pack =>
+        {
+            card.gameObject.SetActive(false);
+            card.gameObject.SetActive(true);
+            card.InitPackData(pack, null);
+        };
+        PuzzlePackManager packs = PuzzlePackManager.Instance;
+
+        bind(packs.packForID(20));
+        bind(packs.packForID(10));
+        Assert.True(card.PriceText.enabled);
+        Assert.Equal("Free", card.PriceText.text);
+
+        bind(packs.packForID(1000));
+        Assert.True(card.StatusText.gameObject.activeSelf);
+        bind(packs.packForID(21));
+        Assert.False(card.StatusText.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AStoreTagWithoutText_HidesItsImageWhenThereIsNoTag()
+    {
+        GameHost.Reset(GameFixture.NewFolder("store"));
+        PurchasableItemTagController tag = new GameObject("Tag").AddComponent<PurchasableItemTagController>();
+        tag.TagImage = new GameObject("Image").AddComponent<Image>();
+
+        tag.SetData(null, PuzzlesCellType.PuzzlePack, false);
+
+        Assert.False(tag.TagImage.gameObject.activeSelf);
     }
 
     [Fact]
@@ -214,6 +286,21 @@ public class StoreTests : System.IDisposable
 
         Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/packs/Pack20.zip"))));
         Assert.True(GameHost.RunUntil(GameHost.MainMenuOpen));
+    }
+
+    [Fact]
+    public void TheUpgradeOffer_OfABundleWithoutPacks_OpensWithItsCellsHidden()
+    {
+        BootToMenuFrom(ServerDataWith("jigsaw/checkin.php", "bundle_9.group_4", "bundle_17.group_1"), false);
+        GameFixture.Recorder events = new GameFixture.Recorder();
+        AnalyticsManager.RegisterAnalyticProvider(events);
+
+        Tap(Object.FindObjectOfType<MainMenu>().UpgradeButton);
+        Assert.True(GameHost.RunUntil(() => Shows("Overlay_UPGRADE")));
+
+        UpgradeController offer = Object.FindObjectOfType<UpgradeController>();
+        Assert.All(offer.PuzzlePackCells, c => Assert.False(c.gameObject.activeSelf));
+        Assert.Single(events.Events.OfType<PurchaseUpgradeViewEvent>());
     }
 
     [Fact]
