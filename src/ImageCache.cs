@@ -54,10 +54,10 @@ public class ImageCache : IDownloadListener
             {
                 RemoveFromCache(cachedimage);
             }
-            else if (cachedimage.DownloadedAction != null)
+            if (cachedimage.DownloadedAction != null)
             {
-                // The unsubscribe only happens on this branch. If the entry was removed above, its
-                // callback list goes with it.
+                // The unsubscribe also runs when removal above was refused for a running download,
+                // so the finished download does not call back into this caller.
                 cachedimage.DownloadedAction -= downloadedAction;
                 Journal.LogDebug("DOwnload unsubscribed = " + cachedimage.Name);
             }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using GameServerStandIn;
 using UnityEngine;
@@ -40,6 +41,22 @@ public class PacksTests
         Assert.Equal("Lighthouses", PuzzlePackManager.Instance.packForID(20).Name);
         Assert.Equal(new[] { 20, 21 }, PremiumBundleManager.Instance.BundleForId(9).GetPuzzlePackIds());
         Assert.Contains("Only On The Server", File.ReadAllText(PuzzlePackPlistDownload.GetPuzzlePackPlistJSONFullPath()));
+    }
+
+    [Fact]
+    public void AThumbnailLetGoWhileDownloadingCallsNoOneBack()
+    {
+        Boot();
+        ImageCache cache = new ImageCache();
+        cache.Init("Cells", 0, 0, true);
+        bool called = false;
+        Action<Texture2D> show = t => called = true;
+
+        cache.DerefImage(cache.GetPuzzleThumbnailImage(10, 2, show), show);
+
+        Assert.True(GameHost.RunUntil(() => File.Exists(CacheManager.Instance.GetCachePath("Thumb-Pack10-2.jpg"))));
+        GameHost.RunUntil(() => false, 5);
+        Assert.False(called);
     }
 
     [Fact]
