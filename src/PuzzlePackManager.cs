@@ -616,8 +616,8 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
                     Journal.LogInfo(this, "Found old puzzle folder and add to owned list = " + r);
                     dd = true;
                     // update is false so that all changes are saved in one UpdateOwnedPackData
-                    // call after the loop, not once per pack.
-                    PuzzlePackManager.Instance.AquirePuzzle(r, false);
+                    // call after the loop, not once per pack. Its files are here, so it is Downloaded.
+                    PuzzlePackManager.Instance.AquirePuzzle(r, false).DownloadStatus = PackDownloadStatus.Downloaded;
                 }
             } else {
                 Journal.LogWarning(this, "Bad puzzle folder Skipped during Scaning = " + name);

@@ -44,6 +44,21 @@ public class PacksTests
     }
 
     [Fact]
+    public void APackFolderFoundOnDiskAtTheFirstStartIsOwnedAsDownloaded()
+    {
+        string data = GameFixture.NewFolder("data");
+        Directory.CreateDirectory(data + "/PuzzlePacks/20");
+        string serverData = GameFixture.CopyServerData();
+        File.Delete(Path.Combine(serverData, "api", "get_puzzle_packs.php"));
+        GameFixture.Start(data, serverData);
+        bool failed = false;
+        JigsawDataManager.Instance.OnPlistDownloadFailed += () => failed = true;
+        Assert.True(GameHost.RunUntil(() => failed));
+
+        Assert.Equal(PackDownloadStatus.Downloaded, PuzzlePackManager.Instance.GetOwnedPuzzle(20).DownloadStatus);
+    }
+
+    [Fact]
     public void AThumbnailLetGoWhileDownloadingCallsNoOneBack()
     {
         Boot();
