@@ -24,10 +24,11 @@ public class PuzzlePackPlistDownload : DownloadAbstract {
 			int lastDotPosition = Application.version.ToString ().LastIndexOf ('.');
 			version = Application.version.Substring (0, lastDotPosition);
 		}  else {
-			// On device, versionCode is read but never put into the URL, so v is empty.
+			// On device, v is the app's versionCode.
 			AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject> ("currentActivity");
 			int versionCode = activity.Call<int> ("getVersionCode");
+			version = versionCode.ToString ();
 		}//end if
 
 		string dlUrl = string.Format ("{0}://{1}/{2}/api/{3}?market={4}&v={5}", JigsawConstants.protocol, JigsawConstants.hostUrl, JigsawConstants.buildEnvironment, argFileName, marketId, version);

@@ -41,6 +41,7 @@ public class PacksTests
         Assert.Equal("Lighthouses", PuzzlePackManager.Instance.packForID(20).Name);
         Assert.Equal(new[] { 20, 21 }, PremiumBundleManager.Instance.BundleForId(9).GetPuzzlePackIds());
         Assert.Contains("Only On The Server", File.ReadAllText(PuzzlePackPlistDownload.GetPuzzlePackPlistJSONFullPath()));
+        Assert.Contains(GameHost.Server.Requests, r => r.Contains("get_puzzle_packs.php?market=google&v=1036000"));
     }
 
     [Fact]
