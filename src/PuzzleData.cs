@@ -113,11 +113,12 @@ public class PuzzleData
     private void CallGetPuzzleCallback(Puzzle p)
     {
         int count = getPuzzleCallbackList.Count;
-        // Callbacks are invoked in reverse order of registration. The list is cleared afterwards,
-        // so each registration fires at most once.
+        // Callbacks are invoked in reverse order of registration, skipping a null one (GetPuzzle
+        // without a callback). The list is cleared afterwards, so each registration fires at most
+        // once.
         for (int i = count - 1; i >= 0; i--)
         {
-            getPuzzleCallbackList[i](p);
+            getPuzzleCallbackList[i]?.Invoke(p);
         }
 
         getPuzzleCallbackList.Clear();

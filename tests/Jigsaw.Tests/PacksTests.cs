@@ -60,6 +60,21 @@ public class PacksTests
     }
 
     [Fact]
+    public void APuzzleAskedOfItsPackAnswersEveryCaller()
+    {
+        Boot();
+        PuzzleData saved = new PuzzleData("Pack10-2", 36, string.Empty);
+        saved.PuzzlePackID = 10;
+        Puzzle found = null;
+
+        saved.GetPuzzle(p => found = p);
+        saved.GetPuzzle(null);
+
+        Assert.True(GameHost.RunUntil(() => found != null));
+        Assert.Equal("Pack10-2", found.Name);
+    }
+
+    [Fact]
     public void AThumbnailLetGoWhileDownloadingCallsNoOneBack()
     {
         Boot();
