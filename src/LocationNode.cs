@@ -25,12 +25,13 @@ public class LocationNode
 	}
 
 	/// <summary>
-	/// Only the enum is compared, so Name, ID and Index are ignored.
+	/// Only the Location string is compared (the enum is not loaded from JSON), so Name, ID and
+	/// Index are ignored.
 	/// </summary>
 	public override bool Equals(System.Object node2)
 	{
 		LocationNode node = node2 as LocationNode;
-		return node != null && (location == node.location);
+		return node != null && (Location == node.Location);
 	}
 
 	public void SetData(LocationNames locationenum, string name, int id, int index)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using IXTADOR.Core.Data;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -70,5 +71,9 @@ public class FoundationsTests
 		path.PopLocation();
 		path.PushLocation(new LocationNode(JigsawAnalytics.LocationNames.StoreCategory, "Nature", 7));
 		Assert.Equal("MainMenuMarquee<5>[0]/StoreCategory(Nature)<7>", path.GetPath());
+
+		path.SetEndNode(JsonConvert.DeserializeObject<LocationNode>("{\"Location\":\"IAM\",\"ID\":-1}"));
+		path.SetEndNode(JsonConvert.DeserializeObject<LocationNode>("{\"Location\":\"PremiumUpgrade\",\"ID\":-1}"));
+		Assert.Equal("MainMenuMarquee<5>[0]/StoreCategory(Nature)<7>/IAM/PremiumUpgrade", path.GetPath());
 	}
 }
