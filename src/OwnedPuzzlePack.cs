@@ -226,7 +226,7 @@ public class OwnedPuzzlePack : IDownloadListener
         LastPlayed = DateTime.Now.Ticks;
 
         // store this locally if it is a default pack so we don't trigger a server side save
-        if (Pack.IsEmbeddedPuzzlePack() || Pack.IsStreamingAssetPuzzle())
+        if (Pack != null && (Pack.IsEmbeddedPuzzlePack() || Pack.IsStreamingAssetPuzzle()))
         {
             if (Pack != null)
             {
