@@ -624,6 +624,7 @@ public class ImageCache : IDownloadListener
         }
 
         this.imageCache.Clear();
+        curSize = 0;
     }
 
     /// <summary>
@@ -660,11 +661,12 @@ public class ImageCache : IDownloadListener
             // returns null below.
             imageCacheInfo.RefCount++;
 
-            // A resource entry whose shared copy has been removed is dropped here, and null is
-            // returned so the caller loads the resource again.
+            // A resource entry whose shared copy has been removed is dropped here, with its Size,
+            // and null is returned so the caller loads the resource again.
             if (imageCacheInfo.IsResource && !resourceCache.ContainsKey(fileName))
             {
                 Journal.LogWarning(this, "Image flagged as resource not found in resource cache, name = " + fileName);
+                curSize -= imageCacheInfo.Size;
                 imageCache.Remove(fileName);
                 return null;
             }
