@@ -32,6 +32,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     private bool fpodPreviewDownloadComplete;
     private bool fpodThumbnailDownloadComplete;
     private bool fpodImageDownloadComplete;
+    private bool fpodDownloadFailed;
 
     public bool IsTouramentPuzzle(string pid) {
         // This throws if the embedded packs have not been parsed yet, because OwnedTournamentPack
@@ -483,6 +484,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
             fpodImageDownloadComplete = false;
             fpodPreviewDownloadComplete = false;
             fpodThumbnailDownloadComplete = false;
+            fpodDownloadFailed = false;
 
             //I have to do it this way to get all of the images because the array of data from Download is unreliable
             var fpod = ParseDailyFreePuzzlePlist(argData);
@@ -539,16 +541,21 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
 
     public void FireDailyPuzzleReadyEventHandler() {
         // All three image callbacks call this method, so the event fires only after the third one
-        // finishes. Each callback sets its flag whether it succeeded or failed, so one failure can
-        // still end with the ready event.
+        // finishes. Each callback sets its flag whether it succeeded or failed; after an earlier
+        // failure the last one raises the failed event instead.
+        if (fpodDownloadFailed) {
+            FireDailyPuzzleFailedEventHandler();
+            return;
+        }
         if (fpodImageDownloadComplete && fpodThumbnailDownloadComplete && fpodPreviewDownloadComplete)
             if (DailyPuzzleReadyEventHandler != null)
                 DailyPuzzleReadyEventHandler();
     }
 
     public void FireDailyPuzzleFailedEventHandler() {
-        // This follows the same all-three rule as the ready event. If one image fails while the
-        // others succeed, the outcome depends on which callback comes last.
+        // This follows the same all-three rule as the ready event. A failure is remembered, so the
+        // outcome is failed whichever callback comes last.
+        fpodDownloadFailed = true;
         if (fpodImageDownloadComplete && fpodThumbnailDownloadComplete && fpodPreviewDownloadComplete)
             if (DailyPuzzleFailedEventHandler != null)
                 DailyPuzzleFailedEventHandler();
