@@ -29,6 +29,8 @@ public class PuzzlePackPlistDownload : DownloadAbstract {
 			AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject> ("currentActivity");
 			int versionCode = activity.Call<int> ("getVersionCode");
 			version = versionCode.ToString ();
+			activity.Dispose ();
+			jc.Dispose ();
 		}//end if
 
 		string dlUrl = string.Format ("{0}://{1}/{2}/api/{3}?market={4}&v={5}", JigsawConstants.protocol, JigsawConstants.hostUrl, JigsawConstants.buildEnvironment, argFileName, marketId, version);
@@ -48,8 +50,8 @@ public class PuzzlePackPlistDownload : DownloadAbstract {
 	}//end GetPuzzlePackPlistFullPath
 
 	protected override void BroadcastDownloadSuccess () {
-		// The reply is decoded as ASCII, so non-ASCII bytes become '?' before conversion.
-		UnitySingleton<JigsawDataManager>.Instance.GeneratePlistFileFromJSON ( Encoding.ASCII.GetString (downloadedData));
+		// The reply is decoded as UTF-8, so accented pack names and the like are kept.
+		UnitySingleton<JigsawDataManager>.Instance.GeneratePlistFileFromJSON ( Encoding.UTF8.GetString (downloadedData));
 		base.BroadcastDownloadSuccess ();
 	}//end BroadcastDownloadSuccess()
 
