@@ -1138,7 +1138,7 @@ public class PuzzleData
 
         if (Legacy == true)
         {
-            if (this.PuzzlePackName != null)
+            if (String.IsNullOrEmpty(this.PuzzlePackName) == false)
             {
                 fullPath = Application.persistentDataPath + "/PuzzlePacks/" + PuzzlePackID + "/" + JigsawConstants.ResourceFiles.DIR_THUMBNAILIMAGES + "/Thumb-" + PuzzlePackName + ".jpg";
             }
