@@ -54,10 +54,10 @@ public class ImageCache : IDownloadListener
             {
                 RemoveFromCache(cachedimage);
             }
-            else if (cachedimage.DownloadedAction != null)
+            if (cachedimage.DownloadedAction != null)
             {
-                // The unsubscribe only happens on this branch. If the entry was removed above, its
-                // callback list goes with it.
+                // The unsubscribe also runs when removal above was refused for a running download,
+                // so the finished download does not call back into this caller.
                 cachedimage.DownloadedAction -= downloadedAction;
                 Journal.LogDebug("DOwnload unsubscribed = " + cachedimage.Name);
             }
@@ -624,6 +624,7 @@ public class ImageCache : IDownloadListener
         }
 
         this.imageCache.Clear();
+        curSize = 0;
     }
 
     /// <summary>
@@ -660,11 +661,12 @@ public class ImageCache : IDownloadListener
             // returns null below.
             imageCacheInfo.RefCount++;
 
-            // A resource entry whose shared copy has been removed is dropped here, and null is
-            // returned so the caller loads the resource again.
+            // A resource entry whose shared copy has been removed is dropped here, with its Size,
+            // and null is returned so the caller loads the resource again.
             if (imageCacheInfo.IsResource && !resourceCache.ContainsKey(fileName))
             {
                 Journal.LogWarning(this, "Image flagged as resource not found in resource cache, name = " + fileName);
+                curSize -= imageCacheInfo.Size;
                 imageCache.Remove(fileName);
                 return null;
             }

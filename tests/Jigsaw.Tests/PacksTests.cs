@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using GameServerStandIn;
 using UnityEngine;
@@ -40,6 +41,53 @@ public class PacksTests
         Assert.Equal("Lighthouses", PuzzlePackManager.Instance.packForID(20).Name);
         Assert.Equal(new[] { 20, 21 }, PremiumBundleManager.Instance.BundleForId(9).GetPuzzlePackIds());
         Assert.Contains("Only On The Server", File.ReadAllText(PuzzlePackPlistDownload.GetPuzzlePackPlistJSONFullPath()));
+        Assert.Contains(GameHost.Server.Requests, r => r.Contains("get_puzzle_packs.php?market=google&v=1036000"));
+    }
+
+    [Fact]
+    public void APackFolderFoundOnDiskAtTheFirstStartIsOwnedAsDownloaded()
+    {
+        string data = GameFixture.NewFolder("data");
+        Directory.CreateDirectory(data + "/PuzzlePacks/20");
+        string serverData = GameFixture.CopyServerData();
+        File.Delete(Path.Combine(serverData, "api", "get_puzzle_packs.php"));
+        GameFixture.Start(data, serverData);
+        bool failed = false;
+        JigsawDataManager.Instance.OnPlistDownloadFailed += () => failed = true;
+        Assert.True(GameHost.RunUntil(() => failed));
+
+        Assert.Equal(PackDownloadStatus.Downloaded, PuzzlePackManager.Instance.GetOwnedPuzzle(20).DownloadStatus);
+    }
+
+    [Fact]
+    public void APuzzleAskedOfItsPackAnswersEveryCaller()
+    {
+        Boot();
+        PuzzleData saved = new PuzzleData("Pack10-2", 36, string.Empty);
+        saved.PuzzlePackID = 10;
+        Puzzle found = null;
+
+        saved.GetPuzzle(p => found = p);
+        saved.GetPuzzle(null);
+
+        Assert.True(GameHost.RunUntil(() => found != null));
+        Assert.Equal("Pack10-2", found.Name);
+    }
+
+    [Fact]
+    public void AThumbnailLetGoWhileDownloadingCallsNoOneBack()
+    {
+        Boot();
+        ImageCache cache = new ImageCache();
+        cache.Init("Cells", 0, 0, true);
+        bool called = false;
+        Action<Texture2D> show = t => called = true;
+
+        cache.DerefImage(cache.GetPuzzleThumbnailImage(10, 2, show), show);
+
+        Assert.True(GameHost.RunUntil(() => File.Exists(CacheManager.Instance.GetCachePath("Thumb-Pack10-2.jpg"))));
+        GameHost.RunUntil(() => false, 5);
+        Assert.False(called);
     }
 
     [Fact]
