@@ -139,4 +139,30 @@ public class MenusTests
         Assert.Null(GameFixture.Shown<SortPackController>());
         Assert.Equal((int)PackSortCriteria.ZtoA, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PACK_SORT_CRITERIA_MYPACKS).Value);
     }
+
+    [Fact]
+    public void APanelWithoutATransitionLeftByBackIsGoneAndTheMenuUnderItAnswers()
+    {
+        BootToMenu();
+        StandIn.RegisterPrefab("Panel_PLAIN", go => go.AddComponent<PanelController>());
+        JigsawMenuManager menu = JigsawMenuManager.Instance;
+        GameObject plain = menu.PushPanel("Panel_PLAIN");
+        Assert.True(GameFixture.Settled("Panel_PLAIN"));
+
+        GameFixture.PressBack();
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel), 100));
+        Assert.True(plain == null);
+        Assert.Null(menu.GetPanelByName("Panel_PLAIN"));
+    }
+
+    [Fact]
+    public void PoppingToAPanelKeepingNonePushesItAndRunsTheCallback()
+    {
+        BootToMenu();
+        bool done = false;
+        JigsawMenuManager.Instance.PopToPanel(GameHost.SettingsPanel, 0, () => done = true);
+
+        Assert.True(GameHost.RunUntil(() => done && GameFixture.Settled(GameHost.SettingsPanel), 100));
+        Assert.False(JigsawMenuManager.Instance.IsPanelInHistory(GameHost.MainMenuPanel));
+    }
 }

@@ -353,6 +353,12 @@ namespace IXTADOR.Core
 						ShowNavHistory();
 					});
 				}
+				else
+				{
+					// Without a transition the popped panel goes at once.
+					menuPanels.Remove(lastPanelController.name);
+					DestroyObject(lastPanelController.gameObject);
+				}
 				// Cleared before showing the next panel, so ShowPanel does not deactivate the
 				// panel that is still transitioning out.
 				CurrentMenuObject = null;
@@ -364,7 +370,11 @@ namespace IXTADOR.Core
 				}
 
 				//wipe out not interactable cuz its not ready yet. apparently the one on GetComponentInParent is still active (in the hierarchy)
-				cg.interactable = false;
+				// A pop without a transition has no callback to give it back, so it stays as ShowPanel left it.
+				if (cg != null && transition != null)
+				{
+					cg.interactable = false;
+				}
 			}
 
 
@@ -393,7 +403,7 @@ namespace IXTADOR.Core
 				PopPanel(countToKeep);
 			}
 
-			if(!PanelHistory.Peek().Equals(panelName))
+			if(PanelHistory.Count == 0 || !PanelHistory.Peek().Equals(panelName))
 			{
 				PushPanel(panelName);
 			}
