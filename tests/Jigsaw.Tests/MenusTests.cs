@@ -156,6 +156,21 @@ public class MenusTests
     }
 
     [Fact]
+    public void BackClosesAnAlertAndThenTheOverlayUnderIt()
+    {
+        BootToMenu();
+        JigsawMenuManager menu = JigsawMenuManager.Instance;
+        menu.PushOverlay("Overlay_WHATS_NEW");
+        menu.ShowAlertPopup("Network Unavailable", null);
+
+        GameFixture.PressBack();
+        GameFixture.PressBack();
+        GameHost.RunUntil(() => false, 2);
+        Assert.Null(GameFixture.Shown<OverlayController>());
+        Assert.Equal(string.Empty, menu.CurrentOverlay);
+    }
+
+    [Fact]
     public void PoppingToAPanelKeepingNonePushesItAndRunsTheCallback()
     {
         BootToMenu();

@@ -589,6 +589,11 @@ namespace IXTADOR.Core
 			{
 				CurrentOverlay = string.Empty;
 			}
+			else
+			{
+				// The overlay now on top is the current one, so the next pop finds it.
+				CurrentOverlay = OverlayHistory.Peek();
+			}
 		}
 	}
 }
