@@ -205,7 +205,10 @@ namespace IXTADOR.Core
 				newPanel = PrideDex.LazyLayout.LazyLayoutController.Instance.LoadPrefab(prefabPath, PanelFolder.transform, bShow);
 				// The instance is named after its path, so menuPanels keys match the names kept in
 				// PanelHistory.
-				newPanel.name = prefabPath;
+				if (newPanel != null)
+				{
+					newPanel.name = prefabPath;
+				}
 			}
 
 			if (newPanel == null)
@@ -503,6 +506,12 @@ namespace IXTADOR.Core
 			else
 			{
 				newPanel = PrideDex.LazyLayout.LazyLayoutController.Instance.LoadPrefab(prefabPath, OverlaysFolder.transform, show, prefabName);
+			}
+
+			// A prefab that fails to load gives null too.
+			if (newPanel == null)
+			{
+				return null;
 			}
 
 			// "(Clone)" is stripped so the name matches the prefab path used for history and
