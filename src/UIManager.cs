@@ -13,7 +13,8 @@ public class UIManager : MonoBehaviour
     //____________________________________________________________
     // inspector
 
-    public Stack<UIView> Panels;
+    // Made here: the inspector cannot serialize a Stack, so nothing else fills it.
+    public Stack<UIView> Panels = new Stack<UIView>();
     /// <summary>
     /// Panels at or below this count are never popped, by back, by HideAllPanels or by PopPanel.
     /// </summary>
@@ -258,6 +259,11 @@ public class UIManager : MonoBehaviour
                 {
                     newTopElem.TransitionEnterForeground(removedEle, null);
                 }
+            }
+            else if (removedEle != null)
+            {
+                // With no animation, the removed element is destroyed at once.
+                removedEle.TransitionDestroyFinsihed();
             }
 
             UpdateMask();

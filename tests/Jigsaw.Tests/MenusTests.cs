@@ -180,4 +180,30 @@ public class MenusTests
         Assert.True(GameHost.RunUntil(() => done && GameFixture.Settled(GameHost.SettingsPanel), 100));
         Assert.False(JigsawMenuManager.Instance.IsPanelInHistory(GameHost.MainMenuPanel));
     }
+
+    // The second UI stack (UIManager), on its own canvas.
+    [Fact]
+    public void TheUIStackStartsEmptyAndAnOverlayPoppedWithoutAnimationIsDestroyed()
+    {
+        GameHost.Reset(GameFixture.NewFolder("menus"));
+        StandIn.RegisterPrefab("Panel_UI", go => go.AddComponent<UIView>().IsPanel = true);
+        StandIn.RegisterPrefab("Overlay_UI", go => go.AddComponent<OverlayController>());
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<CanvasGroup>();
+        canvas.AddComponent<PrideDex.LazyLayout.LazyLayoutController>();
+        GameObject go = new GameObject("UI");
+        go.transform.SetParent(canvas.transform);
+        UIManager ui = go.AddComponent<UIManager>();
+        ui.OverlayMask = new GameObject("Mask").AddComponent<UnityEngine.UI.Image>();
+        ui.OverlayMask.transform.SetParent(go.transform);
+        Assert.Null(ui.GetTopPanel());
+
+        ui.PushUI("Panel_UI");
+        ui.PushUI("Overlay_UI");
+        UIView overlay = ui.GetTopOverlay();
+        ui.PopOverlay(false);
+        StandIn.RunFrames(1);
+        Assert.True(overlay == null);
+        Assert.Null(ui.GetTopOverlay());
+    }
 }
