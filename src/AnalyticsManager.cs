@@ -79,7 +79,11 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
     {
         List<IAnalyticsProvider> providers = UnitySingleton<AnalyticsManager>.Instance.Providers;
         LeanplumAnalyticsProvider leanplumProvider = null;
-        // Throws if no provider was ever registered, because Providers is still null.
+        // Providers is still null if no provider was ever registered.
+        if (providers == null)
+        {
+            return;
+        }
         for (int i = 0; i < providers.Count; ++i)
         {
             if (providers[i].GetType().Equals(typeof(LeanplumAnalyticsProvider)))

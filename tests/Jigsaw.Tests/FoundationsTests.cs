@@ -58,6 +58,14 @@ public class FoundationsTests
 	}
 
 	[Fact]
+	public void UserAttributesWithNoProviderRegisteredGoNowhere()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		AnalyticsManager.UpdateUserAttributes();
+		Assert.Null(AnalyticsManager.Instance.Providers);
+	}
+
+	[Fact]
 	public void StoreBreadcrumbFollowsPushSetEndAndPop()
 	{
 		NavigationPath<LocationNode> path = new NavigationPath<LocationNode>();
