@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using IXTADOR.Core;
+using IXTADOR.Core.Data;
 using UnityEngine;
 using Xunit;
 
@@ -50,5 +51,19 @@ public class BootTests
 
         Assert.False(CheckinData.CurCheckinData.FromResource);
         Assert.Equal(2, PlayerPrefs.GetInt("LAUNCH_COUNT", 0));
+    }
+
+    [Fact]
+    public void Boot_AWeekAfterAFirstLaunchWithNoLaunchOnDayOne_SendsTheSeventhDayEvent()
+    {
+        string data = GameFixture.NewFolder("data");
+        Assert.True(GameFixture.Boot(GameHost.MainMenuOpen, data));
+        DataManager.Instance.gameGlobals.GetULong(GameGlobalsULong.INIT_LAUNCH_TICKS, true).Value = (ulong)System.DateTime.Now.AddDays(-7.5).Ticks;
+        DataManager.Instance.Save();
+
+        PluginStandIn.Calls.Clear();
+        Assert.True(GameFixture.Boot(GameHost.MainMenuOpen, data));
+        Assert.Contains("Kochava.SendEvent SeventhDay ", PluginStandIn.Calls);
+        Assert.Equal(7, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.KOCHAVA_RETENTION, true).Value);
     }
 }

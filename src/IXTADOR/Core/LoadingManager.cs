@@ -1034,6 +1034,8 @@ namespace IXTADOR.Core
             int kochavaRetention = kochavaRetentionTrackingDataVar.Value;
 
             //If first day is not false, then we need to send the event
+            // Each milestone not yet stored is checked, so a user who missed a window still
+            // gets the later ones; the windows do not overlap, so one launch sends one at most.
             if( kochavaRetention < 1 )
             {
                 checkForRetention( initialInstallDateTicks, 1, () =>
@@ -1053,7 +1055,7 @@ namespace IXTADOR.Core
                     }
                 } );
             }
-            else if( kochavaRetention < 7 )
+            if( kochavaRetention < 7 )
             {
                 checkForRetention( initialInstallDateTicks, 7, () =>
                 {
@@ -1070,7 +1072,7 @@ namespace IXTADOR.Core
                     }
                 } );
             }
-            else if( kochavaRetention < 14 )
+            if( kochavaRetention < 14 )
             {
                 checkForRetention( initialInstallDateTicks, 14, () =>
                 {
@@ -1087,7 +1089,7 @@ namespace IXTADOR.Core
                     }
                 } );
             }
-            else if( kochavaRetention < 30 )
+            if( kochavaRetention < 30 )
             {
                 checkForRetention( initialInstallDateTicks, 30, () =>
                 {
