@@ -807,6 +807,8 @@ namespace IXTADOR.Core
             // Read the file into a string
             StreamReader reader = new StreamReader( stream );
             string saveDataConverted = reader.ReadToEnd();
+            // Closed once read, so a decode that throws below does not keep the file open.
+            reader.Close();
 
             // Convert the saveData from Base 64 string back to plain text JSON
             Byte[] b = Convert.FromBase64String( saveDataConverted );
