@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using IXTADOR.Core.Data;
 
@@ -17,6 +18,9 @@ namespace IXTADOR.Core
 		private static DataTable selectedDataTable;
 
 		private float factor;
+
+		// The float fields' text as last typed.
+		private Dictionary<DataVar<float>, string> floatTexts = new Dictionary<DataVar<float>, string>();
 
 		void Start()
 		{
@@ -181,8 +185,11 @@ namespace IXTADOR.Core
 				if (!string.IsNullOrEmpty(newvalue))
 				{
 					int newInt = dataVar.Value;
-					int.TryParse(newvalue, out newInt);
-					dataVar.Set(newInt, false);
+					// A value that does not read as a number leaves the stored one as it is.
+					if (int.TryParse(newvalue, out newInt))
+					{
+						dataVar.Set(newInt, false);
+					}
 				}
 				count++;
 			}
@@ -206,12 +213,22 @@ namespace IXTADOR.Core
 
 				GUI.Label(new Rect(x, y, width, height), dataVar.name);
 				string newvalue = dataVar.Value.ToString();
+				float typed;
+				// The text as typed is shown again while it reads as the stored value, so "1." is
+				// not cut back to "1" before the next digit comes.
+				if (floatTexts.ContainsKey(dataVar) && float.TryParse(floatTexts[dataVar], out typed) && typed == dataVar.Value)
+				{
+					newvalue = floatTexts[dataVar];
+				}
 				newvalue = GUI.TextField(new Rect(x, y + height - (int)(factor * 20f), width, height - (int)(factor * 16f)), newvalue);
+				floatTexts[dataVar] = newvalue;
 				if (!string.IsNullOrEmpty(newvalue))
 				{
 					float newFloat = dataVar.Value;
-					float.TryParse(newvalue, out newFloat);
-					dataVar.Set(newFloat, false);
+					if (float.TryParse(newvalue, out newFloat))
+					{
+						dataVar.Set(newFloat, false);
+					}
 				}
 				count++;
 			}
