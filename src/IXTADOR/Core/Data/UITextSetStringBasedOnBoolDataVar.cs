@@ -94,17 +94,19 @@ namespace IXTADOR.Core.Data {
 		}
 
 		private void GetTargetComponentFromSiblings() {
-			// TextMeshPro is checked first, so it wins when both components are present.
+			// TextMeshPro is checked first, so it wins when both components are present. Target is
+			// compared as a Component: the editor hands back a placeholder for a missing one that
+			// only Unity's comparison sees as null.
 			Target = GetComponent<TextMeshProUGUI>();
 
-			if (Target != null) {
+			if ((Component)Target != null) {
 				Type = TMPTextType;
 				return;
 			}
 
 			Target = GetComponent<UnityEngine.UI.Text>();
 
-			if (Target != null) {
+			if ((Component)Target != null) {
 				Type = UnityUITextType;
 				return;
 			}
