@@ -139,4 +139,71 @@ public class MenusTests
         Assert.Null(GameFixture.Shown<SortPackController>());
         Assert.Equal((int)PackSortCriteria.ZtoA, DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.PACK_SORT_CRITERIA_MYPACKS).Value);
     }
+
+    [Fact]
+    public void APanelWithoutATransitionLeftByBackIsGoneAndTheMenuUnderItAnswers()
+    {
+        BootToMenu();
+        StandIn.RegisterPrefab("Panel_PLAIN", go => go.AddComponent<PanelController>());
+        JigsawMenuManager menu = JigsawMenuManager.Instance;
+        GameObject plain = menu.PushPanel("Panel_PLAIN");
+        Assert.True(GameFixture.Settled("Panel_PLAIN"));
+
+        GameFixture.PressBack();
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.MainMenuPanel), 100));
+        Assert.True(plain == null);
+        Assert.Null(menu.GetPanelByName("Panel_PLAIN"));
+    }
+
+    [Fact]
+    public void BackClosesAnAlertAndThenTheOverlayUnderIt()
+    {
+        BootToMenu();
+        JigsawMenuManager menu = JigsawMenuManager.Instance;
+        menu.PushOverlay("Overlay_WHATS_NEW");
+        menu.ShowAlertPopup("Network Unavailable", null);
+
+        GameFixture.PressBack();
+        GameFixture.PressBack();
+        GameHost.RunUntil(() => false, 2);
+        Assert.Null(GameFixture.Shown<OverlayController>());
+        Assert.Equal(string.Empty, menu.CurrentOverlay);
+    }
+
+    [Fact]
+    public void PoppingToAPanelKeepingNonePushesItAndRunsTheCallback()
+    {
+        BootToMenu();
+        bool done = false;
+        JigsawMenuManager.Instance.PopToPanel(GameHost.SettingsPanel, 0, () => done = true);
+
+        Assert.True(GameHost.RunUntil(() => done && GameFixture.Settled(GameHost.SettingsPanel), 100));
+        Assert.False(JigsawMenuManager.Instance.IsPanelInHistory(GameHost.MainMenuPanel));
+    }
+
+    // The second UI stack (UIManager), on its own canvas.
+    [Fact]
+    public void TheUIStackStartsEmptyAndAnOverlayPoppedWithoutAnimationIsDestroyed()
+    {
+        GameHost.Reset(GameFixture.NewFolder("menus"));
+        StandIn.RegisterPrefab("Panel_UI", go => go.AddComponent<UIView>().IsPanel = true);
+        StandIn.RegisterPrefab("Overlay_UI", go => go.AddComponent<OverlayController>());
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<CanvasGroup>();
+        canvas.AddComponent<PrideDex.LazyLayout.LazyLayoutController>();
+        GameObject go = new GameObject("UI");
+        go.transform.SetParent(canvas.transform);
+        UIManager ui = go.AddComponent<UIManager>();
+        ui.OverlayMask = new GameObject("Mask").AddComponent<UnityEngine.UI.Image>();
+        ui.OverlayMask.transform.SetParent(go.transform);
+        Assert.Null(ui.GetTopPanel());
+
+        ui.PushUI("Panel_UI");
+        ui.PushUI("Overlay_UI");
+        UIView overlay = ui.GetTopOverlay();
+        ui.PopOverlay(false);
+        StandIn.RunFrames(1);
+        Assert.True(overlay == null);
+        Assert.Null(ui.GetTopOverlay());
+    }
 }

@@ -205,7 +205,10 @@ namespace IXTADOR.Core
 				newPanel = PrideDex.LazyLayout.LazyLayoutController.Instance.LoadPrefab(prefabPath, PanelFolder.transform, bShow);
 				// The instance is named after its path, so menuPanels keys match the names kept in
 				// PanelHistory.
-				newPanel.name = prefabPath;
+				if (newPanel != null)
+				{
+					newPanel.name = prefabPath;
+				}
 			}
 
 			if (newPanel == null)
@@ -353,6 +356,12 @@ namespace IXTADOR.Core
 						ShowNavHistory();
 					});
 				}
+				else
+				{
+					// Without a transition the popped panel goes at once.
+					menuPanels.Remove(lastPanelController.name);
+					DestroyObject(lastPanelController.gameObject);
+				}
 				// Cleared before showing the next panel, so ShowPanel does not deactivate the
 				// panel that is still transitioning out.
 				CurrentMenuObject = null;
@@ -364,7 +373,11 @@ namespace IXTADOR.Core
 				}
 
 				//wipe out not interactable cuz its not ready yet. apparently the one on GetComponentInParent is still active (in the hierarchy)
-				cg.interactable = false;
+				// A pop without a transition has no callback to give it back, so it stays as ShowPanel left it.
+				if (cg != null && transition != null)
+				{
+					cg.interactable = false;
+				}
 			}
 
 
@@ -393,7 +406,7 @@ namespace IXTADOR.Core
 				PopPanel(countToKeep);
 			}
 
-			if(!PanelHistory.Peek().Equals(panelName))
+			if(PanelHistory.Count == 0 || !PanelHistory.Peek().Equals(panelName))
 			{
 				PushPanel(panelName);
 			}
@@ -495,6 +508,12 @@ namespace IXTADOR.Core
 				newPanel = PrideDex.LazyLayout.LazyLayoutController.Instance.LoadPrefab(prefabPath, OverlaysFolder.transform, show, prefabName);
 			}
 
+			// A prefab that fails to load gives null too.
+			if (newPanel == null)
+			{
+				return null;
+			}
+
 			// "(Clone)" is stripped so the name matches the prefab path used for history and
 			// lookups.
 			newPanel.name = newPanel.name.Replace("(Clone)",string.Empty);
@@ -578,6 +597,11 @@ namespace IXTADOR.Core
 			if (OverlayHistory.Count == 0)
 			{
 				CurrentOverlay = string.Empty;
+			}
+			else
+			{
+				// The overlay now on top is the current one, so the next pop finds it.
+				CurrentOverlay = OverlayHistory.Peek();
 			}
 		}
 	}
