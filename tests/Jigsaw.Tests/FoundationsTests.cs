@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using IXTADOR.Core.Data;
+using Pridedex.DeviceManager;
 using UnityEngine;
 using Xunit;
 
@@ -70,5 +71,16 @@ public class FoundationsTests
 		path.PopLocation();
 		path.PushLocation(new LocationNode(JigsawAnalytics.LocationNames.StoreCategory, "Nature", 7));
 		Assert.Equal("MainMenuMarquee<5>[0]/StoreCategory(Nature)<7>", path.GetPath());
+	}
+
+	// The device facts on an Android 10 phone, whose system names a major version alone.
+	[Fact]
+	public void DeviceFactsOnAnAndroid10Phone()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		Assert.IsType<DeviceManagerAndroid>(DeviceManager.Instance);
+		Assert.Equal("Android Version 10.0", DeviceManager.DisplayOperatingSystemDescription);
+		StandIn.RunFrames(1);
+		Assert.False(DeviceManager.IsScreenSizeChanged);
 	}
 }

@@ -485,8 +485,12 @@ namespace Pridedex.DeviceManager
                     }
                     
                     version = descr.Substring( t.Length + 1, ( descr.Length - ( t.Length + 1 ) ) );
-                    // Version throws on a single-number version such as "10", which needs at least
-                    // major.minor. An unknown OS keeps "Unknown" and an empty Version.
+                    // Version needs at least major.minor, so a single-number version such as "10"
+                    // is read as "10.0". An unknown OS keeps "Unknown" and an empty Version.
+                    if ( version.IndexOf( '.' ) < 0 )
+                    {
+                        version += ".0";
+                    }
                     mOperatingSystemVersion = new Version( version );
                     break;
                 }

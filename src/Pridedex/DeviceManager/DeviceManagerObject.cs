@@ -13,14 +13,17 @@ namespace Pridedex.DeviceManager
         public static DeviceManagerObject Instance = null;
 
         /// <summary>
-        /// The initial size is captured at construction, so the first frame reports no change.
+        /// The initial size is captured in Awake (the engine forbids reading Screen during
+        /// construction), so the first frame reports no change.
         /// </summary>
-        int prevW = Screen.width;
-        int prevH = Screen.height;
+        int prevW;
+        int prevH;
 
         void Awake()
         {
             Instance = this;
+            prevW = Screen.width;
+            prevH = Screen.height;
         }
 
         protected void Update()

@@ -80,7 +80,10 @@ namespace UnityEngine
                 foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             if (typeof(Transform).IsAssignableFrom(type) && transform is RectTransform) return transform;
-            Component c = (Component)Activator.CreateInstance(type, true);
+            Component c;
+            Screen.constructing = true;
+            try { c = (Component)Activator.CreateInstance(type, true); }
+            finally { Screen.constructing = false; }
             Attach(c);
             PlayerLoop.Added(c);
             return c;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Application, Screen, SystemInfo and QualitySettings as an Android phone reports them.
 // Never the editor: isEditor stays false. The data folders come from the stand-in's reset; the streaming
 // assets are the ones the app carries (src/StreamingAssets, copied beside the build output).
+using System;
 using System.IO;
 
 namespace UnityEngine
@@ -69,14 +70,23 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
+        static int w = 1080, h = 1920;
+        // Set while a component is constructed: as in Unity, its constructor or field initializers may not read the screen.
+        internal static bool constructing;
+        public static int width { get { return Read(w, "get_width"); } }
+        public static int height { get { return Read(h, "get_height"); } }
         public static float dpi { get { return 480f; } }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
-            Screen.height = height;
+            w = width;
+            h = height;
+        }
+
+        static int Read(int value, string name)
+        {
+            if (constructing) throw new InvalidOperationException(name + " is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
+            return value;
         }
     }
 
@@ -87,7 +97,7 @@ namespace UnityEngine
         public static string deviceModel { get { return "StandIn Phone"; } }
         public static DeviceType deviceType { get { return DeviceType.Handheld; } }
         public static string deviceUniqueIdentifier { get { return "5a7d1e0c9b3f4e21a6c8d2f0b1e3a957"; } }
-        public static string operatingSystem { get { return "Android OS 8.1.0 / API-27"; } }
+        public static string operatingSystem { get { return "Android OS 10 / API-29"; } }
     }
 
     public static class QualitySettings
