@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using IXTADOR.Core.Data;
+using Oblebex.UnityComponents;
 using Pridedex.DeviceManager;
 using UnityEngine;
 using Xunit;
@@ -82,5 +83,20 @@ public class FoundationsTests
 		Assert.Equal("Android Version 10.0", DeviceManager.DisplayOperatingSystemDescription);
 		StandIn.RunFrames(1);
 		Assert.False(DeviceManager.IsScreenSizeChanged);
+	}
+
+	[Fact]
+	public void ATimerWithoutTextCountsDownAndFires()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		SimpleTimer timer = new GameObject("Timer").AddComponent<SimpleTimer>();
+		timer.Interval = 1f;
+		int fired = 0;
+		timer.Action = () => fired++;
+		timer.StartTimer();
+		StandIn.RunFrames(40);
+
+		Assert.Equal(1, fired);
+		Assert.False(timer.Active);
 	}
 }

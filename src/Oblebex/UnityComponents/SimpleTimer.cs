@@ -35,7 +35,11 @@ namespace Oblebex.UnityComponents
 		public void StartTimer ()
 		{
 			Active = true;
-			UpdateText ();
+
+			if (Text != null)
+			{
+				UpdateText ();
+			}
 		}
 
 		public void StopTimer ()
