@@ -161,8 +161,8 @@ public class AspectFitter : MonoBehaviour, ILazyLayoutControllerProtocol
             case AspectFitterMode.HeightControlsWidth:
                 {
                     // Adds the gap to sizeDelta rather than setting it, so this works under any
-                    // anchors. With height 200 and ratio 0.5 the target width is 400.
-                    var widthDifference = height / AspectRatio - width;
+                    // anchors. With height 200 and ratio 0.5 the target width is 100.
+                    var widthDifference = height * AspectRatio - width;
                     element.sizeDelta = new Vector2(element.sizeDelta.x + widthDifference, element.sizeDelta.y);
                     break;
                 }

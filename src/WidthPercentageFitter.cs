@@ -30,10 +30,10 @@ public class WidthPercentageFitter : MonoBehaviour
 			parentRT = thisRT.parent.GetComponent<RectTransform>();
 		}
 
-		// With anchors stretched across the parent, sizeDelta is an offset, so a negative value
-		// shrinks the rect. For example a 400-wide parent at 75 percent gives -100, which leaves
-		// 300.
-		float flipY = (thisRT.anchorMin.x == 0 && thisRT.anchorMax.x == 1) ? -1 : 1;
-		thisRT.sizeDelta = new Vector2(flipY*parentRT.rect.width*(1 - PercentageWidthOfParent/100.0f), thisRT.sizeDelta.y);
+		// sizeDelta is added to the span of the anchors, so with anchors stretched across the
+		// parent a negative value shrinks the rect: a 400-wide parent at 75 percent gives -100,
+		// which leaves 300. With anchors that do not stretch it is the width itself, 300.
+		float anchorSpan = thisRT.anchorMax.x - thisRT.anchorMin.x;
+		thisRT.sizeDelta = new Vector2(parentRT.rect.width*(PercentageWidthOfParent/100.0f - anchorSpan), thisRT.sizeDelta.y);
 	}
 }

@@ -74,6 +74,28 @@ public class FoundationsTests
 		Assert.Equal("MainMenuMarquee<5>[0]/StoreCategory(Nature)<7>", path.GetPath());
 	}
 
+	// A card whose height sets its width at a ratio of one half, and a bar at 75 percent of its
+	// parent's width with anchors that do not stretch.
+	[Fact]
+	public void FittersSizeTheirRectByRatioAndPercentage()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		Transform canvas = new GameObject("Canvas").AddComponent<Canvas>().transform;
+		RectTransform card = new GameObject("Card", typeof(RectTransform)).GetComponent<RectTransform>();
+		card.SetParent(canvas, false);
+		card.sizeDelta = new Vector2(300f, 200f);
+		AspectFitter fitter = card.gameObject.AddComponent<AspectFitter>();
+		fitter.AspectMode = AspectFitter.AspectFitterMode.HeightControlsWidth;
+		fitter.AspectRatio = 0.5f;
+		RectTransform bar = new GameObject("Bar", typeof(RectTransform)).GetComponent<RectTransform>();
+		bar.SetParent(canvas, false);
+		bar.gameObject.AddComponent<WidthPercentageFitter>().PercentageWidthOfParent = 75f;
+		StandIn.RunFrames(2);
+
+		Assert.Equal(new Vector2(100f, 200f), card.rect.size);
+		Assert.Equal(Screen.width * 0.75f, bar.rect.width);
+	}
+
 	// The device facts on an Android 10 phone, whose system names a major version alone.
 	[Fact]
 	public void DeviceFactsOnAnAndroid10Phone()
