@@ -121,11 +121,23 @@ public class SettingsTests
         Transform version = settings.GetComponentInChildren<LazyLayoutScaleExtension>().transform;
         Assert.Equal(96f, row.minHeight);
         Assert.Equal(Vector3.one, version.localScale);
+        // A 2:1 background sized to fit: the canvas's width in portrait, its height in landscape.
+        RectTransform canvas = (RectTransform)settings.GetComponentInParent<Canvas>().transform;
+        RectTransform background = new GameObject("Background", typeof(RectTransform)).GetComponent<RectTransform>();
+        background.SetParent(canvas, false);
+        background.anchorMin = Vector2.zero;
+        background.anchorMax = Vector2.one;
+        background.sizeDelta = Vector2.zero;
+        background.gameObject.AddComponent<Image>().sprite = Sprite.Create(new Texture2D(2, 1), new Rect(0f, 0f, 2f, 1f), Vector2.zero);
+        background.gameObject.AddComponent<LazyLayoutBackgroundHandler>().SizeToFit = true;
+        StandIn.RunFrames(1);
+        Assert.Equal(new Vector2(canvas.rect.width, canvas.rect.width / 2f), background.rect.size);
 
         Screen.SetResolution(1920, 1080, true);
         StandIn.RunFrames(2);
         Assert.Equal(72f, row.minHeight);
         Assert.Equal(new Vector3(0.75f, 0.75f, 1f), version.localScale);
+        Assert.Equal(new Vector2(canvas.rect.height * 2f, canvas.rect.height), background.rect.size);
 
         Screen.SetResolution(1080, 1920, true);
         StandIn.RunFrames(2);

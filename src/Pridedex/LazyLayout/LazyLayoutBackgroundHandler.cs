@@ -23,9 +23,15 @@ namespace PrideDex.LazyLayout
 		public float RotationAmount = 90;
 
 		private Image image;
+		// The rect as laid out, put back before each call so it is measured on the current screen.
+		private Vector2 layoutAnchorMin, layoutAnchorMax, layoutSizeDelta;
 
 		void Awake ()
 		{
+			RectTransform rt = (RectTransform)transform;
+			layoutAnchorMin = rt.anchorMin;
+			layoutAnchorMax = rt.anchorMax;
+			layoutSizeDelta = rt.sizeDelta;
 		}
 
 		void Start ()
@@ -48,8 +54,11 @@ namespace PrideDex.LazyLayout
 				image = GetComponent<Image> ();
 			}
 			RectTransform rt = (RectTransform)transform;
-			// Size is captured before anything below changes the rect, so the rotation swap uses
-			// the original dimensions.
+			rt.anchorMin = layoutAnchorMin;
+			rt.anchorMax = layoutAnchorMax;
+			rt.sizeDelta = layoutSizeDelta;
+			// Size is captured from the laid-out rect before anything below changes it, so the
+			// rotation swap uses the original dimensions.
 			Vector2 size = new Vector2 (rt.rect.width, rt.rect.height);
 
 			if (SpriteP != null && SpriteL != null)
