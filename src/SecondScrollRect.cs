@@ -144,11 +144,9 @@ public class SecondScrollRect : MonoBehaviour, IBeginDragHandler, IEndDragHandle
             _myScrollRect.enabled = true;
             OtherScrollRect.OnEndDrag(eventData);
         }
-
-        // scrollOther has always been cleared above by this point, so the check is whether this is
-        // a marquee; a handed-off drag still reaches this paging branch.
-        if (scrollOther == false && isMarquee())
+        else if (isMarquee())
         {
+            // Only a drag the strip kept pages the marquee; a handed-off drag is the parent's.
             // Kept disabled while the page index is worked out, then re-enabled at the end of the
             // method on every path.
             _myScrollRect.enabled = false;

@@ -1,7 +1,9 @@
 using System.Linq;
 using Jigsaw.UI;
+using EnhancedUI.EnhancedScroller;
 using Prime31;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -258,5 +260,29 @@ public class StoreTests : System.IDisposable
         Assert.NotNull(PuzzlePackManager.Instance.GetOwnedPuzzle(21));
         Assert.True(GameHost.RunUntil(() => GameHost.Server.Requests.Any(r => r.Contains("/api/iap.php?") && r.Contains("iap=com.cyvovel.jigsawpuzzle.iap.bundle_9.group_4&"))));
         Assert.True(GameHost.RunUntil(() => !upgradeButton.activeSelf));
+    }
+
+    // A marquee strip hands a drag up the page to the store's scroll view, and does not page to
+    // another cell with it.
+    [Fact]
+    public void AMarqueeStripHandsADragUpThePageToThePageWithoutPaging()
+    {
+        GameHost.Reset(GameFixture.NewFolder("marquee"));
+        ScrollRect page = new GameObject("Page", typeof(RectTransform)).AddComponent<ScrollRect>();
+        page.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+        GameObject strip = new GameObject("Marquee", typeof(RectTransform));
+        strip.AddComponent<ScrollRect>().vertical = false;
+        EnhancedScroller scroller = strip.AddComponent<EnhancedScroller>();
+        SecondScrollRect marquee = strip.AddComponent<SecondScrollRect>();
+        marquee.SkipMarqueeCheck = true;
+        marquee.OtherScrollRect = page;
+        StandIn.RunFrames(3);
+
+        PointerEventData drag = new PointerEventData(EventSystem.current) { pressPosition = new Vector2(500f, 500f), position = new Vector2(490f, 700f), delta = new Vector2(-10f, 200f) };
+        marquee.OnBeginDrag(drag);
+        marquee.OnDrag(drag);
+        marquee.OnEndDrag(drag);
+        Assert.Equal(200f, page.content.anchoredPosition.y);
+        Assert.False(scroller.IsTweening);
     }
 }
