@@ -39,8 +39,11 @@ public class TooltipController : MonoBehaviour {
 			dismissCoroutine = null;
 		}
 
-		// Clearing the static reference lets the next tooltip register in Awake.
-		CurrentTooltip = null;
+		// Clearing the static reference lets the next tooltip register in Awake; a second tooltip
+		// that destroyed itself leaves the current one in place.
+		if (CurrentTooltip == this) {
+			CurrentTooltip = null;
+		}
 
 	}
 
@@ -62,9 +65,9 @@ public class TooltipController : MonoBehaviour {
 
 		if (toolTipDirection == ToolTipDirection.Below) {
 			rectTransform.pivot = new Vector2(rectTransform.pivot.x, 1f);
-			// Below sets the pivot to the top and then sets local Y to 0, which replaces the
-			// height computed above.
-			rectTransform.localPosition = new Vector3(rectTransform.localPosition.x, 0f, rectTransform.localPosition.z);
+			// Below sets the pivot to the top and mirrors Above about the item: the top edge sits
+			// as far under the item as Above's bottom edge sits over it.
+			rectTransform.position = new Vector3(rectTransform.position.x, tooltipItem.position.y - (tooltipItem.rect.height * 0.75f - tooltipItem.rect.height / 2) + offset.y, rectTransform.position.z);
 
 			RectTransform invertArrowContainer = TooltipArrow.GetComponent<RectTransform>();
 			invertArrowContainer.anchorMin = new Vector2(invertArrowContainer.anchorMin.x, 1f);

@@ -220,4 +220,35 @@ public class PuzzlePlayTests
 		Assert.True(Controller.Timer.GetTimeElapsed() >= time);
 		Assert.True(Controller.Timer.GetTimeElapsed() < time + 1f);
 	}
+
+	static TooltipController ShowTooltip(RectTransform item, TooltipController.ToolTipDirection direction)
+	{
+		TooltipController tooltip = Object.Instantiate(Resources.Load<TooltipController>("TOOLTIP"));
+		tooltip.Initialize("The Hint Button reveals\nwhere a piece goes!", 5, item, direction);
+		return tooltip;
+	}
+
+	// A second tooltip made while the hint tooltip shows leaves that one the only tooltip; one
+	// placed Below its item sits as far under it as one placed Above sits over it.
+	[Fact]
+	public void TheHintTooltipStaysTheOnlyOne_AndBelowMirrorsAbove()
+	{
+		GameHost.Reset(GameFixture.NewFolder("tooltip"));
+		GameHost.RegisterAll();
+		RectTransform hint = new GameObject("HintButton", typeof(RectTransform)).GetComponent<RectTransform>();
+		hint.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform, false);
+		hint.anchoredPosition = new Vector2(0f, -600f);
+		hint.sizeDelta = new Vector2(100f, 100f);
+		TooltipController above = ShowTooltip(hint, TooltipController.ToolTipDirection.Above);
+		ShowTooltip(hint, TooltipController.ToolTipDirection.Above);
+		StandIn.RunFrames(1);
+		Assert.Same(above, TooltipController.CurrentTooltip);
+
+		float over = above.transform.position.y - hint.position.y;
+		above.DismissTooltip();
+		StandIn.RunFrames(1);
+		TooltipController below = ShowTooltip(hint, TooltipController.ToolTipDirection.Below);
+		Assert.Same(below, TooltipController.CurrentTooltip);
+		Assert.Equal(-over, below.transform.position.y - hint.position.y, 3);
+	}
 }
