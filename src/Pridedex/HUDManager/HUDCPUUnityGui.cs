@@ -15,6 +15,8 @@ namespace Pridedex.HUDManager
         public float GreenMax = 10;
         public float YellowMax = 20;
 
+        private Coroutine cpuCheck;
+
         protected override void Awake()
         {
             base.Awake();
@@ -27,14 +29,14 @@ namespace Pridedex.HUDManager
 
         void OnEnable()
         {
-            StartCoroutine( CPUCheck() );
+            cpuCheck = StartCoroutine( CPUCheck() );
         }
 
         void OnDisable()
         {
-            // This passes a new iterator, which does not stop the one started in OnEnable;
-            // disabling the GameObject stops its coroutines anyway.
-            StopCoroutine( CPUCheck() );
+            // Stops the loop started in OnEnable: disabling only this component does not stop its
+            // coroutines, so each re-enable would add another loop.
+            StopCoroutine( cpuCheck );
         }
 
         public override string GetHUDName()

@@ -17,6 +17,7 @@ namespace Pridedex.HUDManager
 
         private float accum;
         private int frames;
+        private Coroutine fpsCheck;
 
         protected override void Awake()
         {
@@ -35,12 +36,12 @@ namespace Pridedex.HUDManager
 
         protected void OnEnable()
         {
-            StartCoroutine( FPS() );
+            fpsCheck = StartCoroutine( FPS() );
         }
 
         protected void OnDisable()
         {
-            StopCoroutine( FPS() );
+            StopCoroutine( fpsCheck );
         }
 
         protected override void Update()
@@ -66,8 +67,9 @@ namespace Pridedex.HUDManager
         {
             while ( true )
             {
-                // If no frame has run since the reset, this is 0/0, which gives NaN.
-                float fps = ( accum / frames );
+                // The first reading comes from OnEnable, before any frame has been counted; it is
+                // 0 rather than 0/0, which gives NaN.
+                float fps = frames > 0 ? ( accum / frames ) : 0;
                 displayText = Mathf.RoundToInt( fps ) + " fps";
 
                 if ( fps >= GreenMin )

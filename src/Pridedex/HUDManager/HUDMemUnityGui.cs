@@ -15,6 +15,8 @@ namespace Pridedex.HUDManager
         public float GreenMinMem = 100;
         public float YellowMinMem = 50;
 
+        private Coroutine memCheck;
+
         protected override void Awake()
         {
             base.Awake();
@@ -32,12 +34,12 @@ namespace Pridedex.HUDManager
 
         protected void OnEnable()
         {
-            StartCoroutine( MemCheck() );
+            memCheck = StartCoroutine( MemCheck() );
         }
 
         protected void OnDisable()
         {
-            StopCoroutine( MemCheck() );
+            StopCoroutine( memCheck );
         }
 
         public override string GetHUDName()
