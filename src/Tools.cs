@@ -142,7 +142,7 @@ public class Tools
 		srcModifier.ReadPixels(new Rect(0, 0, destWidth, destHeight), 0, 0);
 		srcModifier.Apply();
 
-		UnityEngine.Object.Destroy(dest);
+		RenderTexture.ReleaseTemporary(dest);
 		RenderTexture.active = null;
 		return srcModifier;
 	}
@@ -169,6 +169,10 @@ public class Tools
 			AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 			AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
 			uuid = secure.CallStatic<string>("getString", contentResolver, "android_id");
+			secure.Dispose();
+			contentResolver.Dispose();
+			currentActivity.Dispose();
+			unityPlayer.Dispose();
 			PlayerPrefs.SetString(USER_UUID_STRING_KEY, uuid);
 		}
 

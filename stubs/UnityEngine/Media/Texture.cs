@@ -225,6 +225,8 @@ namespace UnityEngine
         {
             return new RenderTexture(width, height, 0);
         }
+
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public static class Graphics
