@@ -94,8 +94,8 @@ namespace Pridedex.DeviceManager
             this._PopulateOperatingSystemInfo();
 
             // bundle info
-            mBundleVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            mBundleVersionLong = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+            mBundleVersion = new Version( Application.version );
+            mBundleVersionLong = new Version( Application.version );
 
             mBundleIdentifier = Application.identifier;
 
