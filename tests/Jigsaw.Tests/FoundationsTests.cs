@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using IXTADOR.Core.Data;
 using Newtonsoft.Json;
+using Oblebex.UnityComponents;
+using Pridedex.DeviceManager;
 using UnityEngine;
 using Xunit;
 
@@ -83,5 +85,53 @@ public class FoundationsTests
 		path.SetEndNode(JsonConvert.DeserializeObject<LocationNode>("{\"Location\":\"IAM\",\"ID\":-1}"));
 		path.SetEndNode(JsonConvert.DeserializeObject<LocationNode>("{\"Location\":\"PremiumUpgrade\",\"ID\":-1}"));
 		Assert.Equal("MainMenuMarquee<5>[0]/StoreCategory(Nature)<7>/IAM/PremiumUpgrade", path.GetPath());
+	}
+
+	// A card whose height sets its width at a ratio of one half, and a bar at 75 percent of its
+	// parent's width with anchors that do not stretch.
+	[Fact]
+	public void FittersSizeTheirRectByRatioAndPercentage()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		Transform canvas = new GameObject("Canvas").AddComponent<Canvas>().transform;
+		RectTransform card = new GameObject("Card", typeof(RectTransform)).GetComponent<RectTransform>();
+		card.SetParent(canvas, false);
+		card.sizeDelta = new Vector2(300f, 200f);
+		AspectFitter fitter = card.gameObject.AddComponent<AspectFitter>();
+		fitter.AspectMode = AspectFitter.AspectFitterMode.HeightControlsWidth;
+		fitter.AspectRatio = 0.5f;
+		RectTransform bar = new GameObject("Bar", typeof(RectTransform)).GetComponent<RectTransform>();
+		bar.SetParent(canvas, false);
+		bar.gameObject.AddComponent<WidthPercentageFitter>().PercentageWidthOfParent = 75f;
+		StandIn.RunFrames(2);
+
+		Assert.Equal(new Vector2(100f, 200f), card.rect.size);
+		Assert.Equal(Screen.width * 0.75f, bar.rect.width);
+	}
+
+	// The device facts on an Android 10 phone, whose system names a major version alone.
+	[Fact]
+	public void DeviceFactsOnAnAndroid10Phone()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		Assert.IsType<DeviceManagerAndroid>(DeviceManager.Instance);
+		Assert.Equal("Android Version 10.0", DeviceManager.DisplayOperatingSystemDescription);
+		StandIn.RunFrames(1);
+		Assert.False(DeviceManager.IsScreenSizeChanged);
+	}
+
+	[Fact]
+	public void ATimerWithoutTextCountsDownAndFires()
+	{
+		Run(GameFixture.NewFolder("foundations"));
+		SimpleTimer timer = new GameObject("Timer").AddComponent<SimpleTimer>();
+		timer.Interval = 1f;
+		int fired = 0;
+		timer.Action = () => fired++;
+		timer.StartTimer();
+		StandIn.RunFrames(40);
+
+		Assert.Equal(1, fired);
+		Assert.False(timer.Active);
 	}
 }
