@@ -120,6 +120,22 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
         defaultValuesDict.Add("Accept Button.Y", DefaultAcceptY);
         defaultValuesDict.Add("Accept Button.W", DefaultAcceptWidth);
 
+        // The background must be laid out first: parseFrame measures the other elements against
+        // backgroundWidth and backgroundHeight.
+        if (Background != null)
+        {
+            Texture2D texture = this.LoadImage("Background.Image iPhone");
+            if (texture == null)
+            {
+                // A background image that is missing or unreadable abandons the whole pop-up.
+                popOverlay();
+                return;
+            }
+            Background.texture = texture;
+            RectTransform rt = Background.gameObject.GetComponent<RectTransform>();
+            parseBackgroundFrame(rt, (float)texture.height / texture.width);
+        }
+
         if (Title != null)
         {
             RectTransform rt = Title.gameObject.GetComponent<RectTransform>();
@@ -136,23 +152,6 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
             parseFrame(rt, "Message", 0.33f);
 
             Message.text = (string)payloadDict["Message.Text"];
-        }
-
-        // The background must be laid out first: parseFrame measures the other elements against
-        // backgroundWidth and backgroundHeight, so the Title and Message frames above see the
-        // previous values, zero on first use.
-        if (Background != null)
-        {
-            Texture2D texture = this.LoadImage("Background.Image iPhone");
-            if (texture == null)
-            {
-                // A background image that is missing or unreadable abandons the whole pop-up.
-                popOverlay();
-                return;
-            }
-            Background.texture = texture;
-            RectTransform rt = Background.gameObject.GetComponent<RectTransform>();
-            parseBackgroundFrame(rt, (float)texture.height / texture.width);
         }
 
         if (AcceptButton != null)
@@ -267,13 +266,13 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
                 }
                 else if (cleanAction.Contains("Pack"))
                 {
-                    // Parsed as a double and then truncated, so "12.0" is accepted; text that is
-                    // not a number throws.
-                    packID = (int)double.Parse(cleanAction.Remove(0, 8));
+                    // Parsed as a double and then truncated, so "12.0" is accepted in any device
+                    // language; text that is not a number throws.
+                    packID = (int)double.Parse(cleanAction.Remove(0, 8), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else if (cleanAction.Contains("Category"))
                 {
-                    categoryID = (int)double.Parse(cleanAction.Remove(0, 12));
+                    categoryID = (int)double.Parse(cleanAction.Remove(0, 12), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
             }
@@ -501,8 +500,9 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
         if (payloadDict.ContainsKey(key) && !string.IsNullOrEmpty((string)payloadDict[key]))
         {
             float result = 0;
-            // Text that cannot be parsed yields 0 rather than the default.
-            float.TryParse((string)payloadDict[key], out result);
+            // Text that cannot be parsed yields 0 rather than the default. The payload writes
+            // decimals with a point whatever the device's language.
+            float.TryParse((string)payloadDict[key], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
             return result;
         }
         else if (defaultValuesDict.ContainsKey(key))

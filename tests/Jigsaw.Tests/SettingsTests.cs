@@ -113,6 +113,42 @@ public class SettingsTests
         Assert.Contains(PluginStandIn.Calls, c => c.StartsWith("MoPub.destroyBanner"));
     }
 
+    // A message sent by the analytics service to a German phone: its title is placed by the payload's
+    // fractional percentages of the picture, and its button opens the pack that it names.
+    [Fact]
+    public void InAppMessage_PlacesItsTitleWithinItsPicture()
+    {
+        Assert.True(GameFixture.Boot(() => GameHost.MainMenuOpen() && !JigsawDataManager.PListFromResource));
+        string picture = Path.Combine(GameFixture.NewFolder("message"), "background.jpg");
+        File.WriteAllBytes(picture, new Texture2D(200, 100).EncodeToJPG());
+        string payload = Newtonsoft.Json.JsonConvert.SerializeObject(new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["Background.Image iPhone"] = picture, ["Title.X"] = "50", ["Title.Y"] = "10", ["Title.W"] = "50.5",
+            ["Title.Text"] = "Sale", ["Message.Text"] = "Half price", ["Accept Button.Image iPhone"] = "",
+            ["Accept Button.Text"] = "Go", ["Accept Button.Action"] = "[Open Location, Location:store_pack, Pack ID: 1000.0]", ["Close Button.Image iPhone"] = "",
+        });
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Object.FindObjectOfType<LeanplumAnalyticsProvider>().OpenPromoModuleGeneric(payload);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+
+        InAppMessageController message = Object.FindObjectOfType<InAppMessageController>();
+        Vector2 frame = message.Background.GetComponent<RectTransform>().sizeDelta;
+        RectTransform title = message.Title.GetComponent<RectTransform>();
+        Assert.True(frame.x > 0f);
+        Assert.Equal(frame.x * 0.505f, title.sizeDelta.x, 2);
+        Assert.Equal(frame.y * 0.4f, title.localPosition.y, 2);
+
+        StandIn.Click(message.AcceptButton.gameObject);
+        Assert.Equal(1000, CurrentPuzzleData.StorePreviewPuzzlePack.ID);
+    }
+
     [Fact]
     public void TurningTheDevice_ReappliesTheLayoutValues()
     {
