@@ -520,9 +520,12 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
         {
             Background.gameObject.transform.localScale = new Vector3(0.9f, 0.9f, 1.0f);
             // The 5% of background height is kept in offset so the upward shift can be undone
-            // exactly, once, when leaving this state.
-            offset = backgroundHeight * 0.05f;
-            Background.transform.localPosition = new Vector2(Background.transform.localPosition.x, Background.transform.localPosition.y + offset);
+            // exactly, once, when leaving this state; a repeated call finds it already made.
+            if (offset == 0)
+            {
+                offset = backgroundHeight * 0.05f;
+                Background.transform.localPosition = new Vector2(Background.transform.localPosition.x, Background.transform.localPosition.y + offset);
+            }
         }
         else
         {
