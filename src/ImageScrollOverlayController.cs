@@ -98,12 +98,13 @@ public abstract class ImageScrollOverlayController : OverlayController, IEnhance
 
         LazyLayoutController.Instance.RemoveListener(this);
 
-        // Entries are dereferenced but the list is not cleared, so after a re-enable the old
-        // entries are released again on the next disable.
+        // Entries are dereferenced and the list cleared, so a later disable releases only the
+        // requests made since the next enable.
         foreach (var iu in activeCacheUse)
         {
             imageCache.DerefImage(iu.ici, iu.action);
         }
+        activeCacheUse.Clear();
     }
 
     protected void updateButtonStates()
