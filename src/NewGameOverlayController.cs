@@ -153,6 +153,11 @@ public class NewGameOverlayController : ImageScrollOverlayController {
 	protected override void OnDisable () {
 		base.OnDisable ();
 		puzzleSize.OnChanged -= puzzleSizeChanged;
+
+		if (scrollViewTouchController != null) {
+			scrollViewTouchController.TouchesBegan -= touchBeganLocal;
+			scrollViewTouchController.TouchesEnded -= touchEndedLocal;
+		}//end if
 	}//end OnDisable
 
 	public void PlayPuzzleButtonPressed () {
