@@ -170,6 +170,11 @@ public class PuzzleCell : CellBase
         {
             base.SetImage(texture);
         }
+        else if (this.isCustomPuzzle)
+        {
+            // A custom cell has no puzzle whose full image could stand in, so the image is cleared.
+            this.ClearImage();
+        }
         else
         {
             Journal.LogWarning(this, "GeneratePreviewFromFullImage called for " + this.currentPuzzle.Name);

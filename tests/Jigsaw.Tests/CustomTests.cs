@@ -162,6 +162,23 @@ public class CustomTests
         Assert.Equal(new[] { 40, 80 }, cells.Select(c => c.DownloadImage.texture.width));
     }
 
+    // A saved preview left empty (its save cut short): its cell shows no picture and stops loading.
+    [Fact]
+    public void History_AnEmptyPreviewFile_LeavesItsCellEmpty()
+    {
+        string dataPath = GameFixture.NewFolder("custom");
+        string folder = Directory.CreateDirectory(Path.Combine(dataPath, JigsawConstants.ResourceFiles.DIR_CUSTOM_HISTORY)).FullName;
+        File.WriteAllBytes(Path.Combine(folder, "Preview-Custom_Image_3.jpg"), new byte[0]);
+
+        CustomPuzzleConfigurator config = OpenCreateYourOwn(dataPath);
+        StandIn.Click(config.HistoryButton.gameObject);
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled(GameHost.CustomHistoryPanel)));
+        PuzzleCell cell = JigsawMenuManager.Instance.CurrentMenuObject.GetComponentsInChildren<PuzzleCell>().Single();
+
+        Assert.Null(cell.DownloadImage.texture);
+        Assert.False(cell.LoadingIndicator.activeSelf);
+    }
+
     [Fact]
     public void AlbumPick_IsCroppedAndPlayed()
     {
