@@ -102,9 +102,9 @@ public class PuzzleCell : CellBase
     {
         DataVar<string> openedGifts = DataManager.Instance.gameGlobals.GetString(GameGlobalsStrings.OPENED_GIFTS, true);
 
-        // Opened gifts are one comma-separated string of puzzle names. Matching on the trailing
-        // comma stops a name from matching the end of another entry.
-        return openedGifts.Value.Contains(this.currentPuzzle.Name + ",");
+        // Opened gifts are one comma-separated string of puzzle names. Matching between commas
+        // stops a name from matching the end of another entry.
+        return ("," + openedGifts.Value).Contains("," + this.currentPuzzle.Name + ",");
     }
 
     /// <summary>
