@@ -170,8 +170,8 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 		
 		base.OrientationChangedFromRotation ();
 		
-		// Cells per row: 5 on tablet portrait, 6 on tablet landscape, 2 on phone portrait. Phone
-		// landscape sets 0, and the size and count math divides by this value.
+		// Cells per row: 5 on tablet portrait, 6 on tablet landscape, 2 on a phone either way. The
+		// size and count math divides by this value.
 		if (LazyLayoutController.IsTablet())
 		{
 			if(LazyLayoutController.IsPortrait())
@@ -191,7 +191,7 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 			}
 			else
 			{
-				puzzlesPerContainerCell = 0;
+				puzzlesPerContainerCell = 2;
 			}	
 		}
 		
@@ -217,7 +217,7 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 	// Returns a cell item. Called by the scroller when a cell can be recycled and a new one shown
 	public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)
 	{
-		EnhancedScrollerCellView container = Instantiate(backgroundCell) as EnhancedScrollerCellView;
+		EnhancedScrollerCellView container = scroller.GetCellView(backgroundCell);
 		
 		if (container == null)
 			return null;
@@ -227,10 +227,12 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 		if(layoutGroup == null)
 			return container;
 
-		for (int i=0; i<layoutGroup.transform.childCount; i++)
+		// A recycled row still holds the cells of the row it showed before; they are taken out,
+		// last first, and moved into whichever row shows them next.
+		for (int i=layoutGroup.transform.childCount-1; i>=0; i--)
 		{
 			var tempGameObject = layoutGroup.transform.GetChild(i).gameObject;
-			tempGameObject.transform.parent = tempGameObject.transform;
+			tempGameObject.transform.parent = null;
 		}
 				
 		RectTransform scrollerRect = ScrollView.GetComponent<RectTransform>();

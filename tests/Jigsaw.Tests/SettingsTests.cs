@@ -90,6 +90,28 @@ public class SettingsTests
         Assert.Same(chosen, Object.FindObjectOfType<PuzzleBackground>().GetComponent<MeshRenderer>().material.GetTexture("_MainTex"));
     }
 
+    // Turned to landscape on a phone and back: the backgrounds stay in rows of a real size, and the
+    // rows are the scroller's recycled ones, not new ones on every reload.
+    [Fact]
+    public void BackgroundPicker_TurnedOnAPhone_KeepsItsRows()
+    {
+        GameObject settings = OpenSettings();
+        StandIn.Click(Row(settings, JigsawSettingsButtonController.SettingsButton.Backgrounds));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled("Panel_SELECT_BACKGROUND") && Object.FindObjectsOfType<BackgroundCell>().Length == 4));
+        GameObject panel = JigsawMenuManager.Instance.CurrentMenuObject.gameObject;
+        LayoutElement first = Object.FindObjectsOfType<BackgroundCell>().First(c => c.GetBackgroundIndex() == 0).GetComponent<LayoutElement>();
+
+        Screen.SetResolution(1920, 1080, true);
+        StandIn.RunFrames(2);
+        Assert.Equal(512f, first.minWidth);
+        Screen.SetResolution(1080, 1920, true);
+        StandIn.RunFrames(2);
+
+        Assert.Equal(384f, first.minWidth);
+        Assert.Equal(2, panel.GetComponentsInChildren<EnhancedUI.EnhancedScroller.EnhancedScrollerCellView>(true).Length);
+        Assert.All(Object.FindObjectsOfType<BackgroundCell>(), c => Assert.Equal(2, c.transform.parent.childCount));
+    }
+
     // As the new-game overlay's Play does for a free pack: a rewarded video, or else an interstitial.
     [Fact]
     public void Interstitial_RefusedInsideItsCooldown_AndOncePremium()
