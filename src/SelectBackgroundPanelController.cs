@@ -288,9 +288,9 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 			lastBgCell.checkmark.gameObject.SetActive(false);
 			
 			Image lastBorder = lastBgCell.border;
-			// Only the sprite and checkmark are reset here; the green colour set on selection is
-			// left as it was.
+			// The sprite, checkmark and the green colour set on selection are all reset.
 			lastBorder.sprite = borderDefault;
+			lastBorder.color = Color.white;
 		}
 
 		var newBackgroundIndex = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.BACKGROUND_INDEX);
