@@ -429,13 +429,13 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
 
             try
             {
-                mostRecentBundleShowing = System.DateTime.Parse(lastBundleOfferShowTime.Value);
+                mostRecentBundleShowing = System.DateTime.Parse(lastBundleOfferShowTime.Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
             }
             catch (Exception)
             {
                 // A stored value that cannot be parsed is replaced with the current time, which
                 // makes the elapsed time about zero and skips the offer this time.
-                lastBundleOfferShowTime.Value = mostRecentBundleShowing.ToShortTimeString();
+                lastBundleOfferShowTime.Value = mostRecentBundleShowing.ToString("o");
             }
 
             DateTime timeNow = DateTime.UtcNow;
@@ -466,7 +466,9 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
                     GameObject overlay = JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE");
 
                     randomCycleNumber.Value += 1;
-                    lastBundleOfferShowTime.Value = timeNow.ToShortTimeString();
+                    // Date and time are both kept, so a showing late on one day still counts as
+                    // past on the next.
+                    lastBundleOfferShowTime.Value = timeNow.ToString("o");
                     return; //return here so we don't show rating or mission
                 }
             }
