@@ -137,6 +137,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
         if (JigsawDataManager.Instance.dataLoaded && !JigsawDataManager.PListFromResource)
         {   
             TraceStep("Data Loaded Path");
+            loaded = true;
             NewPackgeCounter.SetNumPackages(PuzzlePackManager.Instance.GetAllPuzzlePacks().Count);
         }
         else
