@@ -55,6 +55,8 @@ using IXTADOR.Core.Data;
                 // A banner ID that has no store data hides its cell instead of failing.
                 if (marqeeData != null)
                 {
+                    // A recycled view may have been hidden for a missing banner before.
+                    cellView.gameObject.SetActive(true);
                     cellView.SetData(marqeeData, imageCache);
                 }
                 else
