@@ -90,6 +90,28 @@ public class SettingsTests
         Assert.Same(chosen, Object.FindObjectOfType<PuzzleBackground>().GetComponent<MeshRenderer>().material.GetTexture("_MainTex"));
     }
 
+    // Turned to landscape on a phone and back: the backgrounds stay in rows of a real size, and the
+    // rows are the scroller's recycled ones, not new ones on every reload.
+    [Fact]
+    public void BackgroundPicker_TurnedOnAPhone_KeepsItsRows()
+    {
+        GameObject settings = OpenSettings();
+        StandIn.Click(Row(settings, JigsawSettingsButtonController.SettingsButton.Backgrounds));
+        Assert.True(GameHost.RunUntil(() => GameFixture.Settled("Panel_SELECT_BACKGROUND") && Object.FindObjectsOfType<BackgroundCell>().Length == 4));
+        GameObject panel = JigsawMenuManager.Instance.CurrentMenuObject.gameObject;
+        LayoutElement first = Object.FindObjectsOfType<BackgroundCell>().First(c => c.GetBackgroundIndex() == 0).GetComponent<LayoutElement>();
+
+        Screen.SetResolution(1920, 1080, true);
+        StandIn.RunFrames(2);
+        Assert.Equal(512f, first.minWidth);
+        Screen.SetResolution(1080, 1920, true);
+        StandIn.RunFrames(2);
+
+        Assert.Equal(384f, first.minWidth);
+        Assert.Equal(2, panel.GetComponentsInChildren<EnhancedUI.EnhancedScroller.EnhancedScrollerCellView>(true).Length);
+        Assert.All(Object.FindObjectsOfType<BackgroundCell>(), c => Assert.Equal(2, c.transform.parent.childCount));
+    }
+
     // As the new-game overlay's Play does for a free pack: a rewarded video, or else an interstitial.
     [Fact]
     public void Interstitial_RefusedInsideItsCooldown_AndOncePremium()
@@ -111,6 +133,42 @@ public class SettingsTests
         Assert.False(ads.OpenInterstitial(true));
         Assert.False(ads.OpenRewardedVideoAd(true));
         Assert.Contains(PluginStandIn.Calls, c => c.StartsWith("MoPub.destroyBanner"));
+    }
+
+    // A message sent by the analytics service to a German phone: its title is placed by the payload's
+    // fractional percentages of the picture, and its button opens the pack that it names.
+    [Fact]
+    public void InAppMessage_PlacesItsTitleWithinItsPicture()
+    {
+        Assert.True(GameFixture.Boot(() => GameHost.MainMenuOpen() && !JigsawDataManager.PListFromResource));
+        string picture = Path.Combine(GameFixture.NewFolder("message"), "background.jpg");
+        File.WriteAllBytes(picture, new Texture2D(200, 100).EncodeToJPG());
+        string payload = Newtonsoft.Json.JsonConvert.SerializeObject(new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["Background.Image iPhone"] = picture, ["Title.X"] = "50", ["Title.Y"] = "10", ["Title.W"] = "50.5",
+            ["Title.Text"] = "Sale", ["Message.Text"] = "Half price", ["Accept Button.Image iPhone"] = "",
+            ["Accept Button.Text"] = "Go", ["Accept Button.Action"] = "[Open Location, Location:store_pack, Pack ID: 1000.0]", ["Close Button.Image iPhone"] = "",
+        });
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Object.FindObjectOfType<LeanplumAnalyticsProvider>().OpenPromoModuleGeneric(payload);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+
+        InAppMessageController message = Object.FindObjectOfType<InAppMessageController>();
+        Vector2 frame = message.Background.GetComponent<RectTransform>().sizeDelta;
+        RectTransform title = message.Title.GetComponent<RectTransform>();
+        Assert.True(frame.x > 0f);
+        Assert.Equal(frame.x * 0.505f, title.sizeDelta.x, 2);
+        Assert.Equal(frame.y * 0.4f, title.localPosition.y, 2);
+
+        StandIn.Click(message.AcceptButton.gameObject);
+        Assert.Equal(1000, CurrentPuzzleData.StorePreviewPuzzlePack.ID);
     }
 
     [Fact]
