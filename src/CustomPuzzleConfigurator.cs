@@ -244,6 +244,9 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 		
 		destTexture.Apply();		
 		currentImage = destTexture;
+		// The pixels now hold the turn and mirror, so a second Play doesn't bake them again.
+		CustomRotation = 0;
+		isImageMirrored = false;
 
 		UpdateImage(currentImage);
 		
@@ -297,6 +300,9 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 				GameObject.Destroy(thumbTexture);
 			} catch {
 				Journal.Log("Failed to write byte[] to CustomHistory");
+				// Nothing to play from, so the screen stays and Play may be pressed again.
+				ProgressBarGroup.SetActive(false);
+				yield break;
 			}
 		} else {
 			// History picks may carry a preview path; dropping the prefix gives the full image,

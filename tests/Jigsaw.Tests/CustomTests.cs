@@ -115,6 +115,27 @@ public class CustomTests
         Assert.True(bottom.g > 0.8f && bottom.r < 0.2f);
     }
 
+    // The history folder gone when Play is pressed: the screen stays, and Play pressed again once
+    // the folder is back plays the picture turned once.
+    [Fact]
+    public void Photo_SaveFailing_IsNotPlayedUntilItIsSaved()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        TakePhoto(config, ImageFile(Path.Combine(GameFixture.NewFolder("photo"), "photo.jpg"), 1536, 1536, x => x < 768 ? Color.red : Color.green));
+        StandIn.Click(config.RotateImageButton.gameObject);
+        Directory.Delete(History(), true);
+
+        StandIn.Click(config.PlayPuzzleButton.gameObject);
+        StandIn.RunFrames(60);
+        Assert.Null(PuzzleController.Instance);
+        Assert.True(config.isActiveAndEnabled);
+
+        Directory.CreateDirectory(History());
+        Texture2D puzzle = (Texture2D)Play(config);
+        Color top = puzzle.GetPixel(768, 1500);
+        Assert.True(top.r > 0.8f && top.g < 0.2f);
+    }
+
     [Fact]
     public void HistoryPick_PlaysThatImage()
     {
