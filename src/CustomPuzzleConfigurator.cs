@@ -608,13 +608,13 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 
 	#region PrideDex.LazyLayout.ILazyLayoutControllerProtocol
 	/// <summary>
-	/// Reapplies the mirror scale and adds CustomRotation to the current rotation after a layout
-	/// change.
+	/// Reapplies the mirror scale and sets the rotation to CustomRotation clockwise, as
+	/// SelectImage shows it, after a layout change.
 	/// </summary>
 	public void OrientationChangedFromRotation() {
 		int horizMirror = isImageMirrored ? -1 : 1;
 		PuzzleImage.GetComponent<RectTransform>().localScale = new Vector2(horizMirror, 1);
-		PuzzleImage.GetComponent<RectTransform>().Rotate(new Vector3(0, 0, CustomRotation));
+		PuzzleImage.GetComponent<RectTransform>().localRotation = Quaternion.Euler(0, 0, -CustomRotation);
 	}
 	#endregion
 }

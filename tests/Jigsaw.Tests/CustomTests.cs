@@ -115,6 +115,20 @@ public class CustomTests
         Assert.True(bottom.g > 0.8f && bottom.r < 0.2f);
     }
 
+    [Fact]
+    public void Photo_Rotated_KeepsItsTurnWhenTheDeviceTurns()
+    {
+        CustomPuzzleConfigurator config = OpenCreateYourOwn();
+        TakePhoto(config, ImageFile(Path.Combine(GameFixture.NewFolder("photo"), "photo.jpg"), 400, 400, x => Color.red));
+        StandIn.Click(config.RotateImageButton.gameObject);
+
+        Screen.SetResolution(1920, 1080, true);
+        StandIn.RunFrames(2);
+
+        // A quarter turn clockwise on screen, as the button showed it.
+        Assert.Equal(270f, config.PuzzleImage.GetComponent<RectTransform>().localEulerAngles.z, 1);
+    }
+
     // The history folder gone when Play is pressed: the screen stays, and Play pressed again once
     // the folder is back plays the picture turned once.
     [Fact]
