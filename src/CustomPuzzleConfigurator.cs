@@ -518,6 +518,7 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 			tempTexture.LoadImage(bytes);
 			int puzzleTargetSize = 1536;
 			Texture2D newTexture = ResizeTexture(tempTexture, puzzleTargetSize, puzzleTargetSize, true);
+			Destroy(currentImage);
 			currentImage = newTexture;
 			SelectImage(currentImage);
 
