@@ -330,9 +330,9 @@ public class EndGameOverlayController : OverlayController
         {
             this.ShareButon.gameObject.SetActive(true);
             // First bounce step overshoots from 0.75 to 1.25. OnShareShown1Done then settles the
-            // button at 1.0.
-            this.ShareScaler.StartVector = new Vector2(0.75f, 0.75f);
-            this.ShareScaler.EndVector = new Vector2(1.25f, 1.25f);
+            // button at 1.0. Each step is scaled by sharebuttonScaleFactor (0.9 on tablets).
+            this.ShareScaler.StartVector = new Vector2(0.75f, 0.75f) * this.sharebuttonScaleFactor;
+            this.ShareScaler.EndVector = new Vector2(1.25f, 1.25f) * this.sharebuttonScaleFactor;
             this.ShareScaler.PlayTransition(true, 0.3f, this.OnShareShown1Done);
         }
         else 
@@ -347,8 +347,8 @@ public class EndGameOverlayController : OverlayController
     /// <param name="done">If set to <c>true</c> animation is done.</param>
     private void OnShareShown1Done(bool done)
     {
-        this.ShareScaler.StartVector = new Vector2(1.25f, 1.25f);
-        this.ShareScaler.EndVector = new Vector2(1.0f, 1.0f);
+        this.ShareScaler.StartVector = new Vector2(1.25f, 1.25f) * this.sharebuttonScaleFactor;
+        this.ShareScaler.EndVector = new Vector2(1.0f, 1.0f) * this.sharebuttonScaleFactor;
         this.ShareScaler.PlayTransition(true, 0.3f, this.OnShareShown2Done);
     }
 
