@@ -1759,7 +1759,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         string explodeSfxEventName = "PuzzleShuffleSmallSound";
         if (pieceCount >= 361)
         {
-            explodeSfxEventName = "PuzzleShuffleSmallSound";
+            explodeSfxEventName = "PuzzleShuffleLargeSound";
         }
         else if (pieceCount >= 169)
         {
@@ -1767,7 +1767,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         }
         else
         {
-            explodeSfxEventName = "PuzzleShuffleLargeSound";
+            explodeSfxEventName = "PuzzleShuffleSmallSound";
         }
 		AudioManager.Instance.PlaySoundEffect(explodeSfxEventName);
 
