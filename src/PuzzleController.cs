@@ -1101,7 +1101,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 		}
 		else if (CameraZoom.mainCamera.orthographicSize < MinCameraDistance)
 		{
-			zoomAdjust = Mathf.Clamp((CameraZoom.mainCamera.orthographicSize - MinCameraDistance) / MinCameraDistance * 1.0f * zoomMax, 3, zoomMax);
+			zoomAdjust = Mathf.Clamp((MinCameraDistance - CameraZoom.mainCamera.orthographicSize) / MinCameraDistance * 1.0f * zoomMax, 3, zoomMax);
 		}
 
         move.x = panAdjuster;
