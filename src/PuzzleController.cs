@@ -1789,7 +1789,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
                 Vector2 delta = new Vector2(insetRect.center.x - groupCenter.x, insetRect.center.y - groupCenter.y);
                 float angle = Mathf.Atan(delta.y / delta.x);
-                if (delta.x > 0) angle += 2;
+                if (delta.x > 0) angle += Mathf.PI;
 
                 // The minimum push is 60% of the inset width, so scattered groups leave the solved
                 // area.
