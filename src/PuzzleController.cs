@@ -3027,7 +3027,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         {
             candidate = puzzleGroups[UnityEngine.Random.Range(0, puzzleGroups.Count)];
         } while ((candidate != null) && ((!candidate.IsLocked()) && ((candidate != previousPuzzleGroup) || ignorePrevious)) == false);
-        return previousOriginal;
+        return candidate;
     }
 
     private void increaseRenderQueue(Material material, bool isHintGroup=false)

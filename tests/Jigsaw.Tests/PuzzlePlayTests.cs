@@ -53,12 +53,12 @@ public class PuzzlePlayTests
 		return Camera.main.WorldToScreenPoint(world);
 	}
 
-	// One finger: down on the group's first piece, moved in steps to where that piece should go,
-	// lifted; then the frames the snap takes.
-	static void Drag(PuzzleGroup group, Vector3 pieceTarget)
+	// One finger: down on the group's first piece (at grip from its centre), moved in steps to
+	// where that piece should go, lifted; then the frames the snap takes.
+	static void Drag(PuzzleGroup group, Vector3 pieceTarget, Vector3 grip = default(Vector3))
 	{
-		Vector2 from = Screen(group.piecesInGroup[0].transform.position);
-		Vector2 to = Screen(pieceTarget);
+		Vector2 from = Screen(group.piecesInGroup[0].transform.position + grip);
+		Vector2 to = Screen(pieceTarget + grip);
 		for (int step = 0; step <= 10; step++)
 		{
 			StandIn.SetTouches(new Touch { position = Vector2.Lerp(from, to, step / 10f) });
@@ -77,6 +77,28 @@ public class PuzzlePlayTests
 	static PuzzleGroup TopLooseGroup()
 	{
 		return Groups().Where(g => !g.IsLocked()).OrderByDescending(g => g.piecesInGroup[0].GetComponent<MeshRenderer>().sortingOrder).First();
+	}
+
+	static int Order(PuzzleGroup group)
+	{
+		return group.piecesInGroup[0].GetComponent<MeshRenderer>().sortingOrder;
+	}
+
+	// A point of the group's first piece, from its centre, that no loose piece drawn above it
+	// covers (with its tabs a piece reaches 0.8 of a piece from its centre); null if none.
+	static Vector3? Grip(PuzzleGroup group, float size)
+	{
+		Vector3 centre = group.piecesInGroup[0].transform.position;
+		List<Vector3> above = Groups().Where(g => !g.IsLocked() && Order(g) > Order(group)).SelectMany(g => g.piecesInGroup).Select(p => p.transform.position).ToList();
+		for (int i = 0; i < 25; i++)
+		{
+			Vector3 grip = new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f * size;
+			if (above.All(a => Mathf.Abs(a.x - centre.x - grip.x) > 0.8f * size || Mathf.Abs(a.y - centre.y - grip.y) > 0.8f * size))
+			{
+				return grip;
+			}
+		}
+		return null;
 	}
 
 	// A free pack the app carries, from its tile on the main menu to the table; its pictures are
@@ -192,6 +214,72 @@ public class PuzzlePlayTests
 		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Share")));
 		StandIn.Click(overlay.transform.Find("Close").gameObject);
 		Assert.True(GameHost.RunUntil(GameHost.MainMenuOpen));
+	}
+
+	static PuzzleGroup Group(PuzzlePiece piece)
+	{
+		return piece.transform.parent.GetComponent<PuzzleGroup>();
+	}
+
+	// A new 3x3 puzzle: a corner placed, the other seven edge pieces joined to one of them where it
+	// lies (one the middle piece doesn't line up with, else a drop could join the middle), the
+	// middle piece alone. False when a piece to move lies under others or a drop joined others.
+	static bool EdgesJoinedAroundTheMiddle(float size, out PuzzlePiece middle, out PuzzlePiece anchor)
+	{
+		StartNewPuzzle(9);
+		List<PuzzlePiece> pieces = Groups().SelectMany(g => g.piecesInGroup).ToList();
+		PuzzlePiece m = middle = pieces.Single(p => p.XIndex == 1 && p.YIndex == 1);
+		PuzzlePiece corner = pieces.FirstOrDefault(p => p.XIndex != 1 && p.YIndex != 1 && Grip(Group(p), size) != null);
+		Vector3 away = m.transform.position - new Vector3(m.XIndex, m.YIndex, 0f) * size;
+		anchor = pieces.FirstOrDefault(p => p != m && p != corner && (p.transform.position - new Vector3(p.XIndex, p.YIndex, 0f) * size - away).magnitude > size);
+		if (corner == null || anchor == null)
+		{
+			return false;
+		}
+		Drag(Group(corner), SolvedSpot(corner, size), Grip(Group(corner), size).Value);
+		for (int moves = 0; moves < 6; moves++)
+		{
+			PuzzleGroup edges = Group(anchor);
+			PuzzlePiece joined = null, next = null;
+			foreach (PuzzlePiece p in edges.piecesInGroup)
+			{
+				foreach (PuzzlePiece n in p.connections.Where(n => !n.Locked && n != m && Group(n) != edges && Grip(Group(n), size) != null))
+				{
+					joined = p;
+					next = n;
+				}
+			}
+			if (next == null)
+			{
+				return false;
+			}
+			PuzzleGroup single = Group(next);
+			Vector3 step = new Vector3(next.XIndex - joined.XIndex, next.YIndex - joined.YIndex, 0f) * size;
+			Drag(single, joined.transform.position + step + single.piecesInGroup[0].transform.position - next.transform.position, Grip(single, size).Value);
+		}
+		return corner.Locked && Group(anchor).piecesInGroup.Count == 7 && Groups().Count == 3;
+	}
+
+	// The first hint is the edge group; the second is the middle piece, which neither has an edge
+	// nor touches the placed corner.
+	[Fact]
+	public void ASecondHintShowsAnotherGroupWhenOnlyAPieceAwayFromThePlacedOnesIsLeft()
+	{
+		float size = PieceSize(9);
+		PuzzlePiece middle = null, anchor = null;
+		// The pieces lie where the start scattered them, so a new puzzle when that board won't do.
+		for (int tries = 0; tries < 20 && !EdgesJoinedAroundTheMiddle(size, out middle, out anchor); tries++)
+		{
+		}
+		Assert.Equal(7, Group(anchor).piecesInGroup.Count);
+
+		StandIn.Click(Controller.HintButton.gameObject);
+		StandIn.RunFrames(2);
+		StandIn.Click(Controller.HintButton.gameObject);
+		StandIn.RunFrames(2);
+
+		Assert.NotEmpty(middle.GetComponentsInChildren<ParticleSystem>());
+		Assert.Empty(Group(anchor).GetComponentsInChildren<ParticleSystem>());
 	}
 
 	[Fact]
