@@ -244,6 +244,9 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 		
 		destTexture.Apply();		
 		currentImage = destTexture;
+		// The pixels now hold the turn and mirror, so a second Play doesn't bake them again.
+		CustomRotation = 0;
+		isImageMirrored = false;
 
 		UpdateImage(currentImage);
 		
@@ -297,6 +300,9 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 				GameObject.Destroy(thumbTexture);
 			} catch {
 				Journal.Log("Failed to write byte[] to CustomHistory");
+				// Nothing to play from, so the screen stays and Play may be pressed again.
+				ProgressBarGroup.SetActive(false);
+				yield break;
 			}
 		} else {
 			// History picks may carry a preview path; dropping the prefix gives the full image,
@@ -512,6 +518,7 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 			tempTexture.LoadImage(bytes);
 			int puzzleTargetSize = 1536;
 			Texture2D newTexture = ResizeTexture(tempTexture, puzzleTargetSize, puzzleTargetSize, true);
+			Destroy(currentImage);
 			currentImage = newTexture;
 			SelectImage(currentImage);
 
@@ -602,13 +609,13 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 
 	#region PrideDex.LazyLayout.ILazyLayoutControllerProtocol
 	/// <summary>
-	/// Reapplies the mirror scale and adds CustomRotation to the current rotation after a layout
-	/// change.
+	/// Reapplies the mirror scale and sets the rotation to CustomRotation clockwise, as
+	/// SelectImage shows it, after a layout change.
 	/// </summary>
 	public void OrientationChangedFromRotation() {
 		int horizMirror = isImageMirrored ? -1 : 1;
 		PuzzleImage.GetComponent<RectTransform>().localScale = new Vector2(horizMirror, 1);
-		PuzzleImage.GetComponent<RectTransform>().Rotate(new Vector3(0, 0, CustomRotation));
+		PuzzleImage.GetComponent<RectTransform>().localRotation = Quaternion.Euler(0, 0, -CustomRotation);
 	}
 	#endregion
 }

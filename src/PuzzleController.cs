@@ -1101,7 +1101,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 		}
 		else if (CameraZoom.mainCamera.orthographicSize < MinCameraDistance)
 		{
-			zoomAdjust = Mathf.Clamp((CameraZoom.mainCamera.orthographicSize - MinCameraDistance) / MinCameraDistance * 1.0f * zoomMax, 3, zoomMax);
+			zoomAdjust = Mathf.Clamp((MinCameraDistance - CameraZoom.mainCamera.orthographicSize) / MinCameraDistance * 1.0f * zoomMax, 3, zoomMax);
 		}
 
         move.x = panAdjuster;
@@ -1759,7 +1759,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         string explodeSfxEventName = "PuzzleShuffleSmallSound";
         if (pieceCount >= 361)
         {
-            explodeSfxEventName = "PuzzleShuffleSmallSound";
+            explodeSfxEventName = "PuzzleShuffleLargeSound";
         }
         else if (pieceCount >= 169)
         {
@@ -1767,7 +1767,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         }
         else
         {
-            explodeSfxEventName = "PuzzleShuffleLargeSound";
+            explodeSfxEventName = "PuzzleShuffleSmallSound";
         }
 		AudioManager.Instance.PlaySoundEffect(explodeSfxEventName);
 
@@ -1789,7 +1789,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
                 Vector2 delta = new Vector2(insetRect.center.x - groupCenter.x, insetRect.center.y - groupCenter.y);
                 float angle = Mathf.Atan(delta.y / delta.x);
-                if (delta.x > 0) angle += 2;
+                if (delta.x > 0) angle += Mathf.PI;
 
                 // The minimum push is 60% of the inset width, so scattered groups leave the solved
                 // area.
@@ -3027,7 +3027,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         {
             candidate = puzzleGroups[UnityEngine.Random.Range(0, puzzleGroups.Count)];
         } while ((candidate != null) && ((!candidate.IsLocked()) && ((candidate != previousPuzzleGroup) || ignorePrevious)) == false);
-        return previousOriginal;
+        return candidate;
     }
 
     private void increaseRenderQueue(Material material, bool isHintGroup=false)
