@@ -76,7 +76,7 @@ public class PuzzlePlayTests
 	// The loose group drawn on top of the others: nothing covers its first piece.
 	static PuzzleGroup TopLooseGroup()
 	{
-		return Groups().Where(g => !g.IsLocked()).OrderByDescending(g => g.piecesInGroup[0].GetComponent<MeshRenderer>().sortingOrder).First();
+		return Groups().Where(g => !g.IsLocked()).OrderByDescending(Order).First();
 	}
 
 	static int Order(PuzzleGroup group)
