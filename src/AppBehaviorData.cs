@@ -237,15 +237,15 @@ public class AppBehaviorDownload : DownloadAbstract
 
     public string getDeviceAspectRatio()
     {
-        return ((float)Screen.width / (float)Screen.height).ToString();
+        return ((float)Screen.width / Screen.height).ToString();
     }
 
     public string getDeviceDiagonalLength()
     {
         // Screen size in inches, e.g. 1080x1920 at 480 dpi gives 2.25 by 4, a diagonal of about
         // 4.59.
-        float x = (float)(Screen.width / DPIManager.GetDPIW());
-        float y = (float)(Screen.height / DPIManager.GetDPIH());
+        float x = Screen.width / DPIManager.GetDPIW();
+        float y = Screen.height / DPIManager.GetDPIH();
 
         return Mathf.Sqrt(x * x + y * y).ToString();
     }

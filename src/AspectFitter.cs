@@ -267,12 +267,12 @@ public class AspectFitter : MonoBehaviour, ILazyLayoutControllerProtocol
         {
             // we are too wide
             widthDifference = Screen.width - width;
-            heightDifference = (height * ((float)Screen.width / width)) - height;
+            heightDifference = (height * (Screen.width / width)) - height;
         }
         else if (height > Screen.height)
         {
             // we are too tall
-            widthDifference = (width * ((float)Screen.height / height)) - width;
+            widthDifference = (width * (Screen.height / height)) - width;
             heightDifference = Screen.height - height;
         }
 

@@ -82,9 +82,9 @@ namespace Pridedex.HUDManager
         {
             // Scales by height against 768 in portrait and by width against 1024 in landscape; for
             // example, a 2048-wide landscape screen gives a scale of 2.
-            curScale = (float)((float)Screen.height / (float)768);
+            curScale = (float)Screen.height / 768;
             if ( Screen.width > Screen.height )
-                curScale = (float)((float)Screen.width / (float)1024);
+                curScale = (float)Screen.width / 1024;
 
             if ( forceToLowerLeft )
             {

@@ -110,7 +110,7 @@ namespace IXTADOR.Core.Data
             yield return new WaitForSeconds(this.tickTime);
             // Sign of zero counts as positive here, but a zero delta changes nothing because the
             // unconditional step checks delta first.
-            int sign = (Mathf.Sign((float)this.delta) > 0f ? 1 : -1);
+            int sign = (Mathf.Sign(this.delta) > 0f ? 1 : -1);
             this.AdjustIntUnconditional(sign);
             // After the single step, tries tens, then hundreds, then thousands, stopping at the
             // first place that moves more than one unit. For example, delta 250 steps by 1 and
