@@ -34,7 +34,7 @@ namespace IXTADOR.Core.Data
             if (this.dataVar == null && !string.IsNullOrEmpty(this.refId))
             {
                 DataTable dataTable = DataManager.Instance.gameGlobals;
-                if (!(dataTable == null) || !(this.refTable == null))
+                if (dataTable != null || this.refTable != null)
                 {
                     if (this.refTable != null)
                     {
@@ -53,7 +53,7 @@ namespace IXTADOR.Core.Data
             if (this.dataVarTarget == null && !string.IsNullOrEmpty(this.refIdTarget))
             {
                 DataTable dataTable = DataManager.Instance.gameGlobals;
-                if (!(dataTable == null) || !(this.refTableTarget == null))
+                if (dataTable != null || this.refTableTarget != null)
                 {
                     if (this.refTableTarget != null)
                     {
@@ -86,7 +86,7 @@ namespace IXTADOR.Core.Data
                 this.delta = this.dataVarTarget.Value - this.dataVar.Value;
                 if (!this.bAwarding && this.delta != 0)
                 {
-                    base.StartCoroutine(this.AwardTickOnce());
+                    this.StartCoroutine(this.AwardTickOnce());
                 }
             }
             else

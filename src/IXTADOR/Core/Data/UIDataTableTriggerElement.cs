@@ -30,7 +30,7 @@ namespace IXTADOR.Core.Data
             if (this.dataVar == null && !string.IsNullOrEmpty(this.refId))
             {
                 DataTable dataTable = DataManager.Instance.gameGlobals;
-                if (!(dataTable == null) || !(this.refTable == null))
+                if (dataTable != null || this.refTable != null)
                 {
                     if (this.refTable != null)
                     {
