@@ -16,7 +16,7 @@ public class ImageSheen : MonoBehaviour
 
     private Mask mask;
     private Button button;
-    private Image imageImage;
+    private Image image;
     private Image buttonSheen;
     private RectTransform sheenRT;
     private RectTransform targetRT;
@@ -38,31 +38,31 @@ public class ImageSheen : MonoBehaviour
 
     void Start ()
     {
-        imageImage = GetComponent<Image>();
-        if(imageImage == null)
+        image = GetComponent<Image>();
+        if(image == null)
         {
             return;
         }
 
-        mask = imageImage.GetComponent<Mask>();
+        mask = image.GetComponent<Mask>();
         if (mask == null)
         {
             createdMask = true;
             // Add a Mask so the sheen shows within the bounds of the object.
-            mask = imageImage.gameObject.AddComponent<Mask>();
+            mask = image.gameObject.AddComponent<Mask>();
         }
 
         // Requires a "ButtonSheen" Image prefab under Resources; Instantiate fails if it is
         // absent.
         buttonSheen = Instantiate(Resources.Load<Image>("ButtonSheen"));
-        buttonSheen.transform.SetParent(imageImage.transform);
+        buttonSheen.transform.SetParent(image.transform);
 
         if (SheenImage != null)
         {
             buttonSheen.sprite = SheenImage;
         }
         sheenRT = buttonSheen.GetComponent<RectTransform>();
-        targetRT = imageImage.GetComponent<RectTransform>();
+        targetRT = image.GetComponent<RectTransform>();
 
         resizeForTarget();
         StartCoroutine(playSheenAfterDelay());
