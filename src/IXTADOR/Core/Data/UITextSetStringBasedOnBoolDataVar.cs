@@ -81,14 +81,14 @@ namespace IXTADOR.Core.Data {
 			}
 
 			if (Type == UnityUITextType) {
-				Text textConfig = (Text)Target;
+				Text uiText = (Text)Target;
 
 				if (ChangeTextOnValueChanged) {
-					textConfig.text = targetString;
+					uiText.text = targetString;
 				}
 
 				if (ChangeColorOnValueChanged) {
-					textConfig.color = targetColor;
+					uiText.color = targetColor;
 				}
 			}
 		}
