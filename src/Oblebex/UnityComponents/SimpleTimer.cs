@@ -65,8 +65,8 @@ namespace Oblebex.UnityComponents
 
 				// The tolerance lets a frame landing just short of Interval still fire, e.g.
 				// 0.9995 with Interval 1 and precision 0.001.
-				bool approxInt = GeneralUtil.IsApproximatelyEqual (ElapsedTime, Interval, SecondsPrecision);
-				bool timeToFire = approxInt || ElapsedTime >= Interval;
+				bool approxInterval = GeneralUtil.IsApproximatelyEqual (ElapsedTime, Interval, SecondsPrecision);
+				bool timeToFire = approxInterval || ElapsedTime >= Interval;
 				// Interval 0 means a stopwatch that never fires; with no Action the timer keeps
 				// counting past Interval.
 				if (Interval != 0 && timeToFire && Action != null)
