@@ -2,7 +2,7 @@ using Pridedex.DeviceManager;
 using Pridedex.HUDManager;
 
 /// <summary>
-/// The Android variant; for now it inherits every editor behaviour unchanged.
+/// The Android variant; it inherits every editor behaviour unchanged.
 /// </summary>
 public class DeviceManagerAndroid : DeviceManager
 {
