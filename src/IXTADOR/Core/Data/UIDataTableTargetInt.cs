@@ -34,7 +34,7 @@ namespace IXTADOR.Core.Data
             if (this.dataVar == null && !string.IsNullOrEmpty(this.refId))
             {
                 DataTable dataTable = DataManager.Instance.gameGlobals;
-                if (!(dataTable == null) || !(this.refTable == null))
+                if (dataTable != null || this.refTable != null)
                 {
                     if (this.refTable != null)
                     {
@@ -53,7 +53,7 @@ namespace IXTADOR.Core.Data
             if (this.dataVarTarget == null && !string.IsNullOrEmpty(this.refIdTarget))
             {
                 DataTable dataTable = DataManager.Instance.gameGlobals;
-                if (!(dataTable == null) || !(this.refTableTarget == null))
+                if (dataTable != null || this.refTableTarget != null)
                 {
                     if (this.refTableTarget != null)
                     {
@@ -86,7 +86,7 @@ namespace IXTADOR.Core.Data
                 this.delta = this.dataVarTarget.Value - this.dataVar.Value;
                 if (!this.bAwarding && this.delta != 0)
                 {
-                    base.StartCoroutine(this.AwardTickOnce());
+                    this.StartCoroutine(this.AwardTickOnce());
                 }
             }
             else
@@ -110,7 +110,7 @@ namespace IXTADOR.Core.Data
             yield return new WaitForSeconds(this.tickTime);
             // Sign of zero counts as positive here, but a zero delta changes nothing because the
             // unconditional step checks delta first.
-            int sign = (Mathf.Sign((float)this.delta) > 0f ? 1 : -1);
+            int sign = (Mathf.Sign(this.delta) > 0f ? 1 : -1);
             this.AdjustIntUnconditional(sign);
             // After the single step, tries tens, then hundreds, then thousands, stopping at the
             // first place that moves more than one unit. For example, delta 250 steps by 1 and
