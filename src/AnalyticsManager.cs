@@ -14,7 +14,7 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
 
     string LastEventsHistory = string.Empty;
 
-    Queue<int> LastEventsHistoryDelimiterIndices = new Queue<int>();
+    Queue<int> LastEventsHistoryEntryLengths = new Queue<int>();
 
     public List<IAnalyticsProvider> Providers { get; private set; }
 
@@ -110,19 +110,19 @@ public class AnalyticsManager : UnitySingleton<AnalyticsManager>
         string currentHistory = LastEventsHistory;
 
         // At capacity, drops the oldest entry by removing its recorded length from the front.
-        if (LastEventsHistoryDelimiterIndices.Count >= MAX_QUEUE_SIZE)
+        if (LastEventsHistoryEntryLengths.Count >= MAX_QUEUE_SIZE)
         {
-            int firstDelimiter = LastEventsHistoryDelimiterIndices.Dequeue();
-            currentHistory = LastEventsHistory.Remove(0, firstDelimiter);
+            int oldestEntryLength = LastEventsHistoryEntryLengths.Dequeue();
+            currentHistory = LastEventsHistory.Remove(0, oldestEntryLength);
         }
 
-        var delimiter = name + " > ";
+        var entry = name + " > ";
         // Stores each entry's length, not its position. This works because removal always starts
         // at index 0.
-        int newDelimiter = delimiter.Length;
-        currentHistory = currentHistory + delimiter;
+        int entryLength = entry.Length;
+        currentHistory = currentHistory + entry;
 
-        LastEventsHistoryDelimiterIndices.Enqueue(newDelimiter);
+        LastEventsHistoryEntryLengths.Enqueue(entryLength);
 
         LastEventsHistory = currentHistory;
 
