@@ -39,7 +39,7 @@ public class FlurryAnalyticsProvider : MonoBehaviour, IAnalyticsProvider
         int count = 0;
         if (parameters != null)
         {
-            foreach (var pair in parameters.Keys)
+            foreach (var key in parameters.Keys)
             {
                 // The limit is checked before adding, so each batch sent holds exactly 10.
                 if (eventParameters.Values.Count == paramLimit)
@@ -55,10 +55,10 @@ public class FlurryAnalyticsProvider : MonoBehaviour, IAnalyticsProvider
                     eventParameters.Clear();
                 }
 
-                object paramValue = parameters[pair];
+                object paramValue = parameters[key];
                 // Null parameter values are sent as empty strings.
                 string eventValue = paramValue != null ? paramValue.ToString() : string.Empty;
-                eventParameters.Add(pair, eventValue);
+                eventParameters.Add(key, eventValue);
             }
         }
 
