@@ -63,12 +63,11 @@ namespace IXTADOR.Core
 			int maxY = y;
 			for (int i = 0; i < DataManager.Instance.dataTables.Length; i++)
 			{
-				int index = i;
 				DataTable dataTable = DataManager.Instance.dataTables[i];
 
 				// Table buttons fill rows of six. Index 7 goes to row 1, column 1.
-				int yVal = index / xCount;
-				int xVal = index % xCount;
+				int yVal = i / xCount;
+				int xVal = i % xCount;
 
 				int xPos = x + (width + xPad) * xVal;
 				int yPos = y + (height + yPad) * yVal;
