@@ -451,9 +451,9 @@ namespace IXTADOR.Core
                         }
                         else if( key.Equals( "JP_SelectedBGIndex" ) )
                         {
-                            long bgIndl = (long)prefs[key];
+                            long bgIndex = (long)prefs[key];
                             DataVar<int> bgIndexVar = DataManager.Instance.gameGlobals.GetInt( GameGlobalsInts.BACKGROUND_INDEX, true );
-                            bgIndexVar.Value = Convert.ToInt32( bgIndl );
+                            bgIndexVar.Value = Convert.ToInt32( bgIndex );
                         }
                         else if( key.Equals( "JP_GameSummaries" ) )
                         {
