@@ -672,7 +672,7 @@ namespace IXTADOR.Core
                 // example 1000 ms becomes 10,000,000 ticks after that date.
                 long epoch = new DateTime(1970, 1, 1).Ticks;
 
-                ticks *= 10000;
+                ticks *= TimeSpan.TicksPerMillisecond;
                 ticks += epoch;
                 DateTime convertedDate = new DateTime(ticks);
 
@@ -764,7 +764,7 @@ namespace IXTADOR.Core
                     bool rotatePieces = (bool)game["RotatePieces"];
 
                     long epoch = new DateTime(1970, 1, 1).Ticks;
-                    ticks *= 10000;// milliseconds to ticks
+                    ticks *= TimeSpan.TicksPerMillisecond;
                     ticks += epoch;
                     DateTime convertedDate = new DateTime(ticks);
 
@@ -1006,7 +1006,7 @@ namespace IXTADOR.Core
             // Example: 36 hours since first launch is 1.5 days, which lies in the window for day
             // 1, so the day-1 callback runs; at 2.1 days it does not. The window is one day wide,
             // so a user who does not launch during it never triggers that event.
-            double convertedTicksToDays = ( spanInTicks / 864000000000.0 ); // 864,000,000,000  ticks in a day.
+            double convertedTicksToDays = ( spanInTicks / (double)TimeSpan.TicksPerDay );
 
             if( convertedTicksToDays >= days && convertedTicksToDays < days + 1 )
             {
