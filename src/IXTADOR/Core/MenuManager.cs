@@ -84,9 +84,9 @@ namespace IXTADOR.Core
 			{
 				// Overlays already placed in the scene are registered so GetOverlayByName can find
 				// them without loading.
-				foreach (Transform go in OverlaysFolder.transform)
+				foreach (Transform overlay in OverlaysFolder.transform)
 				{
-					MenuOverlays.Add(go.gameObject);
+					MenuOverlays.Add(overlay.gameObject);
 				}
 			}
 			else
@@ -497,44 +497,44 @@ namespace IXTADOR.Core
 				return null;
 			}
 
-			GameObject newPanel;
+			GameObject newOverlay;
 
 			if (prefabPath == "Overlay_DEBUG_MENU" || prefabPath == "Overlay_PUZZLE_SOLVED")
 			{
-				newPanel = Instantiate(Resources.Load<GameObject>(prefabPath), OverlaysFolder.transform);
+				newOverlay = Instantiate(Resources.Load<GameObject>(prefabPath), OverlaysFolder.transform);
 			}
 			else
 			{
-				newPanel = PrideDex.LazyLayout.LazyLayoutController.Instance.LoadPrefab(prefabPath, OverlaysFolder.transform, show, prefabName);
+				newOverlay = PrideDex.LazyLayout.LazyLayoutController.Instance.LoadPrefab(prefabPath, OverlaysFolder.transform, show, prefabName);
 			}
 
 			// A prefab that fails to load gives null too.
-			if (newPanel == null)
+			if (newOverlay == null)
 			{
 				return null;
 			}
 
 			// "(Clone)" is stripped so the name matches the prefab path used for history and
 			// lookups.
-			newPanel.name = newPanel.name.Replace("(Clone)",string.Empty);
+			newOverlay.name = newOverlay.name.Replace("(Clone)",string.Empty);
 			if (show)
 			{
-				CurrentOverlay = newPanel.name;
+				CurrentOverlay = newOverlay.name;
 			}
 
-			if(!MenuOverlays.Contains(newPanel))
+			if(!MenuOverlays.Contains(newOverlay))
 			{
-				MenuOverlays.Add(newPanel);
+				MenuOverlays.Add(newOverlay);
 			}
 
-			OverlayHistory.Push(newPanel.name);
+			OverlayHistory.Push(newOverlay.name);
 
 			// One shared dimmer is reconfigured by the overlay pushed most recently. With no
 			// OverlayController, it is shown at 75% black and clicking it does nothing.
 			Image img = OverlayDimmer.GetComponent<Image>();
 			Button btn = OverlayDimmer.GetComponent<Button>();
 
-			OverlayController oc = newPanel.GetComponent<OverlayController>();
+			OverlayController oc = newOverlay.GetComponent<OverlayController>();
 			if (oc != null && oc.NoDimmer)
 			{
 				OverlayDimmer.SetActive(false);
@@ -562,7 +562,7 @@ namespace IXTADOR.Core
 				btn.interactable = false;
 			}
 
-			return newPanel;
+			return newOverlay;
 		}
 
 		public void PopOverlay()
