@@ -44,7 +44,7 @@ public class JigsawSettingsButtonController : MonoBehaviour, IPointerClickHandle
     /// Filled in Start only for GameTableSettings rows; every other row leaves these null, and
     /// updateText must not run for them.
     /// </summary>
-    private DataVar<bool> lockedSquare;
+    private DataVar<bool> fullSize;
     private DataVar<int> tableSize;
 
     public Sprite ButtonBGImage;
@@ -165,10 +165,10 @@ public class JigsawSettingsButtonController : MonoBehaviour, IPointerClickHandle
     {
         if (SettingsButtonType == SettingsButton.GameTableSettings)
         {
-            lockedSquare = DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.TABLET_FULL_SIZE, true);
+            fullSize = DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.TABLET_FULL_SIZE, true);
             tableSize = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.TABLE_SIZE, true);
 
-            lockedSquare.OnChanged += updateText;
+            fullSize.OnChanged += updateText;
             tableSize.OnChanged += updateText;
             updateText();
         }
@@ -186,9 +186,9 @@ public class JigsawSettingsButtonController : MonoBehaviour, IPointerClickHandle
         }
         if (SettingsButtonType == SettingsButton.GameTableSettings)
         {
-            if (lockedSquare != null)
+            if (fullSize != null)
             {
-                lockedSquare.OnChanged -= updateText;
+                fullSize.OnChanged -= updateText;
             }
 
             if (tableSize != null)
@@ -405,7 +405,7 @@ public class JigsawSettingsButtonController : MonoBehaviour, IPointerClickHandle
     /// </summary>
     void updateText()
     {
-        string gameSize = lockedSquare.Value ? "Full-Sized" : "Square";
+        string gameSize = fullSize.Value ? "Full-Sized" : "Square";
         string tableSizeStr = "Medium";
 
         if (SettingsButtonType == SettingsButton.GameTableSettings)

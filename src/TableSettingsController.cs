@@ -17,7 +17,7 @@ public class TableSettingsController : MonoBehaviour {
 
 	public RawImage PuzzleSizePreviewArea;
 
-	private DataVar<bool> lockedSquare;
+	private DataVar<bool> fullSize;
 	private DataVar<int> tableSize;
 
 	private DataVar<bool> edgeLock;
@@ -25,11 +25,11 @@ public class TableSettingsController : MonoBehaviour {
 	private void OnEnable() {
 		// The true argument is passed for each setting. Values are read again on every enable, so
 		// changes made elsewhere appear here.
-		lockedSquare = DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.TABLET_FULL_SIZE, true);
+		fullSize = DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.TABLET_FULL_SIZE, true);
 		tableSize = DataManager.Instance.gameGlobals.GetInt(GameGlobalsInts.TABLE_SIZE, true);
 		edgeLock = DataManager.Instance.gameGlobals.GetBool(GameGlobalsBools.GAME_TABLE_LOCK, true);
 
-		ToggleFullSize.isOn = lockedSquare.Value;
+		ToggleFullSize.isOn = fullSize.Value;
 		Slider.value        = tableSize.Value;
 		ToggleEdgeLock.isOn = edgeLock.Value;
 
@@ -45,7 +45,7 @@ public class TableSettingsController : MonoBehaviour {
 	}
 
 	public void ToggleFullSizeChanged() {
-		lockedSquare.Value = ToggleFullSize.isOn;
+		fullSize.Value = ToggleFullSize.isOn;
 
 		OnOffFullSizeText.text = ToggleFullSize.isOn ? "On" : "Off";
 
