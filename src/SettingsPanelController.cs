@@ -50,23 +50,21 @@ public class SettingsPanelController : PanelController {
 		SettingsButtonNotificationCounter.SetInitialCount();
 
 		// Current App Version, short form
-		string str = Application.version.ToString();
+		string version = Application.version;
 		// Short form drops the last dot-separated part. For example, "2.4.1" becomes "2.4". A
 		// version with no dot gives -1, which makes Substring throw.
-		int idx = str.LastIndexOf('.');
+		int idx = version.LastIndexOf('.');
 		VersionNumberButton.text = Application.version.Substring(0, idx);
 
 		// Android Version Code
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		int qVersionCode = currentActivity.Call<int>("getVersionCode");
+		int versionCode = currentActivity.Call<int>("getVersionCode");
 		// Appends four digits of the version code starting at offset 2, so the code needs at least
 		// six digits.
-		VersionNumberLong.text = Application.version + "." + qVersionCode.ToString().Substring(2, 4);
+		VersionNumberLong.text = Application.version + "." + versionCode.ToString().Substring(2, 4);
 
 		VersionNumberLong.text += "_Google";
-
-		VersionNumberLong.text += string.Empty;
 
 		// Scrolls back to the top each time the panel opens, not only on the first Start.
 		SettingsContent.verticalNormalizedPosition = 1;
