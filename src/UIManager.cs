@@ -134,7 +134,7 @@ public class UIManager : MonoBehaviour
         else
         {
             // load from resources
-            go = Instantiate(Resources.Load<PanelController>(prefabPath).gameObject, transform) as GameObject;
+            go = Instantiate(Resources.Load<PanelController>(prefabPath).gameObject, transform);
             go.gameObject.SetActive(bShow);
         }
 
