@@ -11,7 +11,7 @@ public class RateApplicationOverlayController : MonoBehaviour
 
 	private void Start()
 	{
-		RateAppExternalLink.URLToGoTo = "market://details?id=com.example.jigsawpuzzle";
+		RateAppExternalLink.URLToGoTo = JigsawConstants.URLLinks.GOOGLEPLAY_STORE;
 	}
 
 	private void OnEnable()
