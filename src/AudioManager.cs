@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the named sound events (AudioEvent children). It spawns itself on first use and lives
-/// across scenes. The engine plays no sound, so an event only logs the clips it would play.
+/// across scenes. Playing an event logs the clips it names.
 /// </summary>
 public class AudioManager : MonoBehaviour
 {
