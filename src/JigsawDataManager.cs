@@ -283,7 +283,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 			XmlNode categoryNode = categoriesArray.ChildNodes[i];
 			StoreData.StoreCategory category = new StoreData.StoreCategory(categoryNode);
 			
-			int id = System.Convert.ToInt32(category.ID);
+			int id = category.ID;
 			if(!storeCategories.ContainsKey(id))
 				storeCategories.Add(id, category);
 			else
@@ -328,7 +328,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 
         StoreData.StoreCategory allCategory = new StoreData.StoreCategory(int.MaxValue, "All Puzzles", "All Puzzles", allPackIDs);
         
-		int id2 = System.Convert.ToInt32(allCategory.ID);
+		int id2 = allCategory.ID;
 		if(!storeCategories.ContainsKey(id2))
 			storeCategories.Add(id2, allCategory);
 		else
@@ -355,7 +355,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
                         continue;
                 }
 
-			int id = System.Convert.ToInt32(newMarquee.ID);
+			int id = newMarquee.ID;
 			if(!marquees.ContainsKey(id))
 				marquees.Add(id, newMarquee);
 			else
@@ -370,7 +370,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 			XmlNode categoryNode = marqueeSectionsArray.ChildNodes[i];
 			StoreData.MarqueeSection btnData = new StoreData.MarqueeSection(categoryNode);
 			
-			int id = System.Convert.ToInt32(btnData.ID);
+			int id = btnData.ID;
 			if(!marqueeSections.ContainsKey(id))
 				marqueeSections.Add(id, btnData);
 			else
@@ -406,7 +406,7 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 
 			if(storeElement.sectionType == StoreData.StoreSection.SectionType.Category)
 			{
-				int id = System.Convert.ToInt32(storeElement.ID);
+				int id = storeElement.ID;
 
 				//condition added because recommended cats are no longer coming down. See if we can remove from list now
 				if(id == 0 /*RECOMMENDED_CATEGORY_ID*/) //skip the recommended cat

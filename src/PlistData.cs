@@ -54,8 +54,7 @@ public class PlistData {
 			categoryOrder = new List<int> ();
 			for (int i = 0; i < storeLayout.Count; i++) {
 				if (storeLayout [i].sectionType == StoreData.StoreSection .SectionType.Category) {
-					// Throws if a category section's ID is not convertible to an integer.
-					int id = System.Convert.ToInt32 (storeLayout [i].ID);
+					int id = storeLayout [i].ID;
 					// Sections with ID 0 are skipped and never appear in the order.
 					if (id == 0) {
 						// We originally included a serialized variable set a -1 in the store category object, so we should skip those

@@ -582,7 +582,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
             if (allPuzzlePacks.ContainsKey(pack.ID))
                 allPuzzlePacks[pack.ID] = pack;
             else
-                allPuzzlePacks.Add(Convert.ToInt32(pack.ID), pack);
+                allPuzzlePacks.Add(pack.ID, pack);
         }
     }
 
