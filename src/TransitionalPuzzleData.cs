@@ -86,10 +86,10 @@ public class TransitionalPuzzleData : MonoBehaviour {
 
             // A dict holding AssociatedPieces is a group and one holding ShapeID is a piece. A
             // dict with neither or both is taken as the top-level settings dict.
-            bool closedPath = node.InnerText.Contains("AssociatedPieces");
-            bool isGroup = node.InnerText.Contains("ShapeID");
+            bool isGroup = node.InnerText.Contains("AssociatedPieces");
+            bool isPiece = node.InnerText.Contains("ShapeID");
 
-            if(closedPath != isGroup) {
+            if(isGroup != isPiece) {
                 if(!string.IsNullOrEmpty(xmlPieceGroupsString)) {
                     // GetElementsByTagName returns dicts in document order, so the outer settings
                     // dict comes before the nested dicts. Each group or piece dict found later is
@@ -98,7 +98,7 @@ public class TransitionalPuzzleData : MonoBehaviour {
                     xmlPieceGroupsString = xmlPieceGroupsString.Replace(node.OuterXml, string.Empty);
                 }
 
-                if(closedPath) {
+                if(isGroup) {
                     TransitionalPuzzleGroup group = new TransitionalPuzzleGroup();
 
                     // Plist dict children alternate between key and value, so the loop steps by
@@ -269,8 +269,8 @@ public class TransitionalPuzzleData : MonoBehaviour {
         #region Puzzle Pieces
         // Piece offsets live in a 0 to 100 space. With 10 pieces across, each piece is 10 units
         // wide.
-        float assumedPieceWidth = scaleFactorX / (float)piecesAcross;
-        float assumedPieceHeight = scaleFactorY / (float)piecesDown;
+        float assumedPieceWidth = scaleFactorX / piecesAcross;
+        float assumedPieceHeight = scaleFactorY / piecesDown;
 
         PuzzleGroup groupSource = Resources.Load<PuzzleGroup>("PuzzleGroup");
         PuzzlePiece pieceSource = Resources.Load<PuzzlePiece>("PuzzlePiece");
@@ -358,7 +358,7 @@ public class TransitionalPuzzleData : MonoBehaviour {
             float widthBuffer = scaleFactorX / 4;
             // This reduces to a quarter of the canvas height, converted into the 0 to 100 space by
             // the screen width. A height of 1000 and a width of 800 give 250 * 100 / 800 = 31.25.
-            float heightBuffer = (((screenCanvasY * (float)1.5) - screenCanvasY) / 2) * scaleFactorX / (float)Screen.width;
+            float heightBuffer = (((screenCanvasY * 1.5f) - screenCanvasY) / 2) * scaleFactorX / Screen.width;
 
             for(int j = 0; j < pieceList.Count; j++) {
                 PuzzlePiece piece = pieces[pieceList[j]];
@@ -450,29 +450,29 @@ public class TransitionalPuzzleData : MonoBehaviour {
 
                 diffOffset /= 2;
 
-                Vector2 diff1 = Vector2.zero;
+                Vector2 rotatedOffset = Vector2.zero;
 
                 switch(newGroup.rotation) {
                     case PuzzleGroup.Orientation.Left:
-                        diff1.x = -diffOffset.y;
-                        diff1.y = diffOffset.x;
+                        rotatedOffset.x = -diffOffset.y;
+                        rotatedOffset.y = diffOffset.x;
                         break;
                     case PuzzleGroup.Orientation.Up:
-                        diff1 = diffOffset;
+                        rotatedOffset = diffOffset;
                         break;
                     case PuzzleGroup.Orientation.Right:
-                        diff1.x = diffOffset.y;
-                        diff1.y = -diffOffset.x;
+                        rotatedOffset.x = diffOffset.y;
+                        rotatedOffset.y = -diffOffset.x;
                         break;
                     case PuzzleGroup.Orientation.Down:
-                        diff1.x = -diffOffset.x;
-                        diff1.y = -diffOffset.y;
+                        rotatedOffset.x = -diffOffset.x;
+                        rotatedOffset.y = -diffOffset.y;
                         break;
                 }
 
                 // The Y axis here uses scaleFactorX, which has the same value as scaleFactorY.
-                newGroup.transform.localPosition = new Vector2((newGroup.transform.localPosition.x + diff1.x) * (scaleFactorX / Screen.width) - widthBuffer + swap.x,
-                                                               (newGroup.transform.localPosition.y + diff1.y) * (scaleFactorX / Screen.width) - heightBuffer + swap.y);
+                newGroup.transform.localPosition = new Vector2((newGroup.transform.localPosition.x + rotatedOffset.x) * (scaleFactorX / Screen.width) - widthBuffer + swap.x,
+                                                               (newGroup.transform.localPosition.y + rotatedOffset.y) * (scaleFactorX / Screen.width) - heightBuffer + swap.y);
 
             }
 
