@@ -59,11 +59,11 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     /// </summary>
     private int StripAndGetNumbder(string id, string header, string footer) {
         var result = id.Replace(header, string.Empty);
-        var temp = result.IndexOf(footer);
-        result = result.Substring(0, temp);
-        var res = 0;
-        if (int.TryParse(result, out res))
-            return res;
+        var footerIndex = result.IndexOf(footer);
+        result = result.Substring(0, footerIndex);
+        var number = 0;
+        if (int.TryParse(result, out number))
+            return number;
         return 0;
     }
 
@@ -489,17 +489,17 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
             //I have to do it this way to get all of the images because the array of data from Download is unreliable
             var fpod = ParseDailyFreePuzzlePlist(argData);
 
-            var pmYesterdayImage = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.FULL_IMAGE, fpod);
-            pmYesterdayImage.RegisterCompleteAction(OnDailyFreePuzzleFullImageComplete);
-            DownloadManager.Instance.Download(pmYesterdayImage, false, false, false);
+            var fullImageDownload = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.FULL_IMAGE, fpod);
+            fullImageDownload.RegisterCompleteAction(OnDailyFreePuzzleFullImageComplete);
+            DownloadManager.Instance.Download(fullImageDownload, false, false, false);
 
-            var pmLastWeekImage = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.PREVIEW_IMAGE, fpod);
-            pmLastWeekImage.RegisterCompleteAction(OnDailyFreePuzzlePreviewComplete);
-            DownloadManager.Instance.Download(pmLastWeekImage, false, false, false);
+            var previewDownload = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.PREVIEW_IMAGE, fpod);
+            previewDownload.RegisterCompleteAction(OnDailyFreePuzzlePreviewComplete);
+            DownloadManager.Instance.Download(previewDownload, false, false, false);
 
-            var pmWeekThumbPreviewImage = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.THUMB_IMAGE, fpod);
-            pmWeekThumbPreviewImage.RegisterCompleteAction(OnDailyFreePuzzleThumbnailComplete);
-            DownloadManager.Instance.Download(pmWeekThumbPreviewImage, false, false, false);
+            var thumbnailDownload = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.THUMB_IMAGE, fpod);
+            thumbnailDownload.RegisterCompleteAction(OnDailyFreePuzzleThumbnailComplete);
+            DownloadManager.Instance.Download(thumbnailDownload, false, false, false);
         } else if (argResult == DownloadResult.FAILED) {
             if (DailyPuzzleFailedEventHandler != null)
                 DailyPuzzleFailedEventHandler();
@@ -507,9 +507,9 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     }
 
     public void InitializePuzzleOfTheDay(bool overwrite = false) {
-        var pmPlist = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.PLIST, null);
-        pmPlist.RegisterCompleteAction(DownloadCompleted);
-        DownloadManager.Instance.Download(pmPlist, overwrite, false, false);
+        var plistDownload = new DailyFreePuzzleImageDownload(DailyFreePuzzleDownloadFileType.PLIST, null);
+        plistDownload.RegisterCompleteAction(DownloadCompleted);
+        DownloadManager.Instance.Download(plistDownload, overwrite, false, false);
     }
 
     public void OnDailyFreePuzzleFullImageComplete(byte[] data, DownloadResult argResult) {
@@ -591,7 +591,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     /// </summary>
     /// <remarks>now files on disk are authority if it exists, the owned pack will have download status downloaded</remarks>
     public void SyncOwnedPacksWithFiles() {
-        var dd = false;
+        var changed = false;
         if (!Directory.Exists(Application.persistentDataPath + "/PuzzlePacks/"))
             return;
 
@@ -601,15 +601,15 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
         for (var i = 0; i < folders.Length; i++) {
             var name = folders[i].Name;
 
-            var r = 0;
-            int.TryParse(name, out r);
+            var packId = 0;
+            int.TryParse(name, out packId);
 
             // Only a folder named by a positive pack ID that is in the catalogue counts. A name
             // that fails to parse gives 0 and is skipped, as is any ID missing from
             // allPuzzlePacks.
-            if (r != 0 && allPuzzlePacks.ContainsKey(r)) {
-                if (ownedPuzzlePacks.ContainsKey(r)) {
-                    var ownedpack = ownedPuzzlePacks[r];
+            if (packId != 0 && allPuzzlePacks.ContainsKey(packId)) {
+                if (ownedPuzzlePacks.ContainsKey(packId)) {
+                    var ownedpack = ownedPuzzlePacks[packId];
 
                     if (ownedpack.DownloadStatus == PackDownloadStatus.Downloaded)
                         continue;
@@ -618,20 +618,20 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
                     // Files on disk win over saved state: an owned pack with a folder is forced to
                     // Downloaded, whatever status it had.
                     ownedpack.DownloadStatus = PackDownloadStatus.Downloaded;
-                    dd = true;
+                    changed = true;
                 } else {
-                    Journal.LogInfo(this, "Found old puzzle folder and add to owned list = " + r);
-                    dd = true;
+                    Journal.LogInfo(this, "Found old puzzle folder and add to owned list = " + packId);
+                    changed = true;
                     // update is false so that all changes are saved in one UpdateOwnedPackData
                     // call after the loop, not once per pack. Its files are here, so it is Downloaded.
-                    PuzzlePackManager.Instance.AquirePuzzle(r, false).DownloadStatus = PackDownloadStatus.Downloaded;
+                    PuzzlePackManager.Instance.AquirePuzzle(packId, false).DownloadStatus = PackDownloadStatus.Downloaded;
                 }
             } else {
                 Journal.LogWarning(this, "Bad puzzle folder Skipped during Scaning = " + name);
             }
         }
 
-        if (dd)
+        if (changed)
             UpdateOwnedPackData();
     }
 
@@ -703,17 +703,17 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     }
 
     public string[] allPuzzlePackSkus() {
-        var ary = new string[allPuzzlePacks.Count];
+        var skus = new string[allPuzzlePacks.Count];
         var packs = new PuzzlePack[allPuzzlePacks.Count];
 
         allPuzzlePacks.Values.CopyTo(packs, 0);
 
         for (var i = 0; i < packs.Length; i++) {
             var pack = packs[i];
-            ary[i] = pack.Sku;
+            skus[i] = pack.Sku;
         }
 
-        return ary;
+        return skus;
     }
 
     public List<PuzzlePack> GetAllPuzzlePacks() {
@@ -878,26 +878,26 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
         var daily = GetDailyFreePuzzle();
         if (daily == null)
             return null;
-        var t = string.Empty;
+        var fileName = string.Empty;
         switch (argDownloadType) {
             case DailyFreePuzzleDownloadFileType.FULL_IMAGE:
                 // Local file names use the pack ID and the date in "MM-dd-yy" format. They must
                 // match the names the download code saved under FreeDaily.
-                t = string.Format(JigsawConstants.ResourceFiles.JPG_DAILY_PUZZLE_LOCAL, daily.PuzzlePackId, daily.DailyFreePuzzleDate.ToString("MM-dd-yy"));
+                fileName = string.Format(JigsawConstants.ResourceFiles.JPG_DAILY_PUZZLE_LOCAL, daily.PuzzlePackId, daily.DailyFreePuzzleDate.ToString("MM-dd-yy"));
                 break;
 
             case DailyFreePuzzleDownloadFileType.PREVIEW_IMAGE:
-                t = string.Format(JigsawConstants.ResourceFiles.JPG_DAILY_PREVIEW_LOCAL, daily.PuzzlePackId, daily.DailyFreePuzzleDate.ToString("MM-dd-yy"));
+                fileName = string.Format(JigsawConstants.ResourceFiles.JPG_DAILY_PREVIEW_LOCAL, daily.PuzzlePackId, daily.DailyFreePuzzleDate.ToString("MM-dd-yy"));
                 break;
 
             case DailyFreePuzzleDownloadFileType.THUMB_IMAGE:
             default:
-                t = string.Format(JigsawConstants.ResourceFiles.JPG_DAILY_THUMBNAIL_LOCAL, daily.PuzzlePackId, daily.DailyFreePuzzleDate.ToString("MM-dd-yy"));
+                fileName = string.Format(JigsawConstants.ResourceFiles.JPG_DAILY_THUMBNAIL_LOCAL, daily.PuzzlePackId, daily.DailyFreePuzzleDate.ToString("MM-dd-yy"));
                 break;
         }
 
 
-        var path = Application.persistentDataPath + "/FreeDaily/" + t;
+        var path = Application.persistentDataPath + "/FreeDaily/" + fileName;
 
         if (!File.Exists(path)) {
             Journal.LogWarning(this, "Miising daily file " + path);
@@ -905,8 +905,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
         }
 
 
-        var tex = ImageScrambler.CreateTextureFromFile(path, t);
-        return tex;
+        return ImageScrambler.CreateTextureFromFile(path, fileName);
     }
 
     /// <summary>
@@ -924,7 +923,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
     }
 
     private DailyFreePuzzle ParseDailyFreePuzzlePlist(byte[] argData) {
-        var Puzzle = 0;
+        var packId = 0;
         var puzzleDescription = string.Empty;
         var date = DateTime.UtcNow;
         var expirationDate = DateTime.UtcNow;
@@ -936,15 +935,15 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
 
         if (File.Exists(filename))
             using (var reader = new StreamReader(filename)) {
-                var element = reader.ReadToEnd();
+                var plistText = reader.ReadToEnd();
                 // The plist is rewritten before parsing: the DOCTYPE line is turned into a comment
                 // and the plist root becomes a plain array, so XmlDocument reads it without
                 // fetching a DTD. Without these replacements the root would be a plist element.
-                element = element.Replace("DOCTYPE", "--");
-                element = element.Replace(".dtd\"", "--");
-                element = element.Replace("<plist version=\"1.0\">", "<array>");
-                element = element.Replace("</plist>", "</array>");
-                doc.LoadXml(element);
+                plistText = plistText.Replace("DOCTYPE", "--");
+                plistText = plistText.Replace(".dtd\"", "--");
+                plistText = plistText.Replace("<plist version=\"1.0\">", "<array>");
+                plistText = plistText.Replace("</plist>", "</array>");
+                doc.LoadXml(plistText);
 
                 var node = doc.DocumentElement;
 
@@ -958,7 +957,7 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
                         var value = childNode.ChildNodes[j + 1];
 
                         if (key.InnerText == "PackID")
-                            int.TryParse(value.InnerText, out Puzzle);
+                            int.TryParse(value.InnerText, out packId);
                         else if (key.InnerText == "PuzzleDescription")
                             puzzleDescription = value.InnerText;
                         else if (key.InnerText == "Date")
@@ -973,11 +972,11 @@ public class PuzzlePackManager : UnitySingleton<PuzzlePackManager> {
             }
 
         dailyFreePuzzle = new DailyFreePuzzle();
-        dailyFreePuzzle.PuzzlePackId = Puzzle;
+        dailyFreePuzzle.PuzzlePackId = packId;
         dailyFreePuzzle.Description = puzzleDescription;
         dailyFreePuzzle.DailyFreePuzzleDate = date;
         dailyFreePuzzle.isDailyFreePuzzle = true;
-        dailyFreePuzzle.ReferralPackID = Puzzle;
+        dailyFreePuzzle.ReferralPackID = packId;
 
         dailyFreePuzzle.ExpirationDate = expirationDate;
         return dailyFreePuzzle;
