@@ -328,11 +328,11 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 
         StoreData.StoreCategory allCategory = new StoreData.StoreCategory(int.MaxValue, "All Puzzles", "All Puzzles", allPackIDs);
         
-		int id2 = allCategory.ID;
-		if(!storeCategories.ContainsKey(id2))
-			storeCategories.Add(id2, allCategory);
+		int allCategoryId = allCategory.ID;
+		if(!storeCategories.ContainsKey(allCategoryId))
+			storeCategories.Add(allCategoryId, allCategory);
 		else
-			storeCategories[id2] = allCategory;
+			storeCategories[allCategoryId] = allCategory;
 
 		StoreData.StoreSection layoutSection = new StoreData.StoreSection(StoreData.StoreSection.SectionType.Category, int.MaxValue);
 		storeLayout.Add(layoutSection);
@@ -367,14 +367,14 @@ public class JigsawDataManager : UnitySingleton<JigsawDataManager>,IDownloadList
 	{
 		for(int i = 0; i < marqueeSectionsArray.ChildNodes.Count; i++) 
 		{
-			XmlNode categoryNode = marqueeSectionsArray.ChildNodes[i];
-			StoreData.MarqueeSection btnData = new StoreData.MarqueeSection(categoryNode);
+			XmlNode sectionNode = marqueeSectionsArray.ChildNodes[i];
+			StoreData.MarqueeSection marqueeSection = new StoreData.MarqueeSection(sectionNode);
 			
-			int id = btnData.ID;
+			int id = marqueeSection.ID;
 			if(!marqueeSections.ContainsKey(id))
-				marqueeSections.Add(id, btnData);
+				marqueeSections.Add(id, marqueeSection);
 			else
-				marqueeSections[id] = btnData;
+				marqueeSections[id] = marqueeSection;
 
 			//Remove any invalid marquees (e.g. app marquees non valid for the current build) 
 			for(int m = 0; m < marqueeSections[id].MarqueeIDs.Count; m++)
