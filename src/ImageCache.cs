@@ -117,11 +117,11 @@ public class ImageCache : IDownloadListener
     /// at once with no texture, and the callback fires later from OnDownloadSuccesss or
     /// OnDownloadFailure.
     /// </summary>
-    public ImageCacheInfo GetPuzzleThumbnailImage(int PuzzlePackId, int puzzleID, Action<Texture2D> argSuccessAction)
+    public ImageCacheInfo GetPuzzleThumbnailImage(int PuzzlePackId, int puzzleIndex, Action<Texture2D> argSuccessAction)
     {
-        Journal.LogDebug(this, "Getting puzle thumb image for " + PuzzlePackId + " index = " + puzzleID);
+        Journal.LogDebug(this, "Getting puzle thumb image for " + PuzzlePackId + " index = " + puzzleIndex);
 
-        string fileName = PuzzlePack.PuzzleThumbFilenameGenerator(PuzzlePackId, puzzleID);
+        string fileName = PuzzlePack.PuzzleThumbFilenameGenerator(PuzzlePackId, puzzleIndex);
         var imageCacheInfo = CheckImageCacheAndReturn(fileName, argSuccessAction);
 
         if(imageCacheInfo != null)
@@ -148,7 +148,7 @@ public class ImageCache : IDownloadListener
             return imageCacheInfo;
         }
 		
-        var downloader = new PuzzleThumbnailDownload (PuzzlePackId, puzzleID);
+        var downloader = new PuzzleThumbnailDownload (PuzzlePackId, puzzleIndex);
         downloader.RegisterDownloadListener (this);
         // The entry is created before Download is called, so a listener callback that fires
         // synchronously can already find it by FileName.
@@ -310,9 +310,9 @@ public class ImageCache : IDownloadListener
         }
     }
 
-    public ImageCacheInfo GetPuzzlePreviewImage(int PuzzlePackId, int puzzleID, bool showopened, Action<Texture2D> argSuccessAction)
+    public ImageCacheInfo GetPuzzlePreviewImage(int PuzzlePackId, int puzzleIndex, bool showopened, Action<Texture2D> argSuccessAction)
     {
-        string fileName = PuzzlePack.PuzzlePreviewFilenameGenerator(PuzzlePackId, puzzleID, showopened);
+        string fileName = PuzzlePack.PuzzlePreviewFilenameGenerator(PuzzlePackId, puzzleIndex, showopened);
         var imageCacheInfo = CheckImageCacheAndReturn(fileName, argSuccessAction);
 
         if(imageCacheInfo != null)
@@ -340,7 +340,7 @@ public class ImageCache : IDownloadListener
             return imageCacheInfo;
         }
 		
-        var downloader = new PuzzlePreviewDownload (PuzzlePackId, puzzleID, showopened);
+        var downloader = new PuzzlePreviewDownload (PuzzlePackId, puzzleIndex, showopened);
         downloader.RegisterDownloadListener (this);
         imageCacheInfo = AddToCache (fileName, downloader, false);
         imageCacheInfo.DownloadedAction = argSuccessAction;
@@ -350,8 +350,7 @@ public class ImageCache : IDownloadListener
 
     public ImageCacheInfo GetPuzzleImageFromFile(string path, Action<Texture2D> argSuccessAction)
     {
-        string filePath = path;
-        FileInfo fi = new FileInfo(filePath);
+        FileInfo fi = new FileInfo(path);
 
         if (fi.Exists)
         {
@@ -860,17 +859,17 @@ public class ImageCache : IDownloadListener
 
     int CountFree()
     {
-        int users = 0;
+        int freeCount = 0;
 
         foreach (var item in this.imageCache)
         {
             if (item.Value.RefCount == 0 && item.Value.Downloader == null)
             {
-                users++;
+                freeCount++;
             }
         }
 
-        return users;
+        return freeCount;
     }
 
     /// <summary>
