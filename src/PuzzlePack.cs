@@ -251,21 +251,21 @@ public class PuzzlePack : PurchasableItem
         return PuzzleThumbFilenameGenerator(argPackId, 1);
     }
 
-    public static string PuzzleThumbFilenameGenerator(int argPackId, int argPuzzleId)
+    public static string PuzzleThumbFilenameGenerator(int argPackId, int argPuzzleIndex)
     {
         // Example: pack 12, puzzle 3 gives "Thumb-Pack12-3.jpg". PuzzlePackResourcesLoaded counts
         // files by these prefixes.
-        return "Thumb-Pack" + argPackId.ToString() + "-" + argPuzzleId.ToString() + ".jpg";
+        return "Thumb-Pack" + argPackId.ToString() + "-" + argPuzzleIndex.ToString() + ".jpg";
     }
 
-    public static string PuzzlePreviewFilenameGenerator(int argPackId, int argPuzzleId, bool showopened)
+    public static string PuzzlePreviewFilenameGenerator(int argPackId, int argPuzzleIndex, bool showopened)
     {
         if (showopened)
         {
-            return "Preview-Open-Pack" + argPackId.ToString() + "-" + argPuzzleId.ToString() + ".jpg";
+            return "Preview-Open-Pack" + argPackId.ToString() + "-" + argPuzzleIndex.ToString() + ".jpg";
         }
 
-        return "Preview-Pack" + argPackId.ToString() + "-" + argPuzzleId.ToString() + ".jpg";
+        return "Preview-Pack" + argPackId.ToString() + "-" + argPuzzleIndex.ToString() + ".jpg";
     }
 
     public static string PuzzlePackFilenameGenerator(int argPackId)
