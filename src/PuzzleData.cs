@@ -431,12 +431,12 @@ public class PuzzleData
         }
 
         int gridSize = UnityEngine.Random.Range(2, maxgridsize);
-        int numberOfPiecesIndex = (gridSize * gridSize);
+        int numberOfPieces = (gridSize * gridSize);
 
         PuzzleData pd = new PuzzleData();
         pd.ID = Guid.NewGuid();
 
-        pd.NumberOfPieces = numberOfPiecesIndex;
+        pd.NumberOfPieces = numberOfPieces;
         // Because of the exclusive upper bound, FullSized always ends up false here.
         pd.FullSized = pd.NumberOfPieces == (maxgridsize * maxgridsize);
         pd.CanRotatePieces = UnityEngine.Random.Range(0, 2) == 1 ? true : false;
@@ -596,15 +596,15 @@ public class PuzzleData
     {
         if(pname.IndexOf("Pack")==0)
         {
-            int s = pname.IndexOf("-");
-            // s must be greater than 4 so at least one character lies between "Pack" and the dash.
-            if(s>4)
+            int dash = pname.IndexOf("-");
+            // dash must be greater than 4 so at least one character lies between "Pack" and the dash.
+            if(dash>4)
             {
-                string packidstr = pname.Substring(4, s - 4);
-                int items;
-                if(int.TryParse(packidstr,out items)==true)
+                string packidstr = pname.Substring(4, dash - 4);
+                int packid;
+                if(int.TryParse(packidstr,out packid)==true)
                 {
-                    return (items);
+                    return (packid);
                 }
             }
         }
@@ -818,9 +818,8 @@ public class PuzzleData
             else
             if (IsCustomPuzzle == true)
             {
-                string pid = PuzzleID;
                 // An example: a Legacy custom PuzzleID of G becomes "Custom_Image-G".
-                return ("Custom_Image-" + pid);
+                return ("Custom_Image-" + PuzzleID);
             }
             else
             {
@@ -1012,23 +1011,23 @@ public class PuzzleData
     private string GetDownloadedPreviewFileName(bool showopened=false)
     {
         string fullPath = string.Empty;
-        string thumbnailFileName = ExtractIDFromFullPath(PuzzleID);
-        string pre = "Preview-";
+        string imageID = ExtractIDFromFullPath(PuzzleID);
+        string prefix = "Preview-";
         // showopened adds "Open-", so the file name is "Preview-Open-<id>.jpg".
         if (showopened == true)
         {
-            pre += "Open-";
+            prefix += "Open-";
         }
 
         // The cache folder is checked first. If no file is there, the pack's previews folder is
         // returned whether or not a file exists in it.
-        fullPath = Application.persistentDataPath + "/" + JigsawConstants.ResourceFiles.DIR_CACHE + "/" + pre + thumbnailFileName + ".jpg";
+        fullPath = Application.persistentDataPath + "/" + JigsawConstants.ResourceFiles.DIR_CACHE + "/" + prefix + imageID + ".jpg";
         if (File.Exists(fullPath) == true)
         {
             return (fullPath);
         }
 
-        fullPath = Application.persistentDataPath + "/PuzzlePacks/" + PuzzlePackID + "/" + JigsawConstants.ResourceFiles.DIR_PREVIEWS + "/" + pre + thumbnailFileName + ".jpg";
+        fullPath = Application.persistentDataPath + "/PuzzlePacks/" + PuzzlePackID + "/" + JigsawConstants.ResourceFiles.DIR_PREVIEWS + "/" + prefix + imageID + ".jpg";
         return (fullPath);
 
     }
