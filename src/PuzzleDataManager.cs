@@ -357,14 +357,14 @@ public class PuzzleDataManager :  UnitySingleton< PuzzleDataManager>, IDataManag
 	/// </summary>
 	public static void CreateCustomPuzzlePreviewImage(string srcfullsizeimagefilepath, bool overwrite = false)
 	{
-		var newsrcfile = srcfullsizeimagefilepath.Replace("Custom_Image", "Preview-Custom_Image");
-		CreateResizedCustomPuzzleImage(srcfullsizeimagefilepath, newsrcfile, 500, 500, overwrite);
+		var previewfile = srcfullsizeimagefilepath.Replace("Custom_Image", "Preview-Custom_Image");
+		CreateResizedCustomPuzzleImage(srcfullsizeimagefilepath, previewfile, 500, 500, overwrite);
 	}
 	
 	public static void CreateCustomPuzzleThumbnailImage(string srcfullsizeimagefilepath, bool overwrite = false)
 	{
-		var newsrcfile = srcfullsizeimagefilepath.Replace("Custom_Image", "Thumb-Custom_Image");
-		CreateResizedCustomPuzzleImage(srcfullsizeimagefilepath, newsrcfile, 200, 200, overwrite);
+		var thumbfile = srcfullsizeimagefilepath.Replace("Custom_Image", "Thumb-Custom_Image");
+		CreateResizedCustomPuzzleImage(srcfullsizeimagefilepath, thumbfile, 200, 200, overwrite);
 	}	
 	
 	/// <summary>
@@ -382,15 +382,15 @@ public class PuzzleDataManager :  UnitySingleton< PuzzleDataManager>, IDataManag
 			Pridedex.Logging.Journal.LogInfo(PuzzleDataManager.Instance, "Generating custom image = " + srcpath + " to " + destpath);
 			// The 1x1 size is only a placeholder; LoadImage resizes the texture to the decoded
 			// image.
-			Texture2D thumbimg = new Texture2D( 1, 1, TextureFormat.RGB24, false );
+			Texture2D srcimg = new Texture2D( 1, 1, TextureFormat.RGB24, false );
 			byte[] FileData = File.ReadAllBytes( srcpath );
-			thumbimg.LoadImage( FileData );
+			srcimg.LoadImage( FileData );
 			
-			Texture2D newimg = Tools.ResizeTexture(thumbimg, w, h);
+			Texture2D newimg = Tools.ResizeTexture(srcimg, w, h);
 			FileData = newimg.EncodeToJPG();
 			File.WriteAllBytes(destpath, FileData);			
 			// Textures are native objects and must be destroyed explicitly or they leak.
-			Destroy(thumbimg);
+			Destroy(srcimg);
 			Destroy(newimg);
 		}
 	}
@@ -871,9 +871,6 @@ public class PuzzleDataManager :  UnitySingleton< PuzzleDataManager>, IDataManag
 		{
 			return null;
 		}
-		
-		PuzzleData[] tempList  = new PuzzleData[puzzleDataManifest.Count];
-		puzzleDataManifest.CopyTo( tempList );
 		
 		puzzleDataManifest.Sort(delegate(PuzzleData a, PuzzleData b) {
 			return a.LastPlayedTicks.CompareTo(b.LastPlayedTicks);
