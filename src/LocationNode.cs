@@ -28,9 +28,9 @@ public class LocationNode
 	/// Only the Location string is compared (the enum is not loaded from JSON), so Name, ID and
 	/// Index are ignored.
 	/// </summary>
-	public override bool Equals(System.Object node2)
+	public override bool Equals(System.Object obj)
 	{
-		LocationNode node = node2 as LocationNode;
+		LocationNode node = obj as LocationNode;
 		return node != null && (Location == node.Location);
 	}
 
