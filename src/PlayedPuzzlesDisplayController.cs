@@ -40,7 +40,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
     // orientation and delete-mode setup are skipped in that case.
     if (this.puzzles == null)
     {
-      UnityEngine.Debug.LogError((object) "Missing puzzle data list");
+      UnityEngine.Debug.LogError("Missing puzzle data list");
       this.puzzles = new List<PuzzleData>();
     }
     else
@@ -104,9 +104,9 @@ public class PlayedPuzzlesDisplayController : GridCellController
     // Leaving the screen always exits delete mode and hides both confirmation prompts, so
     // returning never shows a stale prompt.
     this.DoneButtonPressed();
-    if ((UnityEngine.Object) this.DeleteAllPrompt != (UnityEngine.Object) null)
+    if (this.DeleteAllPrompt != null)
       this.DeleteAllPrompt.gameObject.SetActive(false);
-    if (!((UnityEngine.Object) this.DeletePlayedPuzzlePrompt != (UnityEngine.Object) null))
+    if (this.DeletePlayedPuzzlePrompt == null)
       return;
     this.DeletePlayedPuzzlePrompt.gameObject.SetActive(false);
   }
@@ -114,7 +114,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
   public override void OnSetDeleteMode(bool ison)
   {
     base.OnSetDeleteMode(ison);
-    if ((UnityEngine.Object) this.DeleteAllButton != (UnityEngine.Object) null)
+    if (this.DeleteAllButton != null)
       this.DeleteAllButton.gameObject.SetActive(ison);
     // Only cells this controller instantiated are in puzzleCells, so cells that were already in
     // the prefab are not refreshed here.
@@ -143,7 +143,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
     // popped; a NavigationHelper is added if the object has none.
     this.DoneButtonPressed();
     NavigationHelper component = this.GetComponent<NavigationHelper>();
-    if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+    if (component == null)
       component = this.gameObject.AddComponent<NavigationHelper>();
     component.Destination = NavigationHelper.NavigationDestination.PopPanel;
     component.NavigateToDestination();
@@ -160,9 +160,9 @@ public class PlayedPuzzlesDisplayController : GridCellController
       if (componentsInChild.name.Equals("TXT_DELETE_SAVED"))
       {
         if (this.PlayedPuzzleDisplayType == PlayedPuzzlesDisplayController.PlayedPuzzleType.InProgress)
-          componentsInChild.text = string.Format("Are you sure you would like to abandon the {0} piece game last played on {1} {2}, {3}?", (object) data.PuzzleData.NumberOfPieces, (object) data.Month, (object) data.Day, (object) data.Year);
+          componentsInChild.text = string.Format("Are you sure you would like to abandon the {0} piece game last played on {1} {2}, {3}?", data.PuzzleData.NumberOfPieces, data.Month, data.Day, data.Year);
         else
-          componentsInChild.text = string.Format("Are you sure you would like to delete the {0} piece game completed on {1} {2}, {3}?", (object) data.PuzzleData.NumberOfPieces, (object) data.Month, (object) data.Day, (object) data.Year);
+          componentsInChild.text = string.Format("Are you sure you would like to delete the {0} piece game completed on {1} {2}, {3}?", data.PuzzleData.NumberOfPieces, data.Month, data.Day, data.Year);
         break;
       }
     }
@@ -185,10 +185,10 @@ public class PlayedPuzzlesDisplayController : GridCellController
   {
     this.DeletePlayedPuzzlePrompt.SetActive(false);
     // Guards against a confirm with no pending cell, such as a second press.
-    if (!((UnityEngine.Object) this.playedPuzzleToBeDeleted != (UnityEngine.Object) null))
+    if (this.playedPuzzleToBeDeleted == null)
       return;
     this.deletePuzzleRecord(this.playedPuzzleToBeDeleted);
-    this.playedPuzzleToBeDeleted = (PlayedPuzzleCell) null;
+    this.playedPuzzleToBeDeleted = null;
   }
 
   public void DeletePuzzleRecordCancelButtonPressed() => this.DeletePlayedPuzzlePrompt.SetActive(false);
@@ -197,7 +197,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
   {
     // Rows are rounded up so a partial last row still appears, e.g. 7 puzzles at 3 per row give 3
     // rows.
-    return (int) Mathf.Ceil((float) this.puzzles.Count / (float) this.cellsPerContainerCell);
+    return (int) Mathf.Ceil((float) this.puzzles.Count / this.cellsPerContainerCell);
   }
 
   public override EnhancedScrollerCellView GetCellView(
@@ -209,10 +209,10 @@ public class PlayedPuzzlesDisplayController : GridCellController
     // Existing puzzle cells are collected, including inactive ones, before any are added, so
     // index1 < length reuses them and only the shortfall is instantiated.
     PlayedPuzzleCell[] componentsInChildren = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>(true);
-    if ((UnityEngine.Object) cellView == (UnityEngine.Object) null)
-      return (EnhancedScrollerCellView) null;
+    if (cellView == null)
+      return null;
     HorizontalLayoutGroup component = cellView.GetComponent<HorizontalLayoutGroup>();
-    if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+    if (component == null)
       return cellView;
     component.padding.left = (int) this.cellPadding;
     component.padding.right = (int) this.cellPadding;
@@ -261,12 +261,12 @@ public class PlayedPuzzlesDisplayController : GridCellController
         if (this.PlayedPuzzleDisplayType == PlayedPuzzlesDisplayController.PlayedPuzzleType.InProgress && !puzzleData.IsEmbeddedPuzzle && !puzzleData.IsStreamingAssetPuzzle && !File.Exists(puzzleData.GetFullSizeFileName()))
         {
           componentsInChildren[index2].gameObject.SetActive(false);
-          UnityEngine.Debug.LogError((object) ("Missing full size image for resuming, name = " + puzzleData.GetFullSizeFileName() + " ID = " + puzzleData.PuzzleID + " PackID " + puzzleData.PuzzlePackID + "PackName " + puzzleData.PuzzlePackName));
+          UnityEngine.Debug.LogError("Missing full size image for resuming, name = " + puzzleData.GetFullSizeFileName() + " ID = " + puzzleData.PuzzleID + " PackID " + puzzleData.PuzzlePackID + "PackName " + puzzleData.PuzzlePackName);
         }
-        else if (!componentsInChildren[index2].setPuzzleData(puzzleData, this.imageCache, (GridCellController) this))
+        else if (!componentsInChildren[index2].setPuzzleData(puzzleData, this.imageCache, this))
         {
           componentsInChildren[index2].gameObject.SetActive(false);
-          UnityEngine.Debug.LogError((object) ("Unable to successfully assign puzzle data for cell " + puzzleData.PuzzlePackName));
+          UnityEngine.Debug.LogError("Unable to successfully assign puzzle data for cell " + puzzleData.PuzzlePackName);
         }
       }
       else
@@ -277,7 +277,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
 
   private void AddSortItem(PuzzleSortCriteria criteria)
   {
-    SortPackController.Instance.AddSortCell(PuzzleSorter.StringForSortOption(criteria), (int) criteria, new System.Action<int>(this.UpdateSorting));
+    SortPackController.Instance.AddSortCell(PuzzleSorter.StringForSortOption(criteria), (int) criteria, this.UpdateSorting);
   }
 
   public override void ShowSortOverlay()
