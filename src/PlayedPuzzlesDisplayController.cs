@@ -73,8 +73,8 @@ public class PlayedPuzzlesDisplayController : GridCellController
   protected override void RecycleCell(EnhancedScrollerCellView cellView)
   {
     // Includes inactive children, so images held by hidden cells are released as well.
-    foreach (PlayedPuzzleCell componentsInChild in cellView.gameObject.GetComponentsInChildren<PlayedPuzzleCell>(true))
-      componentsInChild.ReleaseImage();
+    foreach (PlayedPuzzleCell cell in cellView.gameObject.GetComponentsInChildren<PlayedPuzzleCell>(true))
+      cell.ReleaseImage();
   }
 
   protected override void OnEnable()
@@ -142,27 +142,27 @@ public class PlayedPuzzlesDisplayController : GridCellController
     // After deleting everything the list is empty, so delete mode is closed and the panel is
     // popped; a NavigationHelper is added if the object has none.
     this.DoneButtonPressed();
-    NavigationHelper component = this.GetComponent<NavigationHelper>();
-    if (component == null)
-      component = this.gameObject.AddComponent<NavigationHelper>();
-    component.Destination = NavigationHelper.NavigationDestination.PopPanel;
-    component.NavigateToDestination();
+    NavigationHelper navigationHelper = this.GetComponent<NavigationHelper>();
+    if (navigationHelper == null)
+      navigationHelper = this.gameObject.AddComponent<NavigationHelper>();
+    navigationHelper.Destination = NavigationHelper.NavigationDestination.PopPanel;
+    navigationHelper.NavigateToDestination();
   }
 
   public void DeleteAllCancelButtonPressed() => this.DeleteAllPrompt.SetActive(false);
 
   public void PromptForDeletePuzzleRecord(PlayedPuzzleCell data)
   {
-    foreach (TextMeshProUGUI componentsInChild in this.DeletePlayedPuzzlePrompt.GetComponentsInChildren<TextMeshProUGUI>(true))
+    foreach (TextMeshProUGUI label in this.DeletePlayedPuzzlePrompt.GetComponentsInChildren<TextMeshProUGUI>(true))
     {
       // Only the text object named "TXT_DELETE_SAVED" receives the message; if none has that name
       // the prompt opens with its existing text.
-      if (componentsInChild.name.Equals("TXT_DELETE_SAVED"))
+      if (label.name.Equals("TXT_DELETE_SAVED"))
       {
         if (this.PlayedPuzzleDisplayType == PlayedPuzzlesDisplayController.PlayedPuzzleType.InProgress)
-          componentsInChild.text = string.Format("Are you sure you would like to abandon the {0} piece game last played on {1} {2}, {3}?", data.PuzzleData.NumberOfPieces, data.Month, data.Day, data.Year);
+          label.text = string.Format("Are you sure you would like to abandon the {0} piece game last played on {1} {2}, {3}?", data.PuzzleData.NumberOfPieces, data.Month, data.Day, data.Year);
         else
-          componentsInChild.text = string.Format("Are you sure you would like to delete the {0} piece game completed on {1} {2}, {3}?", data.PuzzleData.NumberOfPieces, data.Month, data.Day, data.Year);
+          label.text = string.Format("Are you sure you would like to delete the {0} piece game completed on {1} {2}, {3}?", data.PuzzleData.NumberOfPieces, data.Month, data.Day, data.Year);
         break;
       }
     }
@@ -207,26 +207,26 @@ public class PlayedPuzzlesDisplayController : GridCellController
   {
     EnhancedScrollerCellView cellView = scroller.GetCellView(this.playedPuzzleScrollerCell);
     // Existing puzzle cells are collected, including inactive ones, before any are added, so
-    // index1 < length reuses them and only the shortfall is instantiated.
-    PlayedPuzzleCell[] componentsInChildren = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>(true);
+    // slot < existingCount reuses them and only the shortfall is instantiated.
+    PlayedPuzzleCell[] cells = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>(true);
     if (cellView == null)
       return null;
-    HorizontalLayoutGroup component = cellView.GetComponent<HorizontalLayoutGroup>();
-    if (component == null)
+    HorizontalLayoutGroup layoutGroup = cellView.GetComponent<HorizontalLayoutGroup>();
+    if (layoutGroup == null)
       return cellView;
-    component.padding.left = (int) this.cellPadding;
-    component.padding.right = (int) this.cellPadding;
-    component.spacing = this.cellSpacing;
+    layoutGroup.padding.left = (int) this.cellPadding;
+    layoutGroup.padding.right = (int) this.cellPadding;
+    layoutGroup.spacing = this.cellSpacing;
     this.GetCellViewSize(scroller, dataIndex);
-    int length = componentsInChildren.Length;
-    foreach (Component componentsInChild in componentsInChildren)
-      componentsInChild.gameObject.SetActive(false);
+    int existingCount = cells.Length;
+    foreach (Component cell in cells)
+      cell.gameObject.SetActive(false);
     // Makes sure the row has at least cellsPerContainerCell cells sized to cellWidth before data
     // is assigned.
-    for (int index1 = 0; index1 < this.cellsPerContainerCell; ++index1)
+    for (int slot = 0; slot < this.cellsPerContainerCell; ++slot)
     {
       PlayedPuzzleCell playedPuzzleCell;
-      if (index1 >= length)
+      if (slot >= existingCount)
       {
         playedPuzzleCell = UnityEngine.Object.Instantiate<PlayedPuzzleCell>(this.completedPuzzleContainer);
         // New cells get a fixed width-to-height ratio before SetDimensionByWidth sizes them.
@@ -235,42 +235,42 @@ public class PlayedPuzzlesDisplayController : GridCellController
         this.puzzleCells.Add(playedPuzzleCell);
       }
       else
-        playedPuzzleCell = componentsInChildren[index1];
+        playedPuzzleCell = cells[slot];
       playedPuzzleCell.gameObject.SetActive(true);
       playedPuzzleCell.SetDimensionByWidth(this.cellWidth);
     }
     // Collected again after the new cells are added, inactive ones too (the whole panel is inactive
     // while OnDisable reloads it); the loop above made the first cellsPerContainerCell active.
-    componentsInChildren = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>(true);
-    for (int index = 0; index < component.transform.childCount; ++index)
+    cells = cellView.transform.GetComponentsInChildren<PlayedPuzzleCell>(true);
+    for (int childIndex = 0; childIndex < layoutGroup.transform.childCount; ++childIndex)
     {
-      GameObject gameObject = component.transform.GetChild(index).gameObject;
-      gameObject.transform.SetParent(component.transform);
+      GameObject child = layoutGroup.transform.GetChild(childIndex).gameObject;
+      child.transform.SetParent(layoutGroup.transform);
     }
-    for (int index2 = 0; index2 < this.cellsPerContainerCell; ++index2)
+    for (int slot = 0; slot < this.cellsPerContainerCell; ++slot)
     {
-      // Slot index2 of row cellIndex maps to puzzle cellIndex * cellsPerContainerCell + index2,
+      // Each slot of row cellIndex maps to puzzle cellIndex * cellsPerContainerCell + slot,
       // e.g. row 2 slot 1 at 3 per row is puzzle 7; slots past the end are hidden.
-      if (this.puzzles.Count > index2 + this.cellsPerContainerCell * cellIndex)
+      if (this.puzzles.Count > slot + this.cellsPerContainerCell * cellIndex)
       {
-        if (!componentsInChildren[index2].gameObject.activeSelf)
-          componentsInChildren[index2].gameObject.SetActive(true);
-        PuzzleData puzzleData = this.puzzles[index2 + this.cellsPerContainerCell * cellIndex];
+        if (!cells[slot].gameObject.activeSelf)
+          cells[slot].gameObject.SetActive(true);
+        PuzzleData puzzleData = this.puzzles[slot + this.cellsPerContainerCell * cellIndex];
         // An in-progress puzzle that is neither embedded nor a streaming asset needs its full-size
         // file on disk to resume, so without that file the cell is hidden.
         if (this.PlayedPuzzleDisplayType == PlayedPuzzlesDisplayController.PlayedPuzzleType.InProgress && !puzzleData.IsEmbeddedPuzzle && !puzzleData.IsStreamingAssetPuzzle && !File.Exists(puzzleData.GetFullSizeFileName()))
         {
-          componentsInChildren[index2].gameObject.SetActive(false);
+          cells[slot].gameObject.SetActive(false);
           UnityEngine.Debug.LogError("Missing full size image for resuming, name = " + puzzleData.GetFullSizeFileName() + " ID = " + puzzleData.PuzzleID + " PackID " + puzzleData.PuzzlePackID + "PackName " + puzzleData.PuzzlePackName);
         }
-        else if (!componentsInChildren[index2].setPuzzleData(puzzleData, this.imageCache, this))
+        else if (!cells[slot].setPuzzleData(puzzleData, this.imageCache, this))
         {
-          componentsInChildren[index2].gameObject.SetActive(false);
+          cells[slot].gameObject.SetActive(false);
           UnityEngine.Debug.LogError("Unable to successfully assign puzzle data for cell " + puzzleData.PuzzlePackName);
         }
       }
       else
-        componentsInChildren[index2].gameObject.SetActive(false);
+        cells[slot].gameObject.SetActive(false);
     }
     return cellView;
   }
