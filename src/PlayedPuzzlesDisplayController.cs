@@ -230,7 +230,7 @@ public class PlayedPuzzlesDisplayController : GridCellController
       {
         playedPuzzleCell = UnityEngine.Object.Instantiate<PlayedPuzzleCell>(this.completedPuzzleContainer);
         // New cells get a fixed width-to-height ratio before SetDimensionByWidth sizes them.
-        playedPuzzleCell.AspectRatio = 0.7538462f;
+        playedPuzzleCell.AspectRatio = CardAspectRatio;
         playedPuzzleCell.transform.SetParent(cellView.transform);
         this.puzzleCells.Add(playedPuzzleCell);
       }

@@ -12,7 +12,7 @@ using UnityEngine;
 public class GridCellController : PanelController, IEnhancedScrollerDelegate, ILazyLayoutControllerEarlyProtocol
 {
 	// Cards are 0.7538 as wide as they are high.
-	private const float CardAspectRatio = 0.7538462f;
+	protected const float CardAspectRatio = 0.7538462f;
 
 	public EnhancedScroller ScrollView;
 
