@@ -45,7 +45,7 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 
 		string path = puzzle.ThumbImagePath();
 		// The callback may run later; a null texture shows the no network state.
-		ImageCacheInfo puzzlePreview = cache.GetPuzzleImageFromFile(path, (tex) => {			
+		cache.GetPuzzleImageFromFile(path, (tex) => {			
 			if(tex != null) {
 				if(NoNetwork != null) {
 					NoNetwork.SetActive(false);
@@ -79,8 +79,7 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 		if(dfp != null) {
 			CurrentPuzzleData.CurrentSelectedPuzzle = dfp;
 			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(dfp.PuzzlePackId), false);			
-			NavigationHelper navigator = GetComponent<NavigationHelper>();			
-			navigator.NavigateToDestination();
+			GetComponent<NavigationHelper>().NavigateToDestination();
 		} else {
 			Journal.LogError(this, "[PuzzleSelected] Daily puzzlle not avaiable");
 		}

@@ -38,8 +38,7 @@ public class PuzzlesInProgressMainMenuCell : MonoBehaviour
 
 	public void UpdateData()
 	{
-		PuzzleDataManager instance = UnitySingleton<PuzzleDataManager>.Instance;
-		base.gameObject.SetActive(instance.HasPuzzlesInProgress());
+		base.gameObject.SetActive(UnitySingleton<PuzzleDataManager>.Instance.HasPuzzlesInProgress());
 	}
 
 	private void updateImage()
@@ -55,7 +54,7 @@ public class PuzzlesInProgressMainMenuCell : MonoBehaviour
 			{
 				isDailyChallenge = true;
 			}
-			ImageCacheInfo puzzlePreviewImage = imageCache.GetPuzzlePreviewImage(lastPlayedPuzzle, isDailyChallenge, delegate(Texture2D tex)
+			imageCache.GetPuzzlePreviewImage(lastPlayedPuzzle, isDailyChallenge, delegate(Texture2D tex)
 			{
 				rImage.texture = tex;
 			});

@@ -235,8 +235,6 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 			tempGameObject.transform.parent = null;
 		}
 				
-		RectTransform scrollerRect = ScrollView.GetComponent<RectTransform>();
-
 		// Cells are square, sized to the reference width or height divided by the cells per row.
 		// For example, 1080 / 2 = 540.
 		float cellSize = GetCellViewSize(scroller, dataIndex);
