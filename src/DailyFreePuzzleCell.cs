@@ -51,7 +51,7 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 					NoNetwork.SetActive(false);
 				}
 				DailyPuzzleImage.texture = tex;				
-				DailyPuzzleImage.color = new Color(1f, 1f, 1f, 1f);
+				DailyPuzzleImage.color = Color.white;
 				NoNetwork.gameObject.SetActive(false);
 				LoadingIndicator.SetActive(false);
 			} else {
@@ -75,10 +75,10 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 		if(NoNetwork.activeInHierarchy || LoadingIndicator.activeInHierarchy) {
 			return;
 		}
-		DailyFreePuzzle dfp = PuzzlePackManager.Instance.GetDailyFreePuzzle();
-		if(dfp != null) {
-			CurrentPuzzleData.CurrentSelectedPuzzle = dfp;
-			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(dfp.PuzzlePackId), false);			
+		DailyFreePuzzle puzzle = PuzzlePackManager.Instance.GetDailyFreePuzzle();
+		if(puzzle != null) {
+			CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
+			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(puzzle.PuzzlePackId), false);			
 			GetComponent<NavigationHelper>().NavigateToDestination();
 		} else {
 			Journal.LogError(this, "[PuzzleSelected] Daily puzzlle not avaiable");

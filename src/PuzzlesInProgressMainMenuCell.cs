@@ -21,7 +21,7 @@ public class PuzzlesInProgressMainMenuCell : MonoBehaviour
 	private void Awake()
 	{
 		// Keeps the label's starting text. ready lets updateImage run only after Awake.
-		startingText = ((!(PuzzlesInProgressText != null)) ? string.Empty : PuzzlesInProgressText.text);
+		startingText = PuzzlesInProgressText != null ? PuzzlesInProgressText.text : string.Empty;
 		ready = true;
 	}
 
@@ -47,14 +47,14 @@ public class PuzzlesInProgressMainMenuCell : MonoBehaviour
 		{
 			RawImage rImage = base.gameObject.GetComponentInChildren<RawImage>();
 			PuzzleData lastPlayedPuzzle = UnitySingleton<PuzzleDataManager>.Instance.GetLastPlayedPuzzle();
-			bool isDailyChallenge = false;
+			bool showOpened = false;
 			PuzzlePack pack = lastPlayedPuzzle.GetPack();
-			// Advent packs load their preview as a daily challenge.
+			// Advent packs show their preview as an opened gift.
 			if (pack != null && pack.IsAdvent)
 			{
-				isDailyChallenge = true;
+				showOpened = true;
 			}
-			imageCache.GetPuzzlePreviewImage(lastPlayedPuzzle, isDailyChallenge, delegate(Texture2D tex)
+			imageCache.GetPuzzlePreviewImage(lastPlayedPuzzle, showOpened, delegate(Texture2D tex)
 			{
 				rImage.texture = tex;
 			});
