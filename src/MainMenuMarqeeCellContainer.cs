@@ -19,9 +19,9 @@ using IXTADOR.Core.Data;
 
         public void Initialize( int id )
         {
-            var d = JigsawDataManager.Instance.marqueeSectionsDictionary();
+            var sections = JigsawDataManager.Instance.marqueeSectionsDictionary();
             // Throws if the section ID is missing from the dictionary; MainMenu always passes 1.
-            MarqueeSectionObject = d[id];
+            MarqueeSectionObject = sections[id];
             marqueeIDList = MarqueeSectionObject.GetMarqueeIDs();
         }
 
@@ -51,13 +51,13 @@ using IXTADOR.Core.Data;
                 marqueeId = marqueeIDList[dataIndex];
                 cellView.StoreLocation.SetData(JigsawAnalytics.LocationNames.MainMenuMarquee, string.Empty, marqueeId, dataIndex);
 
-                StoreData.Marquee marqeeData = JigsawDataManager.Instance.GetMarqueeStoreDataForId(marqueeId);
+                StoreData.Marquee marqueeData = JigsawDataManager.Instance.GetMarqueeStoreDataForId(marqueeId);
                 // A banner ID that has no store data hides its cell instead of failing.
-                if (marqeeData != null)
+                if (marqueeData != null)
                 {
                     // A recycled view may have been hidden for a missing banner before.
                     cellView.gameObject.SetActive(true);
-                    cellView.SetData(marqeeData, imageCache);
+                    cellView.SetData(marqueeData, imageCache);
                 }
                 else
                 {

@@ -15,13 +15,13 @@ public class PackCellScrollContainer : ScrollCellContainer
     public List<PuzzlePack> PuzzlePackList = new List<PuzzlePack>();
     private bool moveBack = false;
 
-    public virtual void MoveOutOfScreen(bool t)
+    public virtual void MoveOutOfScreen(bool moveOut)
     {
         HorizontalLayoutGroup layout = ScrollerView.GetComponentInChildren<HorizontalLayoutGroup>();
         //hotfix... this breaks when moving to secondary controller...  
         if (layout.transform.parent == this.ScrollerView.transform)
         {
-            if (t == true)
+            if (moveOut == true)
             {
                 // Pushes the row 5000 units to the side for its first frame, then Update removes
                 // the padding on the next frame. This applies only when the layout group is a

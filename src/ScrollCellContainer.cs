@@ -17,12 +17,12 @@ public class ScrollCellContainer : CellContainer, IEnhancedScrollerDelegate
 	{
 		base.Start();
 		// Fixes the layout height to the designed size so the parent layout cannot squash the row.
-		LayoutElement component = base.gameObject.GetComponent<LayoutElement>();
-		if (component != null)
+		LayoutElement layoutElement = base.gameObject.GetComponent<LayoutElement>();
+		if (layoutElement != null)
 		{
-			RectTransform component2 = base.gameObject.GetComponent<RectTransform>();
-			component.minHeight = component2.sizeDelta.y;
-			component.preferredHeight = component2.sizeDelta.y;
+			RectTransform rectTransform = base.gameObject.GetComponent<RectTransform>();
+			layoutElement.minHeight = rectTransform.sizeDelta.y;
+			layoutElement.preferredHeight = rectTransform.sizeDelta.y;
 		}
 		if (ScrollerView != null)
 		{

@@ -23,11 +23,11 @@ public class SeeAllPuzzlePackCellContainer : EnhancedScrollerCellView
 		}
 	}
 
-	public void ToggleDeleteMode(bool t)
+	public void ToggleDeleteMode(bool deleteMode)
 	{
 		for (int i = 0; i < itemControllers.Count; i++) 
 		{
-			itemControllers [i].ToggleDeleteMode (t);
+			itemControllers [i].ToggleDeleteMode (deleteMode);
 		}
 	}
 
