@@ -66,7 +66,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
     bool showMarquee = true;
     float spacing = 10f;
     int currentElementIndex;
-    float currentContentHeigtht = 0;
+    float currentContentHeight = 0;
 
     public static MainMenu Instance = null;
 
@@ -279,9 +279,9 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
 			rectTransform.sizeDelta = new Vector2(PrideDex.LazyLayout.LazyLayoutController.Instance.referenceResolutionX, rectTransform.sizeDelta.y);
 		}
 
-        ScrollCellContainer marqueeContainer = containerObj.GetComponent<ScrollCellContainer>();
-        marqueeContainer.imageCache = imgCache;
-        SecondScrollRect inheritScrollComponent = marqueeContainer.ScrollerView.GetComponent<SecondScrollRect>();
+        ScrollCellContainer container = containerObj.GetComponent<ScrollCellContainer>();
+        container.imageCache = imgCache;
+        SecondScrollRect inheritScrollComponent = container.ScrollerView.GetComponent<SecondScrollRect>();
 
         // Links the horizontal row to the vertical parent scroll view when the row has a
         // SecondScrollRect, so it can pass drags on to that parent.
@@ -290,7 +290,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
             inheritScrollComponent.OtherScrollRect = this.parentScrollView;
         }
 
-        return marqueeContainer;
+        return container;
     }
 
     /// <summary>
@@ -499,8 +499,8 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
     }
     void TestShowIAM()
     {
-        GameObject goTo = GameObject.Find("LeanplumAnalyticsProvider");
-        goTo.SendMessage("OpenPromoModuleGeneric", System.IO.File.ReadAllText(InAppMessageController.GetEditorTestPath() + "/IAMTest.txt"));
+        GameObject leanplumProvider = GameObject.Find("LeanplumAnalyticsProvider");
+        leanplumProvider.SendMessage("OpenPromoModuleGeneric", System.IO.File.ReadAllText(InAppMessageController.GetEditorTestPath() + "/IAMTest.txt"));
     }
 
     /// <summary>
@@ -566,7 +566,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
         currentElementIndex++;
 
         RectTransform rect = obj.GetComponent<RectTransform>();
-        currentContentHeigtht += rect.sizeDelta.y + spacing;
+        currentContentHeight += rect.sizeDelta.y + spacing;
     }
 
     private void OrderContainers()
@@ -590,7 +590,7 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
         // Resets the counters so each call reorders everything from the top; the visual order
         // follows the order of the AddElement calls below.
         currentElementIndex = 0;
-        currentContentHeigtht = 0f;
+        currentContentHeight = 0f;
 
         if ( marqueeObj != null )
         {
@@ -623,6 +623,6 @@ public class MainMenu : PanelController, PrideDex.LazyLayout.ILazyLayoutControll
         RectTransform rectTransform = scrollContent.GetComponent<RectTransform>();
         // Content height is set to the total added up, so the parent scroll range fits every
         // visible element.
-        rectTransform.sizeDelta = new Vector2( rectTransform.sizeDelta.x, currentContentHeigtht ); 
+        rectTransform.sizeDelta = new Vector2( rectTransform.sizeDelta.x, currentContentHeight ); 
     }
 }
