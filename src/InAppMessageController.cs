@@ -182,12 +182,12 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
             RectTransform rt = AcceptButton.gameObject.GetComponent<RectTransform>();
             parseFrame(rt, "Accept Button", aspectRatio);
 
-            string AcceptButtonText = (string)payloadDict["Accept Button.Text"];
-            if (!string.IsNullOrEmpty(AcceptButtonText))
+            string acceptButtonText = (string)payloadDict["Accept Button.Text"];
+            if (!string.IsNullOrEmpty(acceptButtonText))
             {
                 if (this.AcceptButtonText != null)
                 {
-                    this.AcceptButtonText.text = AcceptButtonText;
+                    this.AcceptButtonText.text = acceptButtonText;
                 }
             }
 
@@ -303,10 +303,10 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
         JigsawMenuManager.Instance.PopOverlay();
     }
 
-    void setupStoreNavigationPath(string locaname)
+    void setupStoreNavigationPath(string locationName)
     {
         LocationNode attributionNode = new LocationNode();
-        attributionNode.SetData(JigsawAnalytics.LocationNames.IAM, locaname, -1, -1);
+        attributionNode.SetData(JigsawAnalytics.LocationNames.IAM, locationName, -1, -1);
         StoreManager.StoreEntryPath.PushLocation(attributionNode, true);
     }
 
@@ -476,16 +476,16 @@ public class InAppMessageController : MonoBehaviour, ILazyLayoutControllerProtoc
     private void parseFrame(RectTransform rt, string name, float aspectRatio)
     {
         // -1 is for a flipped coordinate system
-        float screenWidth = backgroundWidth;
-        float screenHeight = backgroundHeight;
+        float frameWidth = backgroundWidth;
+        float frameHeight = backgroundHeight;
 
         float x = getFloatValue(name, "X");
         float y = getFloatValue(name, "Y");
         float width = getFloatValue(name, "W");
 
-        x = normalizeX(x, screenWidth);
-        y = normalizeY(y, screenHeight);
-        width = normalizeX(width, screenWidth);
+        x = normalizeX(x, frameWidth);
+        y = normalizeY(y, frameHeight);
+        width = normalizeX(width, frameWidth);
         float height = width * aspectRatio;
 
         // Shifts the top-left-based percentage coordinates to the background's centre and flips Y,
