@@ -23,7 +23,7 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 	private List<GameObject> backgroundImages;
 	private EnhancedScrollerCellView backgroundCell;
  
-	private int puzzlesPerContainerCell = 2;
+	private int backgroundsPerContainerCell = 2;
 	private bool loaded = false;
 	private GameObject lastBgContainer = null;
 
@@ -159,7 +159,7 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 		}
 
 		// Recomputes the row width before reload, because GetNumberOfCells and GetCellViewSize
-		// depend on puzzlesPerContainerCell.
+		// depend on backgroundsPerContainerCell.
 		loaded = true;
 		OrientationChangedFromRotation();
 	}
@@ -176,22 +176,22 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 		{
 			if(LazyLayoutController.IsPortrait())
 			{
-				puzzlesPerContainerCell = 5;
+				backgroundsPerContainerCell = 5;
 			}
 			else
 			{
-				puzzlesPerContainerCell = 6;
+				backgroundsPerContainerCell = 6;
 			}	
 		}
 		else
 		{
 			if(LazyLayoutController.IsPortrait())
 			{
-				puzzlesPerContainerCell = 2;
+				backgroundsPerContainerCell = 2;
 			}
 			else
 			{
-				puzzlesPerContainerCell = 2;
+				backgroundsPerContainerCell = 2;
 			}	
 		}
 		
@@ -202,15 +202,15 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 	public int GetNumberOfCells(EnhancedScroller scroller)
 	{
 		// For example, 11 backgrounds with 2 per row gives ceil(5.5) = 6 rows.
-		return (int) Mathf.Ceil((float)backgroundImages.Count / (float)puzzlesPerContainerCell);
+		return (int) Mathf.Ceil((float)backgroundImages.Count / backgroundsPerContainerCell);
 	}
 	
 	public float GetCellViewSize(EnhancedScroller scroller, int dataIndex)
 	{
 		if (LazyLayoutController.IsPortrait())
-			return LazyLayoutController.Instance.referenceResolutionX/puzzlesPerContainerCell;
+			return LazyLayoutController.Instance.referenceResolutionX/backgroundsPerContainerCell;
 		else
-			return LazyLayoutController.Instance.referenceResolutionY/puzzlesPerContainerCell;
+			return LazyLayoutController.Instance.referenceResolutionY/backgroundsPerContainerCell;
 
 	}
 	
@@ -231,22 +231,22 @@ public class SelectBackgroundPanelController : PanelController, ILazyLayoutContr
 		// last first, and moved into whichever row shows them next.
 		for (int i=layoutGroup.transform.childCount-1; i>=0; i--)
 		{
-			var tempGameObject = layoutGroup.transform.GetChild(i).gameObject;
-			tempGameObject.transform.parent = null;
+			var child = layoutGroup.transform.GetChild(i).gameObject;
+			child.transform.parent = null;
 		}
 				
 		// Cells are square, sized to the reference width or height divided by the cells per row.
 		// For example, 1080 / 2 = 540.
 		float cellSize = GetCellViewSize(scroller, dataIndex);
 
-		for (int i=0; i<puzzlesPerContainerCell; i++)
+		for (int i=0; i<backgroundsPerContainerCell; i++)
 		{
 			
 			// The last row can be partly filled, so the loop stops at the end of the list.
-			if (cellIndex*puzzlesPerContainerCell+i >= backgroundImages.Count)
+			if (cellIndex*backgroundsPerContainerCell+i >= backgroundImages.Count)
 				break;
 			
-			var cellBG = backgroundImages[cellIndex*puzzlesPerContainerCell+i];
+			var cellBG = backgroundImages[cellIndex*backgroundsPerContainerCell+i];
 	
 			// Reparents the prebuilt background cell into this row. The same GameObjects move
 			// between rows as the user scrolls.
