@@ -113,9 +113,9 @@ public class SeeAllController : GridCellController, IQueryInventoryListener
 		puzzlePacks.Remove(deletedPack.GetOwnedPack());
 		// ReloadData alone would jump the list, so the position is saved and restored to keep the
 		// user's place after a delete.
-		float location = ScrollView.ScrollPosition;
+		float position = ScrollView.ScrollPosition;
 		ScrollView.ReloadData();
-		ScrollView.ScrollPosition = location;
+		ScrollView.ScrollPosition = position;
 	}
 
 	private void sortOwnedPacks(int insortCriteria)
@@ -184,13 +184,13 @@ public class SeeAllController : GridCellController, IQueryInventoryListener
 	{
 		// The free screen adds one more cell than there are packs. For example, 5 packs with 3 per
 		// row gives ceil(6/3) = 2 rows.
-		int freePackCount = 0;
+		int storeCellCount = 0;
 		if (CurrentSeeAllType == PackageType.FREE_PUZZLES)
 		{
-			freePackCount = 1;
+			storeCellCount = 1;
 		}
 
-		return (int)Mathf.Ceil((float)(puzzlePacks.Count + freePackCount) / (float)cellsPerContainerCell);
+		return (int)Mathf.Ceil((float)(puzzlePacks.Count + storeCellCount) / cellsPerContainerCell);
 	}
 
 	public override EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)
