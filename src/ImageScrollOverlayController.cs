@@ -100,9 +100,9 @@ public abstract class ImageScrollOverlayController : OverlayController, IEnhance
 
         // Entries are dereferenced and the list cleared, so a later disable releases only the
         // requests made since the next enable.
-        foreach (var iu in activeCacheUse)
+        foreach (var cacheUse in activeCacheUse)
         {
-            imageCache.DerefImage(iu.ici, iu.action);
+            imageCache.DerefImage(cacheUse.ici, cacheUse.action);
         }
         activeCacheUse.Clear();
     }
@@ -241,13 +241,13 @@ public abstract class ImageScrollOverlayController : OverlayController, IEnhance
 
         cellView.name = string.Format("Container{0}-{1}", cellIndex, puzzle.Name);
         {
-            var iu = new imageCacheUse();
+            var cacheUse = new imageCacheUse();
             // A recycled page ignores the late image of the puzzle it showed before.
-            iu.action = tex => { if (cellView.Puzzle == puzzle) cellView.SetImage(tex); };
+            cacheUse.action = tex => { if (cellView.Puzzle == puzzle) cellView.SetImage(tex); };
             // The callback is registered with the cache and may fire later, so the same delegate
             // instance is stored for the matching DerefImage.
-            iu.ici = imageCache.GetPuzzlePreviewImage(puzzle, pack, false, iu.action);
-            activeCacheUse.Add(iu);
+            cacheUse.ici = imageCache.GetPuzzlePreviewImage(puzzle, pack, false, cacheUse.action);
+            activeCacheUse.Add(cacheUse);
         }
         return cellView;
     }

@@ -74,10 +74,10 @@ public class SelectImagePanelController : PanelController, ILazyLayoutController
 	protected override void Start() {
 		base.Start();
 		ScrollView.Delegate = this;
-		RectTransform cntrans = ScrollView.GetComponent<RectTransform>();
+		RectTransform scrollViewRect = ScrollView.GetComponent<RectTransform>();
 		// puzzlesPerContainerCell is still its field default here, because SetLayoutVariables runs
 		// after this line.
-		puzzleContainerHeight = (cntrans.rect.width / puzzlesPerContainerCell);
+		puzzleContainerHeight = (scrollViewRect.rect.width / puzzlesPerContainerCell);
 
 		SetLayoutVariables();
 		loadData();
