@@ -17,8 +17,7 @@ public class PuzzleMenuButton : MonoBehaviour {
 	public void SetSpriteState (bool enabled) {
 		buttonImage.sprite = enabled  ? enabledState : disabledState;
 
-		SpriteState newState = new SpriteState ();
-		newState = button.spriteState;
+		SpriteState newState = button.spriteState;
 
 		newState.pressedSprite = enabled ? enabledStateHighlight : disabledStateHighlight;
 
