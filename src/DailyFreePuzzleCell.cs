@@ -45,13 +45,13 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 
 		string path = puzzle.ThumbImagePath();
 		// The callback may run later; a null texture shows the no network state.
-		ImageCacheInfo puzzlePreview = cache.GetPuzzleImageFromFile(path, (tex) => {			
+		cache.GetPuzzleImageFromFile(path, (tex) => {			
 			if(tex != null) {
 				if(NoNetwork != null) {
 					NoNetwork.SetActive(false);
 				}
 				DailyPuzzleImage.texture = tex;				
-				DailyPuzzleImage.color = new Color(1f, 1f, 1f, 1f);
+				DailyPuzzleImage.color = Color.white;
 				NoNetwork.gameObject.SetActive(false);
 				LoadingIndicator.SetActive(false);
 			} else {
@@ -75,12 +75,11 @@ public class DailyFreePuzzleCell : MonoBehaviour {
 		if(NoNetwork.activeInHierarchy || LoadingIndicator.activeInHierarchy) {
 			return;
 		}
-		DailyFreePuzzle dfp = PuzzlePackManager.Instance.GetDailyFreePuzzle();
-		if(dfp != null) {
-			CurrentPuzzleData.CurrentSelectedPuzzle = dfp;
-			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(dfp.PuzzlePackId), false);			
-			NavigationHelper navigator = GetComponent<NavigationHelper>();			
-			navigator.NavigateToDestination();
+		DailyFreePuzzle puzzle = PuzzlePackManager.Instance.GetDailyFreePuzzle();
+		if(puzzle != null) {
+			CurrentPuzzleData.CurrentSelectedPuzzle = puzzle;
+			CurrentPuzzleData.SetCurrentPack(null, PuzzlePackManager.Instance.packForID(puzzle.PuzzlePackId), false);			
+			GetComponent<NavigationHelper>().NavigateToDestination();
 		} else {
 			Journal.LogError(this, "[PuzzleSelected] Daily puzzlle not avaiable");
 		}
