@@ -769,7 +769,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
             
             // A neighbor's In becomes Out here, and any other value becomes In. AddConnection is
             // called both ways so adjacency is symmetric for hint and match checks.
-            newPiece.Left = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+            newPiece.Left = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 			otherPiece.AddConnection(newPiece);
 			newPiece.AddConnection(otherPiece);
         }
@@ -778,7 +778,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 			PuzzlePiece otherPiece = puzzlePieces[x - 1, y];
 
 			var side = otherPiece.Right;
-            newPiece.Left = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+            newPiece.Left = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 
             otherPiece.AddConnection(newPiece);
             newPiece.AddConnection(otherPiece);
@@ -797,7 +797,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 			PuzzlePiece otherPiece = puzzlePieces[x, y - 1];
             var side = otherPiece.Top;
             
-            newPiece.Bottom = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+            newPiece.Bottom = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 			otherPiece.AddConnection(newPiece);
 			newPiece.AddConnection(otherPiece);
 
@@ -806,7 +806,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         {
 			PuzzlePiece otherPiece = puzzlePieces[x, y - 1];
 			var side = otherPiece.Top;
-			newPiece.Bottom = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+			newPiece.Bottom = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 
 			otherPiece.AddConnection(newPiece);
 			newPiece.AddConnection(otherPiece);
@@ -3128,7 +3128,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         // that pick the inset group loop again without yielding.
         while (puzzleGroups.Count > 1 || insetGroup == null)
         {
-            int randomGroupIndex = (int)UnityEngine.Random.Range(0, puzzleGroups.Count);
+            int randomGroupIndex = UnityEngine.Random.Range(0, puzzleGroups.Count);
             if (puzzleGroups[randomGroupIndex] == insetGroup)
             {
                 continue;
