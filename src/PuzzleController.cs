@@ -497,8 +497,8 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
         Rect panelRect = pieceArea;
 
-        MeshFilter mr = puzzleBackground.GetComponent<MeshFilter>();
-        Mesh oldMesh = mr.mesh;
+        MeshFilter meshFilter = puzzleBackground.GetComponent<MeshFilter>();
+        Mesh oldMesh = meshFilter.mesh;
         Mesh mesh = new Mesh();
         mesh.name = "runtimeQuad";
 
@@ -518,7 +518,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         mesh.uv2 = oldMesh.uv2;
         mesh.triangles = oldMesh.triangles;
 
-        mr.mesh = mesh;
+        meshFilter.mesh = mesh;
     }
 
     void setUpSolvedPuzzleArea()
@@ -708,8 +708,8 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
     void configureMeshRendererForPiece(PuzzlePiece piece, Rect meshRect, Rect uvRect)
     {
-        MeshFilter mr = piece.GetComponent<MeshFilter>();
-        Mesh oldMesh = mr.mesh;
+        MeshFilter meshFilter = piece.GetComponent<MeshFilter>();
+        Mesh oldMesh = meshFilter.mesh;
         Mesh mesh = new Mesh();
         mesh.name = "runtimeQuad";
 
@@ -740,7 +740,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
         mesh.triangles = oldMesh.triangles;
 
-        mr.mesh = mesh;
+        meshFilter.mesh = mesh;
     }
 
     #region piece edges
@@ -825,8 +825,8 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
     void setUpQuad(GameObject obj, Rect meshRect)
     {
-        MeshFilter mr = obj.GetComponent<MeshFilter>();
-        Mesh oldMesh = mr.mesh;
+        MeshFilter meshFilter = obj.GetComponent<MeshFilter>();
+        Mesh oldMesh = meshFilter.mesh;
         Mesh mesh = new Mesh();
 
         float parentSizePixelsH = 2;
@@ -843,7 +843,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         mesh.uv2 = oldMesh.uv2;
         mesh.triangles = oldMesh.triangles;
 
-        mr.mesh = mesh;
+        meshFilter.mesh = mesh;
     }
 
     #region game mechanics
@@ -1198,10 +1198,10 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         // relative grid point sits when every piece is in its home slot.
         if (group.Rotation() == 0)
         {
-            Vector2 INSET_PIECE_POSITION = new Vector2(group.XOffset() - (puzzleAreaWidth / 2), group.YOffset() + puzzleHeightPerPiece - (puzzleAreaHeight / 2));
+            Vector2 insetPiecePosition = new Vector2(group.XOffset() - (puzzleAreaWidth / 2), group.YOffset() + puzzleHeightPerPiece - (puzzleAreaHeight / 2));
 
-            float xDiff = INSET_PIECE_POSITION.x - group.RelativeGridPoint().x;
-            float yDiff = INSET_PIECE_POSITION.y - group.RelativeGridPoint().y;
+            float xDiff = insetPiecePosition.x - group.RelativeGridPoint().x;
+            float yDiff = insetPiecePosition.y - group.RelativeGridPoint().y;
 
             //get the distance between the two
 			if (Mathf.Abs(xDiff) < snapThreshold && Mathf.Abs(yDiff) < snapThreshold)
@@ -1406,14 +1406,14 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
             group.updateOrientation(rotation);
         }
 
-        float deltaTime = 0f;
+        float progress = 0f;
         float accel = 1f;
 		while (moving)
 		{
-			group.transform.localPosition = Vector3.Lerp(initialPosition, destination, deltaTime);
-			group.transform.localEulerAngles = Vector3.Lerp(initialRotation, finalRotation, deltaTime);
+			group.transform.localPosition = Vector3.Lerp(initialPosition, destination, progress);
+			group.transform.localEulerAngles = Vector3.Lerp(initialRotation, finalRotation, progress);
 
-			deltaTime += (Time.deltaTime * accel);
+			progress += (Time.deltaTime * accel);
 			accel += 0.25f;
 
 			// The step grows every frame because accel rises by 0.25 each time, so the lerp
