@@ -670,8 +670,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
                 MeshRenderer tempMeshRenderer = newPiece.GetComponent<MeshRenderer>();
 				// Every piece gets a rising sorting order, so later pieces draw on top. Touch
 				// selection later uses the highest order under the finger.
-				var sortOrder = ++currentSortingOrder;
-				tempMeshRenderer.sortingOrder = sortOrder;
+				tempMeshRenderer.sortingOrder = ++currentSortingOrder;
             }
         }
 
@@ -862,10 +861,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
     float distanceBetweenPuzzleGroups(PuzzleGroup groupA, PuzzleGroup groupB)
     {
-        Vector3 v1 = groupA.transform.localPosition;
-        Vector3 v2 = groupB.transform.localPosition;
-
-        return distanceBetweenPositions(v1, v2);
+        return distanceBetweenPositions(groupA.transform.localPosition, groupB.transform.localPosition);
     }
     float distanceBetweenPositions(Vector3 positionA, Vector3 positionB)
     {
@@ -2968,8 +2964,6 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 	 **/
     private PuzzleGroup getPuzzleGroupForHint(PuzzleGroup previousPuzzleGroup)
     {
-        PuzzleGroup previousOriginal = previousPuzzleGroup;
-
         // The previous hint group may be chosen again when only two groups remain or when there
         // was none before.
         bool ignorePrevious = puzzleGroups.Count == 2 || previousPuzzleGroup == null;
