@@ -1275,7 +1275,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         for (int i = 0; i < pieceCount; ++i)
         {
             // Each entry is a direction in radians, truncated to an int before Cos and Sin use it.
-            // A random entry is picked per piece at 1191, so directions can repeat.
+            // A random entry is picked per piece in the loop below, so directions can repeat.
             angles[i] = (int)(45 + i * (360f / pieceCount) * Mathf.PI / 180.0f);
         }
 
