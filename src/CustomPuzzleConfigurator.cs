@@ -327,9 +327,9 @@ public class CustomPuzzleConfigurator : MonoBehaviour, PrideDex.LazyLayout.ILazy
 		var width = src.width;
 		var height = src.height;
 		var squareSize = width <= height ? width : height;
-		var diff = width <= height ? height : width;
-		var texOffsetX = width >= height ? (diff - squareSize) / 2 : 0;
-		var texOffsetY = height > width ? (diff - squareSize) / 2 : 0;
+		var longerSide = width <= height ? height : width;
+		var texOffsetX = width >= height ? (longerSide - squareSize) / 2 : 0;
+		var texOffsetY = height > width ? (longerSide - squareSize) / 2 : 0;
 		var squareTexture = new Texture2D(squareSize, squareSize, src.format, false);		
 		
 		// CopyTexture needs both textures in the same format, which is why squareTexture takes
