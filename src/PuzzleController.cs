@@ -497,8 +497,8 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
         Rect panelRect = pieceArea;
 
-        MeshFilter mr = puzzleBackground.GetComponent<MeshFilter>();
-        Mesh oldMesh = mr.mesh;
+        MeshFilter meshFilter = puzzleBackground.GetComponent<MeshFilter>();
+        Mesh oldMesh = meshFilter.mesh;
         Mesh mesh = new Mesh();
         mesh.name = "runtimeQuad";
 
@@ -518,7 +518,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         mesh.uv2 = oldMesh.uv2;
         mesh.triangles = oldMesh.triangles;
 
-        mr.mesh = mesh;
+        meshFilter.mesh = mesh;
     }
 
     void setUpSolvedPuzzleArea()
@@ -670,8 +670,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
                 MeshRenderer tempMeshRenderer = newPiece.GetComponent<MeshRenderer>();
 				// Every piece gets a rising sorting order, so later pieces draw on top. Touch
 				// selection later uses the highest order under the finger.
-				var sortOrder = ++currentSortingOrder;
-				tempMeshRenderer.sortingOrder = sortOrder;
+				tempMeshRenderer.sortingOrder = ++currentSortingOrder;
             }
         }
 
@@ -708,8 +707,8 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
     void configureMeshRendererForPiece(PuzzlePiece piece, Rect meshRect, Rect uvRect)
     {
-        MeshFilter mr = piece.GetComponent<MeshFilter>();
-        Mesh oldMesh = mr.mesh;
+        MeshFilter meshFilter = piece.GetComponent<MeshFilter>();
+        Mesh oldMesh = meshFilter.mesh;
         Mesh mesh = new Mesh();
         mesh.name = "runtimeQuad";
 
@@ -740,7 +739,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
         mesh.triangles = oldMesh.triangles;
 
-        mr.mesh = mesh;
+        meshFilter.mesh = mesh;
     }
 
     #region piece edges
@@ -769,7 +768,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
             
             // A neighbor's In becomes Out here, and any other value becomes In. AddConnection is
             // called both ways so adjacency is symmetric for hint and match checks.
-            newPiece.Left = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+            newPiece.Left = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 			otherPiece.AddConnection(newPiece);
 			newPiece.AddConnection(otherPiece);
         }
@@ -778,7 +777,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 			PuzzlePiece otherPiece = puzzlePieces[x - 1, y];
 
 			var side = otherPiece.Right;
-            newPiece.Left = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+            newPiece.Left = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 
             otherPiece.AddConnection(newPiece);
             newPiece.AddConnection(otherPiece);
@@ -797,7 +796,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 			PuzzlePiece otherPiece = puzzlePieces[x, y - 1];
             var side = otherPiece.Top;
             
-            newPiece.Bottom = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+            newPiece.Bottom = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 			otherPiece.AddConnection(newPiece);
 			newPiece.AddConnection(otherPiece);
 
@@ -806,7 +805,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         {
 			PuzzlePiece otherPiece = puzzlePieces[x, y - 1];
 			var side = otherPiece.Top;
-			newPiece.Bottom = (PuzzlePiece.PuzzleSide)(side == PuzzlePiece.PuzzleSide.In ? (int)PuzzlePiece.PuzzleSide.Out : (int)PuzzlePiece.PuzzleSide.In);
+			newPiece.Bottom = side == PuzzlePiece.PuzzleSide.In ? PuzzlePiece.PuzzleSide.Out : PuzzlePiece.PuzzleSide.In;
 
 			otherPiece.AddConnection(newPiece);
 			newPiece.AddConnection(otherPiece);
@@ -825,8 +824,8 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
     void setUpQuad(GameObject obj, Rect meshRect)
     {
-        MeshFilter mr = obj.GetComponent<MeshFilter>();
-        Mesh oldMesh = mr.mesh;
+        MeshFilter meshFilter = obj.GetComponent<MeshFilter>();
+        Mesh oldMesh = meshFilter.mesh;
         Mesh mesh = new Mesh();
 
         float parentSizePixelsH = 2;
@@ -843,7 +842,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         mesh.uv2 = oldMesh.uv2;
         mesh.triangles = oldMesh.triangles;
 
-        mr.mesh = mesh;
+        meshFilter.mesh = mesh;
     }
 
     #region game mechanics
@@ -862,10 +861,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 
     float distanceBetweenPuzzleGroups(PuzzleGroup groupA, PuzzleGroup groupB)
     {
-        Vector3 v1 = groupA.transform.localPosition;
-        Vector3 v2 = groupB.transform.localPosition;
-
-        return distanceBetweenPositions(v1, v2);
+        return distanceBetweenPositions(groupA.transform.localPosition, groupB.transform.localPosition);
     }
     float distanceBetweenPositions(Vector3 positionA, Vector3 positionB)
     {
@@ -1198,10 +1194,10 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         // relative grid point sits when every piece is in its home slot.
         if (group.Rotation() == 0)
         {
-            Vector2 INSET_PIECE_POSITION = new Vector2(group.XOffset() - (puzzleAreaWidth / 2), group.YOffset() + puzzleHeightPerPiece - (puzzleAreaHeight / 2));
+            Vector2 insetPiecePosition = new Vector2(group.XOffset() - (puzzleAreaWidth / 2), group.YOffset() + puzzleHeightPerPiece - (puzzleAreaHeight / 2));
 
-            float xDiff = INSET_PIECE_POSITION.x - group.RelativeGridPoint().x;
-            float yDiff = INSET_PIECE_POSITION.y - group.RelativeGridPoint().y;
+            float xDiff = insetPiecePosition.x - group.RelativeGridPoint().x;
+            float yDiff = insetPiecePosition.y - group.RelativeGridPoint().y;
 
             //get the distance between the two
 			if (Mathf.Abs(xDiff) < snapThreshold && Mathf.Abs(yDiff) < snapThreshold)
@@ -1279,7 +1275,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         for (int i = 0; i < pieceCount; ++i)
         {
             // Each entry is a direction in radians, truncated to an int before Cos and Sin use it.
-            // A random entry is picked per piece at 1191, so directions can repeat.
+            // A random entry is picked per piece in the loop below, so directions can repeat.
             angles[i] = (int)(45 + i * (360f / pieceCount) * Mathf.PI / 180.0f);
         }
 
@@ -1406,14 +1402,14 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
             group.updateOrientation(rotation);
         }
 
-        float deltaTime = 0f;
+        float progress = 0f;
         float accel = 1f;
 		while (moving)
 		{
-			group.transform.localPosition = Vector3.Lerp(initialPosition, destination, deltaTime);
-			group.transform.localEulerAngles = Vector3.Lerp(initialRotation, finalRotation, deltaTime);
+			group.transform.localPosition = Vector3.Lerp(initialPosition, destination, progress);
+			group.transform.localEulerAngles = Vector3.Lerp(initialRotation, finalRotation, progress);
 
-			deltaTime += (Time.deltaTime * accel);
+			progress += (Time.deltaTime * accel);
 			accel += 0.25f;
 
 			// The step grows every frame because accel rises by 0.25 each time, so the lerp
@@ -2968,8 +2964,6 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
 	 **/
     private PuzzleGroup getPuzzleGroupForHint(PuzzleGroup previousPuzzleGroup)
     {
-        PuzzleGroup previousOriginal = previousPuzzleGroup;
-
         // The previous hint group may be chosen again when only two groups remain or when there
         // was none before.
         bool ignorePrevious = puzzleGroups.Count == 2 || previousPuzzleGroup == null;
@@ -3128,7 +3122,7 @@ public class PuzzleController : MonoBehaviour, ILazyLayoutControllerEarlyProtoco
         // that pick the inset group loop again without yielding.
         while (puzzleGroups.Count > 1 || insetGroup == null)
         {
-            int randomGroupIndex = (int)UnityEngine.Random.Range(0, puzzleGroups.Count);
+            int randomGroupIndex = UnityEngine.Random.Range(0, puzzleGroups.Count);
             if (puzzleGroups[randomGroupIndex] == insetGroup)
             {
                 continue;
