@@ -99,10 +99,10 @@ public class PurchaseCompleteOverlayController : OverlayController
     // The Get More Packs button is hidden and the View Pack button is shifted left by half its
     // anchor width, e.g. anchors 0.5–0.7 become 0.4–0.6.
     this.GetMorePacksButton.gameObject.SetActive(false);
-    RectTransform component1 = this.ViewPackButton.GetComponent<RectTransform>();
-    float num = component1.anchorMax.x - component1.anchorMin.x;
-    component1.anchorMin = new Vector2(component1.anchorMin.x - num / 2f, component1.anchorMin.y);
-    component1.anchorMax = new Vector2(component1.anchorMax.x - num / 2f, component1.anchorMax.y);
+    RectTransform viewPackRect = this.ViewPackButton.GetComponent<RectTransform>();
+    float anchorWidth = viewPackRect.anchorMax.x - viewPackRect.anchorMin.x;
+    viewPackRect.anchorMin = new Vector2(viewPackRect.anchorMin.x - anchorWidth / 2f, viewPackRect.anchorMin.y);
+    viewPackRect.anchorMax = new Vector2(viewPackRect.anchorMax.x - anchorWidth / 2f, viewPackRect.anchorMax.y);
     this.ViewPackButton.transform.localPosition = (Vector3) Vector2.zero;
     this.GetMorePacksNavigationHelper.StoreLocation.ID = this.purchasedPack.ID;
     this.GetMorePacksNavigationHelper.StoreLocation.Name = this.purchasedPack.DisplayName;
@@ -111,8 +111,8 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void presentView()
   {
     AudioManager.Instance.PlaySoundEffect("PuzzleStorePurchaseComplete");
-    RectTransform component = this.GetComponent<RectTransform>();
-    component.anchoredPosition = (Vector2) Vector3.zero;
+    RectTransform overlayRect = this.GetComponent<RectTransform>();
+    overlayRect.anchoredPosition = (Vector2) Vector3.zero;
     // The upsell is created and initialized only once, with up to PACKS_TO_RECOMMEND paid-download
     // packs that leave out the purchased one, so later SetPack calls keep the first
     // recommendations.
@@ -124,12 +124,12 @@ public class PurchaseCompleteOverlayController : OverlayController
       Action<CellBase> onPackClicked = new Action<CellBase>(this.OnPackClicked);
       this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, 6), -1, "You may also like:", string.Empty, 45f, onMarqueeClicked, onPackClicked, null);
     }
-    float num1 = this.calculateNewPosition().y;
-    this.newPosition = new Vector2(component.anchoredPosition.x, component.anchoredPosition.y + num1);
+    float riseY = this.calculateNewPosition().y;
+    this.newPosition = new Vector2(overlayRect.anchoredPosition.x, overlayRect.anchoredPosition.y + riseY);
     // The transition is set up to start from the centered position and move up by the computed
     // offset.
-    this.PosTransitionController.StartVector = component.anchoredPosition;
-    this.PosTransitionController.EndVector = new Vector2(this.PosTransitionController.StartVector.x, this.PosTransitionController.StartVector.y + num1);
+    this.PosTransitionController.StartVector = overlayRect.anchoredPosition;
+    this.PosTransitionController.EndVector = new Vector2(this.PosTransitionController.StartVector.x, this.PosTransitionController.StartVector.y + riseY);
     this.animatingToPositionCoroutine = this.StartCoroutine(this.presentUpsell());
   }
 
@@ -166,16 +166,16 @@ public class PurchaseCompleteOverlayController : OverlayController
   public override void OrientationChangedFromRotation()
   {
     base.OrientationChangedFromRotation();
-    bool flag = false;
+    bool reposition = false;
     // After the slide the position is recomputed for the new canvas size; while the coroutine is
     // still waiting, the slide it will play is aimed at that position instead.
     if (this.hasAnimated)
-      flag = true;
+      reposition = true;
     else if (this.animatingToPositionCoroutine != null)
     {
       this.PosTransitionController.EndVector = this.calculateNewPosition();
     }
-    if (!flag)
+    if (!reposition)
       return;
     this.GetComponent<RectTransform>().anchoredPosition = this.calculateNewPosition();
   }
@@ -184,8 +184,8 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     AnalyticsManager.SendEvent(new PackPurchasedShareClickedEvent(this.purchasedPack.ID));
     // The second query value is always 1.
-    string str = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", (object) this.purchasedPack.ID, (object) 1);
-    SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + str + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
+    string shareUrl = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", (object) this.purchasedPack.ID, (object) 1);
+    SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + shareUrl + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
   }
 
   public void CloseButtonPressed()
@@ -247,27 +247,27 @@ public class PurchaseCompleteOverlayController : OverlayController
 
   private bool isInStore()
   {
-    bool flag = false;
+    bool inStore = false;
     JigsawMenuManager instance = JigsawMenuManager.Instance;
     if ((UnityEngine.Object) instance != (UnityEngine.Object) null)
-      flag = instance.IsPanelInHistory("Panel_STORE");
-    return flag;
+      inStore = instance.IsPanelInHistory("Panel_STORE");
+    return inStore;
   }
 
   private Vector2 calculateNewPosition()
   {
-    float height1 = this.GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect.height;
-    float num1 = 0.0f;
-    RectTransform component1 = this.upsellOverlay.GetComponent<RectTransform>();
-    AspectFitter component2 = component1.GetComponent<AspectFitter>();
-    RectTransform component3 = this.GetComponent<RectTransform>();
+    float canvasHeight = this.GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect.height;
+    float baseY = 0.0f;
+    RectTransform upsellRect = this.upsellOverlay.GetComponent<RectTransform>();
+    AspectFitter upsellAspectFitter = upsellRect.GetComponent<AspectFitter>();
+    RectTransform overlayRect = this.GetComponent<RectTransform>();
     // Spare height is the canvas height minus the overlay's height, minus the upsell height
     // (overlay width divided by its aspect ratio), plus the overlap.
-    float num2 = height1 - (component3.rect.height + component3.rect.width / component2.AspectRatio - this.upsellOverlap);
-    float num3 = num2 * 0.75f;
+    float spareHeight = canvasHeight - (overlayRect.rect.height + overlayRect.rect.width / upsellAspectFitter.AspectRatio - this.upsellOverlap);
+    float spareOffset = spareHeight * 0.75f;
     // Centres within 75% of the spare height, e.g. canvas 1000, overlay 400 and spare 200 give 500
     // − 150 − 200 = 150.
-    float num4 = (float) ((double) num1 + (double) height1 / 2.0 - (double) num3 - (double) component3.rect.height / 2.0);
-    return new Vector2(0.0f, num4);
+    float y = (float) ((double) baseY + (double) canvasHeight / 2.0 - (double) spareOffset - (double) overlayRect.rect.height / 2.0);
+    return new Vector2(0.0f, y);
   }
 }
