@@ -43,7 +43,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   protected override void Awake()
   {
     // Only the first instance is kept; any later one destroys its own GameObject.
-    if ((UnityEngine.Object) PurchaseCompleteOverlayController.Instance == (UnityEngine.Object) null)
+    if (PurchaseCompleteOverlayController.Instance == null)
     {
       base.Awake();
       PurchaseCompleteOverlayController.Instance = this;
@@ -52,7 +52,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     else
     {
       Pridedex.Logging.Journal.LogWarning("Attempting to instantiate PurchaseCompleteOverlayController while an instance already exists.");
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      UnityEngine.Object.Destroy(this.gameObject);
     }
   }
 
@@ -61,9 +61,9 @@ public class PurchaseCompleteOverlayController : OverlayController
     base.OnDestroy();
     // Clear the static reference only when it still points to this object, so a destroyed
     // duplicate does not clear the live one.
-    if (!((UnityEngine.Object) PurchaseCompleteOverlayController.Instance == (UnityEngine.Object) this))
+    if (PurchaseCompleteOverlayController.Instance != this)
       return;
-    PurchaseCompleteOverlayController.Instance = (PurchaseCompleteOverlayController) null;
+    PurchaseCompleteOverlayController.Instance = null;
   }
 
   public void SetPack(PuzzlePack pack)
@@ -79,19 +79,19 @@ public class PurchaseCompleteOverlayController : OverlayController
 
   private void setPuzzleImage()
   {
-    this.imageCache.GetPuzzlePackPreviewImage(this.purchasedPack, (Action<Texture2D>) (tex =>
+    this.imageCache.GetPuzzlePackPreviewImage(this.purchasedPack, tex =>
    {
-     if (!((UnityEngine.Object) tex != (UnityEngine.Object) null))
+     if (tex == null)
        return;
-     this.PuzzlePackImage.texture = (Texture) tex;
-   }));
+     this.PuzzlePackImage.texture = tex;
+   });
   }
 
   private void setTitleText() => this.PuzzleTitleText.text = this.purchasedPack.DisplayName;
 
   private void setLocationText()
   {
-    this.PackLocationText.text = string.Format("You can find it under '{0}'.", (object) (this.purchasedPack.IsFree ? "Free Puzzles" : "My Puzzles"));
+    this.PackLocationText.text = string.Format("You can find it under '{0}'.", this.purchasedPack.IsFree ? "Free Puzzles" : "My Puzzles");
   }
 
   private void setButtonConfiguration()
@@ -103,7 +103,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     float anchorWidth = viewPackRect.anchorMax.x - viewPackRect.anchorMin.x;
     viewPackRect.anchorMin = new Vector2(viewPackRect.anchorMin.x - anchorWidth / 2f, viewPackRect.anchorMin.y);
     viewPackRect.anchorMax = new Vector2(viewPackRect.anchorMax.x - anchorWidth / 2f, viewPackRect.anchorMax.y);
-    this.ViewPackButton.transform.localPosition = (Vector3) Vector2.zero;
+    this.ViewPackButton.transform.localPosition = Vector3.zero;
     this.GetMorePacksNavigationHelper.StoreLocation.ID = this.purchasedPack.ID;
     this.GetMorePacksNavigationHelper.StoreLocation.Name = this.purchasedPack.DisplayName;
   }
@@ -112,17 +112,15 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     AudioManager.Instance.PlaySoundEffect("PuzzleStorePurchaseComplete");
     RectTransform overlayRect = this.GetComponent<RectTransform>();
-    overlayRect.anchoredPosition = (Vector2) Vector3.zero;
+    overlayRect.anchoredPosition = Vector2.zero;
     // The upsell is created and initialized only once, with up to PACKS_TO_RECOMMEND paid-download
     // packs that leave out the purchased one, so later SetPack calls keep the first
     // recommendations.
-    if ((UnityEngine.Object) this.upsellOverlay == (UnityEngine.Object) null)
+    if (this.upsellOverlay == null)
     {
       this.upsellOverlay = UnityEngine.Object.Instantiate<UpsellContainer>(this.UpsellPrefab, this.transform);
       this.upsellOverlay.gameObject.SetActive(false);
-      Action<CellBase> onMarqueeClicked = new Action<CellBase>(this.OnMarqueeClicked);
-      Action<CellBase> onPackClicked = new Action<CellBase>(this.OnPackClicked);
-      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, 6), -1, "You may also like:", string.Empty, 45f, onMarqueeClicked, onPackClicked, null);
+      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, 6), -1, "You may also like:", string.Empty, 45f, this.OnMarqueeClicked, this.OnPackClicked, null);
     }
     float riseY = this.calculateNewPosition().y;
     this.newPosition = new Vector2(overlayRect.anchoredPosition.x, overlayRect.anchoredPosition.y + riseY);
@@ -137,7 +135,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     // The upsell and the slide start after waitDuration; hasAnimated is set only when the wait is
     // over.
-    yield return (object) new WaitForSeconds(waitDuration);
+    yield return new WaitForSeconds(waitDuration);
     this.upsellOverlay.StoreLocation.location = JigsawAnalytics.LocationNames.EndPurchaseRecommendedPack;
     this.upsellOverlay.MarqueeStoreLocation.location = JigsawAnalytics.LocationNames.EndPurchaseRecommendedMarquee;
     this.upsellOverlay.SetTweenEndPosition(new Vector2(0.0f, this.upsellOverlap));
@@ -145,7 +143,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     this.upsellOverlay.PlayShowAnim();
     this.PosTransitionController.PlayTransition(true);
     this.hasAnimated = true;
-    this.animatingToPositionCoroutine = (Coroutine) null;
+    this.animatingToPositionCoroutine = null;
   }
 
   private void OnMarqueeClicked(CellBase cellBase)
@@ -184,7 +182,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     AnalyticsManager.SendEvent(new PackPurchasedShareClickedEvent(this.purchasedPack.ID));
     // The second query value is always 1.
-    string shareUrl = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", (object) this.purchasedPack.ID, (object) 1);
+    string shareUrl = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", this.purchasedPack.ID, 1);
     SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + shareUrl + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
   }
 
@@ -209,11 +207,11 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void buttonPressed(Button buttonPressed)
   {
     string displayedButtonName = string.Empty;
-    if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.CloseButton)
+    if (buttonPressed == this.CloseButton)
       displayedButtonName = "Close";
-    else if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.ViewPackButton)
+    else if (buttonPressed == this.ViewPackButton)
       displayedButtonName = "My Puzzles";
-    else if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.GetMorePacksButton)
+    else if (buttonPressed == this.GetMorePacksButton)
       displayedButtonName = "Get More Puzzles";
     else
       displayedButtonName = "Unknown";
@@ -223,12 +221,12 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void goToViewLocation()
   {
     JigsawMenuManager instance = JigsawMenuManager.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     // When the store is in the panel history, the stack is first popped back to the main menu and
     // navigate runs as the callback; otherwise navigate runs at once.
     if (this.isInStore())
-      instance.PopToPanel("Panel_MAIN_MENU", 1, new Action(this.navigate));
+      instance.PopToPanel("Panel_MAIN_MENU", 1, this.navigate);
     else
       this.navigate();
   }
@@ -236,7 +234,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void navigate()
   {
     JigsawMenuManager instance = JigsawMenuManager.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     // The See All screen opens on Free Puzzles for free packs and on My Puzzles otherwise,
     // matching the text from setLocationText.
@@ -249,7 +247,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     bool inStore = false;
     JigsawMenuManager instance = JigsawMenuManager.Instance;
-    if ((UnityEngine.Object) instance != (UnityEngine.Object) null)
+    if (instance != null)
       inStore = instance.IsPanelInHistory("Panel_STORE");
     return inStore;
   }
@@ -257,7 +255,6 @@ public class PurchaseCompleteOverlayController : OverlayController
   private Vector2 calculateNewPosition()
   {
     float canvasHeight = this.GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect.height;
-    float baseY = 0.0f;
     RectTransform upsellRect = this.upsellOverlay.GetComponent<RectTransform>();
     AspectFitter upsellAspectFitter = upsellRect.GetComponent<AspectFitter>();
     RectTransform overlayRect = this.GetComponent<RectTransform>();
@@ -267,7 +264,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     float spareOffset = spareHeight * 0.75f;
     // Centres within 75% of the spare height, e.g. canvas 1000, overlay 400 and spare 200 give 500
     // − 150 − 200 = 150.
-    float y = (float) ((double) baseY + (double) canvasHeight / 2.0 - (double) spareOffset - (double) overlayRect.rect.height / 2.0);
+    float y = canvasHeight / 2f - spareOffset - overlayRect.rect.height / 2f;
     return new Vector2(0.0f, y);
   }
 }
