@@ -120,7 +120,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     {
       this.upsellOverlay = UnityEngine.Object.Instantiate<UpsellContainer>(this.UpsellPrefab, this.transform);
       this.upsellOverlay.gameObject.SetActive(false);
-      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, 6), -1, "You may also like:", string.Empty, 45f, this.OnMarqueeClicked, this.OnPackClicked, null);
+      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, PACKS_TO_RECOMMEND), -1, "You may also like:", string.Empty, 45f, this.OnMarqueeClicked, this.OnPackClicked, null);
     }
     float riseY = this.calculateNewPosition().y;
     this.newPosition = new Vector2(overlayRect.anchoredPosition.x, overlayRect.anchoredPosition.y + riseY);

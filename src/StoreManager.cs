@@ -76,14 +76,14 @@ public class StoreManager
 	{
 		queryInventoryListeners = new List<IQueryInventoryListener>();
 		Dictionary<int, string> messages = new Dictionary<int, string>();
-		messages.Add(2, "Please check your network connection.");
-		messages.Add(3, "Billing is not supported for this item, please contact customer support.");
-		messages.Add(4, "This item is not available for puchase, please contact customer support.");
-		messages.Add(5, "Error Code 5: Oops! Something went wrong, please contact customer support.");
-		messages.Add(6, "Error Code 6: Oops! Something went wrong, please contact customer support.");
-		messages.Add(7, "Sorry, you already own this item!");
-		messages.Add(8, "Sorry, you cannot use this item!");
-		messages.Add(9, "Error Code 6: Oops! Something went wrong, please contact customer support.");
+		messages.Add(BILLING_RESPONSE_RESULT_SERVICE_UNAVAILABLE, "Please check your network connection.");
+		messages.Add(BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE, "Billing is not supported for this item, please contact customer support.");
+		messages.Add(BILLING_RESPONSE_RESULT_ITEM_UNAVAILABLE, "This item is not available for puchase, please contact customer support.");
+		messages.Add(BILLING_RESPONSE_RESULT_DEVELOPER_ERROR, "Error Code 5: Oops! Something went wrong, please contact customer support.");
+		messages.Add(BILLING_RESPONSE_RESULT_ERROR, "Error Code 6: Oops! Something went wrong, please contact customer support.");
+		messages.Add(BILLING_RESPONSE_RESULT_ITEM_ALREADY_OWNED, "Sorry, you already own this item!");
+		messages.Add(BILLING_RESPONSE_RESULT_ITEM_NOT_OWNED, "Sorry, you cannot use this item!");
+		messages.Add(BILLING_RESPONSE_RESULT_ITEM_MISMATCH, "Error Code 6: Oops! Something went wrong, please contact customer support.");
 		billingErrorMessagesDictionary = messages;
 		IsStoreAvailable = true;
 	}
@@ -430,7 +430,7 @@ public class StoreManager
 		{
 			Pridedex.Logging.Journal.LogError(this, "Bad purchase callback " + argPurchase.productId + " not equals to " + currentPurchasableItem.Sku);
 			JigsawMenuManager.Instance.PopOverlay();
-			JigsawMenuManager.Instance.ShowAlertPopup(GetPurchaseErrorMessage(9), null, string.Empty, "Ok");
+			JigsawMenuManager.Instance.ShowAlertPopup(GetPurchaseErrorMessage(BILLING_RESPONSE_RESULT_ITEM_MISMATCH), null, string.Empty, "Ok");
 		}
 		currentPurchasableItem = null;
 	}
