@@ -18,55 +18,55 @@ public class PurchasableItemTagController : MonoBehaviour
   public Sprite TagBannerSale;
   public Sprite TagBannerFree;
 
-  public void SetData(PuzzlePack argPack, PuzzlesCellType celltype, bool isownedorembedded)
+  public void SetData(PuzzlePack argPack, PuzzlesCellType cellType, bool isOwnedOrEmbedded)
   {
-    string empty = string.Empty;
-    Color white = Color.white;
+    string label = string.Empty;
+    Color textColor = Color.white;
     Sprite sprite = (Sprite) null;
     if (argPack == null)
     {
       // With no pack, only an Upgrade cell whose check-in data marks the upgrade as on sale gets a
       // Sale banner; otherwise sprite stays null and the banner is hidden.
-      if (celltype == PuzzlesCellType.Upgrade && CheckinData.CurCheckinData.AppBehavior.UpgradeOnSale == "YES")
+      if (cellType == PuzzlesCellType.Upgrade && CheckinData.CurCheckinData.AppBehavior.UpgradeOnSale == "YES")
       {
         sprite = this.TagBannerSale;
-        empty = "Sale";
-        white = Color.white;
+        label = "Sale";
+        textColor = Color.white;
       }
     }
-    else if (!isownedorembedded)
+    else if (!isOwnedOrEmbedded)
     {
-      string str = argPack.StoreTag;
+      string storeTag = argPack.StoreTag;
       // Free overrides the store tag, a Sale tag is dropped when the pack is not on sale, and an
       // active sale forces Sale; owned or embedded packs never get a banner.
-      if (argPack.IsFree && !"Free".Equals(str))
-        str = "Free";
-      else if (!argPack.IsOnSale() && !string.IsNullOrEmpty(str) && str.Equals("Sale"))
-        str = (string) null;
+      if (argPack.IsFree && !"Free".Equals(storeTag))
+        storeTag = "Free";
+      else if (!argPack.IsOnSale() && !string.IsNullOrEmpty(storeTag) && storeTag.Equals("Sale"))
+        storeTag = (string) null;
       else if (argPack.IsOnSale())
-        str = "Sale";
-      switch (str)
+        storeTag = "Sale";
+      switch (storeTag)
       {
         case "New":
           sprite = this.TagBannerNew;
-          empty = "New";
+          label = "New";
           // New and Hot use black text; Sale and Free use white.
-          white = Color.black;
+          textColor = Color.black;
           break;
         case "Hot":
           sprite = this.TagBannerHot;
-          empty = "Hot";
-          white = Color.black;
+          label = "Hot";
+          textColor = Color.black;
           break;
         case "Sale":
           sprite = this.TagBannerSale;
-          empty = "Sale";
-          white = Color.white;
+          label = "Sale";
+          textColor = Color.white;
           break;
         case "Free":
           sprite = this.TagBannerFree;
-          empty = "Free";
-          white = Color.white;
+          label = "Free";
+          textColor = Color.white;
           break;
         // Unknown or empty tags hide both the image and the text and return early.
         default:
@@ -85,8 +85,8 @@ public class PurchasableItemTagController : MonoBehaviour
       if ((UnityEngine.Object) this.TagText == (UnityEngine.Object) null)
         return;
       this.TagText.gameObject.SetActive(true);
-      this.TagText.text = empty;
-      ((Graphic) this.TagText).color = white;
+      this.TagText.text = label;
+      ((Graphic) this.TagText).color = textColor;
     }
     else
     {
