@@ -22,7 +22,7 @@ public class PurchasableItemTagController : MonoBehaviour
   {
     string label = string.Empty;
     Color textColor = Color.white;
-    Sprite sprite = (Sprite) null;
+    Sprite sprite = null;
     if (argPack == null)
     {
       // With no pack, only an Upgrade cell whose check-in data marks the upgrade as on sale gets a
@@ -42,7 +42,7 @@ public class PurchasableItemTagController : MonoBehaviour
       if (argPack.IsFree && !"Free".Equals(storeTag))
         storeTag = "Free";
       else if (!argPack.IsOnSale() && !string.IsNullOrEmpty(storeTag) && storeTag.Equals("Sale"))
-        storeTag = (string) null;
+        storeTag = null;
       else if (argPack.IsOnSale())
         storeTag = "Sale";
       switch (storeTag)
@@ -70,28 +70,28 @@ public class PurchasableItemTagController : MonoBehaviour
           break;
         // Unknown or empty tags hide both the image and the text and return early.
         default:
-          if ((UnityEngine.Object) this.TagText != (UnityEngine.Object) null)
+          if (this.TagText != null)
             this.TagText.gameObject.SetActive(false);
-          if ((UnityEngine.Object) this.TagImage != (UnityEngine.Object) null)
+          if (this.TagImage != null)
             this.TagImage.gameObject.SetActive(false);
           return;
       }
     }
-    if ((UnityEngine.Object) sprite != (UnityEngine.Object) null)
+    if (sprite != null)
     {
       this.TagImage.gameObject.SetActive(true);
       this.TagImage.sprite = sprite;
       // Without a text object, only the image is shown.
-      if ((UnityEngine.Object) this.TagText == (UnityEngine.Object) null)
+      if (this.TagText == null)
         return;
       this.TagText.gameObject.SetActive(true);
       this.TagText.text = label;
-      ((Graphic) this.TagText).color = textColor;
+      this.TagText.color = textColor;
     }
     else
     {
       this.TagImage.gameObject.SetActive(false);
-      if ((UnityEngine.Object) this.TagText != (UnityEngine.Object) null)
+      if (this.TagText != null)
         this.TagText.gameObject.SetActive(false);
     }
   }
