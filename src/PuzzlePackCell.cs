@@ -124,18 +124,18 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 
 	private void UpdateRibbon()
 	{
-		bool flag = IsOwnedOrEmbedded;
+		bool showRibbon = IsOwnedOrEmbedded;
 		if (_ownedPack != null)
 		{
 			// The ribbon shows only for an owned pack whose status is still zipped, not for one
 			// that is already unpacked.
-			flag &= _ownedPack.DownloadStatus == PackDownloadStatus.Downloaded_Zipped;
+			showRibbon &= _ownedPack.DownloadStatus == PackDownloadStatus.Downloaded_Zipped;
 		}
 		else
 		{
-			flag = false;
+			showRibbon = false;
 		}
-		if (flag)
+		if (showRibbon)
 		{
 			if (Pack.IsFree)
 			{
@@ -146,12 +146,12 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 				DownloadedImage.sprite = RedRibbon;
 			}
 		}
-		DownloadedImage.gameObject.SetActive(flag);
+		DownloadedImage.gameObject.SetActive(showRibbon);
 	}
 
 	private void UpdateCompletedState()
 	{
-		bool flag = IsOwnedOrEmbedded;
+		bool showProgress = IsOwnedOrEmbedded;
 		if (Pack != null)
 		{
 			if (Pack.IsEmbeddedPuzzlePack() || Pack.IsStreamingAssetPuzzle())
@@ -160,24 +160,24 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 				// been unlocked.
 				if (!StoreManager.IsPremiumUnlocked() && Pack.PremiumLocked)
 				{
-					flag = false;
+					showProgress = false;
 				}
 				else
 				{
-					flag = true;
+					showProgress = true;
 				}
 			}
 			else if (_ownedPack != null)
 			{
-				flag &= (_ownedPack.DownloadStatus == PackDownloadStatus.Downloaded || _ownedPack.DownloadStatus == PackDownloadStatus.Downloaded_Zipped);
+				showProgress &= (_ownedPack.DownloadStatus == PackDownloadStatus.Downloaded || _ownedPack.DownloadStatus == PackDownloadStatus.Downloaded_Zipped);
 			}
 		}
 		else
 		{
-			flag = false;
+			showProgress = false;
 		}
-		progressText.transform.parent.gameObject.SetActive(flag);
-		if (flag)
+		progressText.transform.parent.gameObject.SetActive(showProgress);
+		if (showProgress)
 		{
 			int numberCompleted = UnitySingleton<PuzzlePackManager>.Instance.GetNumberCompleted(Pack);
 			// The completed badge shows only when every puzzle in the pack is done, for example 12
@@ -193,37 +193,37 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 
 	private void UpdateDisabledMode()
 	{
-		bool flag = false;
+		bool disabled = false;
 		if (isDeleteMode)
 		{
-			flag = true;
+			disabled = true;
 		}
 		else if (_ownedPack != null && _ownedPack.DownloadStatus != PackDownloadStatus.Downloaded && _ownedPack.DownloadStatus != PackDownloadStatus.Downloaded_Zipped && _ownedPack.DownloadStatus != PackDownloadStatus.FreeDeleted && _ownedPack.DownloadStatus != PackDownloadStatus.Deleted)
 		{
-			flag = true;
+			disabled = true;
 		}
-		Color white = Color.white;
-		if (flag)
+		Color tint = Color.white;
+		if (disabled)
 		{
-			white.a = 0.5f;
+			tint.a = 0.5f;
 			// In delete mode an owned pack stays opaque so it stands out as deletable, even though
 			// it can't be selected.
 			if (_ownedPack != null && isDeleteMode)
 			{
-				white.a = 1f;
+				tint.a = 1f;
 			}
 		}
 		else
 		{
-			white.a = 1f;
+			tint.a = 1f;
 		}
 		if (DownloadImage != null && SelectButton != null && SelectButton.image != null)
 		{
-			DownloadImage.color = white;
-			SelectButton.image.color = white;
+			DownloadImage.color = tint;
+			SelectButton.image.color = tint;
 		}
-		SelectButton.interactable = !flag;
-		base.GenericCell.SetInteractiveState(!flag);
+		SelectButton.interactable = !disabled;
+		base.GenericCell.SetInteractiveState(!disabled);
 	}
 
 	private void UpdateCloudDownloadState()
@@ -276,16 +276,16 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 
 	private void UpdateDeleteMode()
 	{
-		bool flag = isDeleteMode && AllowDeletion();
-		DeleteButton.gameObject.SetActive(flag);
+		bool showDelete = isDeleteMode && AllowDeletion();
+		DeleteButton.gameObject.SetActive(showDelete);
 		// SetBool is skipped while the animator is inactive, and the animator is disabled outside
 		// delete mode.
 		if (DeletionAnimator.gameObject.activeInHierarchy)
 		{
-			DeletionAnimator.SetBool("DeletionMode", flag);
+			DeletionAnimator.SetBool("DeletionMode", showDelete);
 		}
-		DeletionAnimator.enabled = flag;
-		if (!flag)
+		DeletionAnimator.enabled = showDelete;
+		if (!showDelete)
 		{
 			// Resets any rotation left over from the deletion animation so the tile is not left
 			// tilted.
@@ -414,7 +414,7 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 	{
 		// Matches are gathered into a separate list first, so deleting does not change the
 		// manifest while it is being looped over.
-		List<PuzzleData> list = new List<PuzzleData>();
+		List<PuzzleData> packPuzzles = new List<PuzzleData>();
 		List<PuzzleData> puzzleDataManifest = UnitySingleton<PuzzleDataManager>.Instance.GetPuzzleDataManifest();
 		if (puzzleDataManifest != null)
 		{
@@ -422,27 +422,27 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 			{
 				if (!puzzleDataManifest[i].IsEmbeddedPuzzle && !puzzleDataManifest[i].IsStreamingAssetPuzzle && puzzleDataManifest[i].PuzzlePackID == Pack.ID)
 				{
-					list.Add(puzzleDataManifest[i]);
+					packPuzzles.Add(puzzleDataManifest[i]);
 				}
 			}
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < packPuzzles.Count; j++)
 			{
-				UnitySingleton<PuzzleDataManager>.Instance.DeletePuzzleInProgress(list[j]);
+				UnitySingleton<PuzzleDataManager>.Instance.DeletePuzzleInProgress(packPuzzles[j]);
 			}
 		}
 		_ownedPack.DeletePack();
-		DataVar<string> @string = IXTADOR.Core.Data.DataManager.Instance.gameGlobals.GetString(GameGlobalsStrings.LAST_PLAYED_PUZZLE_NAME, true);
+		DataVar<string> lastPlayedPuzzle = IXTADOR.Core.Data.DataManager.Instance.gameGlobals.GetString(GameGlobalsStrings.LAST_PLAYED_PUZZLE_NAME, true);
 		// If the last-played puzzle no longer exists, this points to the last manifest entry, or
 		// to an empty string when there is none.
-		if (!File.Exists(@string.Value))
+		if (!File.Exists(lastPlayedPuzzle.Value))
 		{
 			if (puzzleDataManifest != null && puzzleDataManifest.Count > 0)
 			{
-				@string.Value = puzzleDataManifest[puzzleDataManifest.Count - 1].PuzzleID;
+				lastPlayedPuzzle.Value = puzzleDataManifest[puzzleDataManifest.Count - 1].PuzzleID;
 			}
 			else
 			{
-				@string.Value = string.Empty;
+				lastPlayedPuzzle.Value = string.Empty;
 			}
 		}
 		PackDeleteCallback(this);
