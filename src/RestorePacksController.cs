@@ -45,7 +45,7 @@ public class RestorePacksController : MonoBehaviour, IPuzzlePackRestoreItemContr
 
 	private List<PuzzlePackRestoreItemData> restoreItems;
 
-	private EnhancedScrollerCellView puzzlePackRestoreItem;
+	private EnhancedScrollerCellView restoreItemPrefab;
 
 	private int toggledOffCount;
 
@@ -70,7 +70,7 @@ public class RestorePacksController : MonoBehaviour, IPuzzlePackRestoreItemContr
 			restoreItems.Add(puzzlePackRestoreItemData);
 		}
 		toggledOffCount = 0;
-		puzzlePackRestoreItem = Resources.Load<EnhancedScrollerCellView>("PuzzlePackRestoreItem");
+		restoreItemPrefab = Resources.Load<EnhancedScrollerCellView>("PuzzlePackRestoreItem");
 		EnhancedScrollView.Delegate = this;
 		GameObject panelInHistory = Jigsaw.UI.JigsawMenuManager.Instance.GetPanelInHistory("Panel_SEE_ALL");
 		if (panelInHistory != null)
@@ -83,10 +83,10 @@ public class RestorePacksController : MonoBehaviour, IPuzzlePackRestoreItemContr
 	{
 		// If any row is unchecked, every row is checked. Otherwise every row is unchecked.
 		// SetShouldRestore keeps the count correct.
-		bool flag = toggledOffCount > 0;
+		bool checkAll = toggledOffCount > 0;
 		for (int i = 0; i < restoreItems.Count; i++)
 		{
-			restoreItems[i].SetShouldRestore(flag);
+			restoreItems[i].SetShouldRestore(checkAll);
 		}
 	}
 
@@ -149,11 +149,11 @@ public class RestorePacksController : MonoBehaviour, IPuzzlePackRestoreItemContr
 
 	public EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex)
 	{
-		EnhancedScrollerCellView cellView = scroller.GetCellView(puzzlePackRestoreItem);
-		PuzzlePackRestoreItem component = cellView.GetComponent<PuzzlePackRestoreItem>();
-		if (component != null)
+		EnhancedScrollerCellView cellView = scroller.GetCellView(restoreItemPrefab);
+		PuzzlePackRestoreItem restoreItem = cellView.GetComponent<PuzzlePackRestoreItem>();
+		if (restoreItem != null)
 		{
-			component.SetPuzzlePack(restoreItems[dataIndex]);
+			restoreItem.SetPuzzlePack(restoreItems[dataIndex]);
 		}
 		else
 		{

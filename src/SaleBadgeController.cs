@@ -76,17 +76,17 @@ public class SaleBadgeController : MonoBehaviour
 	{
 		// Rounded whole-percent discount, for example 1.99 against 4.99 gives 1 - 0.399 = 0.601,
 		// which is 60. A zero original price gives infinity or NaN before the cast.
-		float num = (float)curPrice / (float)originalPrice;
-		num = 1f - num;
-		num *= 100f;
-		num = Mathf.Round(num);
-		return (int)num;
+		float discount = (float)curPrice / (float)originalPrice;
+		discount = 1f - discount;
+		discount *= 100f;
+		discount = Mathf.Round(discount);
+		return (int)discount;
 	}
 
-	private void loadDiscountImage(DiscountBadgeImage dbi)
+	private void loadDiscountImage(DiscountBadgeImage badgeImage)
 	{
 		Sprite sprite = null;
-		switch (dbi)
+		switch (badgeImage)
 		{
 		case DiscountBadgeImage.Yellow:
 			sprite = YellowIcon;

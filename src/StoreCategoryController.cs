@@ -316,9 +316,9 @@ public class StoreCategoryController : PanelController, ILazyLayoutControllerEar
 
     private void toggleDimmers(bool state)
     {
-        foreach (Image i in Dimmers)
+        foreach (Image dimmer in Dimmers)
         {
-            i.gameObject.SetActive(state);
+            dimmer.gameObject.SetActive(state);
         }
     }
 
@@ -336,9 +336,9 @@ public class StoreCategoryController : PanelController, ILazyLayoutControllerEar
         toggleDimmers(false);
     }
 
-    private void sortPacks(int insortCriteria)
+    private void sortPacks(int sortCriteriaValue)
     {
-        PackSortCriteria sortCriteria = (PackSortCriteria)insortCriteria;
+        PackSortCriteria sortCriteria = (PackSortCriteria)sortCriteriaValue;
         
         Journal.LogInfo(this, "Sort changed to " + sortCriteria.ToString());
         SortOptionText.text = PackSorter.StringForSortOption(sortCriteria);

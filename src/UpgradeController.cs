@@ -89,7 +89,7 @@ public class UpgradeController : PanelController, IQueryInventoryListener
         }
 
         //Determine which bundle to show
-        PremiumBundle p1 = null;
+        PremiumBundle premiumBundle = null;
         string[] bundles = CheckinData.CurCheckinData.AppBehavior.BundleIAPs;
         if(bundles.Length > 0)
         {
@@ -106,8 +106,8 @@ public class UpgradeController : PanelController, IQueryInventoryListener
             if (ForceBundleIndex >= 0)
                 decimalIndex = ForceBundleIndex;
             
-            p1 = PremiumBundleManager.Instance.BundleForId(decimalIndex);
-            CurrentPremiumPack = p1;
+            premiumBundle = PremiumBundleManager.Instance.BundleForId(decimalIndex);
+            CurrentPremiumPack = premiumBundle;
         }
         else
         {
@@ -137,15 +137,15 @@ public class UpgradeController : PanelController, IQueryInventoryListener
 
 
         //Handle cells
-        List<int> packIDs = p1.GetPuzzlePackIds();
+        List<int> packIDs = premiumBundle.GetPuzzlePackIds();
         for (int i = 0; i < PuzzlePackCells.Length; i++)
         {
             //Grab texture
             bool activateCell = false;
             if(i < packIDs.Count)
             {
-                int index = packIDs[i];
-                PuzzlePack packInfo = UnitySingleton<PuzzlePackManager>.Instance.packForID(index);
+                int packId = packIDs[i];
+                PuzzlePack packInfo = UnitySingleton<PuzzlePackManager>.Instance.packForID(packId);
                 if (packInfo != null)
                 {
                     activateCell = true;
@@ -168,7 +168,7 @@ public class UpgradeController : PanelController, IQueryInventoryListener
                 }
                 else
                 {
-                    Journal.LogWarning(this, "[UpgradeControl] Missing pack info for ID " + index);
+                    Journal.LogWarning(this, "[UpgradeControl] Missing pack info for ID " + packId);
                 }
             }
             // Cells past the bundle's pack count, or with unknown packs, are hidden along with the
