@@ -134,7 +134,7 @@ public class SaleBadgeController : MonoBehaviour
 		{
 			// Short bottom text is narrowed by 5.5% of the width per character, so "OFF" loses
 			// 16.5%.
-			BottomLabel.rectTransform.sizeDelta = new Vector2((float)(-bottomCopy.Length) * 0.055f * width, 0f);
+			BottomLabel.rectTransform.sizeDelta = new Vector2(-bottomCopy.Length * 0.055f * width, 0f);
 		}
 		else
 		{

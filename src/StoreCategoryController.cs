@@ -211,7 +211,7 @@ public class StoreCategoryController : PanelController, ILazyLayoutControllerEar
         int dataSize = puzzlePacks.Count;
         // Ceiling division, so a short last row still gets its own cell: 10 packs at 3 per row
         // gives 4 rows, and 0 packs gives 0.
-        return (int)Mathf.Ceil((float)dataSize / (float)packsPerContainerCell);
+        return (int)Mathf.Ceil((float)dataSize / packsPerContainerCell);
     }
 
     public float GetCellViewSize(EnhancedScroller scroller, int dataIndex)
@@ -222,15 +222,13 @@ public class StoreCategoryController : PanelController, ILazyLayoutControllerEar
             // between packs, shared evenly, e.g. (1080 - (2*20 + 2*10)) / 3 = 340, so the row
             // height is about 532.5.
             float width = (LazyLayoutController.Instance.referenceResolutionX - (leftPadding * 2 + horizontalSpacing * (packsPerContainerCell - 1)))/packsPerContainerCell;
-            float x = minAspect * width;
-            return x;
+            return minAspect * width;
         }
         else
         {
             // In landscape the same sum runs on the reference height.
             float height = (LazyLayoutController.Instance.referenceResolutionY - (leftPadding * 2 + horizontalSpacing * (packsPerContainerCell - 1)))/packsPerContainerCell;
-            float y = minAspect * height;
-            return y;
+            return minAspect * height;
         }
     }
 

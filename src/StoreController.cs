@@ -64,7 +64,7 @@ public class StoreController : PanelController
             section.UpdateShowingIDs();
         }
 
-        RectTransform r = (RectTransform)parentScrollView.content.GetComponent<RectTransform>();
+        RectTransform r = parentScrollView.content.GetComponent<RectTransform>();
         // dynamicContentHeight only decreases, so its absolute value is the total stacked height.
         r.sizeDelta = new Vector2(r.sizeDelta.x, Mathf.Abs(dynamicContentHeight) + padding);
 
@@ -94,7 +94,7 @@ public class StoreController : PanelController
         }
 
         // After going through the settings menu, updating the scrollview could also require an update.
-        RectTransform r = (RectTransform)parentScrollView.content.GetComponent<RectTransform>();
+        RectTransform r = parentScrollView.content.GetComponent<RectTransform>();
         // The content height is reapplied here because it may need updating after the settings
         // menu has been shown.
         r.sizeDelta = new Vector2(r.sizeDelta.x, Mathf.Abs(dynamicContentHeight) + padding);
@@ -140,7 +140,7 @@ public class StoreController : PanelController
     public override void OrientationChangedFromRotation() {
         base.OrientationChangedFromRotation();
 
-        RectTransform r = (RectTransform)parentScrollView.content.GetComponent<RectTransform>();
+        RectTransform r = parentScrollView.content.GetComponent<RectTransform>();
         r.sizeDelta = new Vector2(r.sizeDelta.x, Mathf.Abs(dynamicContentHeight) + padding);
         this.updateFooter();
 

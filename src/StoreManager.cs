@@ -634,12 +634,11 @@ public class StoreManager
 		PuzzlePack puzzlePack = currentPurchasableItem as PuzzlePack;
 		if (puzzlePack != null)
 		{
-			PuzzlePack puzzlePack2 = puzzlePack;
-			presetItemId = string.Format("{0}", puzzlePack2.ID);
-			itemName = puzzlePack2.Name;
-			inAppPurchaseID = puzzlePack2.GetInAppPurchaseID();
+			presetItemId = string.Format("{0}", puzzlePack.ID);
+			itemName = puzzlePack.Name;
+			inAppPurchaseID = puzzlePack.GetInAppPurchaseID();
 			inAppPurchasePrice = currentPurchasableItem.Price;
-			packTag = puzzlePack2.GetPackTag();
+			packTag = puzzlePack.GetPackTag();
 			packType = 0;
 		}
 		else
@@ -647,10 +646,9 @@ public class StoreManager
 			PremiumUpgradePurchasable premiumUpgradePurchasable = currentPurchasableItem as PremiumUpgradePurchasable;
 			if (premiumUpgradePurchasable != null)
 			{
-				PremiumUpgradePurchasable premiumUpgradePurchasable2 = premiumUpgradePurchasable;
-				inAppPurchaseID = premiumUpgradePurchasable2.GetInAppPurchaseID();
-				itemName = premiumUpgradePurchasable2.Name;
-				inAppPurchasePrice = premiumUpgradePurchasable2.Price;
+				inAppPurchaseID = premiumUpgradePurchasable.GetInAppPurchaseID();
+				itemName = premiumUpgradePurchasable.Name;
+				inAppPurchasePrice = premiumUpgradePurchasable.Price;
 			}
 			else
 			{
