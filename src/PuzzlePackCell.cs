@@ -289,8 +289,8 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 		{
 			// Resets any rotation left over from the deletion animation so the tile is not left
 			// tilted.
-			RectTransform component = DeletionAnimator.GetComponent<RectTransform>();
-			component.localRotation = Quaternion.identity;
+			RectTransform deletionRect = DeletionAnimator.GetComponent<RectTransform>();
+			deletionRect.localRotation = Quaternion.identity;
 		}
 	}
 
@@ -379,11 +379,11 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 	public void DeletePack()
 	{
 		GameObject go = Jigsaw.UI.JigsawMenuManager.Instance.PushOverlay("Overlay_YES_NO_DIALOG", true, string.Empty);
-		YesNoDialogController component = go.GetComponent<YesNoDialogController>();
-		component.SetTitleText("Delete Puzzle Pack?");
-		component.SetBodyText(string.Format("Are you sure you want to delete the puzzle pack, {0}?", Pack.Name));
-		component.SetConfirmButtonText("Delete");
-		component.ConfirmAction = PreDeleteCheckForInProgressPuzzles;
+		YesNoDialogController dialog = go.GetComponent<YesNoDialogController>();
+		dialog.SetTitleText("Delete Puzzle Pack?");
+		dialog.SetBodyText(string.Format("Are you sure you want to delete the puzzle pack, {0}?", Pack.Name));
+		dialog.SetConfirmButtonText("Delete");
+		dialog.ConfirmAction = PreDeleteCheckForInProgressPuzzles;
 	}
 
 	public void PreDeleteCheckForInProgressPuzzles()
@@ -398,11 +398,11 @@ public class PuzzlePackCell : PackCellBase, IDownloadListener
 				if (!puzzleDataManifest[i].IsEmbeddedPuzzle && !puzzleDataManifest[i].IsStreamingAssetPuzzle && puzzleDataManifest[i].PuzzlePackID == Pack.ID)
 				{
 					GameObject go = Jigsaw.UI.JigsawMenuManager.Instance.PushOverlay("Overlay_YES_NO_DIALOG", true, string.Empty);
-					YesNoDialogController component = go.GetComponent<YesNoDialogController>();
-					component.SetTitleText("Delete In-Progress Game?");
-					component.SetBodyText(string.Format("You have one or more games in-progress with this puzzle pack.\nDeleting this pack will also delete your in-progress games."));
-					component.SetConfirmButtonText("Delete");
-					component.ConfirmAction = ConfirmDeletePack;
+					YesNoDialogController dialog = go.GetComponent<YesNoDialogController>();
+					dialog.SetTitleText("Delete In-Progress Game?");
+					dialog.SetBodyText(string.Format("You have one or more games in-progress with this puzzle pack.\nDeleting this pack will also delete your in-progress games."));
+					dialog.SetConfirmButtonText("Delete");
+					dialog.ConfirmAction = ConfirmDeletePack;
 					return;
 				}
 			}
