@@ -43,7 +43,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   protected override void Awake()
   {
     // Only the first instance is kept; any later one destroys its own GameObject.
-    if ((UnityEngine.Object) PurchaseCompleteOverlayController.Instance == (UnityEngine.Object) null)
+    if (PurchaseCompleteOverlayController.Instance == null)
     {
       base.Awake();
       PurchaseCompleteOverlayController.Instance = this;
@@ -52,7 +52,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     else
     {
       Pridedex.Logging.Journal.LogWarning("Attempting to instantiate PurchaseCompleteOverlayController while an instance already exists.");
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      UnityEngine.Object.Destroy(this.gameObject);
     }
   }
 
@@ -61,9 +61,9 @@ public class PurchaseCompleteOverlayController : OverlayController
     base.OnDestroy();
     // Clear the static reference only when it still points to this object, so a destroyed
     // duplicate does not clear the live one.
-    if (!((UnityEngine.Object) PurchaseCompleteOverlayController.Instance == (UnityEngine.Object) this))
+    if (PurchaseCompleteOverlayController.Instance != this)
       return;
-    PurchaseCompleteOverlayController.Instance = (PurchaseCompleteOverlayController) null;
+    PurchaseCompleteOverlayController.Instance = null;
   }
 
   public void SetPack(PuzzlePack pack)
@@ -79,19 +79,19 @@ public class PurchaseCompleteOverlayController : OverlayController
 
   private void setPuzzleImage()
   {
-    this.imageCache.GetPuzzlePackPreviewImage(this.purchasedPack, (Action<Texture2D>) (tex =>
+    this.imageCache.GetPuzzlePackPreviewImage(this.purchasedPack, tex =>
    {
-     if (!((UnityEngine.Object) tex != (UnityEngine.Object) null))
+     if (tex == null)
        return;
-     this.PuzzlePackImage.texture = (Texture) tex;
-   }));
+     this.PuzzlePackImage.texture = tex;
+   });
   }
 
   private void setTitleText() => this.PuzzleTitleText.text = this.purchasedPack.DisplayName;
 
   private void setLocationText()
   {
-    this.PackLocationText.text = string.Format("You can find it under '{0}'.", (object) (this.purchasedPack.IsFree ? "Free Puzzles" : "My Puzzles"));
+    this.PackLocationText.text = string.Format("You can find it under '{0}'.", this.purchasedPack.IsFree ? "Free Puzzles" : "My Puzzles");
   }
 
   private void setButtonConfiguration()
@@ -99,11 +99,11 @@ public class PurchaseCompleteOverlayController : OverlayController
     // The Get More Packs button is hidden and the View Pack button is shifted left by half its
     // anchor width, e.g. anchors 0.5–0.7 become 0.4–0.6.
     this.GetMorePacksButton.gameObject.SetActive(false);
-    RectTransform component1 = this.ViewPackButton.GetComponent<RectTransform>();
-    float num = component1.anchorMax.x - component1.anchorMin.x;
-    component1.anchorMin = new Vector2(component1.anchorMin.x - num / 2f, component1.anchorMin.y);
-    component1.anchorMax = new Vector2(component1.anchorMax.x - num / 2f, component1.anchorMax.y);
-    this.ViewPackButton.transform.localPosition = (Vector3) Vector2.zero;
+    RectTransform viewPackRect = this.ViewPackButton.GetComponent<RectTransform>();
+    float anchorWidth = viewPackRect.anchorMax.x - viewPackRect.anchorMin.x;
+    viewPackRect.anchorMin = new Vector2(viewPackRect.anchorMin.x - anchorWidth / 2f, viewPackRect.anchorMin.y);
+    viewPackRect.anchorMax = new Vector2(viewPackRect.anchorMax.x - anchorWidth / 2f, viewPackRect.anchorMax.y);
+    this.ViewPackButton.transform.localPosition = Vector3.zero;
     this.GetMorePacksNavigationHelper.StoreLocation.ID = this.purchasedPack.ID;
     this.GetMorePacksNavigationHelper.StoreLocation.Name = this.purchasedPack.DisplayName;
   }
@@ -111,25 +111,23 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void presentView()
   {
     AudioManager.Instance.PlaySoundEffect("PuzzleStorePurchaseComplete");
-    RectTransform component = this.GetComponent<RectTransform>();
-    component.anchoredPosition = (Vector2) Vector3.zero;
+    RectTransform overlayRect = this.GetComponent<RectTransform>();
+    overlayRect.anchoredPosition = Vector2.zero;
     // The upsell is created and initialized only once, with up to PACKS_TO_RECOMMEND paid-download
     // packs that leave out the purchased one, so later SetPack calls keep the first
     // recommendations.
-    if ((UnityEngine.Object) this.upsellOverlay == (UnityEngine.Object) null)
+    if (this.upsellOverlay == null)
     {
       this.upsellOverlay = UnityEngine.Object.Instantiate<UpsellContainer>(this.UpsellPrefab, this.transform);
       this.upsellOverlay.gameObject.SetActive(false);
-      Action<CellBase> onMarqueeClicked = new Action<CellBase>(this.OnMarqueeClicked);
-      Action<CellBase> onPackClicked = new Action<CellBase>(this.OnPackClicked);
-      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, 6), -1, "You may also like:", string.Empty, 45f, onMarqueeClicked, onPackClicked, null);
+      this.upsellOverlay.Initialize(UnitySingleton<PuzzlePackManager>.Instance.GetRecommendedPacks(PuzzleType.PaidDownload, this.purchasedPack.ID, PACKS_TO_RECOMMEND), -1, "You may also like:", string.Empty, 45f, this.OnMarqueeClicked, this.OnPackClicked, null);
     }
-    float num1 = this.calculateNewPosition().y;
-    this.newPosition = new Vector2(component.anchoredPosition.x, component.anchoredPosition.y + num1);
+    float riseY = this.calculateNewPosition().y;
+    this.newPosition = new Vector2(overlayRect.anchoredPosition.x, overlayRect.anchoredPosition.y + riseY);
     // The transition is set up to start from the centered position and move up by the computed
     // offset.
-    this.PosTransitionController.StartVector = component.anchoredPosition;
-    this.PosTransitionController.EndVector = new Vector2(this.PosTransitionController.StartVector.x, this.PosTransitionController.StartVector.y + num1);
+    this.PosTransitionController.StartVector = overlayRect.anchoredPosition;
+    this.PosTransitionController.EndVector = new Vector2(this.PosTransitionController.StartVector.x, this.PosTransitionController.StartVector.y + riseY);
     this.animatingToPositionCoroutine = this.StartCoroutine(this.presentUpsell());
   }
 
@@ -137,7 +135,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     // The upsell and the slide start after waitDuration; hasAnimated is set only when the wait is
     // over.
-    yield return (object) new WaitForSeconds(waitDuration);
+    yield return new WaitForSeconds(waitDuration);
     this.upsellOverlay.StoreLocation.location = JigsawAnalytics.LocationNames.EndPurchaseRecommendedPack;
     this.upsellOverlay.MarqueeStoreLocation.location = JigsawAnalytics.LocationNames.EndPurchaseRecommendedMarquee;
     this.upsellOverlay.SetTweenEndPosition(new Vector2(0.0f, this.upsellOverlap));
@@ -145,7 +143,7 @@ public class PurchaseCompleteOverlayController : OverlayController
     this.upsellOverlay.PlayShowAnim();
     this.PosTransitionController.PlayTransition(true);
     this.hasAnimated = true;
-    this.animatingToPositionCoroutine = (Coroutine) null;
+    this.animatingToPositionCoroutine = null;
   }
 
   private void OnMarqueeClicked(CellBase cellBase)
@@ -166,16 +164,16 @@ public class PurchaseCompleteOverlayController : OverlayController
   public override void OrientationChangedFromRotation()
   {
     base.OrientationChangedFromRotation();
-    bool flag = false;
+    bool reposition = false;
     // After the slide the position is recomputed for the new canvas size; while the coroutine is
     // still waiting, the slide it will play is aimed at that position instead.
     if (this.hasAnimated)
-      flag = true;
+      reposition = true;
     else if (this.animatingToPositionCoroutine != null)
     {
       this.PosTransitionController.EndVector = this.calculateNewPosition();
     }
-    if (!flag)
+    if (!reposition)
       return;
     this.GetComponent<RectTransform>().anchoredPosition = this.calculateNewPosition();
   }
@@ -184,8 +182,8 @@ public class PurchaseCompleteOverlayController : OverlayController
   {
     AnalyticsManager.SendEvent(new PackPurchasedShareClickedEvent(this.purchasedPack.ID));
     // The second query value is always 1.
-    string str = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", (object) this.purchasedPack.ID, (object) 1);
-    SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + str + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
+    string shareUrl = string.Format("https://www.share.example/sharing/jps.php?pid={0}&iid={1}", this.purchasedPack.ID, 1);
+    SocialSharingManager.Share(this.PuzzlePackImage.texture as Texture2D, "I love this game!", "I love this game!", "<a href=" + shareUrl + ">Take a look at this puzzle pack I got by playing Jigsaw Puzzle. Tap to play!</a>");
   }
 
   public void CloseButtonPressed()
@@ -209,11 +207,11 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void buttonPressed(Button buttonPressed)
   {
     string displayedButtonName = string.Empty;
-    if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.CloseButton)
+    if (buttonPressed == this.CloseButton)
       displayedButtonName = "Close";
-    else if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.ViewPackButton)
+    else if (buttonPressed == this.ViewPackButton)
       displayedButtonName = "My Puzzles";
-    else if ((UnityEngine.Object) buttonPressed == (UnityEngine.Object) this.GetMorePacksButton)
+    else if (buttonPressed == this.GetMorePacksButton)
       displayedButtonName = "Get More Puzzles";
     else
       displayedButtonName = "Unknown";
@@ -223,12 +221,12 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void goToViewLocation()
   {
     JigsawMenuManager instance = JigsawMenuManager.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     // When the store is in the panel history, the stack is first popped back to the main menu and
     // navigate runs as the callback; otherwise navigate runs at once.
     if (this.isInStore())
-      instance.PopToPanel("Panel_MAIN_MENU", 1, new Action(this.navigate));
+      instance.PopToPanel("Panel_MAIN_MENU", 1, this.navigate);
     else
       this.navigate();
   }
@@ -236,7 +234,7 @@ public class PurchaseCompleteOverlayController : OverlayController
   private void navigate()
   {
     JigsawMenuManager instance = JigsawMenuManager.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     // The See All screen opens on Free Puzzles for free packs and on My Puzzles otherwise,
     // matching the text from setLocationText.
@@ -247,27 +245,26 @@ public class PurchaseCompleteOverlayController : OverlayController
 
   private bool isInStore()
   {
-    bool flag = false;
+    bool inStore = false;
     JigsawMenuManager instance = JigsawMenuManager.Instance;
-    if ((UnityEngine.Object) instance != (UnityEngine.Object) null)
-      flag = instance.IsPanelInHistory("Panel_STORE");
-    return flag;
+    if (instance != null)
+      inStore = instance.IsPanelInHistory("Panel_STORE");
+    return inStore;
   }
 
   private Vector2 calculateNewPosition()
   {
-    float height1 = this.GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect.height;
-    float num1 = 0.0f;
-    RectTransform component1 = this.upsellOverlay.GetComponent<RectTransform>();
-    AspectFitter component2 = component1.GetComponent<AspectFitter>();
-    RectTransform component3 = this.GetComponent<RectTransform>();
+    float canvasHeight = this.GetComponentInParent<Canvas>().GetComponent<RectTransform>().rect.height;
+    RectTransform upsellRect = this.upsellOverlay.GetComponent<RectTransform>();
+    AspectFitter upsellAspectFitter = upsellRect.GetComponent<AspectFitter>();
+    RectTransform overlayRect = this.GetComponent<RectTransform>();
     // Spare height is the canvas height minus the overlay's height, minus the upsell height
     // (overlay width divided by its aspect ratio), plus the overlap.
-    float num2 = height1 - (component3.rect.height + component3.rect.width / component2.AspectRatio - this.upsellOverlap);
-    float num3 = num2 * 0.75f;
+    float spareHeight = canvasHeight - (overlayRect.rect.height + overlayRect.rect.width / upsellAspectFitter.AspectRatio - this.upsellOverlap);
+    float spareOffset = spareHeight * 0.75f;
     // Centres within 75% of the spare height, e.g. canvas 1000, overlay 400 and spare 200 give 500
     // − 150 − 200 = 150.
-    float num4 = (float) ((double) num1 + (double) height1 / 2.0 - (double) num3 - (double) component3.rect.height / 2.0);
-    return new Vector2(0.0f, num4);
+    float y = canvasHeight / 2f - spareOffset - overlayRect.rect.height / 2f;
+    return new Vector2(0.0f, y);
   }
 }
