@@ -11,7 +11,6 @@ using Jigsaw.UI;
 public static partial class GameHost
 {
     static partial void RegisterBoot();
-    static partial void RegisterPacks();
     static partial void RegisterPuzzle();
     static partial void RegisterMenus();
     static partial void RegisterStore();
@@ -31,7 +30,6 @@ public static partial class GameHost
     public static void RegisterAll()
     {
         RegisterBoot();
-        RegisterPacks();
         RegisterPuzzle();
         RegisterMenus();
         RegisterStore();
