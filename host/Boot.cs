@@ -5,7 +5,7 @@ using Jigsaw.UI;
 using Oblebex.UnityComponents;
 using PrideDex.LazyLayout;
 
-// The boot part's scenes and prefabs: what the boot scene, the loading scene and the menu scene hold
+// The boot's scenes and prefabs: what the boot scene, the loading scene and the menu scene hold
 // (with the inspector values the code reads), the main menu panel and the alert overlay.
 public static partial class GameHost
 {

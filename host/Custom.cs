@@ -16,7 +16,7 @@ public static partial class GameHost
 
     static partial void RegisterCustom()
     {
-        // The main menu: the boot part's panel, the menus' rows and its create-your-own button (shown with premium).
+        // The main menu: BuildMainMenu's panel, BuildMainMenuRows' rows and its create-your-own button (shown with premium).
         StandIn.RegisterPrefab(MainMenuPanel, go =>
         {
             BuildMainMenu(go);

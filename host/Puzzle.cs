@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-// The puzzle part's scene and prefabs: the puzzle scene (camera with CameraZoom, the controller, its
+// The puzzle's scene and prefabs: the puzzle scene (camera with CameraZoom, the controller, its
 // HUD and tools menu), the pieces and groups, the table, the solved area, hint effects, the tooltip,
 // the yes/no dialogs and the end-game overlay.
 public static partial class GameHost

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEditor.Events;
 using UnityEngine.UI;
 
-// The settings part's prefabs: the settings panel and its rows, the background picker and its cells,
+// The settings' prefabs: the settings panel and its rows, the background picker and its cells,
 // the table settings, music, what's new, rate-the-app and in-app message overlays (with the inspector values the
 // code reads).
 public static partial class GameHost

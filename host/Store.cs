@@ -2,7 +2,7 @@ using EnhancedUI.EnhancedScroller;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The store part's prefabs: the store front with its category and marquee rows and their cells, the
+// The store's prefabs: the store front with its category and marquee rows and their cells, the
 // category page, pack details, the purchase-complete overlay, the premium upgrade overlay and the
 // restore screen. Fields left unset are wired by the stand-in as a loaded prefab holds them.
 public static partial class GameHost
