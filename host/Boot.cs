@@ -110,7 +110,7 @@ public static partial class GameHost
         GameObject scroll = Child(go, "ScrollView");
         menu.parentScrollView = scroll.AddComponent<ScrollRect>();
         menu.scrollContent = Child(scroll, "Content").transform;
-        Child(go, "SettingsButton").AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel("Panel_SETTINGS"));
+        Child(go, "SettingsButton").AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel(SettingsPanel));
         // Shown to players without premium: the upgrade offer.
         menu.UpgradeButton = Child(go, "UpgradeButton");
         menu.UpgradeButton.AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE"));

@@ -23,7 +23,7 @@ public static partial class GameHost
     static partial void RegisterMenus()
     {
         StandIn.RegisterPrefab(PackCellPrefab, BuildPuzzlePackCell);
-        StandIn.RegisterPrefab("Menus/MarqueeRow", go => BuildRow<MainMenuMarqeeCellContainer>(go, 300f, 768f, Resources.Load<StoreMarqueeCell>("Store/StoreMarqueeCell"), null));
+        StandIn.RegisterPrefab("Menus/MarqueeRow", go => BuildRow<MainMenuMarqeeCellContainer>(go, 300f, 768f, Resources.Load<StoreMarqueeCell>(StoreMarqueeCell), null));
         StandIn.RegisterPrefab("Menus/FreeRow", go => BuildRow<MainMenuFreeCellContainer>(go, 300f, PackCellWidth, PackCell(), NavigationHelper.NavigationDestination.SeeAll));
         StandIn.RegisterPrefab("Menus/MyPuzzlesRow", go => BuildRow<MainMenuMyPuzzlesCellContainer>(go, 300f, PackCellWidth, PackCell(), NavigationHelper.NavigationDestination.SeeAll));
         StandIn.RegisterPrefab("Menus/RecommendedRow", go => BuildRow<MainMenuRecommendedContainer>(go, 300f, PackCellWidth, PackCell(), NavigationHelper.NavigationDestination.Store));
