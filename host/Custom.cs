@@ -37,9 +37,9 @@ public static partial class GameHost
         GameObject custom = Child(go, "CustomPuzzle");
         CustomPuzzleConfigurator config = custom.AddComponent<CustomPuzzleConfigurator>();
         // The new-game overlay it once lived in: referenced, never shown here.
-        GameObject controller = Child(custom, "NewGameOverlay");
-        controller.SetActive(false);
-        config.Controller = controller.AddComponent<NewGameOverlayController>();
+        GameObject overlay = Child(custom, "NewGameOverlay");
+        overlay.SetActive(false);
+        config.Controller = overlay.AddComponent<NewGameOverlayController>();
         config.HistoryButton = ImageButton(custom, "HistoryButton");
         config.HistoryButton.onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel(CustomHistoryPanel));
         ImageButton(custom, "CameraButton").onClick.AddListener(config.TakePicture);
