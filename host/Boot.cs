@@ -5,7 +5,7 @@ using Jigsaw.UI;
 using Oblebex.UnityComponents;
 using PrideDex.LazyLayout;
 
-// The boot part's scenes and prefabs: what the boot scene, the loading scene and the menu scene hold
+// The boot's scenes and prefabs: what the boot scene, the loading scene and the menu scene hold
 // (with the inspector values the code reads), the main menu panel and the alert overlay.
 public static partial class GameHost
 {
@@ -110,7 +110,7 @@ public static partial class GameHost
         GameObject scroll = Child(go, "ScrollView");
         menu.parentScrollView = scroll.AddComponent<ScrollRect>();
         menu.scrollContent = Child(scroll, "Content").transform;
-        Child(go, "SettingsButton").AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel("Panel_SETTINGS"));
+        Child(go, "SettingsButton").AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushPanel(SettingsPanel));
         // Shown to players without premium: the upgrade offer.
         menu.UpgradeButton = Child(go, "UpgradeButton");
         menu.UpgradeButton.AddComponent<Button>().onClick.AddListener(() => JigsawMenuManager.Instance.PushOverlay("Overlay_UPGRADE"));
